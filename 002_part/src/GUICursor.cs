@@ -1,0 +1,167 @@
+using System;
+using Boo.Lang.Runtime;
+using UnityEngine;
+
+/// <summary>
+/// Moves this object to whatever the mouse ray hits and picks a cursor texture: 0 over ground or
+/// nothing useful, 1 over a resource, 2 over a bot.
+/// </summary>
+[System.Serializable]
+public class GUICursor : MonoBehaviour
+{
+    /// <summary>
+    /// Shared by every instance and read by other scripts; rewritten on each Update that hits
+    /// something.
+    /// </summary>
+    [NonSerialized]
+    public static Transform rollObj;
+    public GUISkin blankStyle;
+    private Vector3 rollPoint;
+    public Color32 rollColor;
+    public Color32 normalColor;
+    [NonSerialized]
+    public static string rolling = string.Empty;
+    [NonSerialized]
+    public static int rollID = -1;
+    [NonSerialized]
+    public static Texture[] cursors;
+    private int cursorIndex;
+    public GUICursor()
+    {
+        // Color takes 0..1 channels and Color32 clamps each to 255, so both colors end up as full
+        // white.
+        this.rollColor = new Color(255f, 255f, 180f, 255f);
+        this.normalColor = new Color(128f, 196f, 255f, 255f);
+    }
+
+    public virtual void Start()
+    {
+        this.blankStyle.label.richText = true;
+        this.blankStyle.label.normal.textColor = new Color(255f, 255f, 255f, 255f);
+        this.blankStyle.label.alignment = TextAnchor.MiddleCenter;
+        this.cursorIndex = -1;
+        // The cursor textures are loaded once and shared by all instances through the static
+        // array.
+        if (RuntimeServices.op_Equality(cursors, (Texture[])null))
+        {
+            UnityEngine.Object[] objArray1 = Resources.LoadAll("cursors", typeof(Texture2D));
+            cursors = (Texture[])new Texture2D[objArray1.Length];
+            int num1 = 0;
+            while (num1 < objArray1.Length)
+            {
+                cursors[num1] = objArray1[num1] as Texture2D;
+                num1 = num1 + 1;
+            }
+        }
+    }
+
+    public virtual void Update()
+    {
+        // Cleared first so the tooltip disappears whenever any of the early returns below is
+        // taken.
+        GUI_tools.RobotToolTipStorage = string.Empty;
+        // Update indexes cursors[0..2], so the cursors folder is assumed to hold at least three
+        // textures.
+        if (cursors.Length < 1)
+        {
+            return;
+        }
+        Camera camera1 = this.FindCamera();
+        RaycastHit hit1 = new RaycastHit();
+        // Nothing within 500 units leaves the cursor and the static hover state as they were last
+        // frame.
+        if (!Physics.Raycast(camera1.ScreenPointToRay(Input.mousePosition), out hit1, 500f))
+        {
+            return;
+        }
+        int num1 = 0;
+        rollID = -1;
+        if (hit1.transform.name != "Plane")
+        {
+            rolling = hit1.transform.name;
+            rollObj = hit1.transform;
+            // Names longer than ten characters are taken as resources; shorter names containing a
+            // colon are taken as bots.
+            if (rolling.Length > 10)
+            {
+                if (RoomInstance._instance.gameMode == 0)
+                {
+                    // Drops the first two and the last seven characters; a 12-character name
+                    // yields Substring(2, 3), the three middle characters.
+                    rolling = rolling.Substring(2, rolling.Length - 9).ToUpper();
+                    num1 = 1;
+                    if (!RoomInstance.FindRes(rollObj))
+                    {
+                        num1 = -1;
+                        rollObj = null;
+                        rolling = string.Empty;
+                    }
+                }
+            }
+            else if (hit1.transform.name.IndexOf(":") > -1)
+            {
+                BotController component = ((BotController)hit1.transform.gameObject.GetComponent(typeof(BotController)));
+                rolling = "bot";
+                if (component)
+                {
+                    rolling = component.NodeText + "\n" + hit1.transform.name;
+                }
+                num1 = 2;
+                if (component)
+                rollID = component.ID;
+            }
+            else
+            {
+                num1 = -1;
+                rollObj = null;
+                rolling = string.Empty;
+            }
+            this.rollPoint = hit1.point;
+            this.transform.position = hit1.point;
+        }
+        // Ground hits and rejected objects share this path: the cursor floats 1.25 units above the
+        // hit point and spins 90 degrees per second.
+        if (hit1.transform.name == "Plane" || num1 < 0)
+        {
+            num1 = 0;
+            rolling = string.Empty;
+            rollObj = null;
+            this.transform.position = hit1.point + Vector3.up;
+            float num2 = this.transform.position.y + 0.25f;
+            Vector3 vector1 = this.transform.position;
+            float num3 = vector1.y = num2;
+            Vector3 vector2 = this.transform.position = vector1;
+            this.transform.LookAt(hit1.point + hit1.normal + (Vector3.up * 2));
+            this.transform.Rotate(Vector3.left, -90);
+            this.transform.Rotate(Vector3.up, Time.time * 90);
+        }
+        // The material texture is only reassigned when the index changes.
+        if (this.cursorIndex != num1)
+        {
+            this.cursorIndex = num1;
+            this.renderer.material.mainTexture = cursors[this.cursorIndex];
+        }
+        if (rolling != string.Empty)
+        {
+            // Holding Shift shows the raw hover text instead of the robot tooltip.
+            if (Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift))
+            {
+                GUI_tools.RobotToolTipStorage = rolling;
+            }
+            else
+            {
+                string text1 = RoomInstance.RobotTooltip(rollID);
+                if (text1 != string.Empty)
+                {
+                    GUI_tools.RobotToolTipStorage = text1;
+                }
+            }
+        }
+    }
+
+    public virtual Camera FindCamera()
+    {
+        // Uses a camera on this object if there is one, otherwise the main camera.
+        return (!this.camera ? Camera.main : this.camera);
+    }
+}

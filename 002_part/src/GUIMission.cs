@@ -1,0 +1,451 @@
+using System;
+using UnityEngine;
+using Boo.Lang.Runtime;
+using System.Collections.Generic;
+
+[System.Serializable]
+public partial class GUIMission : MonoBehaviour
+{
+	
+	/// <summary>
+	/// Mission readout: lists current problems in a scrolling area between a title line and a
+	/// quarter and trend line.
+	/// </summary>
+	public string GUIID;
+	public float initDelay;
+	private float initTime;
+	private string[] ttext;
+	public string heading;
+	private string[] tdisplay;
+	private string[] tappend;
+	public Rect[] viewRect;
+	public int[] displayStyle;
+	public bool singleColumn;
+	public bool expandable;
+	public bool startClosed;
+	public bool framed;
+	public float redrawDelay;
+	private bool isOpen;
+	public bool hide;
+	public bool scrolling;
+	private Vector2 scrollPos;
+	private int[] step;
+	private int segment;
+	private int[] lineNum;
+	public GUISkin skin;
+	public float drawSpeed;
+	private float nextRefresh;
+	private bool clearAll;
+	private bool newLine;
+	private Rect totalRect;
+	private Rect scrollRect;
+	private List<Texture2D> icons;
+	private List<Texture2D> iconsUpgrade;
+	private List<Rect> iconPos;
+	private List<string[]> iconMessage;
+	private List<string> iconColor;
+	[NonSerialized]
+	private static Texture2D[] iconLib;
+	[NonSerialized]
+	private static Texture2D[] UITextures;
+	private Texture2D displayBkg;
+	public Texture2D whiteRect;
+	private float animTime;
+	private int animMode;
+	private int fieldheight;
+	public Color[] colorModes;
+	private List<Rect> buttonList;
+	public List<string> buttonAction;
+	public int itemCount;
+	private string[] last;
+	public GUIMission()
+	{
+		this.GUIID = "Heading";
+		this.ttext = new string[]{string.Empty, string.Empty};
+		this.heading = string.Empty;
+		this.tdisplay = new string[]{string.Empty, string.Empty};
+		this.tappend = new string[]{string.Empty, string.Empty};
+		this.expandable = true;
+		this.framed = true;
+		this.redrawDelay = 60;
+		this.isOpen = true;
+		this.scrollPos = new Vector2(0, 0);
+		this.step = new int[2];
+		this.drawSpeed = 0.01f;
+		this.icons = new List<Texture2D>();
+		this.iconsUpgrade = new List<Texture2D>();
+		this.iconPos = new List<Rect>();
+		this.iconMessage = new List<string[]>();
+		this.iconColor = new List<string>();
+		this.animTime = -1;
+		this.animMode = -1;
+		this.buttonList = new List<Rect>();
+		this.buttonAction = new List<string>();
+		this.last = new string[3];
+	}
+
+	public virtual void Start()
+	{
+		this.nextRefresh = -1;
+		this.clearAll = false;
+		this.newLine = true;
+		this.isOpen = !this.startClosed;
+		// Overrides any inspector value, so the readout always uses 60.
+		this.redrawDelay = 60;
+		if (RuntimeServices.op_Equality(iconLib, (Texture2D[])null))
+		{
+			UnityEngine.Object[] objArray1 = Resources.LoadAll("icons", typeof(Texture2D));
+			iconLib = (Texture2D[])new Texture2D[objArray1.Length];
+			int num1 = 0;
+			while (num1 < objArray1.Length)
+			{
+				iconLib[num1] = objArray1[num1] as Texture2D;
+				num1 = num1 + 1;
+			}
+			objArray1 = Resources.LoadAll("UI", typeof(Texture2D));
+			UITextures = (Texture2D[])new Texture2D[objArray1.Length];
+			num1 = 0;
+			while (num1 < objArray1.Length)
+			{
+				UITextures[num1] = objArray1[num1] as Texture2D;
+				num1 = num1 + 1;
+			}
+		}
+		this.totalRect = new Rect(2000, 2000, -2000, -2000);
+		int num2 = 0;
+		while (num2 < this.viewRect.Length)
+		{
+			if (this.viewRect[num2].x < this.totalRect.x)
+			{
+				this.totalRect.width = this.totalRect.width + this.totalRect.x - this.viewRect[num2].x + 3;
+				this.totalRect.x = this.viewRect[num2].x - 3;
+			}
+			if (this.viewRect[num2].y < this.totalRect.y)
+			{
+				this.totalRect.height = this.totalRect.height + this.totalRect.y - this.viewRect[num2].y + 3;
+				this.totalRect.y = this.viewRect[num2].y - 3;
+			}
+			if (this.viewRect[num2].x + this.viewRect[num2].width > this.totalRect.x + this.totalRect.width)
+			{
+				this.totalRect.width = this.viewRect[num2].x + this.viewRect[num2].width + 3 - this.totalRect.x;
+			}
+			if (this.viewRect[num2].y + this.viewRect[num2].height > this.totalRect.y + this.totalRect.height)
+			{
+				this.totalRect.height = this.viewRect[num2].y + this.viewRect[num2].height + 3 - this.totalRect.y;
+			}
+			num2 = num2 + 1;
+		}
+		// The frame is extended 25 pixels upward for the title line above the viewRect bounds.
+		this.totalRect.y = this.totalRect.y - 25;
+		this.totalRect.height = this.totalRect.height + 25;
+		this.scrollRect = this.totalRect;
+		this.scrollRect.y = this.scrollRect.y + 25;
+		this.scrollRect.height = this.scrollRect.height - 30;
+		this.scrollRect.width = this.scrollRect.width + 17;
+		this.displayBkg = Resources.Load("UI/ReadoutBKGBlack") as Texture2D;
+		this.animMode = 1;
+		// Unscaled real time is used, so the readout still opens and animates while the game is
+		// paused or time-scaled.
+		this.animTime = Time.realtimeSinceStartup + this.initDelay;
+		this.initTime = Time.realtimeSinceStartup + this.initDelay;
+	}
+
+	public virtual void SetHeader( string[] @params)
+	{
+		if (@params[0] == this.GUIID)
+		{
+			this.heading = @params[1];
+		}
+	}
+
+	public virtual void SetHidden( string @params)
+	{
+		if (@params == this.GUIID)
+		{
+			this.hide = true;
+		}
+	}
+
+	public virtual void SetShown( string @params)
+	{
+		if (@params == this.GUIID)
+		{
+			this.hide = false;
+		}
+	}
+
+	/// <summary>
+	/// params holds the target GUIID, the item text and the value text; only a change in either
+	/// text resets the view.
+	/// </summary>
+	public virtual void InitReadout(string[] @params)
+	{
+		if (@params[0] == this.GUIID)
+		{
+			if (this.last[1] != @params[1] || this.last[2] != @params[2])
+			{
+				MonoBehaviour.print("Init GUIMission- Something new - :" + @params[1] + " Time=" + Time.realtimeSinceStartup);
+				this.ttext[0] = @params[1];
+				this.ttext[1] = @params[2];
+				Debug.Log("[GUIMission] text is:" + @params[1]);
+				// Items are counted by '[' characters: "a[b[c" splits into three parts, giving two
+				// items.
+				string[] text1 = this.ttext[0].Split(new char[]{(char)91});
+				this.itemCount = 0;
+				if (text1.Length > 0)
+				{
+					this.itemCount = text1.Length - 1;
+				}
+				this.nextRefresh = -1;
+				bool flag1 = true;
+				bool flag2 = true;
+				this.step[0] = 0;
+				this.step[1] = 0;
+				this.isOpen = flag2;
+				this.clearAll = flag1;
+				// Pads the value text with newlines until it has as many lines as the item text,
+				// so line-by-line pairing lines up.
+				this.fieldheight = this.ttext[0].Split(new char[]{(char)10}).Length;
+				int num1 = this.ttext[1].Split(new char[]{(char)10}).Length;
+				if (num1 < this.fieldheight)
+				{
+					string text2 = this.ttext[1];
+					while (num1 < this.fieldheight)
+					{
+						text2 = text2 + "\n";
+						num1 = num1 + 1;
+					}
+					this.ttext[1] = text2;
+				}
+			}
+			// Stored even when nothing changed, so the next call compares against this one.
+			this.last = @params;
+		}
+	}
+
+	/// <summary>
+	/// Only resets the refresh and clear flags, which OnGUI in this class does not read.
+	/// </summary>
+	public virtual void forceRefresh( string inguid)
+	{
+		if (inguid == this.GUIID)
+		{
+			this.nextRefresh = -1;
+			this.clearAll = true;
+		}
+	}
+
+	public virtual void OnGUI()
+	{
+		// Uses real time like Start, so the readout shows during pause too.
+		if (Time.realtimeSinceStartup >= this.initTime)
+		{
+			if (this.hide)
+			{
+				return;
+			}
+			GUI.skin = this.skin;
+			GUI.depth = -1;
+			int i = default(int);
+			float t = default(float);
+			string text1;
+			string text2 = null;
+			int num1 = default(int);
+			if ((this.animMode > 0 && this.framed))
+			{
+				int num2 = this.animMode;
+				if (num2 == 1)
+				{
+					float num3 = Time.realtimeSinceStartup - this.animTime;
+					if (num3 > 1)
+					{
+						t = 1;
+						this.animMode = 0;
+					}
+					else
+					{
+						t = 0.5f - 0.5f * Mathf.Cos(num3 * Mathf.PI);
+						t = 0.5f - 0.5f * Mathf.Cos(t * Mathf.PI);
+					}
+				}
+				else if (num2 == 2)
+				{
+					float num3 = 1 - (Time.realtimeSinceStartup - this.animTime);
+					if (num3 < 0)
+					{
+						t = 0;
+						this.animMode = 0;
+					}
+					else
+					{
+						t = 0.5f - 0.5f * Mathf.Cos(num3 * Mathf.PI);
+						t = 0.5f - 0.5f * Mathf.Cos(t * Mathf.PI);
+					}
+				}
+				Rect rect1 = new Rect(this.totalRect.x, this.totalRect.y, this.totalRect.width, 2);
+				Rect rect2 = this.RectLerp(rect1, this.totalRect, t);
+				GUI_tools.GUI_NiceRect(rect2, this.displayBkg);
+			}
+			else
+			{
+				if (this.ttext.Length > 0)
+				{
+					// These are the skin's shared styles, so the sizes and alignment set here also
+					// hold for other users of the skin.
+					GUI.skin.customStyles[0].alignment = TextAnchor.MiddleLeft;
+					GUI.skin.customStyles[0].fontSize = 12;
+					GUI.skin.customStyles[1].alignment = TextAnchor.MiddleLeft;
+					GUI.skin.customStyles[1].fontSize = 12;
+					GUI.skin.customStyles[2].fontSize = 12;
+					GUI.skin.customStyles[2].alignment = TextAnchor.MiddleLeft;
+					GUI.skin.customStyles[3].alignment = TextAnchor.MiddleLeft;
+					GUI.skin.customStyles[3].fontSize = 12;
+					GUI.skin.customStyles[3].normal.textColor = new Color(1, 1, 1, 1);
+					int num4 = 4;
+					string text3 = this.ttext[0];
+					bool flag1 = false;
+					int num5 = 0;
+					while (num5 < this.itemCount)
+					{
+						// Adds one "Placeholder" line per item to the text before it is split for
+						// layout.
+						text3 = text3 + "Placeholder\n";
+						num5 = num5 + 1;
+					}
+					string[] text4 = text3.Split(new char[]
+					{
+						'\n'
+					});
+					string[] text5 = this.ttext[1].Split(new char[]
+					{
+						'\n'
+					});
+					this.buttonList.Clear();
+					string text6 = string.Empty;
+					string text7 = string.Empty;
+					GUI_tools.GUI_NiceRect(this.totalRect, this.displayBkg);
+					text1 = "WELCOME TO PRIMORDIAL SOUP";
+					GUI.Label(new Rect(this.totalRect.x + 15, this.totalRect.y + 20, this.totalRect.width - 30, 25), text1, GUI.skin.customStyles[7]);
+					object[] text8 = new object[6];
+					text8[0] = "QUARTER: ";
+					text8[1] = GameMaster.currentStats[0] + 1;
+					text8[2] = " of ";
+					text8[3] = GameMaster.MaxIterations;
+					text8[4] = " | TREND: ";
+					text8[5] = GameMaster.trendString;
+					text1 = string.Concat(text8) + " " + GameMaster.trendPercent + "% " + GameMaster.trend;
+					GUI.Label(new Rect(this.totalRect.x + 15, (this.totalRect.y + this.totalRect.height) - 30, this.totalRect.width - 30, 25), text1, GUI.skin.customStyles[7]);
+					// Content height is (line count + 4) times 17 pixels: 10 lines give 238.
+					this.scrollPos = GUI.BeginScrollView(this.scrollRect, this.scrollPos, new Rect(0, 0, this.scrollRect.width - 20, (this.linecount(this.ttext[0]) + 4) * 17));
+
+					i = 0;
+					while (i < this.itemCount)
+					{
+						bool flag2 = false;
+						// Outside the tutorial, rows past the end of problemNames keep the
+						// previous row's texts.
+						if (!GameMaster.isTutorial)
+						{
+							if (i < GameMaster.problemNames.Length)
+							{
+								text6 = GameMaster.problemNames[i];
+								// properties is indexed by problem name; entry 0 is the
+								// description text, entry 2 holds the upgrade flag.
+								text7 = GameMaster.properties[(GameMaster.problemNames[i] as string)][0];
+								flag2 = (bool)(GameMaster.properties[(GameMaster.problemNames[i] as string)][2][0]);
+							}
+						}
+						else
+						{
+							// Tutorial steps 41 and 68 show fixed titles with the first problem's
+							// description.
+							if (GameMaster.tutorialStep == 41)
+							{
+								text6 = "High Water";
+								text7 = GameMaster.properties[GameMaster.problemNames[0] as string][0];
+								flag2 = (bool)(GameMaster.properties[(GameMaster.problemNames[i] as string)][2][0]);
+							}
+							if (GameMaster.tutorialStep == 68)
+							{
+								text6 = "Robot Death";
+								text7 = GameMaster.properties[GameMaster.problemNames[0] as string][0];
+								flag2 = (bool)(GameMaster.properties[(GameMaster.problemNames[i] as string)][2][0]);
+								// Rows are only drawn once text2 is "red", set only at tutorial
+								// step 68; it stays set for later rows in the same pass.
+								text2 = "red";
+							}
+						}
+						if (text2 == "red")
+						{
+							if (i > 0)
+							{
+								// Rows are 25 pixels apart below a 51-pixel header; the highlight
+								// behind row i starts at the previous row's top.
+								GUI.DrawTexture(new Rect(this.scrollRect.x, (this.scrollRect.y + (3 * 17)) + (i - 1) * 25, this.scrollRect.width - 20, 50), this.whiteRect);
+							}
+							GUI.Label(new Rect(20, ((3 * 17) + (i * 25)) + 2, this.totalRect.width, 20), text6, GUI.skin.customStyles[3]);
+							GUI.Label(new Rect(20, (((3 * 17) + (i * 25)) + 2) + 17, this.totalRect.width, 20), text7, GUI.skin.customStyles[4]);
+							flag1 = true;
+							flag1 = false;
+							if (flag2)
+							{
+								// Drawn 8 pixels below the row top, between the title and
+								// description lines.
+								GUI.Label(new Rect(20, ((3 * 17) + (i * 25)) + 8, this.scrollRect.width - 60, 20), "Armament Upgrade Available", GUI.skin.customStyles[8]);
+							}
+							else
+							{
+								GUI.Label(new Rect(20, ((3 * 17) + (i * 25)) + 8, this.scrollRect.width - 60, 20), "Generating and supplying content", GUI.skin.customStyles[8]);
+							}
+						}
+						i = i + 1;
+					}
+					GUI.EndScrollView(true);
+				}
+				if (Input.GetMouseButton(0))
+				{
+					if (!GUI_tools.Inside(this.totalRect))
+					{
+						this.SendMessage("HideReadoutDetail", this.GUIID);
+					}
+				}
+				// Wheel up scrolls up by 10 pixels, stopping at the top; wheel down adds 10 with
+				// no bound here.
+				if ((Input.mouseScrollDelta.y > 0 && GUI_tools.Inside(this.scrollRect)))
+				{
+					this.scrollPos.y = Mathf.Max(this.scrollPos.y - 10, 0);
+				}
+				if ((Input.mouseScrollDelta.y < 0 && GUI_tools.Inside(this.scrollRect)))
+				{
+					this.scrollPos.y = this.scrollPos.y + 10;
+				}
+			}
+		}
+	}
+
+	private Texture2D findIcon( string name)
+	{
+		int i = 0;
+		int j = iconLib.Length;
+		for (; i < j; i++)
+		{
+			if (iconLib[i].name == name)
+			{
+				return iconLib[i];
+			}
+		}
+		// Unlike the factory version, a missing icon gives null.
+		return null;
+	}
+
+	private Rect RectLerp( Rect rect1,  Rect rect2,  float t)
+	{
+		return new Rect(rect2.x * t + rect1.x * (1 - t), rect2.y * t + rect1.y * (1 - t), rect2.width * t + rect1.width * (1 - t), rect2.height * t + rect1.height * (1 - t));
+	}
+
+	public virtual void InitButtons(List<string> param)
+	{
+		this.buttonAction = param;
+	}
+
+}

@@ -1,0 +1,341 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+[System.Serializable]
+public class HelpImages : MonoBehaviour {
+	public bool inited;
+
+	private List<Texture2D> tList = new List<Texture2D>();
+
+	private int incoming = -1;
+
+	private int outgoing = -1;
+
+	private float timing = -1;
+
+	private float tScale = 60f;
+
+	private Rect fullRect;
+
+	private bool sawalldem;
+
+	private GUISkin blankSkin;
+
+	private string tLevelID = "GENERALHELP";
+
+	private string tHelpDefaultID = "GENERALHELP";
+
+	private bool Open;
+
+	private Vector2 scrollPos = new Vector2(0f, 0f);
+
+	public GUIStyle helpButton;
+
+	private Color glowColor;
+
+	private bool displayVideo;
+
+	private Texture buttonback;
+
+	private Texture2D blackBox;
+
+	public MovieTexture movieTexture;
+
+	public WWW www;
+
+
+	public void Start() {
+		blankSkin = new GUISkin();
+		blankSkin.label.normal.textColor = Color.white;
+		blankSkin.label.alignment = TextAnchor.MiddleCenter;
+		buttonback = Resources.Load("images/blankButton") as Texture;
+
+		glowColor = new Color(.2f, .4f, .8f);
+		blackBox = new Texture2D(2, 2);
+		Color[] colors;
+		colors = new Color[4];
+		for (int i = 0; i < 4; i++) {
+			colors[i] = Color.black;
+		}
+		blackBox.SetPixels(colors);
+		blackBox.Apply(false);
+
+		print("[HelpImages. Start: Open=" + Open);
+	}
+
+	public void OnGUI() {
+		if (!GlobalData.databaseInitReadDone) {
+			return;
+		}
+
+		// The first-time overview overrides the current screen's set and starts at the first
+		// image.
+		if (GameMaster.showFirstTimeOverview && !Open) {
+
+			Open = true;
+			inited = true;
+			tLevelID = "missionselectionfirsttime";
+			print(">>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>HelpImages calling GameMaster.getTutorialImages( " + tLevelID + " )");
+			tList = GameMaster.getTutorialImages(tLevelID);
+			sawalldem = false;
+			timing = Time.time;
+			movieTexture = null;
+			incoming = 0;
+		}
+
+		// Once every image has been seen the overview flags are cleared so it does not open again.
+		if (GameMaster.showFirstTimeOverview && Open && sawalldem) {
+			GameMaster.showFirstTimeOverview = false;
+			GameMaster.sawFirstTimeOverview = true;
+			GameMaster.tutorialImagesOpen = false;
+			Open = false;
+		}
+		float tx = 0;
+		float ty = 0;
+		float topBuffer = 0;
+		float tgr = 1;
+		Rect tr = new Rect();
+		Rect tr2 = new Rect();
+		Texture2D tobj = null;
+		GUI.depth = -100;
+		GUI.skin = blankSkin;
+		if (!inited) {
+			inited = true;
+			sawalldem = false;
+			tLevelID = GlobalData.CurrentScreen;
+			print("HELPIMAGES: GlobalData.CurrentScreen=" + GlobalData.CurrentScreen);
+			tList = GameMaster.getTutorialImages(tLevelID);
+			print("HELPIMAGES:" + tLevelID + "  " + tList.Count);
+			timing = Time.time;
+			movieTexture = null;
+			incoming = 0;
+		} else if (tList.Count > 0) {
+			if (Open) {
+				if (outgoing > -1) {
+					// A 70% black layer dims the whole screen behind an enlarged image.
+					float amfc = 0.7f;
+					Color dimmed = GUI.color;
+					dimmed.a = amfc;
+					GUI.color = dimmed;
+					GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), blackBox, ScaleMode.StretchToFill, true);
+					int off = 1;
+					Color restored = GUI.color;
+					restored.a = off;
+					GUI.color = restored;
+				}
+				if (timing > -1) {
+					// The grow animation lasts half a second: tgr goes from 0 to 1 at twice the
+					// elapsed time.
+					tgr = (Time.time - timing) * 2; //How long we're spending on the larger image
+					if (tgr > 1) {
+						tgr = 1;
+						timing = -1;
+						// When the animation ends the incoming image becomes the shown one, and
+						// its texture name is used as the movie address to load.
+						outgoing = incoming;
+						incoming = -1;
+						if (outgoing != -1 && tList[outgoing].name != String.Empty) {
+							StartCoroutine(loadWWWMovie(tList[outgoing].name));
+						}
+					}
+				}
+				bool needScroll = false;
+				// A scroll view is used only when the 60 pixel thumbnails will not fit in the
+				// screen height minus 200.
+				if (tList.Count * tScale > Screen.height - 200) {
+					needScroll = true;
+					scrollPos = GUI.BeginScrollView(new Rect(Screen.width - 75, 50, 100, Screen.height - 200), scrollPos, new Rect(0, 0, 60, tList.Count * tScale));
+				}
+
+				for (int i = 0; i < tList.Count; i++) {
+					tobj = tList[i];
+					// The images being enlarged or shown are left out of the thumbnail column.
+					if (i != incoming && i != outgoing) {
+						if (needScroll) { //setting for scroll window
+							topBuffer = 0;
+							tx = 0;
+						} else {
+							topBuffer = 55;
+							tx = Screen.width - 75;
+						}
+						ty = ((topBuffer) + (i * tScale));
+						tr = new Rect(tx, ty, tobj.width * tScale / tobj.height, tScale); //True Measurement
+
+						// Thumbnails take clicks only after the whole set has been seen; until
+						// then the images must be stepped through in order.
+						if (sawalldem == true && GUI.Button(tr, "")) {
+							GameMaster.playSound("RobotSpawn");
+							timing = Time.time;
+							movieTexture = null;
+							displayVideo = false;
+							if (incoming != -1) outgoing = incoming;
+							incoming = i;
+						}
+						GUI.DrawTexture(tr, tobj);
+					}
+				}
+				if (needScroll) GUI.EndScrollView();
+				if (outgoing > -1) {
+					tobj = tList[outgoing];
+					// A texture with Repeat wrap mode keeps restarting the timer every frame, so
+					// it stays in its shrink or grow animation.
+					if (tobj.wrapMode == TextureWrapMode.Repeat) {
+						timing = Time.time;
+						tgr = 0;
+					}
+					fullRect = maxRect(tobj);
+					fullRect = new Rect((Screen.width - fullRect.width) / 2, (Screen.height - fullRect.height) / 2, fullRect.width, fullRect.height);
+					ty = topBuffer + outgoing * tScale;
+					tx = Screen.width - 75;
+					// In scroll mode thumbnail positions are in scroll space, so the scroll offset
+					// is applied to move between thumbnail and full-screen positions.
+					if (needScroll) ty += scrollPos.y;
+					tr = new Rect(tx, ty, fullRect.width * tScale / fullRect.height, tScale);
+					// The shown image shrinks back toward its thumbnail while timing runs, which
+					// happens after a close or a step to the next image.
+					if (timing > -1) tr = LerpRect(fullRect, tr, tgr);
+					else tr = fullRect;
+
+					if (movieTexture != null) {
+						GUI.DrawTexture(new Rect(tr.x - 1, tr.y - 1, tr.width + 2, tr.height + 2), tobj);
+						GUI.DrawTexture(tr, movieTexture);
+
+						tr = new Rect(fullRect.x, fullRect.y + fullRect.height + 4, 90, 25);
+						GUI.DrawTexture(new Rect(tr.x - 2, tr.y - 2, tr.width + 4, tr.height + 2), buttonback);
+						GUI.Label(tr, "REWIND", blankSkin.label);
+						if (GUI.Button(tr, "")) {
+							movieTexture.Stop();
+							movieTexture.Play();
+						}
+					} else GUI.DrawTexture(tr, tobj);
+
+					if (tList[outgoing].name != String.Empty && movieTexture == null && www != null) {
+						GUI_tools.GUILabelGlow(new Rect(tr.x, tr.y - 25, tr.width, 25), "<size=18>LOADING VIDEO " + Mathf.Floor(www.progress * 100) + "%</size>", Color.white);
+					}
+				}
+				if (incoming > -1) {
+					tobj = tList[incoming];
+					if (tobj.wrapMode == TextureWrapMode.Repeat) {
+						timing = Time.time;
+						tgr = 0;
+					}
+					fullRect = maxRect(tobj);
+					fullRect = new Rect((Screen.width - fullRect.width) / 2, (Screen.height - fullRect.height) / 2, fullRect.width, fullRect.height);
+
+					ty = topBuffer + incoming * tScale;
+					tx = Screen.width - 75;
+					if (needScroll) ty += scrollPos.y;
+					tr2 = new Rect(tx, ty, fullRect.width * tScale / fullRect.height, tScale);
+					GUI.DrawTexture(LerpRect(tr2, fullRect, tgr), tobj);
+				}
+				// Other code can read this flag to know an enlarged image is on screen.
+				GameMaster.tutorialImagesOpen = outgoing > -1;
+				if (outgoing > -1) {
+					if (timing == -1) {
+						tr = new Rect(fullRect.x + (fullRect.width - 150) / 2, fullRect.y + fullRect.height + 4, 150, 25);
+
+						GUI.DrawTexture(new Rect(tr.x - 2, tr.y - 2, tr.width + 4, tr.height + 2), buttonback);
+						GUI.Label(tr, (!sawalldem ? "SKIP" : "CLOSE"), blankSkin.label);
+						if (GUI.Button(tr, "")) {
+							GameMaster.playSound("Null-Placement");
+							movieTexture = null;
+							displayVideo = false;
+							timing = Time.time;
+							sawalldem = true;
+
+						}
+					}
+
+					// A click anywhere on the screen moves to the next image during the first
+					// pass, and marks the set as seen after the last one.
+					if (GUI.Button(new Rect(0, 0, Screen.width, Screen.height), "")) {
+						GameMaster.playSound("RobotSpawn");
+
+						movieTexture = null;
+						displayVideo = false;
+						timing = Time.time;
+						if (sawalldem == false) {
+							if (outgoing < tList.Count - 1) incoming = outgoing + 1;
+							else sawalldem = true;
+						}
+					}
+				}
+			}
+			ty = 0;
+			tx = Screen.width - 75;
+			tr = new Rect(tx, ty, 75, 50);
+			// The help button always marks the set as seen and resets the view, so reopening shows
+			// only thumbnails.
+			if (GUI.Button(tr, new GUIContent("", "View help graphics"), helpButton)) {
+				sawalldem = true;
+				timing = -1;
+				incoming = -1;
+				print("HELPIMAGES help button clicked 2");
+				Open = !Open;
+				GameMaster.playSound("RobotSpawn");
+
+				outgoing = -1;
+
+				scrollPos = new Vector2(0, 0);
+			}
+		}
+
+		GUI_tools.ToolTips();
+
+	}
+
+	private Rect LerpRect(Rect aRect, Rect bRect, float gauge) {
+		float xGauge = Mathf.Lerp(aRect.x, bRect.x, gauge);
+		float yGauge = Mathf.Lerp(aRect.y, bRect.y, gauge);
+		float wGauge = Mathf.Lerp(aRect.width, bRect.width, gauge);
+		float hGauge = Mathf.Lerp(aRect.height, bRect.height, gauge);
+		return new Rect(xGauge, yGauge, wGauge, hGauge);
+	}
+	private IEnumerator loadWWWMovie(string movieURL) {
+		bool cont = true;
+		Debug.Log("LOADMOVIE URL[" + movieURL + "]");
+		www = new WWW(movieURL);
+		displayVideo = true;
+		// Waits until the movie can start before waiting for the full download.
+		while (!www.movie.isReadyToPlay) {
+			yield return new WaitForSeconds(0.1f);
+		}
+		while (!www.isDone) yield return new WaitForSeconds(0.1f);
+		//We are in the middle of some other call if displayvideo gets set to false
+		if (displayVideo == cont) { //Don't draw the video if we've stopped it!
+			AudioClip audio = www.GetAudioClip(true, true);
+			if (!audio.isReadyToPlay) yield return null;
+			GameMaster.playSoundClip(audio);
+			movieTexture = www.movie; //Cool async loading! :D w00t.
+			movieTexture.Play();
+		}
+
+	}
+	private Rect maxRect(Texture2D tObj) {
+		Rect tr = new Rect(0, 0, tObj.width, tObj.height);
+		float rat;
+		// Limits never go below 700x460, even on smaller screens.
+		float maxW = Mathf.Max(700, Screen.width - 200);
+		float maxH = Mathf.Max(460, Screen.height - 90);
+		if (tr.width > maxW || tr.height > maxH) {
+			float tAspect = maxW / maxH;
+			float mAspect = 700f / 460f;
+
+			// The limit box is reshaped to a 700:460 ratio, then the image is scaled to fit inside
+			// it, e.g. 1400x920 into 700x460 gives a scale of 0.5.
+			if (tAspect > mAspect) maxW = maxH * 460f / 700f; //700 was the img width
+			else maxH = maxW * 460f / 700f;
+
+			// A wider image is scaled by height, a taller one by width. Images already inside the
+			// limits keep their own size.
+			if (tr.width / tr.height > maxW / maxH) rat = maxH / tr.height;
+			else rat = maxW / tr.width;
+			tr.width *= rat;
+			tr.height *= rat;
+		}
+		return tr;
+	}
+}
