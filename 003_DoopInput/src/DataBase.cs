@@ -572,7 +572,7 @@ public class DataBase : MonoBehaviour {
 				}
 				if(homeUrlsData.ContainsKey("vghome"))
 				{
-					GlobalData.URL_VerigamesHome = (string) homeUrlsData["vghome"];
+					GlobalData.URL_SyvovioHome = (string) homeUrlsData["vghome"];
 				}
 			}
 

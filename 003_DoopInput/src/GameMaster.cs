@@ -484,7 +484,7 @@ public class GameMaster : MonoBehaviour
 			{
 				GlobalData.DataBaseHandler.closeGame();
 				playSound("detect1");
-				Application.OpenURL(GlobalData.URL_VerigamesHome);
+				Application.OpenURL(GlobalData.URL_SyvovioHome);
 			}
 
             if (GUI.Button(new Rect(181, 1, VolumeBackground.width, VolumeBackground.height), string.Empty,GUI.skin.customStyles[21]))
@@ -1145,6 +1145,15 @@ public class GameMaster : MonoBehaviour
 	public static bool isTutorial = false;
 	public static int tutorialStep = 0;
 	public static Rect tutorialTarget = new Rect(-10,0,10,10);
+	// Read by GUIMission's status panel: the quarter, the trend and the problems with their properties
+	// (entry 0 the description, entry 2 the upgrade flag at 0).
+	public static int[] currentStats = new int[1];
+	public static int MaxIterations = 0;
+	public static string trendString = string.Empty;
+	public static int trendPercent = 0;
+	public static string trend = string.Empty;
+	public static string[] problemNames = new string[0];
+	public static Dictionary<string, dynamic[]> properties = new Dictionary<string, dynamic[]>();
 	public static string tutorialText = string.Empty;
 	public static bool nextButton = false;
 	public static bool threeDObject = false;

@@ -243,7 +243,7 @@ public class MainGame : MonoBehaviour {
 				objParams["type"] = "scr";
 				objParams["name"] = "transit";
 				// addEvent returning true starts tutorial step 200 for the transit screen.
-				if(GlobalData.addEvent("FT",objParams,true) ){
+				if(GlobalData.addEvent("FT",objParams,true,"") ){
 					GameMaster.isTutorial = true;
 					GameMaster.tutorialStep = 200;
 				}
@@ -298,7 +298,7 @@ public class MainGame : MonoBehaviour {
 				}else{
 					objParams["name"] = "mission";
 				}
-				GlobalData.addEvent("FT",objParams,true);
+				GlobalData.addEvent("FT",objParams,true,"");
 				//are you done with orbital tutorial and back here?
 				int activeMissionCount = GlobalData.PlayerMissions.Count;
 				int factoryCount = GlobalData.PlayerFactories.Count;
@@ -310,7 +310,7 @@ public class MainGame : MonoBehaviour {
 					objParams["w_time"] = GlobalData.WorldTime;
 					objParams["type"] = "scr";
 					objParams["name"] = "tut1done";
-					GlobalData.addEvent("FT",objParams,true);
+					GlobalData.addEvent("FT",objParams,true,"");
 				}
 				
 				//main game messages
@@ -326,7 +326,7 @@ public class MainGame : MonoBehaviour {
 						objParams["w_time"] = GlobalData.WorldTime;
 						objParams["type"] = "scr";
 						objParams["name"] = "tutcomplete";
-						GlobalData.addEvent("FT",objParams,true);
+						GlobalData.addEvent("FT",objParams,true,"");
 						GlobalData.debugIt("TUTORIAL COMPLETED :GameMaster.tutorialStep="+GameMaster.tutorialStep);
 					}
 				}
