@@ -74,9 +74,10 @@ namespace StandIn
             templates = true;
             int first = objects.Count;
             GameObject root;
+            bool building = Building;
             Building = true;
             try { root = build(); }
-            finally { templates = was; Building = false; }
+            finally { templates = was; Building = building; }
             foreach (GameObject go in objects.GetRange(first, objects.Count - first)) go.isTemplate = true;
             objects.RemoveRange(first, objects.Count - first);
             toAwake.RemoveAll(c => c.gameObject.isTemplate);

@@ -182,6 +182,7 @@ namespace UnityEngine
             bool text = type == typeof(TextAsset) || (type == typeof(Object) && IsText(file));
             if (text) return new TextAsset { name = name, text = File.ReadAllText(file) };
             if (type == typeof(AudioClip)) return new AudioClip { name = name };
+            if (type == typeof(MovieTexture) || (type == typeof(Object) && Path.GetExtension(file) == ".ogv")) return new MovieTexture { name = name };
             if (type == typeof(Object) || type.IsAssignableFrom(typeof(Texture2D))) return new Texture2D(1, 1) { name = name };
             return null;
         }

@@ -1,0 +1,35 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace Game.Tests
+{
+	/// Runs the start as a player would: a fresh process fed commands on its standard input.
+	static class Player
+	{
+		public static string Play(string commands, params string[] options)
+		{
+			string prefs = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
+			ProcessStartInfo start = new ProcessStartInfo("dotnet")
+			{
+				RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false
+			};
+			start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Start.dll"));
+			start.ArgumentList.Add("--prefs");
+			start.ArgumentList.Add(prefs);
+			foreach (string o in options) start.ArgumentList.Add(o);
+			using (Process p = Process.Start(start))
+			{
+				System.Text.StringBuilder errors = new System.Text.StringBuilder();
+				p.ErrorDataReceived += (s, e) => { if (errors.Length < 2000) errors.AppendLine(e.Data); };
+				p.BeginErrorReadLine();
+				p.StandardInput.Write(commands.Replace("; ", "\n") + "\n");
+				p.StandardInput.Close();
+				string output = p.StandardOutput.ReadToEnd();
+				if (!p.WaitForExit(300000)) p.Kill();
+				File.Delete(prefs);
+				return output + errors;
+			}
+		}
+	}
+}
