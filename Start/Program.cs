@@ -22,7 +22,11 @@ public static class Program
 		return 0;
 	}
 
-	/// Reads the start's options: --editor, --screen WxH, --prefs FILE.
+	/// What the web page knows of the logged-in player, sent to the game when it asks.
+	static readonly Dictionary<string, string> page = new Dictionary<string, string>();
+
+	/// Reads the start's options: --editor, --screen WxH, --prefs FILE, and --player ID --name NAME
+	/// [--cookie C], which play the web page of a logged-in player.
 	public static void Options(string[] args)
 	{
 		for (int i = 0; i < args.Length; i++)
@@ -36,6 +40,9 @@ public static class Program
 					Screen.height = int.Parse(wh[1]);
 					break;
 				case "--prefs": PlayerPrefs.path = args[++i]; PlayerPrefs.Reload(); break;
+				case "--player": page["player_id"] = args[++i]; break;
+				case "--name": page["player_name"] = args[++i]; break;
+				case "--cookie": page["cook"] = args[++i]; break;
 				default: throw new ArgumentException("unknown option " + args[i]);
 			}
 		}
@@ -46,6 +53,17 @@ public static class Program
 	{
 		Runtime.Reset();
 		Resources.root = Path.Combine(AppContext.BaseDirectory, "Resources");
+		if (page.Count > 0)
+		{
+			// The page's script answers getGameData by sending the player to the Main Camera.
+			Application.isWebPlayer = true;
+			Application.externalCall = (function, arguments) =>
+			{
+				Console.WriteLine("[page] " + function);
+				if (function == "getGameData")
+					GameObject.Find("Main Camera").SendMessage("jsCommFunction", string.Join("&", page.Select(kv => kv.Key + "=" + kv.Value)));
+			};
+		}
 		Scenes.Register();
 		Runtime.LoadScene(0);
 	}
@@ -93,12 +111,14 @@ public static class Program
 		return true;
 	}
 
-	/// The button drawn last frame whose text or tooltip holds the text: an exact text first.
+	/// The button drawn last frame whose text or tooltip holds the text, an exact text first; else
+	/// a label with that text, drawn over a button as the game often does.
 	public static GUIRecord Find(string text)
 	{
 		List<GUIRecord> buttons = GUI.Drawn.Where(r => r.clickable).ToList();
 		return buttons.LastOrDefault(r => GUI.StripTags(r.text).Trim() == text)
-			?? buttons.LastOrDefault(r => GUI.StripTags(r.text).Contains(text) || r.tooltip.Contains(text));
+			?? buttons.LastOrDefault(r => GUI.StripTags(r.text).Contains(text) || r.tooltip.Contains(text))
+			?? GUI.Drawn.LastOrDefault(r => r.kind == "label" && GUI.StripTags(r.text).Trim() == text);
 	}
 
 	/// Moves the mouse to a point in GUI coordinates and clicks there.

@@ -110,9 +110,95 @@ public static class Scenes
 		Add<TooltipLayer>(cam);
 	}
 
+	/// The planets in the order MainGame's planetArray holds them.
+	static readonly string[] PlanetOrder = { "Roid1", "Roid2", "Roid3", "Moon", "Mars", "Ceres", "Ganymede", "Europa", "Tutorial" };
+
+	/// The rows of a bundled tab-separated table, each keyed by the header's cells.
+	public static System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, string>> Table(string name)
+	{
+		string[] lines = System.IO.File.ReadAllText(System.IO.Path.Combine(Resources.root, name + ".txt")).Split('\n');
+		string[] header = lines[0].TrimEnd('\r').Split('\t');
+		var rows = new System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, string>>();
+		for (int i = 1; i < lines.Length; i++)
+		{
+			string[] cells = lines[i].TrimEnd('\r').Split('\t');
+			if (cells.Length < header.Length) continue;
+			var row = new System.Collections.Generic.Dictionary<string, string>();
+			for (int c = 0; c < header.Length; c++) row[header[c]] = cells[c];
+			rows.Add(row);
+		}
+		return rows;
+	}
+
+	/// A planet prefab: a body with a collider and an inactive node for each of its facilities.
+	static GameObject Planet(string id)
+	{
+		return Runtime.Prefab(() =>
+		{
+			GameObject planet = new GameObject(id);
+			planet.AddComponent<SphereCollider>().radius = 10;
+			foreach (var def in Table("FactoryDefs"))
+			{
+				if (def["planet_id"] != id || planet.transform.Find(def["name"]) != null) continue;
+				GameObject node = new GameObject(def["name"]);
+				node.transform.parent = planet.transform;
+				node.transform.localPosition = new Vector3(0, 10, 0);
+				node.SetActive(false);
+			}
+			return planet;
+		});
+	}
+
+	static GameObject StarShip()
+	{
+		return Runtime.Prefab(() =>
+		{
+			GameObject ship = new GameObject("StarShip");
+			ship.AddComponent<Animation>().AddClip("fly");
+			foreach (string child in new[] { "Roid1", "Roid2" })
+				new GameObject(child).transform.parent = ship.transform;
+			return ship;
+		});
+	}
+
 	static void Planetary()
 	{
 		GameObject cam = MainCamera();
-		Add<MainGame>(cam).gameMasterPrefab = GameMasterPrefab();
+		GameObject spot = new GameObject("Spotlight");
+		spot.AddComponent<Light>().type = LightType.Spot;
+		spot.transform.parent = cam.transform;
+		new GameObject("Directional light").AddComponent<Light>().type = LightType.Directional;
+		MainGame game = Add<MainGame>(cam);
+		game.gameMasterPrefab = GameMasterPrefab();
+		game.planetArray = Array.ConvertAll(PlanetOrder, Planet);
+		game.starShip = StarShip();
+		Readout(cam, "Inv", "INVENTORY", new Rect(700, 60, 90, 160), new Rect(790, 60, 100, 160));
+		GUIMission mission = Add<GUIMission>(cam);
+		mission.GUIID = "Mission";
+		mission.heading = "FACILITIES";
+		mission.viewRect = new Rect[] { new Rect(10, 250, 280, 280) };
+		mission.displayStyle = new int[] { 3 };
+		mission.singleColumn = true;
+		mission.framed = true;
+		mission.colorModes = new Color[] { Color.white, Color.yellow, Color.green, Color.red };
+		GUIFactory factory = Add<GUIFactory>(cam);
+		factory.GUIID = "Factory";
+		factory.viewRect = new Rect[] { new Rect(560, 80, 440, 480) };
+		factory.UIRect = new Rect[50];
+		factory.UIConfig = new string[50];
+		factory.UIRect[0] = new Rect(560, 80, 440, 480);
+		factory.UIConfig[0] = "s";
+		// getReport's 50 slots on a grid of 5 columns: icons at its icon slots, buttons at 7, 18, 29.
+		for (int i = 1; i < 50; i++)
+		{
+			factory.UIRect[i] = new Rect(565 + (i % 5) * 87, 110 + (i / 5) * 44, 85, 40);
+			factory.UIConfig[i] = Array.IndexOf(new[] { 7, 18, 29 }, i) >= 0 ? "b" : Array.IndexOf(new[] { 1, 10, 11, 19, 20, 21, 22, 30, 31, 34, 36, 37, 38, 39, 41 }, i) >= 0 ? "t" : i == 4 ? "Sc18" : "sl12";
+		}
+		Add<ResourceViewer>(cam);
+		Add<HorizontalTree>(cam);
+		Add<TooltipLayer>(cam);
+		Add<HelpImages>(cam).helpButton = new GUIStyle { name = "helpButton" };
+		Add<MouseOrbit>(cam);
+		Add<RotateThingAware>(cam).axis = Vector3.up;
 	}
 }

@@ -1,6 +1,7 @@
 // Stand-in for Unity's immediate-mode GUI: each OnGUI pass records what it draws (labels,
 // buttons, textures, sliders, windows) with its screen rect after scroll views, windows and
-// GUI.matrix; a click that the start delivers goes to one control, the front-most by GUI.depth.
+// GUI.matrix; a click that the start delivers goes to one control: the front-most by GUI.depth,
+// and at one depth the first drawn, which sees the mouse event first.
 using System;
 using System.Collections.Generic;
 
@@ -187,7 +188,7 @@ namespace UnityEngine
                 Pass(behaviours, new Event { type = EventType.Layout, mousePosition = click.Value });
                 target = null;
                 foreach (GUIRecord r in drawing)
-                    if (r.clickable && r.rect.Contains(click.Value) && r.clip.Contains(click.Value) && (target == null || r.depth <= target.depth))
+                    if (r.clickable && r.rect.Contains(click.Value) && r.clip.Contains(click.Value) && (target == null || r.depth < target.depth))
                         target = r;
                 if (target != null) target.clickX = click.Value.x;
                 Pass(behaviours, new Event { type = EventType.MouseUp, mousePosition = click.Value, clickCount = 1 });

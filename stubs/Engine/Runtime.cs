@@ -220,6 +220,7 @@ namespace StandIn
         {
             frameCount++;
             time += FrameTime;
+            WWW.Settle();
             Time.deltaTime = FrameTime;
             foreach (Component c in toStart.ToArray())
                 if (!c.destroyed && c.gameObject.activeInHierarchy && ((Behaviour)c).enabled)

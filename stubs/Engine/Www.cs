@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.WWW and WWWForm: real HTTP (GET without a form, POST of the form's
 // fields), done in the background; isDone turns true when the reply (or the failure) is in.
+// On the simulated clock a reply arrives by the next frame: the player loop waits for it.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -19,6 +20,7 @@ namespace UnityEngine
     public class WWW : IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
+        static readonly List<Task> pending = new List<Task>();
         readonly Task task;
         byte[] body = new byte[0];
         string failure;
@@ -29,6 +31,15 @@ namespace UnityEngine
         {
             this.url = url;
             task = Fetch(form);
+            lock (pending) pending.Add(task);
+        }
+
+        /// Waits for every request sent so far to be answered or to fail.
+        internal static void Settle()
+        {
+            Task[] all;
+            lock (pending) { all = pending.ToArray(); pending.Clear(); }
+            Task.WaitAll(all);
         }
 
         async Task Fetch(WWWForm form)
