@@ -1346,9 +1346,10 @@ public class GameModel
 	#region TEST MADLIB2
 	static void Main (string[] args)
 	{
-		string xmlExamplePath = "/Users/player/Dropbox/Project/XML Examples/Game Instances/Test Files/";
+		// The folder of the sample files is given on the command line.
+		string xmlExamplePath = args[0].TrimEnd('/') + "/";
 		string dictionary = "dictionary";
-		string dicExamplePath = "/Users/player/Dropbox/Project/samples/dictionary/";
+		string dicExamplePath = xmlExamplePath;
 		
 		var files = from filename in Directory.GetFiles (xmlExamplePath, "*.xml")
 						select Path.GetFileNameWithoutExtension (filename);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Xml.Linq;
 using Xunit;
 
@@ -13,8 +14,8 @@ namespace Game.Tests
 		public void BankLoopSolvesLevelAndReportsAnchors()
 		{
 			string levels = Path.Combine(AppContext.BaseDirectory, "Levels");
-			string instance = File.ReadAllText(Path.Combine(levels, "level_instance.xml"));
-			string dictionary = File.ReadAllText(Path.Combine(levels, "level_dictionary.xml"));
+			string instance = File.ReadAllText(Path.Combine(levels, "dd377552364c510ba1b1ab96.xml"));
+			string dictionary = File.ReadAllText(Path.Combine(levels, "dictionary.xml"));
 
 			GameModel model = new GameModel(instance, dictionary, string.Empty);
 
@@ -51,6 +52,29 @@ namespace Game.Tests
 				"<anchor-value uid=\"12\" offset-lb=\"0\" offset-ub=\"0\" size-lb=\"32\" size-ub=\"64\" />",
 				"<anchor-value uid=\"13\" offset-lb=\"0\" offset-ub=\"0\" size-lb=\"32\" size-ub=\"64\" />",
 			}, anchors);
+		}
+
+		[Fact]
+		public void OfflineDriverPrintsConstraintsSolvedArcsAndSolution()
+		{
+			StringWriter output = new StringWriter();
+			TextWriter console = Console.Out;
+			Console.SetOut(output);
+			try
+			{
+				MethodInfo driver = typeof(GameModel).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
+				driver.Invoke(null, new object[] { new[] { Path.Combine(AppContext.BaseDirectory, "Levels") } });
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
+			string text = output.ToString();
+			Assert.Contains("alpha0:a11", text);
+			Assert.Contains("Arcs Added", text);
+			Assert.Contains("a13,[0,0]->loc400,[0,0]", text);
+			Assert.Contains("<anchor-value uid=\"12\" offset-lb=\"0\" offset-ub=\"0\" size-lb=\"32\" size-ub=\"64\" />", text);
+			Assert.EndsWith("Done" + Environment.NewLine, text);
 		}
 	}
 }
