@@ -111,25 +111,26 @@ public static class Program
 		return true;
 	}
 
-	/// The button drawn last frame whose text or tooltip holds the text, an exact text first; else
+	/// The button drawn last frame whose text or tooltip holds the text (or whose image is named so),
+	/// an exact text first; else
 	/// a label with that text, drawn over a button as the game often does.
 	public static GUIRecord Find(string text)
 	{
 		List<GUIRecord> buttons = GUI.Drawn.Where(r => r.clickable).ToList();
 		return buttons.LastOrDefault(r => GUI.StripTags(r.text).Trim() == text)
-			?? buttons.LastOrDefault(r => GUI.StripTags(r.text).Contains(text) || r.tooltip.Contains(text))
+			?? buttons.LastOrDefault(r => GUI.StripTags(r.text).Contains(text) || r.tooltip.Contains(text) || r.texture == text)
 			?? GUI.Drawn.LastOrDefault(r => r.kind == "label" && GUI.StripTags(r.text).Trim() == text);
 	}
 
-	/// Moves the mouse to a point in GUI coordinates and clicks there.
+	/// Moves the mouse to a point in GUI coordinates and clicks there: a button fires on the release.
 	public static void ClickAt(Vector2 at)
 	{
 		Input.mousePosition = new Vector3(at.x, Screen.height - at.y, 0);
 		Frames(1);
 		Input.SetMouse(0, true);
-		GUI.Click(at);
 		Frames(1);
 		Input.SetMouse(0, false);
+		GUI.Click(at);
 		Frames(1);
 	}
 

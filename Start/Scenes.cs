@@ -12,6 +12,12 @@ public static class Scenes
 		Runtime.RegisterScene("Loader", Loader);
 		Runtime.RegisterScene("MissionSelection", MissionSelection);
 		Runtime.RegisterScene("Planetary", Planetary);
+		// A room for each planet in the data ("<planet_id>Game"), and tutorialGame for the tutorial.
+		foreach (var planet in Table("PlanetDefs"))
+		{
+			string id = planet["planet_id"];
+			Runtime.RegisterScene(id.StartsWith("Tutorial") ? "tutorialGame" : id + "Game", Room);
+		}
 	}
 
 	public static Texture2D Tex(string name)
@@ -200,5 +206,72 @@ public static class Scenes
 		Add<HelpImages>(cam).helpButton = new GUIStyle { name = "helpButton" };
 		Add<MouseOrbit>(cam);
 		Add<RotateThingAware>(cam).axis = Vector3.up;
+	}
+
+	static Texture[] Textures(string name, int count)
+	{
+		Texture[] all = new Texture[count];
+		for (int i = 0; i < count; i++) all[i] = Tex(name + i);
+		return all;
+	}
+
+	/// A robot prefab: a body that falls and rests, its controller, and the parts it animates.
+	static Transform Robot(string name, GameObject smoke)
+	{
+		return Runtime.Prefab(() =>
+		{
+			GameObject bot = new GameObject(name);
+			bot.AddComponent<Rigidbody>();
+			bot.AddComponent<BoxCollider>();
+			bot.AddComponent<BotController>().workSmoke = smoke;
+			Animation moves = new GameObject("robot").AddComponent<Animation>();
+			foreach (string clip in new[] { "sleep", "walk", "idle", "work" }) moves.AddClip(clip);
+			moves.transform.parent = bot.transform;
+			new GameObject("Retro").AddComponent<ParticleSystem>().transform.parent = bot.transform;
+			new GameObject("Point light").AddComponent<Light>().transform.parent = bot.transform;
+			return bot;
+		}).transform;
+	}
+
+	static Transform Prop(string name, params Type[] components)
+	{
+		return Runtime.Prefab(() =>
+		{
+			GameObject prop = new GameObject(name, components);
+			prop.AddComponent<MeshRenderer>();
+			return prop;
+		}).transform;
+	}
+
+	/// A room where robots solve a facility's level: the camera holds RoomInstance and its panels;
+	/// the ground is "Plane" on layer 8.
+	static void Room()
+	{
+		GameObject ground = new GameObject("Plane");
+		ground.layer = 8;
+		BoxCollider floor = ground.AddComponent<BoxCollider>();
+		floor.center = new Vector3(0, -0.5f, 0);
+		floor.size = new Vector3(1000, 1, 1000);
+		GameObject cam = MainCamera();
+		cam.transform.position = new Vector3(0, 60, -60);
+		cam.transform.LookAt(Vector3.zero);
+		RoomInstance room = Add<RoomInstance>(cam);
+		room.gameMode = 0;
+		GameObject smoke = Runtime.Prefab(() => new GameObject("workSmoke"));
+		room.node = new System.Collections.Generic.List<Transform> { Robot("LocBot", smoke), Robot("VarBot", smoke), Robot("ParamBot", smoke), Robot("ReturnBot", smoke) };
+		room.arrow = Prop("arrow");
+		room.BlackLineShader = Shader.Find("BlackLine");
+		room.resources = new[] { Prop("R_Energy", typeof(SphereCollider), typeof(LandingTarget)) };
+		room.signList = Textures("sign", 14);
+		room.constList = Textures("const", 8);
+		room.sliderZone = new Texture[] { Tex("sliderZone") };
+		room.mySkin.button.normal.background = Tex("roomButton");
+		Readout(cam, "Data", "DATA", new Rect(300, 380, 150, 150), new Rect(450, 380, 150, 150));
+		Add<TutorialImages>(cam).helpButton = new GUIStyle { name = "helpButton" };
+		Add<TooltipLayer>(cam);
+		GameObject cursor = new GameObject("Cursor");
+		cursor.AddComponent<MeshRenderer>();
+		Add<GUICursor>(cursor);
+		Add<SelectionCursor>(new GameObject("SelectionCursor"));
 	}
 }
