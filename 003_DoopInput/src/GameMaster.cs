@@ -239,7 +239,7 @@ public class GameMaster : MonoBehaviour
 		// the next allowed time is reset after every check.
 		if (UnityEngine.Time.time >= GlobalData.NextDisasterTime)
 		{
-			int nDisCheck = UnityEngine.Random.Range(1,100);
+			int nDisCheck = UnityEngine.Random.Range(0,100);
 			if (nDisCheck == 0) // disasterrrrrrrr!!
 			{
 				if (GlobalData.selectedPlayerMission != null)

@@ -178,7 +178,7 @@ public static class GlobalData
 
 
   // Banking stuff -- puzzles saved temporarily
-  public static bool bank_waiting = true; // Flag saying that Bank is ready
+  public static bool bank_waiting = false; // Flag saying that a bank request to the server is pending
   public static List<Dictionary<string, System.Object>> levelBankDict = null; // actual puzzle data slurped out during boot
   public static List<Dictionary<string, System.Object>> solvedLevelQueue = new List<Dictionary<string, System.Object>>(); //Combo of dictionary with same keys as Bank dictionary, with solution date, second queue that can be populated while banking is inactive, but depleted later
   public static int bankLimit = 15;
