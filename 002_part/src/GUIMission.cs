@@ -288,6 +288,13 @@ public partial class GUIMission : MonoBehaviour
 			}
 			else
 			{
+				// Only tutorial step 68 keeps the old problem rows below; otherwise the facility
+				// rows MainGame sends are drawn.
+				if (!GameMaster.isTutorial || GameMaster.tutorialStep != 68)
+				{
+					this.DrawFacilities();
+				}
+				else
 				if (this.ttext.Length > 0)
 				{
 					// These are the skin's shared styles, so the sizes and alignment set here also
@@ -421,6 +428,93 @@ public partial class GUIMission : MonoBehaviour
 				}
 			}
 		}
+	}
+
+	/// <summary>
+	/// Draws the facility rows of InitReadout, 17 pixels a line: a line starting with "$" begins a
+	/// selectable row and "!" an unavailable one, followed by "[type|colour]" for its icon. Rows are
+	/// counted in order, so row n's key is buttonAction[n]; clicking a selectable row sends it to
+	/// SelectFactory.
+	/// </summary>
+	private void DrawFacilities()
+	{
+		GUI_tools.GUI_NiceRect(this.totalRect, this.displayBkg);
+		GUI.Label(new Rect(this.totalRect.x + 10, this.totalRect.y + 3, this.totalRect.width - 20, 22), this.heading, GUI.skin.customStyles[7]);
+		string[] left = this.ttext[0].Split(new char[]{'\n'});
+		string[] right = this.ttext[1].Split(new char[]{'\n'});
+		GUIStyle style = GUI.skin.customStyles[this.displayStyle[0]];
+		float x = this.viewRect[0].x - this.scrollRect.x;
+		float y = this.viewRect[0].y - this.scrollRect.y;
+		this.scrollPos = GUI.BeginScrollView(this.scrollRect, this.scrollPos, new Rect(0, 0, this.scrollRect.width - 20, y + left.Length * 17));
+		this.buttonList.Clear();
+		List<bool> selectable = new List<bool>();
+		int i = 0;
+		while (i < left.Length)
+		{
+			Rect line = new Rect(x, y + i * 17, this.viewRect[0].width, 17);
+			string text = left[i];
+			string text2 = i < right.Length ? right[i] : string.Empty;
+			if (text.StartsWith("$") || text.StartsWith("!"))
+			{
+				this.buttonList.Add(line);
+				selectable.Add(text.StartsWith("$"));
+				text = text.Substring(1);
+				if (text2.StartsWith("$") || text2.StartsWith("!"))
+				{
+					text2 = text2.Substring(1);
+				}
+				int close = text.IndexOf(']');
+				if (text.StartsWith("[") && close > 0)
+				{
+					string[] icon = text.Substring(1, close - 1).Split(new char[]{'|'});
+					Texture2D tex = this.findIcon(icon[0]);
+					if (tex != null)
+					{
+						if (icon.Length > 1)
+						{
+							switch (icon[1])
+							{
+								case "green": GUI.color = Color.green; break;
+								case "blue": GUI.color = Color.blue; break;
+								case "red": GUI.color = Color.red; break;
+								case "grey": GUI.color = Color.grey; break;
+							}
+						}
+						GUI.DrawTexture(new Rect(line.x, line.y, 34, 34), tex);
+						GUI.color = Color.white;
+					}
+					text = text.Substring(close + 1);
+				}
+			}
+			else if (this.buttonList.Count > 0)
+			{
+				Rect row = this.buttonList[this.buttonList.Count - 1];
+				row.height = row.height + 17;
+				this.buttonList[this.buttonList.Count - 1] = row;
+			}
+			if (text.Trim().Length > 0)
+			{
+				style.alignment = TextAnchor.MiddleLeft;
+				GUI.Label(new Rect(line.x + 40, line.y, line.width - 40, 17), text, style);
+			}
+			if (text2.Trim().Length > 0)
+			{
+				style.alignment = TextAnchor.MiddleRight;
+				GUI.Label(line, text2, style);
+			}
+			i = i + 1;
+		}
+		i = 0;
+		while (i < this.buttonList.Count && i < this.buttonAction.Count)
+		{
+			if (selectable[i] && GUI.Button(this.buttonList[i], string.Empty, GUIStyle.none))
+			{
+				GameMaster.playSound("button2");
+				this.SendMessage("SelectFactory", this.buttonAction[i]);
+			}
+			i = i + 1;
+		}
+		GUI.EndScrollView(true);
 	}
 
 	private Texture2D findIcon( string name)

@@ -178,6 +178,78 @@ public class GUIMissionList : MonoBehaviour {
 		}
 	}
 
+	public void OnGUI() {
+		if (Time.time < initTime) {
+			return;
+		}
+		//Stays closed until InitReadout brings a list
+		if (hide || !isOpen) {
+			return;
+		}
+		GUI.skin = skin;
+		GUI.depth = -1;
+		if (animMode > 0 && framed) {
+			//Open the frame from a 2 pixel strip over one second, then draw the list
+			float t = 1;
+			float elapsed = Time.time - animTime;
+			if (elapsed > 1) {
+				animMode = 0;
+			} else {
+				t = 0.5f - 0.5f * Mathf.Cos(elapsed * Mathf.PI);
+				t = 0.5f - 0.5f * Mathf.Cos(t * Mathf.PI);
+			}
+			GUI_tools.GUI_NiceRect(RectLerp(new Rect(totalRect.x, totalRect.y, totalRect.width, 2), totalRect, t), displayBkg);
+			return;
+		}
+		if (framed) {
+			GUI_tools.GUI_NiceRect(totalRect, displayBkg);
+		}
+		GUI.Label(new Rect(totalRect.x + 10, totalRect.y + 3, totalRect.width - 20, 22), heading, GUI.skin.customStyles[7]);
+		string[] left = ttext[0].Split('\n');
+		string[] right = ttext[1].Split('\n');
+		GUIStyle style = GUI.skin.customStyles[displayStyle[0]];
+		//Lines are 17 pixels apart, placed in the scroll area's own coordinates
+		float x = viewRect[0].x - scrollRect.x;
+		float y = viewRect[0].y - scrollRect.y;
+		scrollPos = GUI.BeginScrollView(scrollRect, scrollPos, new Rect(0, 0, scrollRect.width - 20, y + left.Length * 17));
+		buttonList.Clear();
+		for (int i = 0; i < left.Length; i++) {
+			Rect line = new Rect(x, y + i * 17, viewRect[0].width, 17);
+			string text = left[i];
+			int close = text.IndexOf(']');
+			//An entry starts at its "$[icon|method|id]" line and runs to the next entry
+			if (text.StartsWith("$[") && close > 0) {
+				buttonList.Add(line);
+				Texture2D icon = findIcon(text.Substring(2, close - 2).Split('|')[0]);
+				if (icon != null) {
+					GUI.DrawTexture(new Rect(line.x, line.y, 34, 34), icon);
+				}
+				text = text.Substring(close + 1);
+			} else if (buttonList.Count > 0) {
+				Rect entry = buttonList[buttonList.Count - 1];
+				entry.height += 17;
+				buttonList[buttonList.Count - 1] = entry;
+			}
+			if (text.Trim().Length > 0) {
+				style.alignment = TextAnchor.MiddleLeft;
+				GUI.Label(new Rect(line.x + 40, line.y, line.width - 40, 17), text, style);
+			}
+			if (i < right.Length && right[i].Trim().Length > 0) {
+				style.alignment = TextAnchor.MiddleRight;
+				GUI.Label(line, right[i], style);
+			}
+		}
+		//Clicking an entry sends its buttonAction split on '|' to the method it names, e.g. playermission reads the id at index 2
+		for (int b = 0; b < buttonList.Count && b < buttonAction.Count; b++) {
+			string[] parts = buttonAction[b].Split('|');
+			if (GUI.Button(buttonList[b], string.Empty, GUIStyle.none) && parts.Length > 1) {
+				GameMaster.playSound("button2");
+				SendMessage(parts[1], parts);
+			}
+		}
+		GUI.EndScrollView(true);
+	}
+
 	private Texture2D findIcon(string name) {
 		// Linear search by texture name; returns null when no icon matches.
 		for (int i = 0; i < iconLib.Length; i++) {

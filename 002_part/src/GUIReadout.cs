@@ -215,6 +215,58 @@ public class GUIReadout : MonoBehaviour {
 		}
 	}
 
+	public void OnGUI() {
+		if (Time.time < initTime) {
+			return;
+		}
+		//Like InitReadout, text of 3 characters or fewer (or none yet) counts as an empty screen
+		if (hide || ttext[0].Length <= 3) {
+			return;
+		}
+		autoAnchor();
+		GUI.skin = skin;
+		GUI.depth = -1;
+		if (animMode > 0 && framed) {
+			//Open the frame from a 2 pixel strip over one second, then draw the text
+			float t = 1;
+			float elapsed = Time.time - animTime;
+			if (elapsed > 1) {
+				animMode = 0;
+			} else {
+				t = 0.5f - 0.5f * Mathf.Cos(elapsed * Mathf.PI);
+				t = 0.5f - 0.5f * Mathf.Cos(t * Mathf.PI);
+			}
+			GUI_tools.GUI_NiceRect(RectLerp(new Rect(totalRect.x, totalRect.y, totalRect.width, 2), totalRect, t), displayBkg);
+			return;
+		}
+		if (framed) {
+			GUI_tools.GUI_NiceRect(totalRect, displayBkg);
+		}
+		GUI.Label(new Rect(totalRect.x + 10, totalRect.y + 3, totalRect.width - 20, 22), heading, GUI.skin.customStyles[7]);
+		//Each column of InitReadout goes in its own view rect, one line every 17 pixels; a line starting with "[icon]" shows that icon before its text
+		for (int c = 0; c < ttext.Length && c < viewRect.Length; c++) {
+			GUIStyle style = GUI.skin.customStyles[displayStyle[Mathf.Min(c, displayStyle.Length - 1)]];
+			string[] lines = ttext[c].Split('\n');
+			for (int i = 0; i < lines.Length; i++) {
+				Rect line = new Rect(viewRect[c].x, viewRect[c].y + i * 17, viewRect[c].width, 17);
+				string text = lines[i];
+				int close = text.IndexOf(']');
+				if (text.StartsWith("[") && close > 0) {
+					Texture2D icon = findIcon(text.Substring(1, close - 1).Split('|')[0]);
+					if (icon != null) {
+						GUI.DrawTexture(new Rect(line.x, line.y, 17, 17), icon);
+					}
+					text = text.Substring(close + 1);
+					line.x += 20;
+					line.width -= 20;
+				}
+				if (text.Trim().Length > 0) {
+					GUI.Label(line, text, style);
+				}
+			}
+		}
+	}
+
 	private Texture2D findIcon(string name) {
 		for (int i = 0; i < iconLib.Length; i++) {
 			if (iconLib[i].name == name) {

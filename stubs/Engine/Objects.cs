@@ -20,7 +20,8 @@ namespace UnityEngine
         public HideFlags hideFlags;
         public int GetInstanceID() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
 
-        static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
+        // A destroyed object, or a bare new Object() that the engine never made, equals null.
+        static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed || o.GetType() == typeof(Object); }
         public static bool operator ==(Object a, Object b)
         {
             if (IsNull(a) || IsNull(b)) return IsNull(a) && IsNull(b);
@@ -30,7 +31,7 @@ namespace UnityEngine
         public static implicit operator bool(Object o) { return !IsNull(o); }
         public override bool Equals(object o) { return o is Object ? this == (Object)o : (o == null && IsNull(this)); }
         public override int GetHashCode() { return GetInstanceID(); }
-        public override string ToString() { return name + " (" + GetType().Name + ")"; }
+        public override string ToString() { return IsNull(this) ? "null" : name + " (" + GetType().Name + ")"; }
 
         public static void Destroy(Object o) { Destroy(o, 0f); }
         public static void Destroy(Object o, float delay)

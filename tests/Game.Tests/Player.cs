@@ -7,6 +7,13 @@ namespace Game.Tests
 	/// Runs the start as a player would: a fresh process fed commands on its standard input.
 	static class Player
 	{
+		/// A new player through the first-time tutorial: the overview, the station's messages, the
+		/// planet grid and its message, the training planet, its preview message and LAUNCH, to the
+		/// planet screen.
+		public const string LaunchTraining = "wait 15; click SKIP; wait 1; click Click to continue; wait 1; click Click to continue; wait 1; "
+			+ "click Click to continue; wait 1; click LAUNCH NEW MISSION; wait 3; click Click to continue; wait 1; click planet_tutorial; wait 3; "
+			+ "click Click to Continue; wait 1; click LAUNCH; wait 10; ";
+
 		public static string Play(string commands, params string[] options)
 		{
 			string prefs = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
