@@ -13,7 +13,7 @@ namespace Game.Tests
 		[Fact]
 		public void LaunchTakesTheCostsFromEarthAndMakesAMission()
 		{
-			string[] screens = Player.Play(Moon + "screen; click Return to Earth; wait 20; screen").Split("== ");
+			string[] screens = Player.Play(OnSite + "screen; click Return to Earth; wait 20; screen").Split("== ");
 			Assert.StartsWith("Planetary", screens[1]);
 			Assert.StartsWith("MissionSelection", screens[2]);
 			foreach (string left in new[] { "90 m$", "30 bots", "30 tons", "15 units" })
