@@ -1,6 +1,6 @@
 // The start: plays the web player's part. It registers the scenes, loads the first one, runs
 // frames and reads commands from standard input, one a line, until the end of the input:
-//   wait SECONDS | frames N | screen | click TEXT | clickat X Y | key NAME | quit
+//   wait SECONDS | frames N | screen | click TEXT | clickat X Y | clickobj NAME | key NAME | quit
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -97,6 +97,15 @@ public static class Program
 			case "clickat":
 				string[] xy = rest.Split(' ');
 				ClickAt(new Vector2(float.Parse(xy[0]), float.Parse(xy[1])));
+				break;
+			case "clickobj":
+				GameObject shown = GameObject.Find(rest);
+				if (shown == null)
+					foreach (Transform t in UnityEngine.Object.FindObjectsOfType(typeof(Transform)))
+						if (t.name.StartsWith(rest)) { shown = t.gameObject; break; }
+				if (shown == null) { output.WriteLine("no object " + rest); break; }
+				Vector3 at = Camera.main.WorldToScreenPoint(shown.transform.position);
+				ClickAt(new Vector2(at.x, Screen.height - at.y));
 				break;
 			case "key":
 				KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), rest, true);
