@@ -128,5 +128,18 @@ namespace Game.Tests
 				Assert.EndsWith("Tutorial", mission.GetProperty("name").GetString());
 			}
 		}
+
+		[Fact]
+		public void LevelBankFetchesSolvesAndSendsEachLevel()
+		{
+			using (Server server = new Server())
+			{
+				Player.Play("wait 20", "--player", "48", "--name", "Gus");
+				Assert.Equal(3, server.Lines("getlevel player=48 -> instance").Count);
+				Assert.Equal(new[] { "level1 edges=2", "level2 edges=4", "level3 edges=4" },
+					server.Lines("updatelevel player=48").Select(l => l.Split(" level=")[1].Split(" performance")[0]).OrderBy(l => l));
+				Assert.All(server.Lines("updatelevel player=48"), l => Assert.Contains("options=auto", l));
+			}
+		}
 	}
 }
