@@ -25,7 +25,8 @@ public static class Program
 	/// What the web page knows of the logged-in player, sent to the game when it asks.
 	static readonly Dictionary<string, string> page = new Dictionary<string, string>();
 
-	/// Reads the start's options: --editor, --screen WxH, --prefs FILE, and --player ID --name NAME
+	/// Reads the start's options: --editor, --screen WxH, --prefs FILE, --seed N (UnityEngine.Random's
+	/// seed), and --player ID --name NAME
 	/// [--cookie C], which play the web page of a logged-in player.
 	public static void Options(string[] args)
 	{
@@ -40,6 +41,7 @@ public static class Program
 					Screen.height = int.Parse(wh[1]);
 					break;
 				case "--prefs": PlayerPrefs.path = args[++i]; PlayerPrefs.Reload(); break;
+				case "--seed": UnityEngine.Random.seed = int.Parse(args[++i]); break;
 				case "--player": page["player_id"] = args[++i]; break;
 				case "--name": page["player_name"] = args[++i]; break;
 				case "--cookie": page["cook"] = args[++i]; break;

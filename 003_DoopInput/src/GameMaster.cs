@@ -678,14 +678,13 @@ public class GameMaster : MonoBehaviour
 					
 						GlobalData.GUI_NiceRect(dispArea,theBkg);
 						
-						// The ToString check against "null" decides whether eventObject is used as
-						// a dictionary that may name an icon. Without an icon, a default one is
-						// loaded.
+						// Only an eventObject that is a dictionary may name an icon (a disaster's is
+						// the damaged FactoryData). Without an icon, a default one is loaded.
 						if (evDat_0 != null)
 						{
 							string ss = evDat_0.eventObject.ToString();
 							
-							if ((ss != "null")  && ((Dictionary<string,object>)evDat_0.eventObject).ContainsKey("image"))
+							if ((evDat_0.eventObject is Dictionary<string,object>)  && ((Dictionary<string,object>)evDat_0.eventObject).ContainsKey("image"))
 							{
 								string ssi = (string)((Dictionary<string,object>)evDat_0.eventObject)["image"];
 						

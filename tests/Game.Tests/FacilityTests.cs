@@ -1,0 +1,103 @@
+using Xunit;
+
+namespace Game.Tests
+{
+	/// Facilities over time: production, the factory panel's actions, goals, research and disasters.
+	public class FacilityTests
+	{
+		const string MoonOnSite = Player.LaunchTraining + "click Click to continue; wait 1; click Return to Earth; wait 20; "
+			+ "click LAUNCH NEW MISSION; wait 2; click planet_moon; wait 2; click LAUNCH; wait 10; click Click to continue; wait 1; "
+			+ "click End Turn; wait 8; click Click to continue; wait 1; ";
+		const string Activations = "click Create all; wait 2; click Create all; wait 2; click Create all; wait 2; click Create all; wait 2; "
+			+ "click Create all; wait 2; click Create all; wait 2; click Create all; wait 2; click Create all; wait 2; click Create all; wait 2; "
+			+ "click Create all; wait 2; click Create all; wait 2; click Create all; wait 2; click Create all; wait 2; click Create all; wait 2; click Complete; wait 10; ";
+		const string MineBuilt = MoonOnSite + "click MINE; wait 2; click BUILD; wait 25; click Click to continue; wait 1; " + Activations;
+		const string EndTurn = "click End Turn; wait 8; click Click to continue; wait 1; ";
+
+		[Fact]
+		public void BuiltFacilityProducesEachTurn()
+		{
+			string[] screens = Player.Play(MineBuilt + "screen; " + EndTurn + EndTurn + "screen").Split("== ");
+			Assert.Contains("label   Building", screens[1]);
+			Assert.DoesNotContain("Metal Ore", screens[1]);
+			Assert.Contains("label   Producing 11 tons Metal Ore", screens[2]);
+			Assert.Contains("label   22.5 tons", screens[2]);
+		}
+
+		[Fact]
+		public void StopWhileBuildingRefundsTheCost()
+		{
+			string[] screens = Player.Play(MineBuilt + "click MINE; wait 2; screen; click STOP; wait 2; screen").Split("== ");
+			Assert.Contains("label   3 units", screens[1]);
+			Assert.Contains("label   15 bots", screens[1]);
+			Assert.Contains("label   5 units", screens[2]);
+			Assert.Contains("label   20 bots", screens[2]);
+			Assert.Contains("label   MINE  @50,250 240x17\nlabel   Produces metal ore  @10,250 280x17\nlabel   Ready to Build", screens[2]);
+		}
+
+		[Fact]
+		public void StopAndActivateAProducingFacility()
+		{
+			string[] screens = Player.Play(MineBuilt + EndTurn + "click MINE; wait 2; click STOP; wait 2; click MINE; wait 2; screen; click ACTIVATE; wait 2; "
+				+ EndTurn + "click MINE; wait 2; screen").Split("== ");
+			Assert.Contains("label   IDLE", screens[1]);
+			Assert.Contains("button  ACTIVATE", screens[1]);
+			Assert.Contains("label   PRODUCING", screens[2]);
+			Assert.Contains("button  STOP", screens[2]);
+		}
+
+		[Fact]
+		public void DismantleGivesTheRobotsBackAndTheRowReturnsToBuildable()
+		{
+			string[] screens = Player.Play(MineBuilt + EndTurn + "click MINE; wait 2; click DISMANTLE; wait 2; screen; " + EndTurn + "screen").Split("== ");
+			Assert.Contains("label   Dismantling", screens[1]);
+			Assert.Contains("label   13 bots", screens[1]);
+			Assert.Contains("label   18 bots", screens[2]);
+			Assert.Contains("label   MINE  @50,250 240x17\nlabel   Produces metal ore  @10,250 280x17\nlabel   Ready to Build", screens[2]);
+		}
+
+		[Fact]
+		public void StopIsOfferedOnlyWhereItAppliesAndABuildWantsItsResources()
+		{
+			string[] screens = Player.Play(MoonOnSite + "click MINE; wait 2; screen; click SMELTER; wait 2; screen").Split("== ");
+			Assert.Contains("button  BUILD", screens[1]);
+			Assert.DoesNotContain("button  STOP", screens[1]);
+			Assert.Contains("label   SMELTER", screens[2]);
+			Assert.DoesNotContain("button  BUILD", screens[2]);
+		}
+
+		[Fact]
+		public void MeetingTheGoalsCompletesTheMission()
+		{
+			string[] screens = Player.Play(Player.LaunchTraining + "click Click to continue; wait 1; click TUTORIAL 1; wait 2; click SIMULATE; wait 20; "
+				+ "click Click to continue; wait 2; click Create all; wait 3; click Click to continue; wait 2; click Create all; wait 5; click Complete; wait 10; screen; "
+				+ "click Return to Earth; wait 20; screen").Split("== ");
+			Assert.Contains("Goal achieved / Run the simulation", screens[1]);
+			Assert.Contains("label   MISSION COMPLETE", screens[1]);
+			Assert.Contains("label   COMPLETE", screens[2]);
+			Assert.DoesNotContain("Total Points: 0", screens[2]);
+		}
+
+		[Fact]
+		public void ResearchCompletesWhenEarthHoldsEnough()
+		{
+			string[] screens = Player.Play(MineBuilt + "click RESEARCH LAB; wait 2; click BUILD; wait 25; " + Activations + EndTurn + EndTurn
+				+ "click Research management; wait 2; click Improved Drilling; wait 2; click START; wait 2; screen; " + EndTurn + EndTurn
+				+ "click Research management; wait 2; screen").Split("== ");
+			Assert.Contains("Researching: Improved Drilling", screens[1]);
+			Assert.Contains("label   Improved Drilling  @", screens[2]);
+			Assert.DoesNotContain("button  Improved Drilling", screens[2]);
+		}
+
+		[Fact]
+		public void DisasterDamagesAProducingFacilityAndRepairIsOffered()
+		{
+			// With this seed of UnityEngine.Random the disaster roll strikes on the seventh turn.
+			string turns = string.Concat(System.Linq.Enumerable.Repeat("click End Turn; wait 11; click Click to continue; wait 1; ", 11));
+			string[] screens = Player.Play(MineBuilt + turns + "click DAMAGED MINE; wait 2; screen; click REPAIR; wait 2; click DAMAGED MINE; wait 2; screen", "--seed", "3").Split("== ");
+			Assert.Contains("label   DAMAGED MINE", screens[1]);
+			Assert.Contains("button  REPAIR", screens[1]);
+			Assert.Contains("label   REPAIRING", screens[2]);
+		}
+	}
+}
