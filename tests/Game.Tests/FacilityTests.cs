@@ -99,5 +99,18 @@ namespace Game.Tests
 			Assert.Contains("button  REPAIR", screens[1]);
 			Assert.Contains("label   REPAIRING", screens[2]);
 		}
+
+		[Fact]
+		public void UpgradeGoesThroughTheRoomToTheUpgradedType()
+		{
+			// Mine 2 wants the Improved Drilling tech and components from a Smelter.
+			string[] screens = Player.Play(MineBuilt + "click RESEARCH LAB; wait 2; click BUILD; wait 25; " + Activations + EndTurn + EndTurn
+				+ "click Research management; wait 2; click Improved Drilling; wait 2; click START; wait 2; " + EndTurn + EndTurn
+				+ "click Research management; wait 2; click Nanofabrication; wait 2; click START; wait 2; click SMELTER; wait 2; click BUILD; wait 25; "
+				+ Activations + EndTurn + EndTurn + EndTurn + "click Deep Core Mining; wait 2; click START; wait 2; click MINE; wait 2; click UPGRADE; wait 25; screen; "
+				+ Activations + EndTurn + EndTurn + "screen").Split("== ");
+			Assert.Contains("UPGRADING: MINE", screens[1]);
+			Assert.Contains("label   MINE 2  @50,", screens[2]);
+		}
 	}
 }
