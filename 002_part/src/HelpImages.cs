@@ -270,6 +270,16 @@ public class HelpImages : MonoBehaviour {
 			// The help button always marks the set as seen and resets the view, so reopening shows
 			// only thumbnails.
 			if (GUI.Button(tr, new GUIContent("", "View help graphics"), helpButton)) {
+				HelpButtonPressed();
+			}
+		}
+
+		GUI_tools.ToolTips();
+
+	}
+
+	// The time bar's View help graphics icon sends this to the Main Camera; the help button calls it too.
+	public void HelpButtonPressed() {
 				sawalldem = true;
 				timing = -1;
 				incoming = -1;
@@ -280,11 +290,6 @@ public class HelpImages : MonoBehaviour {
 				outgoing = -1;
 
 				scrollPos = new Vector2(0, 0);
-			}
-		}
-
-		GUI_tools.ToolTips();
-
 	}
 
 	private Rect LerpRect(Rect aRect, Rect bRect, float gauge) {

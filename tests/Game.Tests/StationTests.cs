@@ -1,0 +1,110 @@
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// The Earth station's tools: market, resource viewer, research tree, help, tutorial guidance,
+	/// volume and home buttons, and the editor-only prefs buttons.
+	public class StationTests
+	{
+		const string Home = Player.LaunchTraining + "click Click to continue; wait 1; click Return to Earth; wait 20; ";
+		const string Market = Home + "click LAUNCH NEW MISSION; wait 2; click planet_mars; wait 2; click MARKET; wait 1; ";
+		const string OnSite = Home + "click LAUNCH NEW MISSION; wait 2; click planet_moon; wait 2; click LAUNCH; wait 10; click Click to continue; wait 1; "
+			+ "click End Turn; wait 8; click Click to continue; wait 1; ";
+		/// A Research Lab built on the Moon and two turns for its research to reach Earth.
+		static readonly string Research = OnSite + "click RESEARCH LAB; wait 2; click BUILD; wait 25; click Click to continue; wait 1; "
+			+ string.Concat(Enumerable.Repeat("click Create all; wait 2; ", 14)) + "click Complete; wait 10; click End Turn; wait 8; click End Turn; wait 8; ";
+
+		[Fact]
+		public void MarketSaleChangesCreditsAndTheResource()
+		{
+			string[] screens = Player.Play(Market + "screen; click Sell 5 units of Engines; wait 1; screen").Split("== ");
+			Assert.Contains("label    20  @302,249", screens[1]);
+			Assert.Contains("label   Credits : 100 m $", screens[1]);
+			Assert.Contains("label    15  @302,249", screens[2]);
+			Assert.Contains("label   Credits : 125 m $", screens[2]);
+		}
+
+		[Fact]
+		public void RefusedPurchaseChangesNothing()
+		{
+			string[] screens = Player.Play(Market + "click Not enough currency; wait 1; screen").Split("== ");
+			Assert.Contains("button  BUY 25 (Not enough currency)", screens[1]);
+			Assert.Contains("label    20  @302,249", screens[1]);
+			Assert.Contains("label   Credits : 100 m $", screens[1]);
+		}
+
+		[Fact]
+		public void ResourceViewerChartsAResourceAndOpensAMission()
+		{
+			string[] screens = Player.Play(OnSite + "click Return to Earth; wait 20; click Resource viewer; wait 1; click Robots; wait 1; screen; "
+				+ "click 2027A Corine; wait 10; screen").Split("== ");
+			Assert.Contains("label   Resource : Robots", screens[1]);
+			Assert.Contains("label   Earth  @132,257", screens[1]);
+			Assert.Contains("label   30.00  @282,269", screens[1]);
+			Assert.Contains("button  2027A Corine", screens[1]);
+			Assert.StartsWith("Planetary", screens[2]);
+			Assert.Contains("Mission: 2027A CORINE", screens[2]);
+		}
+
+		[Fact]
+		public void StartStoresTheResearchId()
+		{
+			string[] screens = Player.Play(Research + "click Research management; wait 1; screen; click Improved Drilling; wait 1; click START; wait 1; screen").Split("== ");
+			Assert.Contains("label   Select a technology UPGRADE to research.", screens[1]);
+			Assert.Contains("button  Improved Drilling / RESEARCH10", screens[1]);
+			Assert.Contains("label   Deep Core Mining / Reseach30", screens[1]);
+			Assert.Contains("Researching: Improved Drilling", screens[2]);
+		}
+
+		[Fact]
+		public void HelpButtonPressedOpensTheScreensHelpViewer()
+		{
+			string[] screens = Player.Play(Home + "screen; click View help graphics; wait 1; screen").Split("== ");
+			Assert.DoesNotContain("texture   @949,55 91x60", screens[1]);
+			Assert.Contains("texture   @949,55 91x60", screens[2]);
+		}
+
+		[Fact]
+		public void TutorialSpotlightsItsTargetAndBlocksOtherClicks()
+		{
+			string[] screens = Player.Play("wait 15; click SKIP; wait 1; click Click to continue; wait 1; click Click to continue; wait 1; click Click to continue; wait 1; "
+				+ "screen; click View help graphics; wait 1; screen; click LAUNCH NEW MISSION; wait 3; screen").Split("== ");
+			Assert.Contains("label   Start a New Mission", screens[1]);
+			Assert.Contains("texture   @0,0 30x768", screens[1]);
+			// The click on the help icon outside the spotlight is swallowed: no help viewer opens.
+			Assert.DoesNotContain("texture   @949,55 91x60", screens[2]);
+			Assert.Contains("label   Start a New Mission", screens[2]);
+			Assert.Contains("label   SELECT A MISSION LOCATION", screens[3]);
+		}
+
+		[Fact]
+		public void VolumeSettingIsKept()
+		{
+			string output = Player.Play(Home + "clickat 213 33; wait 1; clickat 312 600; wait 1; click Close; wait 1; "
+				+ "click 2027A TUTORIAL; wait 2; click MANAGE MISSION; wait 10; clickat 213 33; wait 1; screen");
+			Assert.Contains("== Planetary", output);
+			Assert.Contains("slider  0.25  @212,589", output);
+		}
+
+		[Fact]
+		public void HomeButtonOpensTheHomePage()
+		{
+			Assert.Contains("[page] open http://localhost:8089/", Player.Play("wait 15; clickat 34 33; wait 1"));
+		}
+
+		[Fact]
+		public void EditorButtonsSaveThePrefsAndLoadThemBack()
+		{
+			string prefs = Path.Combine(Path.GetTempPath(), "editor-prefs-" + Guid.NewGuid().ToString("N") + ".txt");
+			Player.Play(Home + "click save prefs; wait 1; click load pfile; wait 1", "--editor", "--prefs", prefs);
+			string saved = Directory.GetFiles(Directory.GetCurrentDirectory(), "*_prefs_save.txt").Single();
+			Assert.Equal("_||__||__||_", File.ReadAllText(saved));
+			Assert.Equal(new[] { "Player\t", "GameMission\t", "Factory\t", "Resource\t" }, File.ReadAllLines(prefs));
+			File.Delete(saved);
+			File.Delete(prefs);
+		}
+	}
+}
