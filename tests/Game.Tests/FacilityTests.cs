@@ -112,5 +112,18 @@ namespace Game.Tests
 			Assert.Contains("UPGRADING: MINE", screens[1]);
 			Assert.Contains("label   MINE 2  @50,", screens[2]);
 		}
+
+		[Fact]
+		public void AFacilityShortOfItsInputRetries()
+		{
+			// The Research Lab burns the mission's fuel; each finished tech asks for the next one.
+			string turns = string.Concat(System.Linq.Enumerable.Repeat(EndTurn, 8));
+			string shortTab = Player.Play(MineBuilt + "click RESEARCH LAB; wait 2; click BUILD; wait 25; " + Activations + EndTurn + EndTurn
+				+ "click Research management; wait 2; click Improved Drilling; wait 2; click START; wait 2; " + turns
+				+ "click Research management; wait 2; click Nanofabrication; wait 2; click START; wait 2; " + turns
+				+ "click Deep Core Mining; wait 2; click START; wait 2; " + turns + "click SHORT; wait 2; screen").Split("== ")[1];
+			Assert.Contains("label   0 tons", shortTab);
+			Assert.Contains("label   RESEARCH LAB  @50,250 240x17\nlabel   Produces research  @10,250 280x17\nlabel   Fuel Shortage", shortTab);
+		}
 	}
 }
