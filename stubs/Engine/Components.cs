@@ -36,7 +36,6 @@ namespace UnityEngine
         public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
         public bool IsSleeping() { return sleeping; }
-        public void WakeUp() { sleeping = false; }
         public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
         public void AddForce(Vector3 force, ForceMode mode)
         {
@@ -195,13 +194,11 @@ namespace UnityEngine
         }
     }
 
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f;
         public Color backgroundColor = Color.black;
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public static Camera main
         {
             get
@@ -249,7 +246,6 @@ namespace UnityEngine
         public void SetColor(string name, Color c) { if (name == "_Color") color = c; properties[name] = c; }
         public void SetFloat(string name, float f) { properties[name] = f; }
         public void SetTexture(string name, Texture t) { if (name == "_MainTex") mainTexture = t; properties[name] = t; }
-        public Color GetColor(string name) { return name == "_Color" ? color : properties.ContainsKey(name) ? (Color)properties[name] : Color.black; }
     }
 
     public class Renderer : Component
@@ -261,7 +257,6 @@ namespace UnityEngine
             get { if (materials.Length == 0) materials = new[] { new Material((Shader)null) }; return materials[0]; }
             set { materials = new[] { value }; }
         }
-        public Material sharedMaterial { get { return material; } set { material = value; } }
         public Material[] sharedMaterials { get { return materials; } set { materials = value; } }
     }
 
@@ -272,13 +267,9 @@ namespace UnityEngine
         public bool useWorldSpace = true;
         Vector3[] positions = new Vector3[2];
         public float startWidth = 1, endWidth = 1;
-        public Color startColor = Color.white, endColor = Color.white;
-        public int positionCount { get { return positions.Length; } }
         public void SetVertexCount(int n) { Array.Resize(ref positions, n); }
         public void SetPosition(int i, Vector3 p) { positions[i] = p; }
-        public Vector3 GetPosition(int i) { return positions[i]; }
         public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-        public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
     }
 
     public class Mesh : Object
@@ -290,10 +281,8 @@ namespace UnityEngine
         public int subMeshCount { get { return submeshes.Count; } set { while (submeshes.Count < value) submeshes.Add(new int[0]); while (submeshes.Count > value) submeshes.RemoveAt(submeshes.Count - 1); } }
         public int[] triangles { get { return submeshes[0]; } set { submeshes = new List<int[]> { value }; } }
         public int[] GetTriangles(int submesh) { return submeshes[submesh]; }
-        public void SetTriangles(int[] t, int submesh) { submeshes[submesh] = t; }
         public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; submeshes = new List<int[]> { new int[0] }; }
         public void RecalculateBounds() { }
-        public void RecalculateNormals() { normals = new Vector3[vertices.Length]; }
     }
 
     public class MeshFilter : Component
@@ -323,12 +312,10 @@ namespace UnityEngine
     public class Animation : Behaviour
     {
         public readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
-        public bool playAutomatically = true;
         public string playing;
         public void AddClip(string name) { states[name] = new AnimationState { name = name }; }
         public AnimationState this[string name] { get { AnimationState s; return states.TryGetValue(name, out s) ? s : null; } }
         public bool isPlaying { get { return playing != null; } }
-        public bool IsPlaying(string name) { return playing == name; }
         public bool Play(string name)
         {
             if (!states.ContainsKey(name)) return false;
@@ -381,13 +368,11 @@ namespace UnityEngine
 
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
     public enum TextureWrapMode { Repeat, Clamp }
-    public enum FilterMode { Point, Bilinear, Trilinear }
 
     public class Texture : Object
     {
         public int width, height;
         public TextureWrapMode wrapMode;
-        public FilterMode filterMode = FilterMode.Bilinear;
     }
 
     /// A texture keeps its pixels, so what the game paints on one can be read back.
@@ -401,16 +386,11 @@ namespace UnityEngine
             this.width = width; this.height = height; this.format = format;
             pixels = new Color[width * height];
         }
-        public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
-        public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
         public void SetPixels(Color[] colors) { Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length)); }
-        public Color[] GetPixels() { return (Color[])pixels.Clone(); }
-        public void Resize(int w, int h) { width = w; height = h; pixels = new Color[w * h]; }
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
         public Color32[] GetPixels32() { Color32[] c = new Color32[pixels.Length]; for (int i = 0; i < c.Length; i++) c[i] = pixels[i]; return c; }
         public void SetPixels32(Color32[] colors) { for (int i = 0; i < pixels.Length && i < colors.Length; i++) pixels[i] = colors[i]; }
-        public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
     }
 
     public class RenderTexture : Texture
@@ -423,11 +403,8 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
         public bool isReadyToPlay = true;
         public bool loop;
-        public AudioClip audioClip = new AudioClip();
-        public float duration;
         public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
     }
 
     /// Nothing is drawn on this player.

@@ -10,8 +10,6 @@ namespace UnityEngine
     public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-    public enum TextClipping { Overflow, Clip }
-    public enum ImagePosition { ImageLeft, ImageAbove, ImageOnly, TextOnly }
     public enum EventType { MouseDown, MouseUp, MouseMove, MouseDrag, KeyDown, KeyUp, ScrollWheel, Repaint, Layout, Used }
 
     public class Font : Object { }
@@ -53,8 +51,6 @@ namespace UnityEngine
         public int fontSize;
         public FontStyle fontStyle;
         public Font font;
-        public TextClipping clipping;
-        public ImagePosition imagePosition;
         public RectOffset padding = new RectOffset(), margin = new RectOffset(), border = new RectOffset(), overflow = new RectOffset();
         public float fixedWidth, fixedHeight;
         public GUIStyle() { }
@@ -79,17 +75,7 @@ namespace UnityEngine
                 lines += wordWrap ? Math.Max(1, (line.Length + perLine - 1) / perLine) : 1;
             return lines * lineHeight + padding.top + padding.bottom;
         }
-        public Vector2 CalcSize(GUIContent content)
-        {
-            string text = GUI.StripTags(content.text ?? "");
-            return new Vector2(text.Length * (fontSize > 0 ? fontSize : 13) * 0.55f + padding.left + padding.right, lineHeight + padding.top + padding.bottom);
-        }
         public static implicit operator GUIStyle(string name) { return GUI.skin.GetStyle(name); }
-    }
-
-    public class GUISettings
-    {
-        public Color cursorColor = Color.white, selectionColor = Color.cyan;
     }
 
     public class GUISkin : Object
@@ -101,7 +87,6 @@ namespace UnityEngine
             horizontalSliderThumb = new GUIStyle { name = "horizontalsliderthumb" }, verticalScrollbar = new GUIStyle { name = "verticalscrollbar" },
             horizontalScrollbar = new GUIStyle { name = "horizontalscrollbar" };
         public GUIStyle[] customStyles = new GUIStyle[0];
-        public GUISettings settings = new GUISettings();
         public GUIStyle GetStyle(string name)
         {
             foreach (GUIStyle s in new[] { box, label, button, textField, textArea, toggle, window, horizontalSlider, horizontalSliderThumb })
@@ -109,7 +94,6 @@ namespace UnityEngine
             foreach (GUIStyle s in customStyles) if (s != null && string.Equals(s.name, name, StringComparison.OrdinalIgnoreCase)) return s;
             return new GUIStyle { name = name };
         }
-        public GUIStyle FindStyle(string name) { return GetStyle(name); }
     }
 
     public class Event
@@ -118,7 +102,6 @@ namespace UnityEngine
         public Vector2 mousePosition;
         public int button, clickCount;
         public bool shift, control, alt;
-        public KeyCode keyCode;
         public static Event current { get; internal set; }
         public void Use() { type = EventType.Used; }
     }
@@ -321,6 +304,5 @@ namespace UnityEngine
         public static void DragWindow(Rect r) { }
         public static void DragWindow() { }
         public static void BringWindowToFront(int id) { }
-        public static void FocusWindow(int id) { }
     }
 }

@@ -10,14 +10,12 @@ namespace UnityEngine
 {
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
     public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
-    public enum HideFlags { None = 0 }
 
     public class Object
     {
         string objectName = "";
         internal bool destroyed;
         public virtual string name { get { return objectName; } set { objectName = value; } }
-        public HideFlags hideFlags;
         public int GetInstanceID() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
 
         // A destroyed object, or a bare new Object() that the engine never made, equals null.
@@ -39,7 +37,6 @@ namespace UnityEngine
             if (IsNull(o)) return;
             StandIn.Runtime.ScheduleDestroy(o, delay);
         }
-        public static void DestroyImmediate(Object o) { StandIn.Runtime.DestroyNow(o); }
         public static void DontDestroyOnLoad(Object o)
         {
             GameObject go = o as GameObject ?? (o is Component ? ((Component)o).gameObject : null);
@@ -63,11 +60,6 @@ namespace UnityEngine
             Array typed = Array.CreateInstance(type, found.Count);
             for (int i = 0; i < found.Count; i++) typed.SetValue(found[i], i);
             return typed as Object[] ?? found.ToArray();
-        }
-        public static Object FindObjectOfType(Type type)
-        {
-            Object[] all = FindObjectsOfType(type);
-            return all.Length > 0 ? all[0] : null;
         }
     }
 
@@ -231,7 +223,6 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout = true;
         public Coroutine StartCoroutine(IEnumerator routine) { return StandIn.Runtime.StartCoroutine(this, routine); }
         public Coroutine StartCoroutine(string method) { return StartCoroutine(method, null); }
         public Coroutine StartCoroutine(string method, object value)
@@ -267,7 +258,6 @@ namespace UnityEngine
         internal void ResetChildren() { children = new List<Transform>(); }
         internal Transform ParentRaw { set { parentValue = value; if (value != null) value.children.Add(this); } }
         public Transform root { get { return parentValue == null ? this : parentValue.root; } }
-        public int childCount { get { return children.Count; } }
         public int GetChildCount() { return children.Count; }
         public Transform GetChild(int i) { return children[i]; }
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
@@ -316,7 +306,6 @@ namespace UnityEngine
         public Vector3 up { get { return rotation * Vector3.up; } }
         public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
         public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint3x4(p); }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 
         public void Translate(Vector3 d) { localPosition += localRotation * d; }
         public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }

@@ -77,17 +77,20 @@ namespace UnityEngine
     {
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
         static readonly bool[] mouseHeld = new bool[3], mouseDown = new bool[3], mouseUp = new bool[3];
-        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+        static Vector3 lastMouse;
         public static Vector3 mousePosition;
         public static Vector2 mouseScrollDelta;
 
         public static bool GetKey(KeyCode k) { return held.Contains(k); }
-        public static bool GetKeyDown(KeyCode k) { return down.Contains(k); }
         public static bool GetKey(string name) { KeyCode k; return Enum.TryParse(name, true, out k) && GetKey(k); }
         public static bool GetMouseButton(int b) { return mouseHeld[b]; }
         public static bool GetMouseButtonDown(int b) { return mouseDown[b]; }
         public static bool GetMouseButtonUp(int b) { return mouseUp[b]; }
-        public static float GetAxis(string name) { float v; return axes.TryGetValue(name, out v) ? v : 0f; }
+        /// The mouse axes are the mouse's movement since the last frame, scaled as Unity's defaults.
+        public static float GetAxis(string name)
+        {
+            return name == "Mouse X" ? (mousePosition.x - lastMouse.x) * 0.1f : name == "Mouse Y" ? (mousePosition.y - lastMouse.y) * 0.1f : 0f;
+        }
 
         public static void SetMouse(int button, bool pressed)
         {
@@ -100,16 +103,16 @@ namespace UnityEngine
             if (pressed && held.Add(k)) down.Add(k);
             if (!pressed && held.Remove(k)) up.Add(k);
         }
-        public static void SetAxis(string name, float value) { axes[name] = value; }
         internal static void EndFrame()
         {
             down.Clear(); up.Clear();
+            lastMouse = mousePosition;
             for (int i = 0; i < 3; i++) mouseDown[i] = mouseUp[i] = false;
             mouseScrollDelta = Vector2.zero;
         }
         internal static void Reset()
         {
-            EndFrame(); held.Clear(); axes.Clear();
+            EndFrame(); held.Clear();
             for (int i = 0; i < 3; i++) mouseHeld[i] = false;
         }
     }
@@ -123,7 +126,6 @@ namespace UnityEngine
     {
         public static TextWriter output = Console.Error;
         public static void Log(object message) { output.WriteLine(message); }
-        public static void LogWarning(object message) { output.WriteLine("Warning: " + message); }
         public static void LogError(object message) { output.WriteLine("Error: " + message); }
         public static void LogException(Exception e) { output.WriteLine("Exception: " + e); }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
@@ -151,7 +153,6 @@ namespace UnityEngine
         }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string fallback) { string v; return Values.TryGetValue(key, out v) ? v : fallback; }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void SetString(string key, string value) { Values[key] = value; Save(); }
         public static void DeleteAll() { Values.Clear(); Save(); }
         public static void Save()

@@ -17,8 +17,6 @@ namespace UnityScript.Lang
         public void Add(params object[] items) { AddRange(items); }
         public void Push(object o) { Add(o); }
         public object Pop() { object o = this[Count - 1]; RemoveAt(Count - 1); return o; }
-        public object Shift() { object o = this[0]; RemoveAt(0); return o; }
-        public void Unshift(object o) { Insert(0, o); }
         public Array Concat(ICollection more) { Array a = new Array(ToArray()); a.AddRange(more); return a; }
         public string Join(string separator) { return string.Join(separator, (object[])ToArray()); }
         public System.Array ToBuiltin(Type type) { return ToArray(type); }
@@ -97,7 +95,6 @@ namespace Boo.Lang.Runtime
             if (type == typeof(string)) return value.ToString();
             return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
         }
-        public static int UnboxInt32(object o) { return Convert.ToInt32(o, CultureInfo.InvariantCulture); }
         public static long UnboxInt64(object o) { return Convert.ToInt64(o, CultureInfo.InvariantCulture); }
         public static float UnboxSingle(object o) { return Convert.ToSingle(o, CultureInfo.InvariantCulture); }
     }
