@@ -5,19 +5,10 @@ namespace Game.Tests
 	/// Facilities over time: production, the factory panel's actions, goals, research and disasters.
 	public class FacilityTests
 	{
-		const string MoonOnSite = Player.LaunchTraining + "click Click to continue; wait 1; click Return to Earth; wait 20; "
-			+ "click LAUNCH NEW MISSION; wait 2; click planet_moon; wait 2; click LAUNCH; wait 10; click Click to continue; wait 1; "
-			+ "click End Turn; wait 8; click Click to continue; wait 1; ";
-		const string Activations = "click Create all; wait 2; click Create all; wait 2; click Create all; wait 2; click Create all; wait 2; "
-			+ "click Create all; wait 2; click Create all; wait 2; click Create all; wait 2; click Create all; wait 2; click Create all; wait 2; "
-			+ "click Create all; wait 2; click Create all; wait 2; click Create all; wait 2; click Create all; wait 2; click Create all; wait 2; click Complete; wait 10; ";
-		const string MineBuilt = MoonOnSite + "click MINE; wait 2; click BUILD; wait 25; click Click to continue; wait 1; " + Activations;
-		const string EndTurn = "click End Turn; wait 8; click Click to continue; wait 1; ";
-
 		[Fact]
 		public void BuiltFacilityProducesEachTurn()
 		{
-			string[] screens = Player.Play(MineBuilt + "screen; " + EndTurn + EndTurn + "screen").Split("== ");
+			string[] screens = Player.Play(Player.MineBuilt + "screen; " + Player.EndTurn + Player.EndTurn + "screen").Split("== ");
 			Assert.Contains("label   Building", screens[1]);
 			Assert.DoesNotContain("Metal Ore", screens[1]);
 			Assert.Contains("label   Producing 11 tons Metal Ore", screens[2]);
@@ -27,7 +18,7 @@ namespace Game.Tests
 		[Fact]
 		public void StopWhileBuildingRefundsTheCost()
 		{
-			string[] screens = Player.Play(MineBuilt + "click MINE; wait 2; screen; click STOP; wait 2; screen").Split("== ");
+			string[] screens = Player.Play(Player.MineBuilt + "click MINE; wait 2; screen; click STOP; wait 2; screen").Split("== ");
 			Assert.Contains("label   3 units", screens[1]);
 			Assert.Contains("label   15 bots", screens[1]);
 			Assert.Contains("label   5 units", screens[2]);
@@ -38,8 +29,8 @@ namespace Game.Tests
 		[Fact]
 		public void StopAndActivateAProducingFacility()
 		{
-			string[] screens = Player.Play(MineBuilt + EndTurn + "click MINE; wait 2; click STOP; wait 2; click MINE; wait 2; screen; click ACTIVATE; wait 2; "
-				+ EndTurn + "click MINE; wait 2; screen").Split("== ");
+			string[] screens = Player.Play(Player.MineBuilt + Player.EndTurn + "click MINE; wait 2; click STOP; wait 2; click MINE; wait 2; screen; click ACTIVATE; wait 2; "
+				+ Player.EndTurn + "click MINE; wait 2; screen").Split("== ");
 			Assert.Contains("label   IDLE", screens[1]);
 			Assert.Contains("button  ACTIVATE", screens[1]);
 			Assert.Contains("label   PRODUCING", screens[2]);
@@ -49,7 +40,7 @@ namespace Game.Tests
 		[Fact]
 		public void DismantleGivesTheRobotsBackAndTheRowReturnsToBuildable()
 		{
-			string[] screens = Player.Play(MineBuilt + EndTurn + "click MINE; wait 2; click DISMANTLE; wait 2; screen; " + EndTurn + "screen").Split("== ");
+			string[] screens = Player.Play(Player.MineBuilt + Player.EndTurn + "click MINE; wait 2; click DISMANTLE; wait 2; screen; " + Player.EndTurn + "screen").Split("== ");
 			Assert.Contains("label   Dismantling", screens[1]);
 			Assert.Contains("label   13 bots", screens[1]);
 			Assert.Contains("label   18 bots", screens[2]);
@@ -59,7 +50,7 @@ namespace Game.Tests
 		[Fact]
 		public void StopIsOfferedOnlyWhereItAppliesAndABuildWantsItsResources()
 		{
-			string[] screens = Player.Play(MoonOnSite + "click MINE; wait 2; screen; click SMELTER; wait 2; screen").Split("== ");
+			string[] screens = Player.Play(Player.MoonOnSite + "click MINE; wait 2; screen; click SMELTER; wait 2; screen").Split("== ");
 			Assert.Contains("button  BUILD", screens[1]);
 			Assert.DoesNotContain("button  STOP", screens[1]);
 			Assert.Contains("label   SMELTER", screens[2]);
@@ -81,8 +72,8 @@ namespace Game.Tests
 		[Fact]
 		public void ResearchCompletesWhenEarthHoldsEnough()
 		{
-			string[] screens = Player.Play(MineBuilt + "click RESEARCH LAB; wait 2; click BUILD; wait 25; " + Activations + EndTurn + EndTurn
-				+ "click Research management; wait 2; click Improved Drilling; wait 2; click START; wait 2; screen; " + EndTurn + EndTurn
+			string[] screens = Player.Play(Player.MineBuilt + "click RESEARCH LAB; wait 2; click BUILD; wait 25; " + Player.Activations + "click Complete; wait 10; " + Player.EndTurn + Player.EndTurn
+				+ "click Research management; wait 2; click Improved Drilling; wait 2; click START; wait 2; screen; " + Player.EndTurn + Player.EndTurn
 				+ "click Research management; wait 2; screen").Split("== ");
 			Assert.Contains("Researching: Improved Drilling", screens[1]);
 			Assert.Contains("label   Improved Drilling  @", screens[2]);
@@ -94,7 +85,7 @@ namespace Game.Tests
 		{
 			// With this seed of UnityEngine.Random the disaster roll strikes on the seventh turn.
 			string turns = string.Concat(System.Linq.Enumerable.Repeat("click End Turn; wait 11; click Click to continue; wait 1; ", 11));
-			string[] screens = Player.Play(MineBuilt + turns + "click DAMAGED MINE; wait 2; screen; click REPAIR; wait 2; click DAMAGED MINE; wait 2; screen", "--seed", "3").Split("== ");
+			string[] screens = Player.Play(Player.MineBuilt + turns + "click DAMAGED MINE; wait 2; screen; click REPAIR; wait 2; click DAMAGED MINE; wait 2; screen", "--seed", "3").Split("== ");
 			Assert.Contains("label   DAMAGED MINE", screens[1]);
 			Assert.Contains("button  REPAIR", screens[1]);
 			Assert.Contains("label   REPAIRING", screens[2]);
@@ -104,11 +95,11 @@ namespace Game.Tests
 		public void UpgradeGoesThroughTheRoomToTheUpgradedType()
 		{
 			// Mine 2 wants the Improved Drilling tech and components from a Smelter.
-			string[] screens = Player.Play(MineBuilt + "click RESEARCH LAB; wait 2; click BUILD; wait 25; " + Activations + EndTurn + EndTurn
-				+ "click Research management; wait 2; click Improved Drilling; wait 2; click START; wait 2; " + EndTurn + EndTurn
+			string[] screens = Player.Play(Player.MineBuilt + "click RESEARCH LAB; wait 2; click BUILD; wait 25; " + Player.Activations + "click Complete; wait 10; " + Player.EndTurn + Player.EndTurn
+				+ "click Research management; wait 2; click Improved Drilling; wait 2; click START; wait 2; " + Player.EndTurn + Player.EndTurn
 				+ "click Research management; wait 2; click Nanofabrication; wait 2; click START; wait 2; click SMELTER; wait 2; click BUILD; wait 25; "
-				+ Activations + EndTurn + EndTurn + EndTurn + "click Deep Core Mining; wait 2; click START; wait 2; click MINE; wait 2; click UPGRADE; wait 25; screen; "
-				+ Activations + EndTurn + EndTurn + "screen").Split("== ");
+				+ Player.Activations + "click Complete; wait 10; " + Player.EndTurn + Player.EndTurn + Player.EndTurn + "click Deep Core Mining; wait 2; click START; wait 2; click MINE; wait 2; click UPGRADE; wait 25; screen; "
+				+ Player.Activations + "click Complete; wait 10; " + Player.EndTurn + Player.EndTurn + "screen").Split("== ");
 			Assert.Contains("UPGRADING: MINE", screens[1]);
 			Assert.Contains("label   MINE 2  @50,", screens[2]);
 		}
@@ -117,8 +108,8 @@ namespace Game.Tests
 		public void AFacilityShortOfItsInputRetries()
 		{
 			// The Research Lab burns the mission's fuel; each finished tech asks for the next one.
-			string turns = string.Concat(System.Linq.Enumerable.Repeat(EndTurn, 8));
-			string shortTab = Player.Play(MineBuilt + "click RESEARCH LAB; wait 2; click BUILD; wait 25; " + Activations + EndTurn + EndTurn
+			string turns = string.Concat(System.Linq.Enumerable.Repeat(Player.EndTurn, 8));
+			string shortTab = Player.Play(Player.MineBuilt + "click RESEARCH LAB; wait 2; click BUILD; wait 25; " + Player.Activations + "click Complete; wait 10; " + Player.EndTurn + Player.EndTurn
 				+ "click Research management; wait 2; click Improved Drilling; wait 2; click START; wait 2; " + turns
 				+ "click Research management; wait 2; click Nanofabrication; wait 2; click START; wait 2; " + turns
 				+ "click Deep Core Mining; wait 2; click START; wait 2; " + turns + "click SHORT; wait 2; screen").Split("== ")[1];

@@ -6,14 +6,12 @@ namespace Game.Tests
 	/// on site, and brought back from the station.
 	public class PlanetTests
 	{
-		const string Home = Player.LaunchTraining + "click Click to continue; wait 1; click Return to Earth; wait 20; ";
-		const string Moon = Home + "click LAUNCH NEW MISSION; wait 2; click planet_moon; wait 2; click LAUNCH; wait 10; click Click to continue; wait 1; ";
-		const string OnSite = Moon + "click End Turn; wait 8; click Click to continue; wait 1; ";
+		const string Moon = Player.Home + "click LAUNCH NEW MISSION; wait 2; click planet_moon; wait 2; click LAUNCH; wait 10; click Click to continue; wait 1; ";
 
 		[Fact]
 		public void LaunchTakesTheCostsFromEarthAndMakesAMission()
 		{
-			string[] screens = Player.Play(OnSite + "screen; click Return to Earth; wait 20; screen").Split("== ");
+			string[] screens = Player.Play(Player.MoonOnSite + "screen; click Return to Earth; wait 20; screen").Split("== ");
 			Assert.StartsWith("Planetary", screens[1]);
 			Assert.StartsWith("MissionSelection", screens[2]);
 			foreach (string left in new[] { "90 m$", "30 bots", "30 tons", "15 units" })
@@ -33,7 +31,7 @@ namespace Game.Tests
 		[Fact]
 		public void GoalsAndTabsOnSite()
 		{
-			string[] screens = Player.Play(OnSite + "click Build a Mine; wait 2; screen; click CLOSE; wait 1; click SHIP; wait 2; screen").Split("== ");
+			string[] screens = Player.Play(Player.MoonOnSite + "click Build a Mine; wait 2; screen; click CLOSE; wait 1; click SHIP; wait 2; screen").Split("== ");
 			Assert.Contains("label   GOALS", screens[1]);
 			Assert.Contains("Land robots and build a Mine on the Moon.", screens[1]);
 			Assert.DoesNotContain("label   GOALS", screens[2]);
@@ -44,7 +42,7 @@ namespace Game.Tests
 		[Fact]
 		public void ManageMissionBringsBackItsPlanet()
 		{
-			string[] screens = Player.Play(OnSite + "click Return to Earth; wait 20; click 2027A CORINE; wait 2; screen; click MANAGE MISSION; wait 10; screen").Split("== ");
+			string[] screens = Player.Play(Player.MoonOnSite + "click Return to Earth; wait 20; click 2027A CORINE; wait 2; screen; click MANAGE MISSION; wait 10; screen").Split("== ");
 			Assert.Contains("button  MANAGE MISSION", screens[1]);
 			Assert.StartsWith("Planetary", screens[2]);
 			Assert.Contains("Mission: 2027A CORINE", screens[2]);
@@ -53,7 +51,7 @@ namespace Game.Tests
 		[Fact]
 		public void LaunchIsRefusedWhereRequirementsAreNotMet()
 		{
-			string preview = Player.Play(Home + "click LAUNCH NEW MISSION; wait 2; click planet_mars; wait 2; screen").Split("== ")[1];
+			string preview = Player.Play(Player.Home + "click LAUNCH NEW MISSION; wait 2; click planet_mars; wait 2; screen").Split("== ")[1];
 			Assert.Contains("MISSION:MARS", preview);
 			Assert.DoesNotContain("button  LAUNCH (", preview);
 			Assert.Contains("button  MARKET", preview);

@@ -6,11 +6,6 @@ namespace Game.Tests
 	/// The room: a facility's level solved by its robots through command activations.
 	public class RoomTests
 	{
-		static readonly string Activations = string.Concat(Enumerable.Repeat("click Create all; wait 2; ", 14));
-		const string MoonMine = Player.LaunchTraining + "click Click to continue; wait 1; click Return to Earth; wait 20; "
-			+ "click LAUNCH NEW MISSION; wait 2; click planet_moon; wait 2; click LAUNCH; wait 10; click Click to continue; wait 1; "
-			+ "click End Turn; wait 8; click Click to continue; wait 1; click MINE; wait 2; click BUILD; wait 25; click Click to continue; wait 1; ";
-
 		[Fact]
 		public void TrainingLevelRunsToItsReportThroughActivations()
 		{
@@ -25,7 +20,7 @@ namespace Game.Tests
 		[Fact]
 		public void CompleteLeavesTheFacilityBuildingWithItsEfficiency()
 		{
-			string[] screens = Player.Play(MoonMine + Activations + "screen; click Complete; wait 10; click MINE; wait 2; screen").Split("== ");
+			string[] screens = Player.Play(Player.MoonOnSite + "click MINE; wait 2; click BUILD; wait 25; click Click to continue; wait 1; " + Player.Activations + "screen; click Complete; wait 10; click MINE; wait 2; screen").Split("== ");
 			Assert.StartsWith("MoonGame", screens[1]);
 			Assert.Contains("label   112 %", screens[1]);
 			Assert.StartsWith("Planetary", screens[2]);
@@ -36,7 +31,7 @@ namespace Game.Tests
 		[Fact]
 		public void AbandonRemovesThePendingFacility()
 		{
-			string[] screens = Player.Play(MoonMine + Activations + "click Complete; wait 10; click RESEARCH LAB; wait 2; click BUILD; wait 25; screen; click Abandon; wait 10; screen").Split("== ");
+			string[] screens = Player.Play(Player.MoonOnSite + "click MINE; wait 2; click BUILD; wait 25; click Click to continue; wait 1; " + Player.Activations + "click Complete; wait 10; click RESEARCH LAB; wait 2; click BUILD; wait 25; screen; click Abandon; wait 10; screen").Split("== ");
 			Assert.Contains("CONFIGURING: RESEARCH LAB", screens[1]);
 			Assert.StartsWith("Planetary", screens[2]);
 			Assert.Contains("label   RESEARCH LAB  @50,250 240x17\nlabel   Produces research  @10,250 280x17\nlabel   Ready to Build", screens[2]);

@@ -9,13 +9,10 @@ namespace Game.Tests
 	/// volume and home buttons, and the editor-only prefs buttons.
 	public class StationTests
 	{
-		const string Home = Player.LaunchTraining + "click Click to continue; wait 1; click Return to Earth; wait 20; ";
-		const string Market = Home + "click LAUNCH NEW MISSION; wait 2; click planet_mars; wait 2; click MARKET; wait 1; ";
-		const string OnSite = Home + "click LAUNCH NEW MISSION; wait 2; click planet_moon; wait 2; click LAUNCH; wait 10; click Click to continue; wait 1; "
-			+ "click End Turn; wait 8; click Click to continue; wait 1; ";
+		const string Market = Player.Home + "click LAUNCH NEW MISSION; wait 2; click planet_mars; wait 2; click MARKET; wait 1; ";
 		/// A Research Lab built on the Moon and two turns for its research to reach Earth.
-		static readonly string Research = OnSite + "click RESEARCH LAB; wait 2; click BUILD; wait 25; click Click to continue; wait 1; "
-			+ string.Concat(Enumerable.Repeat("click Create all; wait 2; ", 14)) + "click Complete; wait 10; click End Turn; wait 8; click End Turn; wait 8; ";
+		static readonly string Research = Player.MoonOnSite + "click RESEARCH LAB; wait 2; click BUILD; wait 25; click Click to continue; wait 1; "
+			+ Player.Activations + "click Complete; wait 10; click End Turn; wait 8; click End Turn; wait 8; ";
 
 		[Fact]
 		public void MarketSaleChangesCreditsAndTheResource()
@@ -39,7 +36,7 @@ namespace Game.Tests
 		[Fact]
 		public void ResourceViewerChartsAResourceAndOpensAMission()
 		{
-			string[] screens = Player.Play(OnSite + "click Return to Earth; wait 20; click Resource viewer; wait 1; click Robots; wait 1; screen; "
+			string[] screens = Player.Play(Player.MoonOnSite + "click Return to Earth; wait 20; click Resource viewer; wait 1; click Robots; wait 1; screen; "
 				+ "click 2027A Corine; wait 10; screen").Split("== ");
 			Assert.Contains("label   Resource : Robots", screens[1]);
 			Assert.Contains("label   Earth  @132,257", screens[1]);
@@ -62,7 +59,7 @@ namespace Game.Tests
 		[Fact]
 		public void HelpButtonPressedOpensTheScreensHelpViewer()
 		{
-			string[] screens = Player.Play(Home + "screen; click View help graphics; wait 1; screen").Split("== ");
+			string[] screens = Player.Play(Player.Home + "screen; click View help graphics; wait 1; screen").Split("== ");
 			Assert.DoesNotContain("texture   @949,55 91x60", screens[1]);
 			Assert.Contains("texture   @949,55 91x60", screens[2]);
 		}
@@ -83,7 +80,7 @@ namespace Game.Tests
 		[Fact]
 		public void VolumeSettingIsKept()
 		{
-			string output = Player.Play(Home + "clickat 213 33; wait 1; clickat 312 600; wait 1; click Close; wait 1; "
+			string output = Player.Play(Player.Home + "clickat 213 33; wait 1; clickat 312 600; wait 1; click Close; wait 1; "
 				+ "click 2027A TUTORIAL; wait 2; click MANAGE MISSION; wait 10; clickat 213 33; wait 1; screen");
 			Assert.Contains("== Planetary", output);
 			Assert.Contains("slider  0.25  @212,589", output);
@@ -99,7 +96,7 @@ namespace Game.Tests
 		public void EditorButtonsSaveThePrefsAndLoadThemBack()
 		{
 			string prefs = Path.Combine(Path.GetTempPath(), "editor-prefs-" + Guid.NewGuid().ToString("N") + ".txt");
-			Player.Play(Home + "click save prefs; wait 1; click load pfile; wait 1", "--editor", "--prefs", prefs);
+			Player.Play(Player.Home + "click save prefs; wait 1; click load pfile; wait 1", "--editor", "--prefs", prefs);
 			string saved = Directory.GetFiles(Directory.GetCurrentDirectory(), "*_prefs_save.txt").Single();
 			Assert.Equal("_||__||__||_", File.ReadAllText(saved));
 			Assert.Equal(new[] { "Player\t", "GameMission\t", "Factory\t", "Resource\t" }, File.ReadAllLines(prefs));
