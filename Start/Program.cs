@@ -1,6 +1,7 @@
 // The start: plays the web player's part. It registers the scenes, loads the first one, runs
 // frames and reads commands from standard input, one a line, until the end of the input:
-//   wait SECONDS | frames N | screen | click TEXT | clickat X Y | clickobj NAME | key NAME | quit
+//   wait SECONDS | frames N | screen | click TEXT | clickat X Y | clickobj NAME | scroll X Y N | key NAME | quit
+// (scroll: the wheel turned N notches over a point, negative towards the user)
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -109,6 +110,13 @@ public static class Program
 				Vector3 at = Camera.main.WorldToScreenPoint(shown.transform.position);
 				ClickAt(new Vector2(at.x, Screen.height - at.y));
 				break;
+			case "scroll":
+				string[] wheel = rest.Split(' ');
+				Input.mousePosition = new Vector3(float.Parse(wheel[0]), Screen.height - float.Parse(wheel[1]), 0);
+				Frames(1);
+				Input.mouseScrollDelta = new Vector2(0, float.Parse(wheel[2]));
+				Frames(1);
+				break;
 			case "key":
 				KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), rest, true);
 				Input.SetKey(key, true);
@@ -141,7 +149,6 @@ public static class Program
 		Input.SetMouse(0, true);
 		Frames(1);
 		Input.SetMouse(0, false);
-		GUI.Click(at);
 		Frames(1);
 	}
 

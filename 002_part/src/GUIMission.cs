@@ -433,8 +433,8 @@ public partial class GUIMission : MonoBehaviour
 	/// <summary>
 	/// Draws the facility rows of InitReadout, 17 pixels a line: a line starting with "$" begins a
 	/// selectable row and "!" an unavailable one, followed by "[type|colour]" for its icon. Rows are
-	/// counted in order, so row n's key is buttonAction[n]; clicking a selectable row sends it to
-	/// SelectFactory.
+	/// counted in order, so row n's key is buttonAction[n]; clicking a row sends it to SelectFactory,
+	/// whose panel shows an unavailable row's missing requirements.
 	/// </summary>
 	private void DrawFacilities()
 	{
@@ -447,7 +447,6 @@ public partial class GUIMission : MonoBehaviour
 		float y = this.viewRect[0].y - this.scrollRect.y;
 		this.scrollPos = GUI.BeginScrollView(this.scrollRect, this.scrollPos, new Rect(0, 0, this.scrollRect.width - 20, y + left.Length * 17));
 		this.buttonList.Clear();
-		List<bool> selectable = new List<bool>();
 		int i = 0;
 		while (i < left.Length)
 		{
@@ -457,7 +456,6 @@ public partial class GUIMission : MonoBehaviour
 			if (text.StartsWith("$") || text.StartsWith("!"))
 			{
 				this.buttonList.Add(line);
-				selectable.Add(text.StartsWith("$"));
 				text = text.Substring(1);
 				if (text2.StartsWith("$") || text2.StartsWith("!"))
 				{
@@ -507,7 +505,7 @@ public partial class GUIMission : MonoBehaviour
 		i = 0;
 		while (i < this.buttonList.Count && i < this.buttonAction.Count)
 		{
-			if (selectable[i] && GUI.Button(this.buttonList[i], string.Empty, GUIStyle.none))
+			if (GUI.Button(this.buttonList[i], string.Empty, GUIStyle.none))
 			{
 				GameMaster.playSound("button2");
 				this.SendMessage("SelectFactory", this.buttonAction[i]);

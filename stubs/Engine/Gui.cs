@@ -1,7 +1,9 @@
 // Stand-in for Unity's immediate-mode GUI: each OnGUI pass records what it draws (labels,
 // buttons, textures, sliders, windows) with its screen rect after scroll views, windows and
-// GUI.matrix; a click that the start delivers goes to one control: the front-most by GUI.depth,
-// and at one depth the first drawn, which sees the mouse event first.
+// GUI.matrix. The mouse press makes the control under the pointer hot (the front-most by
+// GUI.depth, and at one depth the first drawn, which sees the mouse event first); the release
+// fires it if that same control is under the pointer then. The wheel scrolls the scroll view
+// under the pointer that was ended with EndScrollView(true).
 using System;
 using System.Collections.Generic;
 
@@ -99,7 +101,7 @@ namespace UnityEngine
     public class Event
     {
         public EventType type = EventType.Repaint;
-        public Vector2 mousePosition;
+        public Vector2 mousePosition, delta;
         public int button, clickCount;
         public bool shift, control, alt;
         public static Event current { get; internal set; }
@@ -116,6 +118,7 @@ namespace UnityEngine
         internal Rect clip;
         internal MonoBehaviour owner;
         internal int serial;
+        internal string site;
         internal float clickX;
         public override string ToString() { return kind + " " + (text ?? "") + (tooltip != "" ? " [" + tooltip + "]" : "") + (texture != null ? " <" + texture + ">" : "") + " " + rect; }
     }
@@ -157,29 +160,47 @@ namespace UnityEngine
         static Rect clip;
         static MonoBehaviour owner;
         static int serial;
-        static Vector2? click;
-        static GUIRecord target;
+        static GUIRecord hot, target;
         static Vector2 Mouse { get { return new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y); } }
 
-        /// The start clicks at a point in GUI coordinates; the next frame delivers it.
-        public static void Click(Vector2 at) { click = at; }
+        // A scroll view open in this pass, and the scroll positions the wheel set, handed back
+        // by the view's next BeginScrollView.
+        struct ScrollView { public KeyValuePair<MonoBehaviour, int> key; public Rect screen, position, view; public Vector2 scroll; }
+        static readonly Stack<ScrollView> views = new Stack<ScrollView>();
+        static readonly Dictionary<KeyValuePair<MonoBehaviour, int>, Vector2> wheeled = new Dictionary<KeyValuePair<MonoBehaviour, int>, Vector2>();
+        static int viewSerial;
 
         internal static void Frame(Func<IEnumerable<MonoBehaviour>> behaviours)
         {
-            if (click.HasValue)
+            // The press takes the control under the pointer on the screen the player sees.
+            if (Input.GetMouseButtonDown(0)) hot = Under(Mouse);
+            if (Input.mouseScrollDelta != Vector2.zero)
+                Pass(behaviours, new Event { type = EventType.ScrollWheel, mousePosition = Mouse, delta = Input.mouseScrollDelta * -1 });
+            if (Input.GetMouseButtonUp(0))
             {
-                Pass(behaviours, new Event { type = EventType.Layout, mousePosition = click.Value });
-                target = null;
-                foreach (GUIRecord r in drawing)
-                    if (r.clickable && r.rect.Contains(click.Value) && r.clip.Contains(click.Value) && (target == null || r.depth < target.depth))
-                        target = r;
-                if (target != null) target.clickX = click.Value.x;
-                Pass(behaviours, new Event { type = EventType.MouseUp, mousePosition = click.Value, clickCount = 1 });
-                click = null;
+                Pass(behaviours, new Event { type = EventType.Layout, mousePosition = Mouse });
+                GUIRecord under = Under(Mouse);
+                if (under != null && hot != null && under.owner == hot.owner && under.site == hot.site && under.rect == hot.rect)
+                {
+                    target = under;
+                    target.clickX = Mouse.x;
+                }
+                hot = null;
+                Pass(behaviours, new Event { type = EventType.MouseUp, mousePosition = Mouse, clickCount = 1 });
                 target = null;
             }
             Pass(behaviours, new Event { type = EventType.Repaint, mousePosition = Mouse });
             Drawn = drawing;
+        }
+
+        // The front-most control the last pass drew under the point.
+        static GUIRecord Under(Vector2 at)
+        {
+            GUIRecord found = null;
+            foreach (GUIRecord r in drawing)
+                if (r.clickable && r.rect.Contains(at) && r.clip.Contains(at) && (found == null || r.depth < found.depth))
+                    found = r;
+            return found;
         }
 
         static void Pass(Func<IEnumerable<MonoBehaviour>> behaviours, Event e)
@@ -188,11 +209,11 @@ namespace UnityEngine
             foreach (MonoBehaviour b in behaviours())
             {
                 if (StandIn.Runtime.MethodNamed(b.GetType(), "OnGUI", null) == null) continue;
-                owner = b; serial = 0; offset = Vector2.zero; clip = new Rect(0, 0, Screen.width, Screen.height);
-                offsets.Clear(); clips.Clear();
+                owner = b; serial = 0; viewSerial = 0; offset = Vector2.zero; clip = new Rect(0, 0, Screen.width, Screen.height);
+                offsets.Clear(); clips.Clear(); views.Clear();
                 int d; depth = depths.TryGetValue(b, out d) ? d : 0;
                 matrix = Matrix4x4.identity; color = backgroundColor = contentColor = Color.white; enabled = true; currentSkin = null; tooltip = "";
-                Event.current = new Event { type = e.type, mousePosition = e.mousePosition, clickCount = e.clickCount };
+                Event.current = new Event { type = e.type, mousePosition = e.mousePosition, clickCount = e.clickCount, delta = e.delta };
                 int first = drawing.Count;
                 StandIn.Runtime.Invoke(b, "OnGUI", null);
                 depths[b] = depth;
@@ -218,9 +239,22 @@ namespace UnityEngine
                 kind = kind, rect = ToScreen(r), text = content.text ?? "", tooltip = content.tooltip ?? "",
                 texture = content.image != null ? content.image.name : null, clickable = clickable && enabled, clip = clip, owner = owner, serial = serial++
             };
+            if (rec.clickable && rec.rect.Contains(Mouse)) rec.site = Site();
             if (owner != null) drawing.Add(rec);
             if (rec.tooltip != "" && rec.rect.Contains(Mouse) && clip.Contains(Mouse)) tooltip = rec.tooltip;
             return rec;
+        }
+
+        // The line of game code that drew a control under the pointer: one control from press to release.
+        static string Site()
+        {
+            foreach (System.Diagnostics.StackFrame f in new System.Diagnostics.StackTrace(false).GetFrames())
+            {
+                System.Reflection.MethodBase m = f.GetMethod();
+                if (m != null && m.DeclaringType != null && m.DeclaringType.Assembly != typeof(GUI).Assembly)
+                    return m.DeclaringType.FullName + "." + m.Name + "@" + f.GetILOffset();
+            }
+            return "";
         }
 
         static bool Clicked(GUIRecord rec)
@@ -270,21 +304,35 @@ namespace UnityEngine
         public static Vector2 BeginScrollView(Rect position, Vector2 scroll, Rect view) { return BeginScrollView(position, scroll, view, false, false); }
         public static Vector2 BeginScrollView(Rect position, Vector2 scroll, Rect view, bool alwaysH, bool alwaysV)
         {
+            KeyValuePair<MonoBehaviour, int> key = new KeyValuePair<MonoBehaviour, int>(owner, viewSerial++);
+            Vector2 moved;
+            if (wheeled.TryGetValue(key, out moved)) { wheeled.Remove(key); scroll = moved; }
             offsets.Push(offset); clips.Push(clip);
-            Rect screen = ToScreen(position);
-            clip = Intersect(clip, screen);
+            clip = Intersect(clip, ToScreen(position));
+            views.Push(new ScrollView { key = key, screen = clip, position = position, view = view, scroll = scroll });
             offset = new Vector2(offset.x + position.x - view.x - scroll.x, offset.y + position.y - view.y - scroll.y);
             return scroll;
         }
-        public static void EndScrollView(bool handleScrollWheel) { EndScrollView(); }
-        public static void EndScrollView() { if (offsets.Count > 0) { offset = offsets.Pop(); clip = clips.Pop(); } }
+        /// With handleScrollWheel, a wheel event over the view scrolls it 20 pixels a notch within its content.
+        public static void EndScrollView(bool handleScrollWheel)
+        {
+            if (views.Count == 0) return;
+            ScrollView v = views.Pop();
+            EndGroup();
+            Event e = Event.current;
+            if (!handleScrollWheel || e == null || e.type != EventType.ScrollWheel || !v.screen.Contains(e.mousePosition)) return;
+            wheeled[v.key] = new Vector2(Mathf.Clamp(v.scroll.x + e.delta.x * 20, 0, Mathf.Max(0, v.view.width - v.position.width)),
+                Mathf.Clamp(v.scroll.y + e.delta.y * 20, 0, Mathf.Max(0, v.view.height - v.position.height)));
+            e.Use();
+        }
+        public static void EndScrollView() { EndScrollView(false); }
         public static void BeginGroup(Rect position)
         {
             offsets.Push(offset); clips.Push(clip);
             clip = Intersect(clip, ToScreen(position));
             offset = new Vector2(offset.x + position.x, offset.y + position.y);
         }
-        public static void EndGroup() { EndScrollView(); }
+        public static void EndGroup() { if (offsets.Count > 0) { offset = offsets.Pop(); clip = clips.Pop(); } }
         static Rect Intersect(Rect a, Rect b)
         {
             float x0 = Mathf.Max(a.x, b.x), y0 = Mathf.Max(a.y, b.y), x1 = Mathf.Min(a.xMax, b.xMax), y1 = Mathf.Min(a.yMax, b.yMax);

@@ -262,6 +262,7 @@ namespace StandIn
             if (go != null)
             {
                 foreach (Transform child in go.transform) DestroyNow(child.gameObject);
+                foreach (Component c in go.components.ToArray()) Disable(c);
                 foreach (Component c in go.components) c.destroyed = true;
                 if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
                 objects.Remove(go);
@@ -269,9 +270,17 @@ namespace StandIn
             else if (o is Component)
             {
                 if (o is Transform) { DestroyNow(((Component)o).gameObject); return; }
+                Disable((Component)o);
                 ((Component)o).gameObject.components.Remove((Component)o);
             }
             o.destroyed = true;
+        }
+
+        // A live behaviour that is destroyed is disabled first, as the engine calls OnDisable.
+        static void Disable(Component c)
+        {
+            MonoBehaviour b = c as MonoBehaviour;
+            if (b != null && !b.destroyed && b.enabled && !b.gameObject.isTemplate && b.gameObject.activeInHierarchy) Call(b, "OnDisable");
         }
 
         /// Forgets every object, scene and clock reading: a fresh player.

@@ -48,13 +48,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void StopIsOfferedOnlyWhereItAppliesAndABuildWantsItsResources()
+		public void StopIsOfferedOnlyWhereItApplies()
 		{
-			string[] screens = Player.Play(Player.MoonOnSite + "click MINE; wait 2; screen; click SMELTER; wait 2; screen").Split("== ");
-			Assert.Contains("button  BUILD", screens[1]);
-			Assert.DoesNotContain("button  STOP", screens[1]);
-			Assert.Contains("label   SMELTER", screens[2]);
+			string screen = Player.Play(Player.MoonOnSite + "click MINE; wait 2; screen").Split("== ")[1];
+			Assert.Contains("button  BUILD", screen);
+			Assert.DoesNotContain("button  STOP", screen);
+		}
+
+		[Fact]
+		public void SmelterRowReachedByTheWheelBuildsOnceOreIsOnHand()
+		{
+			// The fifth row lies below the list's visible area until the wheel scrolls the list.
+			string[] screens = Player.Play(Player.MineBuilt + "click SMELTER; wait 2; screen; scroll 150 400 -8; click SMELTER; wait 2; screen; " + Player.EndTurn + Player.EndTurn
+				+ "click Close Window; wait 1; click INCOMING MESSAGE; wait 1; click INCOMING MESSAGE; wait 1; scroll 150 400 8; click SMELTER; wait 2; click BUILD; wait 25; screen").Split("== ");
+			Assert.DoesNotContain("label   SMELTER  @911", screens[1]);
+			Assert.Contains("label   SMELTER  @911", screens[2]);
 			Assert.DoesNotContain("button  BUILD", screens[2]);
+			Assert.StartsWith("MoonGame", screens[3]);
+			Assert.Contains("CONFIGURING: SMELTER", screens[3]);
 		}
 
 		[Fact]

@@ -22,8 +22,9 @@ namespace Game.Tests
 		[Fact]
 		public void EndTurnBringsTheMissionInTransitToItsPlanet()
 		{
-			string[] screens = Player.Play(Moon + "screen; click End Turn; wait 8; screen").Split("== ");
+			string[] screens = Player.Play(Moon + "screen; click Click to Continue; wait 1; click End Turn; wait 8; screen").Split("== ");
 			Assert.Contains("IN TRANSIT. / Arrival in 2 days.", screens[1]);
+			Assert.Contains("label   Your mission information.", screens[1]);
 			Assert.DoesNotContain("IN TRANSIT", screens[2]);
 			Assert.Contains("Arrived : 2023 day 2", screens[2]);
 		}

@@ -18,7 +18,7 @@ namespace Game.Tests
 		public const string Home = LaunchTraining + "click Click to continue; wait 1; click Return to Earth; wait 20; ";
 		/// Then a Moon mission launched and brought to its planet by End Turn.
 		public const string MoonOnSite = Home + "click LAUNCH NEW MISSION; wait 2; click planet_moon; wait 2; click LAUNCH; wait 10; click Click to continue; wait 1; "
-			+ "click End Turn; wait 8; click Click to continue; wait 1; ";
+			+ "click Click to Continue; wait 1; click End Turn; wait 8; click INCOMING MESSAGE; wait 1; ";
 		/// Enough command activations to finish a room's level.
 		public static readonly string Activations = string.Concat(Enumerable.Repeat("click Create all; wait 2; ", 14));
 		/// Then the Moon's Mine built: its room solved and Complete.

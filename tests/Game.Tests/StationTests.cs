@@ -15,6 +15,15 @@ namespace Game.Tests
 			+ Player.Activations + "click Complete; wait 10; click End Turn; wait 8; click End Turn; wait 8; ";
 
 		[Fact]
+		public void TimeBarAfterTheTrainingMissionOffersTheStationTools()
+		{
+			string screen = Player.Play(Player.Home + "click Buy/Sell Resources; wait 1; screen").Split("== ")[1];
+			Assert.Contains("button   (Resource viewer)", screen);
+			Assert.Contains("button   (End Turn and advance time)", screen);
+			Assert.Contains("label   Marketplace", screen);
+		}
+
+		[Fact]
 		public void MarketSaleChangesCreditsAndTheResource()
 		{
 			string[] screens = Player.Play(Market + "screen; click Sell 5 units of Engines; wait 1; screen").Split("== ");
