@@ -1379,9 +1379,18 @@ public class DataBase : MonoBehaviour {
 
 			holder ["game_dictionary"] = "";
 
-			FactoryData nFactory = new FactoryData (holder);
-			GlobalData.PlayerFactories.Add (nFactory);
-			noff = GlobalData.getFactoryOffset (holder ["factory_id"].ToString ());
+			// A retry or upgrade reuses the factory it names, as the server branch does.
+			if (bNewFactoryNewGameInstance)
+			{
+				GlobalData.getFactory(strFactoryIDForRetry).setProp("game_instance_data", ta.text);
+				noff = GlobalData.getFactoryOffset(strFactoryIDForRetry);
+			}
+			else
+			{
+				FactoryData nFactory = new FactoryData (holder);
+				GlobalData.PlayerFactories.Add (nFactory);
+				noff = GlobalData.getFactoryOffset (holder ["factory_id"].ToString ());
+			}
 
 			Dictionary<string, object> newData2 = new Dictionary<string, object>();
 			newData2.Add ("status", "ok");

@@ -249,7 +249,7 @@ public class GameMaster : MonoBehaviour
 					{
 						int nf = missionFacs.Count;
 						
-						int nr = UnityEngine.Random.Range(1,nf) - 1;
+						int nr = UnityEngine.Random.Range(0,nf);
 						
 						FactoryData df = missionFacs[nr];
 						Dictionary<string,object> canDamage = df.DamageAvailable();

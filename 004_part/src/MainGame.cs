@@ -1215,8 +1215,9 @@ public class MainGame : MonoBehaviour {
 		}
 		SendMessage("InitButtons",buttonsDef); 
 		string useID = string.Empty;
-		// The factory panel stays open only when an action left bShowFactoryPanel set. The tab
-		// buttons and most actions clear it, so the panel is hidden on the next rebuild.
+		// The factory panel stays open only while bShowFactoryPanel is set, as selecting a row
+		// leaves it. The tab buttons and most actions clear it, so the panel is hidden on the next
+		// rebuild.
 		if(bShowFactoryPanel)
 		{
 			useID = selectedFactoryDefID; //if doing from a button
@@ -2403,6 +2404,7 @@ public class MainGame : MonoBehaviour {
 			bShowGoalsDetail = false;
 			stateBeforeGoalDetails = string.Empty;
 			selectedFactoryDefID = tStr;
+			bShowFactoryPanel = true;
 			GlobalData.MissionFactorySelected = tStr;
 			FactoryData.lastFactory = selectedFactoryDefID;
 			string[] st = generateFactoryDetails(selectedFactoryDefID);

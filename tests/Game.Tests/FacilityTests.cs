@@ -56,6 +56,14 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void APanelOpenedAfterATabClickStaysOpenOverTheRefreshes()
+		{
+			string[] screens = Player.Play(Player.MoonOnSite + "click IDLE; wait 1; click ALL; wait 1; click MINE; wait 40; screen; click BUILD; wait 25; screen").Split("== ");
+			Assert.Contains("button  BUILD", screens[1]);
+			Assert.StartsWith("MoonGame", screens[2]);
+		}
+
+		[Fact]
 		public void SmelterRowReachedByTheWheelBuildsOnceOreIsOnHand()
 		{
 			// The fifth row lies below the list's visible area until the wheel scrolls the list.
@@ -113,6 +121,7 @@ namespace Game.Tests
 				+ Player.Activations + "click Complete; wait 10; " + Player.EndTurn + Player.EndTurn + "screen").Split("== ");
 			Assert.Contains("UPGRADING: MINE", screens[1]);
 			Assert.Contains("label   MINE 2  @50,", screens[2]);
+			Assert.DoesNotContain("label   MINE  @50,", screens[2]);
 		}
 
 		[Fact]
