@@ -100,11 +100,14 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void DisasterDamagesAProducingFacilityAndRepairIsOffered()
+		public void DisasterCanStrikeTheLastFacilityAndRepairIsOffered()
 		{
-			// With this seed of UnityEngine.Random the disaster roll strikes on the seventh turn.
-			string turns = string.Concat(System.Linq.Enumerable.Repeat("click End Turn; wait 11; click Click to continue; wait 1; ", 11));
-			string[] screens = Player.Play(Player.MineBuilt + turns + "click DAMAGED MINE; wait 2; screen; click REPAIR; wait 2; click DAMAGED MINE; wait 2; screen", "--seed", "3").Split("== ");
+			// The Mine is built after the Ore Freighter; with this seed of UnityEngine.Random the
+			// disaster roll strikes on the sixth turn and picks the Mine, shown damaged a turn later.
+			string turns = string.Concat(System.Linq.Enumerable.Repeat("click End Turn; wait 11; click Click to continue; wait 1; ", 7));
+			string[] screens = Player.Play(Player.MoonOnSite + "click ORE FREIGHTER; wait 2; click BUILD; wait 25; click Click to continue; wait 1; " + Player.Activations
+				+ "click Complete; wait 10; click MINE; wait 2; click BUILD; wait 25; " + Player.Activations + "click Complete; wait 10; " + turns
+				+ "click DAMAGED MINE; wait 2; screen; click REPAIR; wait 2; click DAMAGED MINE; wait 2; screen", "--seed", "27").Split("== ");
 			Assert.Contains("label   DAMAGED MINE", screens[1]);
 			Assert.Contains("button  REPAIR", screens[1]);
 			Assert.Contains("label   REPAIRING", screens[2]);
