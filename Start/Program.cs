@@ -112,8 +112,7 @@ public static class Program
 				break;
 			case "scroll":
 				string[] wheel = rest.Split(' ');
-				Input.mousePosition = new Vector3(float.Parse(wheel[0]), Screen.height - float.Parse(wheel[1]), 0);
-				Frames(1);
+				PointAt(new Vector2(float.Parse(wheel[0]), float.Parse(wheel[1])));
 				Input.mouseScrollDelta = new Vector2(0, float.Parse(wheel[2]));
 				Frames(1);
 				break;
@@ -144,11 +143,17 @@ public static class Program
 	/// Moves the mouse to a point in GUI coordinates and clicks there: a button fires on the release.
 	public static void ClickAt(Vector2 at)
 	{
-		Input.mousePosition = new Vector3(at.x, Screen.height - at.y, 0);
-		Frames(1);
+		PointAt(at);
 		Input.SetMouse(0, true);
 		Frames(1);
 		Input.SetMouse(0, false);
+		Frames(1);
+	}
+
+	/// Moves the mouse to a point in GUI coordinates and runs a frame there.
+	static void PointAt(Vector2 at)
+	{
+		Input.mousePosition = new Vector3(at.x, Screen.height - at.y, 0);
 		Frames(1);
 	}
 

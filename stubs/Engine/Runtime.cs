@@ -211,7 +211,7 @@ namespace StandIn
                     foreach (Component c in go.components.ToArray())
                     {
                         MonoBehaviour b = c as MonoBehaviour;
-                        if (b != null && !b.destroyed && b.enabled && !toStart.Contains(b)) yield return b;
+                        if (b != null && b.enabled && !toStart.Contains(b)) yield return b;
                     }
         }
 
@@ -280,7 +280,7 @@ namespace StandIn
         static void Disable(Component c)
         {
             MonoBehaviour b = c as MonoBehaviour;
-            if (b != null && !b.destroyed && b.enabled && !b.gameObject.isTemplate && b.gameObject.activeInHierarchy) Call(b, "OnDisable");
+            if (b != null && b.enabled && !b.gameObject.isTemplate && b.gameObject.activeInHierarchy) Call(b, "OnDisable");
         }
 
         /// Forgets every object, scene and clock reading: a fresh player.

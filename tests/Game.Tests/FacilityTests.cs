@@ -5,6 +5,10 @@ namespace Game.Tests
 	/// Facilities over time: production, the factory panel's actions, goals, research and disasters.
 	public class FacilityTests
 	{
+		/// The Mine and a Research Lab built, two turns, and Improved Drilling started.
+		static readonly string ResearchStarted = Player.MineBuilt + "click RESEARCH LAB; wait 2; click BUILD; wait 25; " + Player.Activations + "click Complete; wait 10; "
+			+ Player.EndTurn + Player.EndTurn + "click Research management; wait 2; click Improved Drilling; wait 2; click START; wait 2; ";
+
 		[Fact]
 		public void BuiltFacilityProducesEachTurn()
 		{
@@ -91,8 +95,7 @@ namespace Game.Tests
 		[Fact]
 		public void ResearchCompletesWhenEarthHoldsEnough()
 		{
-			string[] screens = Player.Play(Player.MineBuilt + "click RESEARCH LAB; wait 2; click BUILD; wait 25; " + Player.Activations + "click Complete; wait 10; " + Player.EndTurn + Player.EndTurn
-				+ "click Research management; wait 2; click Improved Drilling; wait 2; click START; wait 2; screen; " + Player.EndTurn + Player.EndTurn
+			string[] screens = Player.Play(ResearchStarted + "screen; " + Player.EndTurn + Player.EndTurn
 				+ "click Research management; wait 2; screen").Split("== ");
 			Assert.Contains("Researching: Improved Drilling", screens[1]);
 			Assert.Contains("label   Improved Drilling  @", screens[2]);
@@ -117,8 +120,7 @@ namespace Game.Tests
 		public void UpgradeGoesThroughTheRoomToTheUpgradedType()
 		{
 			// Mine 2 wants the Improved Drilling tech and components from a Smelter.
-			string[] screens = Player.Play(Player.MineBuilt + "click RESEARCH LAB; wait 2; click BUILD; wait 25; " + Player.Activations + "click Complete; wait 10; " + Player.EndTurn + Player.EndTurn
-				+ "click Research management; wait 2; click Improved Drilling; wait 2; click START; wait 2; " + Player.EndTurn + Player.EndTurn
+			string[] screens = Player.Play(ResearchStarted + Player.EndTurn + Player.EndTurn
 				+ "click Research management; wait 2; click Nanofabrication; wait 2; click START; wait 2; click SMELTER; wait 2; click BUILD; wait 25; "
 				+ Player.Activations + "click Complete; wait 10; " + Player.EndTurn + Player.EndTurn + Player.EndTurn + "click Deep Core Mining; wait 2; click START; wait 2; click MINE; wait 2; click UPGRADE; wait 25; screen; "
 				+ Player.Activations + "click Complete; wait 10; " + Player.EndTurn + Player.EndTurn + "screen").Split("== ");
@@ -132,8 +134,7 @@ namespace Game.Tests
 		{
 			// The Research Lab burns the mission's fuel; each finished tech asks for the next one.
 			string turns = string.Concat(System.Linq.Enumerable.Repeat(Player.EndTurn, 8));
-			string shortTab = Player.Play(Player.MineBuilt + "click RESEARCH LAB; wait 2; click BUILD; wait 25; " + Player.Activations + "click Complete; wait 10; " + Player.EndTurn + Player.EndTurn
-				+ "click Research management; wait 2; click Improved Drilling; wait 2; click START; wait 2; " + turns
+			string shortTab = Player.Play(ResearchStarted + turns
 				+ "click Research management; wait 2; click Nanofabrication; wait 2; click START; wait 2; " + turns
 				+ "click Deep Core Mining; wait 2; click START; wait 2; " + turns + "click SHORT; wait 2; screen").Split("== ")[1];
 			Assert.Contains("label   0 tons", shortTab);
