@@ -50,11 +50,11 @@ public class PointerPairReadConstraint : Constraint, IEquatable<PointerPairReadC
 
 	/// <summary>
 	/// Only the address is swapped for newLoc; the offset and the left node are kept. Returns this
-	/// when oldLoc is not involved.
+	/// when oldLoc is not the address.
 	/// </summary>
 	public override Constraint replacedConstraint(Loc oldLoc, Loc newLoc)
 	{
-		if (involved(oldLoc.AddressId))
+		if (rightPair.Address.AddressId.Equals(oldLoc.AddressId))
 		{
 			PointerPair newPair = new PointerPair(newLoc, rightPair.Offset);
 			return new PointerPairReadConstraint(left, newPair);
@@ -229,7 +229,7 @@ public class DerefReadConstraint : Constraint, IEquatable<DerefReadConstraint>
 
 	public override Constraint replacedConstraint(Loc oldLoc, Loc newLoc)
 	{
-		if (involved(oldLoc.AddressId))
+		if (rightPair.Address.AddressId.Equals(oldLoc.AddressId))
 		{
 			PointerPair newPair = new PointerPair(newLoc, rightPair.Offset);
 			return new DerefReadConstraint(left, newPair);

@@ -108,8 +108,8 @@ public class GameInstance : GameModel
 						}
 						pickedConstraint=ConstraintList[constIndex];
 					}
-					// The index is moved on after picking, so the type tests below read the
-					// constraint after pickedConstraint, not pickedConstraint itself.
+					// The index is moved on after picking; the type tests below read
+					// pickedConstraint itself.
 					constIndex++;
 					if(constIndex>=ConstraintList.Count){
 						constIndex=0;
@@ -132,7 +132,7 @@ public class GameInstance : GameModel
 						if(!(PointsToGraph.Contains(pAdd))){
 							PointsToGraph.Add(pAdd);
 						}
-						if(ConstraintList[constIndex].getConstraintType()=="beta"||ConstraintList[constIndex].getConstraintType()=="delta"){
+						if(pickedConstraint.getConstraintType()=="beta"||pickedConstraint.getConstraintType()=="delta"){
 							sourceNode=destinationNode;
 							destinationNode = NodeList[UnityEngine.Random.Range(0, NodeList.Count)];
 							// The second arc must end on a LocNode. tLimit is shared with the loop
@@ -152,7 +152,7 @@ public class GameInstance : GameModel
 						}
 
 					}
-					if(ConstraintList[constIndex].getConstraintType()=="gamma"||ConstraintList[constIndex].getConstraintType()=="delta"){
+					if(pickedConstraint.getConstraintType()=="gamma"||pickedConstraint.getConstraintType()=="delta"){
 						if(pickedConstraint.getNodesOfRight(NodeList).Count > 0){
 							Node sourceNode=pickedConstraint.getNodesOfRight(NodeList)[0];
 							Node destinationNode = NodeList[UnityEngine.Random.Range(0, NodeList.Count)];
@@ -171,7 +171,7 @@ public class GameInstance : GameModel
 							}
 						}
 					}
-					if(ConstraintList[constIndex].getConstraintType()=="gamma"||ConstraintList[constIndex].getConstraintType()=="delta"){
+					if(pickedConstraint.getConstraintType()=="gamma"||pickedConstraint.getConstraintType()=="delta"){
 						if(pickedConstraint.getNodesOfLeft(NodeList).Count > 0){
 							Node sourceNode=pickedConstraint.getNodesOfLeft(NodeList)[0];
 							Node destinationNode = NodeList[UnityEngine.Random.Range(0, NodeList.Count)];

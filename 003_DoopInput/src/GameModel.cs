@@ -1363,11 +1363,11 @@ public class GameModel
 		XmlParser xmlGameR = new XmlParser();
 		XmlParser xmlResultR = new XmlParser();
 		
-		foreach (string i in files)
+		foreach (string i in dicFiles)
 		{
 			if (i.Equals(dictionary))
 			{
-				dicxmlContent = xmlDicR.getXmlString(i + ".xml", xmlExamplePath);
+				dicxmlContent = xmlDicR.getXmlString(i + ".xml", dicExamplePath);
 			}
 		}
 		

@@ -143,7 +143,7 @@ public class SymbolicNode : AddressNode, System.IEquatable<SymbolicNode> {
     public override string ToString() {
         string symbolic = string.Empty;
         symbolic += "a" + uid;
-        symbolic += "," + offset.ToString();
+        symbolic += "," + offset;
         return (symbolic);
     }
     public override bool Equals(object obj) {
@@ -178,7 +178,7 @@ public class LocNode : AddressNode, System.IEquatable<LocNode> {
     public override string ToString() {
         string location = string.Empty;
         location += "loc" + uid;
-        location += "," + offset.ToString();
+        location += "," + offset;
         return (location);
     }
     public bool Equals(LocNode other) {
@@ -244,7 +244,7 @@ public class NonLocSynergyNode : Node, System.IEquatable<NonLocSynergyNode> {
     public NonLocSynergyNode(int fid, Interval e, int id, bool hot) : base(fid, e, id, hot){
     }
     public override string ToString() {
-        return ("s" + uid + offset.ToString());
+        return ("s" + uid + offset);
     }
     public bool Equals(NonLocSynergyNode other) {
         if(uid == other.uid) {
@@ -281,7 +281,7 @@ public class FunReturnNode : Node, System.IEquatable<FunReturnNode> {
     public override string ToString() {
         string f = string.Empty;
         f += "f" + uid + "(r)";
-        f += "," + offset.ToString();
+        f += "," + offset;
         return (f);
     }
     public bool Equals(FunReturnNode other) {
@@ -347,7 +347,7 @@ public class FunParameterNode : Node, System.IEquatable<FunParameterNode> {
     public override string ToString() {
         string fpr = string.Empty;
         fpr += "f" + uid + "(" + parameter + ")";
-        fpr += "," + offset.ToString();
+        fpr += "," + offset;
         return (fpr);
     }
 }

@@ -118,6 +118,9 @@ public class Interval : OffsetExpr, System.IEquatable<Interval> {
             return (Equals(intervalObj));
         }
     }
+    public override int GetHashCode() {
+        return (lowerBound.GetHashCode() ^ upperBound.GetHashCode());
+    }
     /// <summary>
     /// A null argument returns this same instance, not a copy.
     /// </summary>

@@ -143,7 +143,7 @@ public class RetfpReadConstraint : Constraint, IEquatable<RetfpReadConstraint> {
 		public override Constraint replacedConstraint (Loc oldLoc, Loc newLoc)
 		{
 				Constraint result;
-				if (this.involved (oldLoc.AddressId)) {
+				if (this.rightPair.Address.AddressId.Equals (oldLoc.AddressId)) {
 						PointerPair rightPair = new PointerPair (newLoc, this.rightPair.Offset);
 						result = new RetfpReadConstraint (this.left, rightPair);
 				} else {
