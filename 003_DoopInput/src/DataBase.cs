@@ -2154,7 +2154,7 @@ public class DataBase : MonoBehaviour {
 		{
 			www_string = www.text;
 			GlobalData.debugIt (www.text);
-			if(www.text.StartsWith("error")) 
+			if(www.text.StartsWith("error") || !(MiniJSON.Json.Deserialize(www.text) is Dictionary<string, object>)) 
 			{
 				gooddata = false;
 			}

@@ -1470,7 +1470,7 @@ public class GameMaster : MonoBehaviour
 	
 	public static void playSound(string sndFile, bool looping)
 	{
-		playSound(sndFile,true,false);
+		playSound(sndFile,looping,false);
 	}
 	
 	public static void playSound(string sndFile)

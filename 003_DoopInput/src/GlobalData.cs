@@ -152,7 +152,7 @@ public static class GlobalData
   /// These are inclusive day-of-year start/end pairs, 24 in total, matching the 24 month letters
   /// used in GenerateMissionName.
   /// </summary>
-  public static int[] DateRanges = { 1, 15, 16, 31, 32, 46, 47, 59, 60, 74, 75, 90, 91, 105, 106, 120, 121, 135, 136, 151, 152, 166, 167, 181, 182, 196, 197, 212, 213, 227, 228, 243, 244, 258, 259, 273, 275, 288, 289, 304, 305, 319, 320, 334, 335, 349, 350, 365 };
+  public static int[] DateRanges = { 1, 15, 16, 31, 32, 46, 47, 59, 60, 74, 75, 90, 91, 105, 106, 120, 121, 135, 136, 151, 152, 166, 167, 181, 182, 196, 197, 212, 213, 227, 228, 243, 244, 258, 259, 273, 274, 288, 289, 304, 305, 319, 320, 334, 335, 349, 350, 365 };
 
   public static bool PlanetGrabbable = false;
   public static String MissionFactorySelected = String.Empty;

@@ -354,7 +354,7 @@ public class HorizontalTree : MonoBehaviour{
 		    		strHoursFormatted = "Research Duration: " + GlobalData.FormatNumberSTD(int.Parse(techOver.research.ToString())) + " hours";
 				}
 
-                GUI.Label(new Rect(backRect.x +140, yOffset, 450,30),"<size=24>" + techOver.name + "</size>", GUI.skin.customStyles[1]);
+                GUI.Label(new Rect(backRect.x +140, yOffset, 450,30),"<size=24>" + tName + "</size>", GUI.skin.customStyles[1]);
 				GUI.Label(new Rect(backRect.x +140, yOffset+35, 450,60), strHoursFormatted, GUI.skin.customStyles[1]);
 				GUI.Label(new Rect(backRect.x +140, yOffset+70, 450,60), techOver.description, GUI.skin.customStyles[1]);
 			}

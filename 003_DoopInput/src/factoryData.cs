@@ -222,7 +222,7 @@ public class FactoryData : DataClass
 				if (myProductionID == "FromEarth")
 				{
 					bld_qty = GlobalData.getResourceQty ("Earth", myConsumeID);
-
+					cons_qty = myProductionQty;
 					if (bld_qty >= cons_qty)
 					{
 						float Ecred = GlobalData.getResourceQty ("Earth", "Credits");
