@@ -271,8 +271,8 @@ public class FactoryWeb : MonoBehaviour {
 	Material smat;
 	
 	void clearLineMesh(){
-		ml = new Mesh();
-		ms = new Mesh();
+		ml.Clear();
+		ms.Clear();
 		first = null;
 	}
 	
@@ -450,6 +450,7 @@ public class FactoryWeb : MonoBehaviour {
 			}
 		}
 		_arLinestoDraw = new List<List<System.Object>>();
+		_arArcstoDraw = new List<List<System.Object>>();
 	}
 	
 	void addLine(Transform fromMachine, Transform toMachine, float lineSize, Color lineColor){

@@ -1455,7 +1455,7 @@ public class MainGame : MonoBehaviour {
 						intLastConstraintCount=0;
 						strSelectionState = "waitfornewfactory";
 						GlobalData.nSelectedFactory = curFactoryPos; //knowing where to upgrade
-						strNewFactoryCallbackKey = GlobalData.DataBaseHandler.retryAddNewFactory(strNewFactoryDefID,(string)curFac.getProp("factory_id"));
+						strNewFactoryCallbackKey = GlobalData.DataBaseHandler.upgradeFactory(strNewFactoryDefID,(string)curFac.getProp("factory_id"));
 					}
 				}
 			}
@@ -1544,7 +1544,7 @@ public class MainGame : MonoBehaviour {
 		{
 			int whichMission = 0; //first mission
 			MissionData mis = GlobalData.PlayerMissions[whichMission]; //get mission data object
-			string whichPlanet = "Roid1"; //planet type
+			string whichPlanet = (string)mis.getProp("planet_id"); //planet type
 			Dictionary<string, object> pDef = GlobalData.getPlanetDef(whichPlanet); //planet definition
 			GlobalData.setFactoryDefsForPlanet(whichPlanet); //set the factory defs needed to allow factory building on that planet
 			//static data
@@ -1933,7 +1933,7 @@ public class MainGame : MonoBehaviour {
 					GUI.DrawTexture(new Rect(centPos[0],centPos[1],RobotLandingMessage.width,RobotLandingMessage.height), RobotLandingMessage);
 					GUI.Label(new Rect(centPos[0]+50,centPos[1]+10,185,110),"... Launch Sequence Started...", mySkin.customStyles[2]);
 				}else{
-					int[] centPos = GlobalData.centeredOffset(RobotLandingMessage.width,RobotLandingMessage.height);
+					int[] centPos = GlobalData.centeredOffset(CurrentDeliveryMessage.width,CurrentDeliveryMessage.height);
 					GUI.DrawTexture(new Rect(centPos[0],centPos[1],CurrentDeliveryMessage.width,CurrentDeliveryMessage.height), CurrentDeliveryMessage);
 					GUI.Label(new Rect(centPos[0]+50,centPos[1]+10,185,110),"... Launch Sequence Started...", mySkin.customStyles[2]);
 				}
@@ -2096,7 +2096,7 @@ public class MainGame : MonoBehaviour {
 			StartCoroutine(GameMaster.fadeSoundsAndGo(strLoadLevel2));
 		}
 	}else{
-		int prog = (int) (100 * Application.GetStreamProgressForLevel("Planetary"));
+		int prog = (int) (100 * Application.GetStreamProgressForLevel(strLoadLevel2));
 		GUI.Label(new Rect(globalCentPos[0]+300,globalCentPos[1]+10,185,110),"Downloading: " + prog +"% Complete", mySkin.customStyles[2]);
 	}
 					

@@ -154,7 +154,7 @@ public class Marketplace : MonoBehaviour
 		
 		
 		// housekeeping
-		scrollInnerRect.height = ResourceCount*30-2*30;
+		scrollInnerRect.height = 55+ResourceCount*45;
 		
 		// Display resources - scrollable list
 		scrollRect.x = 10+totalRect.x;
@@ -383,9 +383,9 @@ public class Marketplace : MonoBehaviour
 						// sell buttons
 						if (part >= 25) {
 	
-							if (GUI.Button (new Rect (xxx = xxx + 90, hpos + 5, 75, 30), new GUIContent ("SELL 100", "Sell 100 " + (string)ResDef ["unit_display"] + " of " + name), GUI.skin.customStyles [12])) {
+							if (GUI.Button (new Rect (xxx = xxx + 90, hpos + 5, 75, 30), new GUIContent ("SELL 25", "Sell 25 " + (string)ResDef ["unit_display"] + " of " + name), GUI.skin.customStyles [12])) {
 								GameMaster.playSound ("bleep1");
-								this.SendMessage ("Market", "Sell_100,Market," + name + ",-100");
+								this.SendMessage ("Market", "Sell_25,Market," + name + ",-25");
 							}
 						} else {
 							
@@ -432,7 +432,7 @@ public class Marketplace : MonoBehaviour
 					case "Robots":
 					case "Engines":
 						// sell buttons
-						if (part > 5) {
+						if (part >= 5) {
 							
 							if (GUI.Button (new Rect (xxx = xxx + 90, hpos + 5, 75, 30), new GUIContent ("SELL 5", "Sell 5 " + (string)ResDef ["unit_display"] + " of " + name), GUI.skin.customStyles [12])) {
 								GameMaster.playSound ("bleep1");

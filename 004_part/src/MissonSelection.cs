@@ -160,7 +160,7 @@ public class MissonSelection : MonoBehaviour
         for (int i = 0; i < nlen; i++)
         {
             string[] thepair = paire[i].Split('=');
-            if (thepair.Length > 0)
+            if (thepair.Length > 1)
             {
                 switch (thepair[0])
                 {
@@ -1526,10 +1526,9 @@ public class MissonSelection : MonoBehaviour
                     if (GUI.Button(new Rect(224, 108, 674, 443), blackPanel))
                     
 					{
-						GUI.Label(new Rect(224, 148, 674, 443), "PROBLEMS COMMUNICATING. CLICK TO CLOSE", panelStyle_4);
-                        
                         Application.Quit();
                     }
+                    GUI.Label(new Rect(224, 148, 674, 443), "PROBLEMS COMMUNICATING. CLICK TO CLOSE", panelStyle_4);
                     break;
             }
         }

@@ -37,8 +37,7 @@ public class ResourceViewer : MonoBehaviour
 	List<string> planetoffsets = new List<string>();
 	List<string> resourceoffsets = new List<string>();
 	/// <summary>
-	/// Counts missions with entries and sizes the scroll area at 60 px each; it is never reset, so
-	/// each refresh adds to it and the scroll area keeps growing.
+	/// Counts the missions with entries in the last refresh.
 	/// </summary>
 	int rMasterCount = 0;
 	int rollID = -1; //the factory offset for rolling text display
@@ -63,7 +62,7 @@ public class ResourceViewer : MonoBehaviour
 		}
 		totalRect = new Rect(0, 0, 800, 510);
 		scrollRect = new Rect(10, 80, 800, 330);
-		// Its height is replaced in OnGUI from rMasterCount.
+		// Its height is replaced in OnGUI from the mission count.
 		scrollInnerRect = new Rect(0, 0, 780, 300); //Should be same as scrollRect, but without the offset.
 	}
 
@@ -87,6 +86,7 @@ public class ResourceViewer : MonoBehaviour
 		MasterData = new Dictionary<string, object>();
 		resourceListData = new Dictionary<string, object>();
 		resourceoffsets = new List<string>();
+		rMasterCount = 0;
 		// Rates are scaled to a 10-day window: qty 5 every 2 days gives 10*5/2 = 25.
 		float detectRate = 10f;
 
@@ -185,13 +185,13 @@ public class ResourceViewer : MonoBehaviour
 			#pragma warning restore 168
 			
 			//build label used to sort the lines by planet
-			string strPlanetOrder = dholder + "_" + i;
+			string strPlanetOrder = dholder.ToString("D4") + "_" + i.ToString("D4");
 			
 			//build the new array by adding the planet_offset plus the mission
 			planetoffsets.Add(strPlanetOrder);
 		}
-		// String sort: "10_0" sorts before "2_0", and missions on one planet order by index as
-		// text, so "1_10" before "1_2".
+		// Both numbers are padded to four digits, so the string sort puts "0002_0000" before
+		// "0010_0000" and "0001_0002" before "0001_0010".
 		planetoffsets.Sort();
 	}
 
@@ -205,8 +205,8 @@ public class ResourceViewer : MonoBehaviour
 
 		totalRect.x = (Screen.width - totalRect.width) / 2;
 		totalRect.y = (Screen.height - totalRect.height) / 2;
-		// Inner scroll height grows 60 px per mission row.
-		scrollInnerRect.height = 60*rMasterCount;
+		// Inner scroll height grows 60 px per row: Earth's and one per mission.
+		scrollInnerRect.height = 60*(GlobalData.PlayerMissions.Count+1);
 		scrollRect.x = 10 + totalRect.x;
 		scrollRect.y = 80 + totalRect.y;
 		Rect gleamRect = scrollRect;
@@ -327,7 +327,7 @@ public class ResourceViewer : MonoBehaviour
 								GUI.DrawTexture(dr,(Texture)icon);
 								if(GUI.Button(dr, new GUIContent(string.Empty, (string)resdata["name"]), GUI.skin.customStyles[11])){}
 								GUI_tools.GUILabelGlow( new Rect(570, yCoord+35, 45, 30), "<size=14>"+(resprodval).ToString()+"</size>", GUI.skin.customStyles[11]);
-							}else if(resprodval > 0f){
+							}else if((float)resdata["qtyprod"] > 0f){
 								dr = new Rect(xCoord + 2.5f,yCoord,40,40);
 								GUI.DrawTexture(new Rect(dr.x-1,dr.y-1,42,42),(Texture)GUI.skin.customStyles[19].active.background);
 								GUI.DrawTexture(dr,(Texture)icon);

@@ -3,7 +3,7 @@
 // GUI.matrix. The mouse press makes the control under the pointer hot (the front-most by
 // GUI.depth, and at one depth the first drawn, which sees the mouse event first); the release
 // fires it if that same control is under the pointer then. The wheel scrolls the scroll view
-// under the pointer that was ended with EndScrollView(true).
+// under the pointer that was ended with EndScrollView() or EndScrollView(true), as Unity's does.
 using System;
 using System.Collections.Generic;
 
@@ -325,7 +325,7 @@ namespace UnityEngine
                 Mathf.Clamp(v.scroll.y + e.delta.y * 20, 0, Mathf.Max(0, v.view.height - v.position.height)));
             e.Use();
         }
-        public static void EndScrollView() { EndScrollView(false); }
+        public static void EndScrollView() { EndScrollView(true); }
         public static void BeginGroup(Rect position)
         {
             offsets.Push(offset); clips.Push(clip);

@@ -42,6 +42,45 @@ namespace Game.Tests
 			Assert.Contains("label   Credits : 100 m $", screens[1]);
 		}
 
+		/// A prefs file for an anonymous player who comes back holding this Earth stock ("Name=qty,...") and
+		/// this many Moon missions, "Moon 1" on.
+		static string Prefs(string stock, int missions)
+		{
+			string file = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
+			string player = "{\"player_id\":\"-1\",\"player_name\":\"Ann\",\"world_clock\":0,\"total_points\":0,\"preferences\":\"{}\"}";
+			string resources = "[" + string.Join(",", stock.Split(',').Select((r, i) => "{\"resource_instance_id\":\"" + i + "\",\"mission_id\":\"Earth\",\"resource_definition_id\":\""
+				+ r.Split('=')[0] + "\",\"quantity\":" + r.Split('=')[1] + ",\"maxquantity\":" + r.Split('=')[1] + "}")) + "]";
+			string moons = "[" + string.Join(",", Enumerable.Range(1, missions).Select(i => "{\"mission_id\":\"" + i + "\",\"planet_id\":\"Moon\",\"name\":\"Moon " + i
+				+ "\",\"arrival\":\"0\",\"is_complete\":\"0\",\"completion\":\"0\"}")) + "]";
+			File.WriteAllLines(file, new[] { "Player\t" + Uri.EscapeDataString(player), "GameMission\t" + Uri.EscapeDataString(missions > 0 ? moons : ""),
+				"Factory\t", "Resource\t" + Uri.EscapeDataString(resources) });
+			return file;
+		}
+
+		[Fact]
+		public void MarketSellsTheAmountItChecksAndScrollsToTheLastRow()
+		{
+			string prefs = Prefs("Credits=100,Robots=50,Fuel=50,Engines=20,Research=0,Metal Ore=30,Components=30,Food=40,Nanotubes=30,Fissionables=10", 0);
+			string[] screens = Player.Play("wait 15; click Buy/Sell Resources; wait 1; screen; click Sell 25 tons of Metal Ore; wait 1; scroll 500 400 -8; wait 1; screen",
+				"--prefs", prefs).Split("== ");
+			File.Delete(prefs);
+			Assert.Contains("button  SELL 5 (Sell 5 bots of Robots)  @607,559", screens[1]);
+			Assert.Contains("label   Credits : 150 m $", screens[2]);
+			Assert.Contains("label    5  @302,", screens[2]);
+			// The last row, cut by the list's lower edge, is brought into view by the wheel.
+			Assert.Contains("button  SELL 5 (Sell 5 bots of Robots)  @607,454", screens[2]);
+		}
+
+		[Fact]
+		public void ResourceViewerScrollsToTheLastMissionWithoutFacilities()
+		{
+			string prefs = Prefs("Credits=100,Robots=50,Fuel=50,Engines=20", 7);
+			string output = Player.Play("wait 15; click Resource viewer; wait 1; click Robots; wait 1; scroll 500 400 -8; wait 1; click Moon 7; wait 10; screen", "--prefs", prefs);
+			File.Delete(prefs);
+			Assert.Contains("== Planetary", output);
+			Assert.Contains("Mission: MOON 7", output);
+		}
+
 		[Fact]
 		public void ResourceViewerChartsAResourceAndOpensAMission()
 		{
