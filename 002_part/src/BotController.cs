@@ -230,10 +230,9 @@ public class BotController : MonoBehaviour
                     isHovering = false;
                     isFalling = false;
                     processing = Time.time + 5;
-                    // Post-decrement: IsDragging stays true when the counter was positive before
-                    // this decrement, so it still reads true as the last moving bot stops and goes
-                    // false only on the next stop.
-                    IsDragging = botsInMotion-- > 0;
+                    // IsDragging stays true while other bots are still in motion after this one
+                    // stops, and goes false as the last moving bot stops.
+                    IsDragging = --botsInMotion > 0;
                     this.rigidbody.velocity = new  Vector3 (0, 0, 0);
                     this.rigidbody.angularVelocity = new  Vector3 (0, 0, 0);
                     transform.FindChild ("robot").animation.CrossFade("work", 0.2f);
@@ -561,14 +560,6 @@ public class BotController : MonoBehaviour
     public virtual bool goToLocation(bool dontMove)
     {
         print("goToLocation");
-        if (delivering != null)
-        {
-            delivering.SendMessage("Fade");
-            if (QualitySettings.GetQualityLevel() > 1)
-                Instantiate(workSmoke, delivering.transform.position + new Vector3 (0, 1, 0), Quaternion.identity);
-            Destroy(delivering.gameObject, 1.5f);
-            delivering = null;
-        }
         mainCamera = FindCamera();
         RaycastHit hit = new  RaycastHit ();
         if (!Physics.Raycast(mainCamera.ScreenPointToRay(Input.mousePosition), out hit, 500))
@@ -581,6 +572,14 @@ public class BotController : MonoBehaviour
             {
                  if (dontMove == false)
                 {
+                    if (delivering != null)
+                    {
+                        delivering.SendMessage("Fade");
+                        if (QualitySettings.GetQualityLevel() > 1)
+                            Instantiate(workSmoke, delivering.transform.position + new Vector3 (0, 1, 0), Quaternion.identity);
+                        Destroy(delivering.gameObject, 1.5f);
+                        delivering = null;
+                    }
                     if (GUICursor.rollObj != null)
                         if (GUICursor.rollObj.name != string.Empty)
                         {
@@ -631,9 +630,9 @@ public class BotController : MonoBehaviour
     {
         traveling = false;
         processing = Time.time + 5;
-        // Same post-decrement rule as on arrival: IsDragging reflects the count before this bot is
-        // removed from botsInMotion.
-        IsDragging = botsInMotion-- > 0;
+        // Same rule as on arrival: IsDragging reflects the count after this bot is removed from
+        // botsInMotion.
+        IsDragging = --botsInMotion > 0;
         this.rigidbody.velocity = new  Vector3 (0, 0, 0);
         this.rigidbody.angularVelocity = new  Vector3 (0, 0, 0);
         transform.FindChild ("robot").animation.CrossFade("work", 0.2f);

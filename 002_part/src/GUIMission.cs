@@ -365,18 +365,25 @@ public partial class GUIMission : MonoBehaviour
 						else
 						{
 							// Tutorial steps 41 and 68 show fixed titles with the first problem's
-							// description.
+							// description; rows past the end of problemNames keep the previous
+							// row's description.
 							if (GameMaster.tutorialStep == 41)
 							{
 								text6 = "High Water";
-								text7 = GameMaster.properties[GameMaster.problemNames[0] as string][0];
-								flag2 = (bool)(GameMaster.properties[(GameMaster.problemNames[i] as string)][2][0]);
+								if (i < GameMaster.problemNames.Length)
+								{
+									text7 = GameMaster.properties[GameMaster.problemNames[0] as string][0];
+									flag2 = (bool)(GameMaster.properties[(GameMaster.problemNames[i] as string)][2][0]);
+								}
 							}
 							if (GameMaster.tutorialStep == 68)
 							{
 								text6 = "Robot Death";
-								text7 = GameMaster.properties[GameMaster.problemNames[0] as string][0];
-								flag2 = (bool)(GameMaster.properties[(GameMaster.problemNames[i] as string)][2][0]);
+								if (i < GameMaster.problemNames.Length)
+								{
+									text7 = GameMaster.properties[GameMaster.problemNames[0] as string][0];
+									flag2 = (bool)(GameMaster.properties[(GameMaster.problemNames[i] as string)][2][0]);
+								}
 								// Rows are only drawn once text2 is "red", set only at tutorial
 								// step 68; it stays set for later rows in the same pass.
 								text2 = "red";

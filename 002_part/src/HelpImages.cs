@@ -302,19 +302,20 @@ public class HelpImages : MonoBehaviour {
 	private IEnumerator loadWWWMovie(string movieURL) {
 		bool cont = true;
 		Debug.Log("LOADMOVIE URL[" + movieURL + "]");
-		www = new WWW(movieURL);
+		WWW request = www = new WWW(movieURL);
 		displayVideo = true;
 		// Waits until the movie can start before waiting for the full download.
-		while (!www.movie.isReadyToPlay) {
+		while (!request.movie.isReadyToPlay) {
 			yield return new WaitForSeconds(0.1f);
 		}
-		while (!www.isDone) yield return new WaitForSeconds(0.1f);
-		//We are in the middle of some other call if displayvideo gets set to false
-		if (displayVideo == cont) { //Don't draw the video if we've stopped it!
-			AudioClip audio = www.GetAudioClip(true, true);
+		while (!request.isDone) yield return new WaitForSeconds(0.1f);
+		//We are in the middle of some other call if displayvideo gets set to false, and a later
+		//request replaces this one in www
+		if (displayVideo == cont && www == request) { //Don't draw the video if we've stopped it!
+			AudioClip audio = request.GetAudioClip(true, true);
 			if (!audio.isReadyToPlay) yield return null;
 			GameMaster.playSoundClip(audio);
-			movieTexture = www.movie; //Cool async loading! :D w00t.
+			movieTexture = request.movie; //Cool async loading! :D w00t.
 			movieTexture.Play();
 		}
 
@@ -331,13 +332,13 @@ public class HelpImages : MonoBehaviour {
 
 			// The limit box is reshaped to a 700:460 ratio, then the image is scaled to fit inside
 			// it, e.g. 1400x920 into 700x460 gives a scale of 0.5.
-			if (tAspect > mAspect) maxW = maxH * 460f / 700f; //700 was the img width
+			if (tAspect > mAspect) maxW = maxH * 700f / 460f; //700 was the img width
 			else maxH = maxW * 460f / 700f;
 
-			// A wider image is scaled by height, a taller one by width. Images already inside the
+			// A wider image is scaled by width, a taller one by height. Images already inside the
 			// limits keep their own size.
-			if (tr.width / tr.height > maxW / maxH) rat = maxH / tr.height;
-			else rat = maxW / tr.width;
+			if (tr.width / tr.height > maxW / maxH) rat = maxW / tr.width;
+			else rat = maxH / tr.height;
 			tr.width *= rat;
 			tr.height *= rat;
 		}

@@ -595,7 +595,7 @@ public class RoomInstance : MonoBehaviour
 			GameMaster.isTutorial = true;
 			GameMaster.tutorialStep = 0;
 		}
-		print(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Current Step :", stepNum), " = "), errNum[stepNum]), " Node:"), Solver._instance.newGameInstance.NodeList.Count), "  Point:"), Solver._instance.newGameInstance.PointsToGraph.Count), "  Con:"), Solver._instance.newGameInstance.ConstraintList.Count));
+		print(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Current Step :", stepNum), " = "), (stepNum < errNum.Length) ? errNum[stepNum] : 0), " Node:"), Solver._instance.newGameInstance.NodeList.Count), "  Point:"), Solver._instance.newGameInstance.PointsToGraph.Count), "  Con:"), Solver._instance.newGameInstance.ConstraintList.Count));
 		GameMaster.playSoundBackground("ambienceLanding");
 	}
 
@@ -759,7 +759,7 @@ public class RoomInstance : MonoBehaviour
 		userClickGoal = maxSteps;
 		errNum = new int[maxSteps];
 		newNodeNum = new int[maxSteps];
-		print(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Current Step :", stepNum), " = "), errNum[stepNum]), " Node:"), Solver._instance.newGameInstance.NodeList.Count), "  Point:"), Solver._instance.newGameInstance.PointsToGraph.Count), "  Con:"), Solver._instance.newGameInstance.ConstraintList.Count));
+		print(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Current Step :", stepNum), " = "), (stepNum < errNum.Length) ? errNum[stepNum] : 0), " Node:"), Solver._instance.newGameInstance.NodeList.Count), "  Point:"), Solver._instance.newGameInstance.PointsToGraph.Count), "  Con:"), Solver._instance.newGameInstance.ConstraintList.Count));
 		if (maxSteps > 0)
 		{
 			resetMissingLinkCount();
@@ -2166,7 +2166,10 @@ public class RoomInstance : MonoBehaviour
 		}
 		// A trial activation used only for the preview; the real activation is ActivateStep on
 		// click.
-		Solver._instance.newGameInstance.activateSilent(stepNum);
+		if (stepNum < maxSteps)
+		{
+			Solver._instance.newGameInstance.activateSilent(stepNum);
+		}
 		resetMissingLinkCount();
 		getCount();
 		Solver._instance.newGameInstance.CalculateStep(stepNum);
@@ -2198,7 +2201,7 @@ public class RoomInstance : MonoBehaviour
 		resetMissingLinkCount();
 		getCount();
 		Solver._instance.newGameInstance.CalculateStep(stepNum);
-		long[] array2 = Solver._instance.newGameInstance.FindActiveNodes(stepNum);
+		long[] array2 = (stepNum < maxSteps) ? Solver._instance.newGameInstance.FindActiveNodes(stepNum) : new long[0];
 		System.Collections.Generic.List<long> list3 = new System.Collections.Generic.List<long>();
 		// Robots that the step needs but that are absent are queued here. findRelated takes them
 		// first, and changeGuard swaps robots in for them.

@@ -314,24 +314,25 @@ public class TutorialImages : MonoBehaviour {
 	IEnumerator loadWWWMovie(string movieURL) {
 		bool localshowvid = true;
         Debug.Log("LOADMOVIE URL["+movieURL+"]");
-        www = new WWW(movieURL);
+        WWW request = www = new WWW(movieURL);
         displayVideo = true;
-        while(!www.movie.isReadyToPlay) {
+        while(!request.movie.isReadyToPlay) {
 			yield return new WaitForSeconds(0.1F);
 		}
-        while(!www.isDone) {
+        while(!request.isDone) {
 			yield return new WaitForSeconds(0.1F);
 		}
-		// Closing or clicking during loading clears displayVideo, so the movie is then not shown.
-		if(displayVideo==localshowvid) {
-			wwwaudio = www.GetAudioClip(true,true);
+		// Closing or clicking during loading clears displayVideo, and a later request replaces
+		// this one in www, so the movie is then not shown.
+		if(displayVideo==localshowvid && www==request) {
+			wwwaudio = request.GetAudioClip(true,true);
 			// Waits only one frame for the audio.
 			if (!wwwaudio.isReadyToPlay)
 	        {
 		        yield return null;
             }
 			GameMaster.playSoundClip(wwwaudio);
-			movieTexture = www.movie;
+			movieTexture = request.movie;
 			movieTexture.Play();
 		}
 	}
@@ -347,7 +348,7 @@ public class TutorialImages : MonoBehaviour {
 		// Smaller images keep their native size; larger ones are scaled uniformly to fit.
 		if(mRect.width > maxX || mRect.height > maxY) {
 			if(maxX/maxY > 700.0F/460) {
-				maxX = maxY * 460/700;
+				maxX = maxY * 700/460;
 			}
 			else {
 				maxY = maxX * 460/700;

@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Reflection;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -35,6 +37,48 @@ namespace Game.Tests
 			Assert.Contains("CONFIGURING: RESEARCH LAB", screens[1]);
 			Assert.StartsWith("Planetary", screens[2]);
 			Assert.Contains("label   RESEARCH LAB  @50,250 240x17\nlabel   Produces research  @10,250 280x17\nlabel   Ready to Build", screens[2]);
+		}
+
+		/// A robot made in this process as the room's prefab holds it: a body, its animated "robot" part
+		/// and its work smoke.
+		static BotController Bot(string name)
+		{
+			GameObject bot = new GameObject(name);
+			bot.AddComponent<Rigidbody>();
+			Animation moves = new GameObject("robot").AddComponent<Animation>();
+			moves.AddClip("work");
+			moves.transform.parent = bot.transform;
+			BotController controller = bot.AddComponent<BotController>();
+			controller.workSmoke = new GameObject("workSmoke");
+			return controller;
+		}
+
+		[Fact]
+		public void DraggingEndsAsTheLastMovingBotStops()
+		{
+			BotController first = Bot("Node:1"), second = Bot("Node:2");
+			BotController.botsInMotion = 2;
+			first.StopTraveling();
+			Assert.True(BotController.IsDragging);
+			second.StopTraveling();
+			Assert.False(BotController.IsDragging);
+			Assert.Equal(0, BotController.botsInMotion);
+		}
+
+		[Fact]
+		public void ClickThatMovesNothingKeepsTheDelivery()
+		{
+			GameObject cam = new GameObject("Main Camera");
+			cam.tag = "MainCamera";
+			cam.AddComponent<Camera>();
+			BotController bot = Bot("Node:3");
+			GameObject target = new GameObject("R_Energy");
+			target.AddComponent<LandingTarget>();
+			FieldInfo delivering = typeof(BotController).GetField("delivering", BindingFlags.NonPublic | BindingFlags.Instance);
+			delivering.SetValue(bot, target.transform);
+			// With auto sort on the click only tests the ground, and here the ray hits nothing.
+			Assert.False(bot.goToLocation(true));
+			Assert.Same(target.transform, delivering.GetValue(bot));
 		}
 	}
 }

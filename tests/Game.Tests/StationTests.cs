@@ -1,6 +1,10 @@
 using System;
 using System.IO;
+using System.Collections;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -111,6 +115,49 @@ namespace Game.Tests
 			Assert.Equal(new[] { "Player\t", "GameMission\t", "Factory\t", "Resource\t" }, File.ReadAllLines(prefs));
 			File.Delete(saved);
 			File.Delete(prefs);
+		}
+
+		/// The help viewers of the station and planet screens (HelpImages) and of the room (TutorialImages).
+		static MonoBehaviour[] HelpViewers()
+		{
+			return new MonoBehaviour[] { new GameObject("Help").AddComponent<HelpImages>(), new GameObject("Help").AddComponent<TutorialImages>() };
+		}
+
+		static object Call(MonoBehaviour viewer, string method, params object[] args)
+		{
+			return viewer.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(viewer, args);
+		}
+
+		[Fact]
+		public void HelpViewersFitALargeImageInsideTheScreen()
+		{
+			Screen.width = 1280;
+			Screen.height = 720;
+			foreach (MonoBehaviour viewer in HelpViewers())
+			{
+				// The limit box is 1080x630 reshaped to 700:460, so 958.7x630.
+				UnityEngine.Rect shown = (UnityEngine.Rect)Call(viewer, "maxRect", new Texture2D(2000, 500));
+				Assert.Equal(958.7, shown.width, 1);
+				Assert.Equal(239.7, shown.height, 1);
+			}
+		}
+
+		[Fact]
+		public void HelpViewersPlayOnlyTheLastVideoAsked()
+		{
+			GameMaster.source = new GameObject("GameMaster").AddComponent<AudioSource>();
+			foreach (MonoBehaviour viewer in HelpViewers())
+			{
+				// The first video is still loading when the player steps on to the second.
+				IEnumerator first = (IEnumerator)Call(viewer, "loadWWWMovie", "http://localhost:1/first.ogg");
+				first.MoveNext();
+				IEnumerator second = (IEnumerator)Call(viewer, "loadWWWMovie", "http://localhost:1/second.ogg");
+				second.MoveNext();
+				for (int i = 0; i < 500 && first.MoveNext(); i++) Thread.Sleep(20);
+				Assert.Null(viewer.GetType().GetField("movieTexture").GetValue(viewer));
+				for (int i = 0; i < 500 && second.MoveNext(); i++) Thread.Sleep(20);
+				Assert.Equal("second", ((MovieTexture)viewer.GetType().GetField("movieTexture").GetValue(viewer)).name);
+			}
 		}
 	}
 }
