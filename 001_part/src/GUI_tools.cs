@@ -33,7 +33,7 @@ public static bool Inside(Vector2 aPT,Rect aRect)
 	return tempHasFocus;
 }
 static Texture2D jText;
-static string LastGlow = "";
+static string LastGlow = null;
 static Hashtable GlowLibrary = new Hashtable();
 public static Color32 glowColor = new Color32(0,0,0,45);	
 public static int glowWidth = 2;

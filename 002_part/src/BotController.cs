@@ -247,14 +247,14 @@ public class BotController : MonoBehaviour
                     // walks back to a point one unit from that target.
                     if (Vector3.Distance(lastDestination, transform.position) > connectionDistance)
                     {
-                        noname = lastDestination;
+                        Vector3 walkBack = lastDestination;
                         // Random.Range gives degrees but Cos and Sin take radians, so the value
                         // only serves as a random angle; the offset is always one unit on the xz
                         // plane.
                         float ranAng = Random.Range(-180.0f,180.0f);
-                        noname.x += Mathf.Cos(ranAng);
-                        noname.z += Mathf.Sin(ranAng);
-                        setDestination(noname);
+                        walkBack.x += Mathf.Cos(ranAng);
+                        walkBack.z += Mathf.Sin(ranAng);
+                        setDestination(walkBack);
                     }
                 }
             }

@@ -28,10 +28,9 @@ public class GUICursor : MonoBehaviour
     private int cursorIndex;
     public GUICursor()
     {
-        // Color takes 0..1 channels and Color32 clamps each to 255, so both colors end up as full
-        // white.
-        this.rollColor = new Color(255f, 255f, 180f, 255f);
-        this.normalColor = new Color(128f, 196f, 255f, 255f);
+        // Color32 takes 0..255 channels: a pale yellow on roll-over and a light blue otherwise.
+        this.rollColor = new Color32(255, 255, 180, 255);
+        this.normalColor = new Color32(128, 196, 255, 255);
     }
 
     public virtual void Start()

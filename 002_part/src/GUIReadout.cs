@@ -104,9 +104,9 @@ public class GUIReadout : MonoBehaviour {
 		totalRect.height += 25;
 		scrollRect = totalRect;
 		scrollRect.y += 25;
-		// Here the scroll area loses only 5 pixels, while autoAnchor later rebuilds it with 30, so
-		// the height changes after the first resize.
-		scrollRect.height -= 5;
+		// The scroll area starts below the heading strip and leaves 5 pixels at the bottom, as
+		// autoAnchor rebuilds it after a resize.
+		scrollRect.height -= 30;
 		scrollRect.width += 0;
 
 		displayBkg = Resources.Load("UI/ReadoutBKGBlack") as Texture2D;

@@ -95,7 +95,7 @@ public class HelpImages : MonoBehaviour {
 		}
 		float tx = 0;
 		float ty = 0;
-		float topBuffer = 0;
+		float topBuffer = 55;
 		float tgr = 1;
 		Rect tr = new Rect();
 		Rect tr2 = new Rect();
@@ -190,9 +190,10 @@ public class HelpImages : MonoBehaviour {
 					fullRect = new Rect((Screen.width - fullRect.width) / 2, (Screen.height - fullRect.height) / 2, fullRect.width, fullRect.height);
 					ty = topBuffer + outgoing * tScale;
 					tx = Screen.width - 75;
-					// In scroll mode thumbnail positions are in scroll space, so the scroll offset
-					// is applied to move between thumbnail and full-screen positions.
-					if (needScroll) ty += scrollPos.y;
+					// In scroll mode thumbnail positions are in scroll space, so the view's top
+					// and scroll offset are applied to move between thumbnail and full-screen
+					// positions.
+					if (needScroll) ty += 50 - scrollPos.y;
 					tr = new Rect(tx, ty, fullRect.width * tScale / fullRect.height, tScale);
 					// The shown image shrinks back toward its thumbnail while timing runs, which
 					// happens after a close or a step to the next image.
@@ -227,7 +228,7 @@ public class HelpImages : MonoBehaviour {
 
 					ty = topBuffer + incoming * tScale;
 					tx = Screen.width - 75;
-					if (needScroll) ty += scrollPos.y;
+					if (needScroll) ty += 50 - scrollPos.y;
 					tr2 = new Rect(tx, ty, fullRect.width * tScale / fullRect.height, tScale);
 					GUI.DrawTexture(LerpRect(tr2, fullRect, tgr), tobj);
 				}

@@ -300,7 +300,7 @@ public class Manager : MonoBehaviour{
 		bool startMe = false;
 		for ( int i = 0; i < maxSteps; i++){
 			GUI.DrawTexture(new Rect(5, 5+i*95, 100, 90), (errNum[i] <= 0) ? colors[5] : colors[7]);			
-			if (GUI.Button(new Rect(5, 5+i*95, 100, 90), "CONSTRAINT \n"+contType[i]+"\n"+contmembers[i*2]+"->"+contmembers[1+i*2]+"\nUNLINKED:"+errNum[i])){
+			if (GUI.Button(new Rect(5, 5+i*95, 100, 90), "CONSTRAINT \n"+contType[i]+"\n"+contmembers[i*2]+"->"+contmembers[1+i*2]+"\nUNLINKED:"+(errNum[i]/2))){
 				stepNum = i;				
 				particles[3].position = particles[stepNum].position;
 				getCount();

@@ -56,9 +56,9 @@ public class Pointer : MonoBehaviour
 			if (source == dest)
 			{
 				newPos = source.position;
-				// Self-loop: a full circle of radius 2 over one trip, with y going from 0 up to 4
-				// and back to 0.
-				newPos.y = (1 - Mathf.Cos(dTime * (float)2 * (float)3.141593)) * 2;
+				// Self-loop: a full circle of radius 2 over one trip, with y rising from the node's
+				// height up to 4 above it and back.
+				newPos.y += (1 - Mathf.Cos(dTime * (float)2 * (float)3.141593)) * 2;
 				newPos.x += Mathf.Sin(dTime * (float)2 * (float)3.141593) * 2;
 				transform.localScale = new Vector3(transform.localScale.x, transform.localScale.y, (float)(float)0.5);
 				transform.LookAt(newPos);

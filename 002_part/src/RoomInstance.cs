@@ -2574,6 +2574,7 @@ public class RoomInstance : MonoBehaviour
 
 	private void drawSegments()
 	{
+		_arDrawnObjects = new UnityScript.Lang.Array();
 		int num = _arArcstoDraw.Count;
 		Color col = default(Color);
 		for (int i = 0; i < num; i++)
@@ -2947,7 +2948,7 @@ public class RoomInstance : MonoBehaviour
 								}
 							}
 							col = colorList[3];
-							timing = Mathf.Max(0f, Mathf.Min(1f, num - stepTiming[2]));
+							timing = Mathf.Max(0f, Mathf.Min(1f, num - stepTiming[3]));
 							break;
 						case "wstep2":
 							if (flag)
@@ -3122,7 +3123,7 @@ public class RoomInstance : MonoBehaviour
 	{
 		for (int i = 0; i < resources.Length; i++)
 		{
-			if (RuntimeServices.op_Addition("R_", resName) == resources[i].name)
+			if (resName == resources[i].name)
 			{
 				return resources[i];
 			}
@@ -3453,7 +3454,7 @@ public class RoomInstance : MonoBehaviour
 					}
 					else if (GetAndRemove(array[i]))
 					{
-						swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(23f, 21f), num3 % 2 == 0)), array[i]);
+						swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(27f, 21f), num3 % 2 == 0)), array[i]);
 						num3++;
 					}
 				}

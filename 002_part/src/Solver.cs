@@ -201,20 +201,21 @@ public class Solver
 		// Random fallback addresses are kept whenever the uids cannot be found or parsed.
 		int addr1		= UnityEngine.Random.Range(1000,1000000);
 		int addr2		= UnityEngine.Random.Range(1000,1000000);
+		int parsed;
 		
 		// 16 is the length of 'var-offset uid=' plus the opening quote; the end index becomes a
 		// length that excludes the closing quote.
 		int varValueIndex = 16 + lastmodel.IndexOf("var-offset uid=");
 		int varValueEndIndex = lastmodel.IndexOf("/>", varValueIndex) - varValueIndex - 1;
-		if (varValueEndIndex > -1)
-			int.TryParse(lastmodel.Substring(varValueIndex, varValueEndIndex), out addr1);
+		if (varValueEndIndex > -1 && int.TryParse(lastmodel.Substring(varValueIndex, varValueEndIndex), out parsed))
+			addr1 = parsed;
 		
 		// The second search starts just past the first value, so two different uids are taken in
 		// order.
 		int varValueIndex2 = 16 + lastmodel.IndexOf("var-offset uid=", varValueIndex + varValueEndIndex + 1);
 		int varValueEndIndex2 = lastmodel.IndexOf("/>", varValueIndex2) - varValueIndex2 - 1;
-		if (varValueEndIndex2 > -1)
-			int.TryParse(lastmodel.Substring(varValueIndex2, varValueEndIndex2), out addr2);
+		if (varValueEndIndex2 > -1 && int.TryParse(lastmodel.Substring(varValueIndex2, varValueEndIndex2), out parsed))
+			addr2 = parsed;
 	
 	    return reQuote("<memcpy>\n" +
 		    "     <target>\n" +

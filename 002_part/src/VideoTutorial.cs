@@ -50,7 +50,7 @@ public class TutorialImages : MonoBehaviour {
 		Rect rect = new Rect();
 		Rect mRect = new Rect();
 		
-		float tOffset = 0;
+		float tOffset = 55;
 		GUI.depth = -100;
 		
 		GUI.skin = blankSkin;
@@ -166,7 +166,7 @@ public class TutorialImages : MonoBehaviour {
 					py = tOffset + outgoing * tScale;
 					px = Screen.width - 75;
 					
-					if(useScrollbar) py += scrollPos.y;
+					if(useScrollbar) py += 50 - scrollPos.y;
 					rect = new Rect(px, py, mRect.width * tScale / mRect.height, tScale);
 					// The enlarged image shrinks from full size toward its thumbnail while another
 					// one grows.
@@ -205,7 +205,7 @@ public class TutorialImages : MonoBehaviour {
 				
 					py = tOffset + incoming * tScale;
 					px = Screen.width - 75;
-					if(useScrollbar) py += scrollPos.y;
+					if(useScrollbar) py += 50 - scrollPos.y;
 					
 					rect = new Rect(px, py, mRect.width * tScale / mRect.height, tScale);
 					GUI.DrawTexture(LerpRect(rect, fullRect, gauge), tObj);
