@@ -95,7 +95,7 @@ public class HelpImages : MonoBehaviour {
 		}
 		float tx = 0;
 		float ty = 0;
-		float topBuffer = 0;
+		float topBuffer = 55;
 		float tgr = 1;
 		Rect tr = new Rect();
 		Rect tr2 = new Rect();
@@ -190,9 +190,10 @@ public class HelpImages : MonoBehaviour {
 					fullRect = new Rect((Screen.width - fullRect.width) / 2, (Screen.height - fullRect.height) / 2, fullRect.width, fullRect.height);
 					ty = topBuffer + outgoing * tScale;
 					tx = Screen.width - 75;
-					// In scroll mode thumbnail positions are in scroll space, so the scroll offset
-					// is applied to move between thumbnail and full-screen positions.
-					if (needScroll) ty += scrollPos.y;
+					// In scroll mode thumbnail positions are in scroll space, so the view's top
+					// and scroll offset are applied to move between thumbnail and full-screen
+					// positions.
+					if (needScroll) ty += 50 - scrollPos.y;
 					tr = new Rect(tx, ty, fullRect.width * tScale / fullRect.height, tScale);
 					// The shown image shrinks back toward its thumbnail while timing runs, which
 					// happens after a close or a step to the next image.
@@ -227,7 +228,7 @@ public class HelpImages : MonoBehaviour {
 
 					ty = topBuffer + incoming * tScale;
 					tx = Screen.width - 75;
-					if (needScroll) ty += scrollPos.y;
+					if (needScroll) ty += 50 - scrollPos.y;
 					tr2 = new Rect(tx, ty, fullRect.width * tScale / fullRect.height, tScale);
 					GUI.DrawTexture(LerpRect(tr2, fullRect, tgr), tobj);
 				}
@@ -302,19 +303,20 @@ public class HelpImages : MonoBehaviour {
 	private IEnumerator loadWWWMovie(string movieURL) {
 		bool cont = true;
 		Debug.Log("LOADMOVIE URL[" + movieURL + "]");
-		www = new WWW(movieURL);
+		WWW request = www = new WWW(movieURL);
 		displayVideo = true;
 		// Waits until the movie can start before waiting for the full download.
-		while (!www.movie.isReadyToPlay) {
+		while (!request.movie.isReadyToPlay) {
 			yield return new WaitForSeconds(0.1f);
 		}
-		while (!www.isDone) yield return new WaitForSeconds(0.1f);
-		//We are in the middle of some other call if displayvideo gets set to false
-		if (displayVideo == cont) { //Don't draw the video if we've stopped it!
-			AudioClip audio = www.GetAudioClip(true, true);
+		while (!request.isDone) yield return new WaitForSeconds(0.1f);
+		//We are in the middle of some other call if displayvideo gets set to false, and a later
+		//request replaces this one in www
+		if (displayVideo == cont && www == request) { //Don't draw the video if we've stopped it!
+			AudioClip audio = request.GetAudioClip(true, true);
 			if (!audio.isReadyToPlay) yield return null;
 			GameMaster.playSoundClip(audio);
-			movieTexture = www.movie; //Cool async loading! :D w00t.
+			movieTexture = request.movie; //Cool async loading! :D w00t.
 			movieTexture.Play();
 		}
 
@@ -331,13 +333,13 @@ public class HelpImages : MonoBehaviour {
 
 			// The limit box is reshaped to a 700:460 ratio, then the image is scaled to fit inside
 			// it, e.g. 1400x920 into 700x460 gives a scale of 0.5.
-			if (tAspect > mAspect) maxW = maxH * 460f / 700f; //700 was the img width
+			if (tAspect > mAspect) maxW = maxH * 700f / 460f; //700 was the img width
 			else maxH = maxW * 460f / 700f;
 
-			// A wider image is scaled by height, a taller one by width. Images already inside the
+			// A wider image is scaled by width, a taller one by height. Images already inside the
 			// limits keep their own size.
-			if (tr.width / tr.height > maxW / maxH) rat = maxH / tr.height;
-			else rat = maxW / tr.width;
+			if (tr.width / tr.height > maxW / maxH) rat = maxW / tr.width;
+			else rat = maxH / tr.height;
 			tr.width *= rat;
 			tr.height *= rat;
 		}

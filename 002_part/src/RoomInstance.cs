@@ -595,7 +595,7 @@ public class RoomInstance : MonoBehaviour
 			GameMaster.isTutorial = true;
 			GameMaster.tutorialStep = 0;
 		}
-		print(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Current Step :", stepNum), " = "), errNum[stepNum]), " Node:"), Solver._instance.newGameInstance.NodeList.Count), "  Point:"), Solver._instance.newGameInstance.PointsToGraph.Count), "  Con:"), Solver._instance.newGameInstance.ConstraintList.Count));
+		print(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Current Step :", stepNum), " = "), (stepNum < errNum.Length) ? errNum[stepNum] : 0), " Node:"), Solver._instance.newGameInstance.NodeList.Count), "  Point:"), Solver._instance.newGameInstance.PointsToGraph.Count), "  Con:"), Solver._instance.newGameInstance.ConstraintList.Count));
 		GameMaster.playSoundBackground("ambienceLanding");
 	}
 
@@ -759,7 +759,7 @@ public class RoomInstance : MonoBehaviour
 		userClickGoal = maxSteps;
 		errNum = new int[maxSteps];
 		newNodeNum = new int[maxSteps];
-		print(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Current Step :", stepNum), " = "), errNum[stepNum]), " Node:"), Solver._instance.newGameInstance.NodeList.Count), "  Point:"), Solver._instance.newGameInstance.PointsToGraph.Count), "  Con:"), Solver._instance.newGameInstance.ConstraintList.Count));
+		print(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Current Step :", stepNum), " = "), (stepNum < errNum.Length) ? errNum[stepNum] : 0), " Node:"), Solver._instance.newGameInstance.NodeList.Count), "  Point:"), Solver._instance.newGameInstance.PointsToGraph.Count), "  Con:"), Solver._instance.newGameInstance.ConstraintList.Count));
 		if (maxSteps > 0)
 		{
 			resetMissingLinkCount();
@@ -2166,7 +2166,10 @@ public class RoomInstance : MonoBehaviour
 		}
 		// A trial activation used only for the preview; the real activation is ActivateStep on
 		// click.
-		Solver._instance.newGameInstance.activateSilent(stepNum);
+		if (stepNum < maxSteps)
+		{
+			Solver._instance.newGameInstance.activateSilent(stepNum);
+		}
 		resetMissingLinkCount();
 		getCount();
 		Solver._instance.newGameInstance.CalculateStep(stepNum);
@@ -2198,7 +2201,7 @@ public class RoomInstance : MonoBehaviour
 		resetMissingLinkCount();
 		getCount();
 		Solver._instance.newGameInstance.CalculateStep(stepNum);
-		long[] array2 = Solver._instance.newGameInstance.FindActiveNodes(stepNum);
+		long[] array2 = (stepNum < maxSteps) ? Solver._instance.newGameInstance.FindActiveNodes(stepNum) : new long[0];
 		System.Collections.Generic.List<long> list3 = new System.Collections.Generic.List<long>();
 		// Robots that the step needs but that are absent are queued here. findRelated takes them
 		// first, and changeGuard swaps robots in for them.
@@ -2571,6 +2574,7 @@ public class RoomInstance : MonoBehaviour
 
 	private void drawSegments()
 	{
+		_arDrawnObjects = new UnityScript.Lang.Array();
 		int num = _arArcstoDraw.Count;
 		Color col = default(Color);
 		for (int i = 0; i < num; i++)
@@ -2944,7 +2948,7 @@ public class RoomInstance : MonoBehaviour
 								}
 							}
 							col = colorList[3];
-							timing = Mathf.Max(0f, Mathf.Min(1f, num - stepTiming[2]));
+							timing = Mathf.Max(0f, Mathf.Min(1f, num - stepTiming[3]));
 							break;
 						case "wstep2":
 							if (flag)
@@ -3119,7 +3123,7 @@ public class RoomInstance : MonoBehaviour
 	{
 		for (int i = 0; i < resources.Length; i++)
 		{
-			if (RuntimeServices.op_Addition("R_", resName) == resources[i].name)
+			if (resName == resources[i].name)
 			{
 				return resources[i];
 			}
@@ -3450,7 +3454,7 @@ public class RoomInstance : MonoBehaviour
 					}
 					else if (GetAndRemove(array[i]))
 					{
-						swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(23f, 21f), num3 % 2 == 0)), array[i]);
+						swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(27f, 21f), num3 % 2 == 0)), array[i]);
 						num3++;
 					}
 				}
