@@ -786,9 +786,9 @@ public class DataBase : MonoBehaviour {
 					if (resID.StartsWith ("GOAL_") || resID.StartsWith ("MISSION_")) {
 						continue;
 					}
-					// The joining assumes entry 0 is a real resource. resids and qty stay parallel
-					// comma lists, for example "Fuel,Robots" with "10,5".
-					if (j == 0) {
+					// The first resource sent starts the lists. resids and qty stay parallel comma
+					// lists, for example "Fuel,Robots" with "10,5".
+					if (resids == "") {
 						resids = resID;
 						qty = resQty.ToString ();
 					} else {

@@ -32,10 +32,10 @@ public class FpWriteConstraint : Constraint, System.IEquatable<FpWriteConstraint
     
     
     /// <summary>
-    /// parameter is not compared, so two constraints differing only in parameter count as equal.
+    /// Two constraints differing only in parameter write different parameters, so they differ.
     /// </summary>
     public bool Equals(FpWriteConstraint other) {
-        return (leftPair.Equals(other.leftPair) && rightPair.Equals(other.rightPair));
+        return (leftPair.Equals(other.leftPair) && rightPair.Equals(other.rightPair) && parameter == other.parameter);
     }
 	
 	public InformationAdded infoAdded(List<Arc> pointsToGraph, List<int> functionIDList, List<Node> nodeList) {
@@ -75,7 +75,7 @@ public class FpWriteConstraint : Constraint, System.IEquatable<FpWriteConstraint
 							// No arc is added when the function has no node for this parameter.
 							if (left!=null) {
 								foreach (Loc rightLoc in rightLocs) {
-									LocNode right=getLocNode(nodeList,rightLoc.AddressId,offRight);
+									LocNode right=getLocNode(nodeList,rightLoc.AddressId,offRight) ?? getLocNode(newNodeList,rightLoc.AddressId,offRight);
 									if(right==null) {
 										right=new LocNode(rightLoc.AddressId,offRight,++maxNodeId);
 										newNodeList.Add(right);
@@ -97,7 +97,7 @@ public class FpWriteConstraint : Constraint, System.IEquatable<FpWriteConstraint
 				FunParameterNode left=getFiNode(nodeList,leftLoc.AddressId,offset,parameter);
 				if (left!=null) {
 					foreach (Loc rightLoc in rightLocs) {
-						LocNode right=getLocNode(nodeList,rightLoc.AddressId,offRight);
+						LocNode right=getLocNode(nodeList,rightLoc.AddressId,offRight) ?? getLocNode(newNodeList,rightLoc.AddressId,offRight);
 						if(right==null) {
 							right=new LocNode(rightLoc.AddressId,offRight,++maxNodeId);
 							newNodeList.Add(right);

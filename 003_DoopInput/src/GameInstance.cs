@@ -236,7 +236,7 @@ public class GameInstance : GameModel
 		while((aj=inStr.IndexOf("<write>",aj))>-1){
 			acc++;
 			// The end tag is searched from the start of the string, not from aj.
-			int ej=inStr.IndexOf("</write>")+7;
+			int ej=inStr.IndexOf("</write>")+8;
 			string o=inStr.Substring(aj,ej-aj);
 			string n=o;
 			n=n.Replace("lhs","target");
@@ -291,12 +291,12 @@ public class GameInstance : GameModel
 				c0 = bankDictionaryXml.IndexOf(">\n", c0);
 				bankDictionaryXml=bankDictionaryXml.Insert(c0+1,dictionaryXml);
 
-				// Result content is merged only when the result string starts with an empty
-				// points-to-graph tag.
-				if(resutlXml.IndexOf("<points-to-graph />")==0){
+				// Result content is merged only when both the result and the bank hold a
+				// points-to-graph with content (an empty tag has none).
+				if(resutlXml.IndexOf("</points")>0 && bankResultXml.IndexOf("</points")>0){
 					g0 = resutlXml.IndexOf("graph");
 					g0 = resutlXml.IndexOf(">\n", g0);
-					end=resutlXml.IndexOf("<points");
+					end=resutlXml.IndexOf("</points");
 					resutlXml=resutlXml.Substring(g0+1,end-g0-1);
 					c0 = bankResultXml.IndexOf("graph");
 					c0 = bankResultXml.IndexOf(">\n", c0);
@@ -840,7 +840,7 @@ public class GameInstance : GameModel
 	/// <summary>
 	/// Scores nodes by how many incoming sources and outgoing destinations they share with nodeID,
 	/// as a percentage of all arcs counted. For example, 2 shared out of 4 gives 50. Only types 0
-	/// and 1 are scored, and candidates must be LocNodes when the selected node is one. The
+	/// and 1 are scored, and candidates must be of the selected node's kind (location or symbolic). The
 	/// selected node's arcs are also saved in the Selected arrays.
 	/// </summary>
 	public Dictionary<long, int> findSimilarNodes(long nodeID, int similarity) 
@@ -893,7 +893,7 @@ public class GameInstance : GameModel
 									if(isNLoc){
 						isLoc=n is LocNode;
 					}else{
-						isLoc=false;
+						isLoc=n is SymbolicNode;
 					}
 					if (n != nn && isLoc)
 					{

@@ -910,9 +910,9 @@ public static class GlobalData
             
             MissionData misso = getMissionData((string)props["mission_id"]);
             desc = "<size=24>New Goal: " + props["goal_title"] + "</size>";
-            // The key is rebuilt from the mission's "mname", while addEvent builds "NG_" + goal_id
-            // + "_" + mission_id. The two agree only when those values match.
-            eventkey = "NG_" + props["goal_id"] + "_" + misso.getProp("mname");
+            // Same shape as the NG e_keystring built in addEvent, so a restored new goal is not
+            // announced again.
+            eventkey = "NG_" + props["goal_id"] + "_" + props["mission_id"];
             EventData ev = new EventData("NG", props, false, desc, eventkey);
             
             GlobalData.WorldEventStack.Add(ev);

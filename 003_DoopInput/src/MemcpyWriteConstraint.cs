@@ -151,7 +151,7 @@ public class MemcpyWriteConstraint : Constraint, System.IEquatable<MemcpyWriteCo
 						// The arc keeps its position relative to the block start: source offset
 						// [8,8], right [4,4], left [0,0] gives [4,4] on the destination.
 						Interval offset=arcRight.Source.Offset.getEvaluation(nodeList)-evaRight+evaLeft;
-						LocNode left=getLocNode(nodeList,leftLoc.AddressId,offset);
+						LocNode left=getLocNode(nodeList,leftLoc.AddressId,offset) ?? getLocNode(newNodeList,leftLoc.AddressId,offset);
 						if(left==null) {
 							// maxNodeId is incremented before use, so each new node within one
 							// call gets a distinct id.

@@ -62,6 +62,12 @@ public class Node : System.IEquatable<Node> {
         else if(this is FunReturnNode && other is FunReturnNode) {
             return (((FunReturnNode)this).Equals((FunReturnNode)other));
         }
+        else if(this is NonLocSynergyNode && other is NonLocSynergyNode) {
+            return (((NonLocSynergyNode)this).Equals((NonLocSynergyNode)other));
+        }
+        else if(this.GetType() == typeof(AddressNode) && other.GetType() == typeof(AddressNode)) {
+            return (((AddressNode)this).Equals((AddressNode)other));
+        }
         else {
             return (false);
         }

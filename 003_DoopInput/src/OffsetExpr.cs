@@ -9,8 +9,7 @@ public class OffsetExpr : System.IEquatable<OffsetExpr> {
         return (null);
     }
     public bool Equals(OffsetExpr other) {
-        // Dispatches on runtime type; ConstantValue and other pairs of mixed types are never equal
-        // through this path.
+        // Dispatches on runtime type; pairs of mixed types are never equal through this path.
         if(this is Interval && other is Interval) {
             return (((Interval)this).Equals((Interval)other));
         }
@@ -19,6 +18,9 @@ public class OffsetExpr : System.IEquatable<OffsetExpr> {
         }
         else if(this is LinerExpression && other is LinerExpression) {
             return (((LinerExpression)this).Equals((LinerExpression)other));
+        }
+        else if(this is ConstantValue && other is ConstantValue) {
+            return (((ConstantValue)this).Equals((ConstantValue)other));
         }
         else {
             return (false);
@@ -447,9 +449,8 @@ public class LinerExpression : OffsetExpr, System.IEquatable<LinerExpression> {
         this.constantFactor = constantFactor;
     }
     public bool Equals(LinerExpression other) {
-        // SequenceEqual depends on enumeration order, so two sets holding the same pairs can still
-        // compare unequal.
-        if(constantFactor == other.constantFactor && System.Linq.Enumerable.SequenceEqual(coEffNumVarPairs, other.coEffNumVarPairs, new CoefNumVarPairComparer())) {
+        // The pairs are compared as sets, so their enumeration order plays no part.
+        if(constantFactor == other.constantFactor && coEffNumVarPairs.SetEquals(other.coEffNumVarPairs)) {
             return (true);
         }
         else {

@@ -78,4 +78,12 @@ public class PointerPair : System.IEquatable<PointerPair>
         // Return true if the fields match:
         return this.Equals(p);
     }
+
+    /// <summary>
+    /// Equal pairs have equal addresses, so the address hash keeps hashing consistent with Equals.
+    /// </summary>
+    public override int GetHashCode()
+    {
+        return this.address.GetHashCode();
+    }
 }

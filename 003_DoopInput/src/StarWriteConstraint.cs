@@ -138,9 +138,9 @@ public class StarWriteConstraint : Constraint, IEquatable<StarWriteConstraint> {
         }
 
         foreach (Loc leftTarget in leftTargets) {
-            // An existing node for this address and interval in nodeList is reused. Otherwise a
-            // new one is created and reported in NewNodes.
-            LocNode newLeftNode = this.getLocNode (nodeList, leftTarget.AddressId, newLeftInterval);
+            // An existing node for this address and interval, in nodeList or made earlier in this
+            // call, is reused. Otherwise a new one is created and reported in NewNodes.
+            LocNode newLeftNode = this.getLocNode (nodeList, leftTarget.AddressId, newLeftInterval) ?? this.getLocNode (newNodeList, leftTarget.AddressId, newLeftInterval);
             if (newLeftNode == null) {
                 newLeftNode = new LocNode (leftTarget.AddressId, newLeftInterval, ++maxNodeID);
                 newNodeList.Add (newLeftNode);
@@ -149,7 +149,7 @@ public class StarWriteConstraint : Constraint, IEquatable<StarWriteConstraint> {
             // Every left target gets an arc to every right target. For example, 2 left and 3 right
             // targets give up to 6 arcs.
             foreach (Loc rightTarget in rightTargets) {
-                LocNode newRightNode = this.getLocNode (nodeList, rightTarget.AddressId, newRightInterval);
+                LocNode newRightNode = this.getLocNode (nodeList, rightTarget.AddressId, newRightInterval) ?? this.getLocNode (newNodeList, rightTarget.AddressId, newRightInterval);
                 if (newRightNode == null) {
                     newRightNode = new LocNode (rightTarget.AddressId, newRightInterval, ++maxNodeID);
                     newNodeList.Add (newRightNode);

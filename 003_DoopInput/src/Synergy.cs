@@ -51,4 +51,9 @@ public class Synergy : System.IEquatable<Synergy>
         return this.Equals(p);
     }
 
+    public override int GetHashCode()
+    {
+        return this.synergyID.GetHashCode();
+    }
+
 }

@@ -757,7 +757,7 @@ class XmlParser
 
 	/// <summary>
 	/// Returns the text between the two characters after the first ':' that follows seek and the
-	/// next "\",". For example, with seek "dictionary", the input "dictionary":"ab\nc", gives ab,
+	/// next "\"," (or "\"}" when there is none). For example, with seek "dictionary", the input "dictionary":"ab\nc", gives ab,
 	/// then a newline, then c. Returns an empty string when seek is absent.
 	/// </summary>
 	public static string getElement( string J, string seek = "dictionary" ) {
@@ -769,6 +769,10 @@ class XmlParser
 		
 		n = J.IndexOf( ":", n );
 		int e = J.IndexOf( "\",", n );
+		// The last value of an object is followed by "\"}" instead.
+		if ( e == -1 ) {
+			e = J.IndexOf( "\"}", n );
+		}
 		// n + 2 skips the colon and the opening quote that follows it.
 		string t = J.Substring( n + 2, e - n - 2 );
 		// Turns the escaped sequences \n and \" into a real newline and quote.

@@ -727,10 +727,10 @@ public class FactoryData : DataClass
 				GlobalData.DataBaseHandler.updatePlayerResource (myMissionID, "Robots", qm);
 				int newProgress = (GlobalData.WorldTime + myProductiontime);
 				setProp ("production_progress", newProgress);
-				// Unlike the other branches, this one saves resources but does not call
-				// updatePlayerFactory. The status change is then saved by the comparison at the
-				// end of UpdateTime.
+				// Like the other branches, this one saves the factory here, since a cycle that
+				// restarts in the same tick leaves the status unchanged for UpdateTime.
 				GlobalData.DataBaseHandler.savePlayerResources ();
+				GlobalData.DataBaseHandler.updatePlayerFactory (this);
 			}
 			else
 			{
