@@ -141,5 +141,42 @@ namespace Game.Tests
 				Assert.All(server.Lines("updatelevel player=48"), l => Assert.Contains("options=auto", l));
 			}
 		}
+
+		/// A logged-in player's rooms take more activations than Player.Activations gives.
+		static readonly string Room = "click BUILD; wait 25; click Click to continue; wait 1; " + Player.Activations + Player.Activations + Player.Activations + "click Complete; wait 10; ";
+
+		static string[] History(JsonElement player)
+		{
+			return JsonDocument.Parse(player.GetProperty("preferences").GetString()).RootElement.GetProperty("ehist").GetString().Split('|');
+		}
+
+		[Fact]
+		public void ANewGoalIsAnnouncedOnceAcrossLogins()
+		{
+			using (Server server = new Server())
+			{
+				// 20 tons of ore from the Mine bring the new goal Make components.
+				Player.Play(Player.MoonOnSite + "click MINE; wait 2; " + Room + Player.EndTurn + Player.EndTurn + Player.EndTurn + "wait 20", "--player", "53", "--name", "Kim");
+				Assert.Single(History(server.Player("53")), e => e.StartsWith("NG_") && e.EndsWith("_MoonParts_"));
+				Player.Play("wait 30; click Close Window; wait 1; clickat 100 280; wait 5; click MANAGE MISSION; wait 10; " + Player.EndTurn + Player.EndTurn + "wait 20", "--player", "53", "--name", "Kim");
+				Assert.Single(History(server.Player("53")), e => e.StartsWith("NG_") && e.EndsWith("_MoonParts_"));
+			}
+		}
+
+		[Fact]
+		public void AnOreFreighterCycleThatRestartsAtOnceIsSaved()
+		{
+			using (Server server = new Server())
+			{
+				Player.Play(Player.MoonOnSite + "click ORE FREIGHTER; wait 2; " + Room + "click MINE; wait 2; " + Room
+					+ string.Concat(Enumerable.Repeat(Player.EndTurn, 8)) + "wait 20", "--player", "54", "--name", "Lea");
+				JsonElement player = server.Player("54");
+				JsonElement freighter = player.GetProperty("factories").EnumerateArray().Single(f => f.GetProperty("factory_type").GetString() == "OreFreighter");
+				Assert.Equal("producing", freighter.GetProperty("status").GetString());
+				// Its completion day lies ahead of the world clock, not at a cycle already paid.
+				int due = freighter.GetProperty("production_progress").GetInt32(), clock = player.GetProperty("world_clock").GetInt32();
+				Assert.True(due > clock, "completion day " + due + ", world clock " + clock);
+			}
+		}
 	}
 }
