@@ -176,13 +176,15 @@ public class Solver
 	public static String getElement(String J, String seek)
 	{
 		// Finds seek, skips to the colon and takes text up to the next quote-comma, skipping two
-		// characters to pass ':"'. For "model_data":"ab", gives ab; a missing closing sequence
-		// makes Substring throw.
+		// characters to pass ':"'. For "model_data":"ab", gives ab; the last value of an object
+		// ends at the quote-brace instead.
 		int nMID			= J.IndexOf(seek);
 		String r			= string.Empty;
 		if (nMID == -1) return r;
 		nMID				= J.IndexOf(":", nMID);
 		int nMEND			= J.IndexOf("\",", nMID);
+		if (nMEND == -1)
+			nMEND			= J.IndexOf("\"}", nMID);
 		String strMID		= J.Substring(nMID + 2, nMEND - nMID - 2);
 		
 		strMID				= strMID.Replace("\\n","\n"); 

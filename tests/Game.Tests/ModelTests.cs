@@ -90,9 +90,11 @@ namespace Game.Tests
 				GameInstance.bankGameInstanceXml = GameInstance.bankDictionaryXml = GameInstance.bankResultXml = string.Empty;
 			}
 
-			// The level parser's reading of a JSON string value that ends its object.
+			// The level parser's and the room's reading of a JSON string value that ends its object.
+			string sample = "{\"name\":\"demo\",\"dictionary\":\"<d a=\\\"1\\\"/>\"}";
 			MethodInfo getElement = typeof(GameModel).Assembly.GetType("XmlParser").GetMethod("getElement");
-			Assert.Equal("<d a=\"1\"/>", getElement.Invoke(null, new object[] { "{\"name\":\"demo\",\"dictionary\":\"<d a=\\\"1\\\"/>\"}", "dictionary" }));
+			Assert.Equal("<d a=\"1\"/>", getElement.Invoke(null, new object[] { sample, "dictionary" }));
+			Assert.Equal("<d a=\"1\"/>", Solver.getElement(sample, "dictionary"));
 		}
 	}
 }
