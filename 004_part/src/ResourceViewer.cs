@@ -37,7 +37,8 @@ public class ResourceViewer : MonoBehaviour
 	List<string> planetoffsets = new List<string>();
 	List<string> resourceoffsets = new List<string>();
 	/// <summary>
-	/// Counts the missions with entries in the last refresh.
+	/// Counts missions with entries over every refresh; the scroll area is sized from the mission
+	/// list instead, so it no longer grows with each refresh.
 	/// </summary>
 	int rMasterCount = 0;
 	int rollID = -1; //the factory offset for rolling text display
@@ -86,7 +87,6 @@ public class ResourceViewer : MonoBehaviour
 		MasterData = new Dictionary<string, object>();
 		resourceListData = new Dictionary<string, object>();
 		resourceoffsets = new List<string>();
-		rMasterCount = 0;
 		// Rates are scaled to a 10-day window: qty 5 every 2 days gives 10*5/2 = 25.
 		float detectRate = 10f;
 
