@@ -110,7 +110,7 @@ public class AutoRoomInstance  {
 	/// </summary>
 	public virtual string pointsToString {
 		get {
-			int l = ((System.Array)(pointsToGraph)).Length;
+			int l = pointsToGraph.Length;
 			string strRes = string.Empty;
 			for (int i = 0; i < l; i += 2) {
 				if (i==0)  {
@@ -137,7 +137,6 @@ public class AutoRoomInstance  {
 	/// steps are solved afterwards in lastBotHasLanded.
 	/// </summary>
 	public virtual void    Init () {
-		AutoRoomInstance self_ = this;
 		_inited = true;
 		numAdditions = 0;
 		nodeList =  new int[0] ;
@@ -146,13 +145,13 @@ public class AutoRoomInstance  {
 		contmembers =  new int[0] ;
 		errNum = new int[0] ;
 		maxSteps = 0;
-		nodeCount = ((System.Array)(nodeList)).Length;
+		nodeCount = nodeList.Length;
 		newLinks = new System.Collections.Hashtable();
 		newReasons = new System.Collections.Hashtable();
-		self_.getCount();
+		getCount();
 		int l1 = Variables.Count;
 		for (int i = 0; i < l1; i++) {
-			self_.makeBot();
+			makeBot();
 		}
 		lastBotHasLanded();
 	}
@@ -162,15 +161,11 @@ public class AutoRoomInstance  {
 	/// addPointsto because memoryNodeUsed scans only the first nodeCount entries.
 	/// </summary>
 	private void  makeBot () {
-		AutoRoomInstance self_ = this;
-		UnityEngine.GameObject newRover = null;
-		UnityEngine.Vector3 spawnPt;
-		spawnPt = new UnityEngine.Vector3();
-		int tdest = self_.findRelated();
-		nodeList = self_.pushInt(nodeList, tdest);
-		nodeCount = ((System.Array)(nodeList)).Length;
-		self_.addPointsto(tdest);
-		self_.outArray(new UnityScript.Lang.Array(((System.Array)(nodeList))));
+		int tdest = findRelated();
+		nodeList = pushInt(nodeList, tdest);
+		nodeCount = nodeList.Length;
+		addPointsto(tdest);
+		outArray(new UnityScript.Lang.Array(nodeList));
 	}
 	
 	/// <summary>
@@ -179,7 +174,6 @@ public class AutoRoomInstance  {
 	/// then a, so b becomes dest1 and a becomes dest2 in calculateStep.
 	/// </summary>
 	public virtual void    lastBotHasLanded () {
-		AutoRoomInstance self_ = this;
 		gameMode = 1;
 		System.Collections.Generic.Dictionary<string,object> constraint = null;
 		System.Collections.Generic.List<object> conar = null;
@@ -200,13 +194,11 @@ public class AutoRoomInstance  {
 		}
 		contType = (trType.ToBuiltin(typeof(string)) as string[]);
 		contmembers = (members.ToBuiltin(typeof(int)) as int[]);
-		self_.outArray(trType);
-		self_.outArray(members);
-		self_.getCount();
-		self_.calculateStep(stepNum);
-		int l1 = ((System.Array)(pointsToGraph)).Length;
-		self_.autoComplete();
-		l1 = ((System.Array)(pointsToGraph)).Length;
+		outArray(trType);
+		outArray(members);
+		getCount();
+		calculateStep(stepNum);
+		autoComplete();
 	}
 	
 	/// <summary>
@@ -216,43 +208,42 @@ public class AutoRoomInstance  {
 	/// once more than 1000 additions have been made.
 	/// </summary>
 	public virtual void    autoComplete () {
-		AutoRoomInstance self_ = this;
 		numAdditions = 0;
-		int lSun = 1;
-		while (lSun == 1)  {
-			int maxi = -1;
-			int mini = 0;
+		int keepFilling = 1;
+		while (keepFilling == 1)  {
+			int maxMissing = -1;
+			int maxStep = 0;
 			// errNum holds array lengths, so a step missing two pairs scores 4 here.
-			for (int i = 0; i<((System.Array)(errNum)).Length; i++) {
-				if (errNum[i]>maxi) {
-					maxi = errNum[i];
-					mini = i;
+			for (int i = 0; i<errNum.Length; i++) {
+				if (errNum[i]>maxMissing) {
+					maxMissing = errNum[i];
+					maxStep = i;
 				}
 			}
-			if (maxi>0) {
+			if (maxMissing>0) {
 				bool newLinksPlaced = false;
-				if (errNum[mini]>0) {
+				if (errNum[maxStep]>0) {
 					numAdditions++;
 					// newLinks is keyed by step index, which is the same index calculateStep and
 					// getCount use, not the position in Constraints.
-					int[] ttt = newLinks[mini] as int[];
-					int[] tres = new int[((System.Array)(pointsToGraph)).Length + ((System.Array)(ttt)).Length];
+					int[] stepLinks = newLinks[maxStep] as int[];
+					int[] tres = new int[pointsToGraph.Length + stepLinks.Length];
 					int j = 0;
-					for (; j<((System.Array)(pointsToGraph)).Length; j++ ) {
+					for (; j<pointsToGraph.Length; j++ ) {
 						tres[j] = pointsToGraph[j];
 					}
 					j = 0;
-					for (; j<((System.Array)(ttt)).Length; j++ ) {
-						tres[j + ((System.Array)(pointsToGraph)).Length] = ttt[j];
+					for (; j<stepLinks.Length; j++ ) {
+						tres[j + pointsToGraph.Length] = stepLinks[j];
 					}
 					pointsToGraph = tres;
-					self_.getCount();
+					getCount();
 					// Recalculating the step just filled refreshes its entry in newLinks and
 					// newReasons. errNum is updated only through getCount above.
-					self_.calculateStep(mini);
+					calculateStep(maxStep);
 				}
-				if (numAdditions>1000) lSun = 0;//if we've entered a doomed branch set lSun = 0 , but note we are failing right now...
-			} else lSun = 0;
+				if (numAdditions>1000) keepFilling = 0;//if we've entered a doomed branch set keepFilling = 0 , but note we are failing right now...
+			} else keepFilling = 0;
 		}
 	}
 	
@@ -277,7 +268,7 @@ public class AutoRoomInstance  {
 		System.Collections.Generic.Dictionary<string,object> constraint;
 		System.Collections.Generic.List<object> conar;
 		for (i = nodeCount-1; i>=0 ; i--) {
-			for (j = 0; j<((System.Array)(pointsToGraph)).Length; j+=2) if (pointsToGraph[j]==nodeList[i]) {
+			for (j = 0; j<pointsToGraph.Length; j+=2) if (pointsToGraph[j]==nodeList[i]) {
 				for (k = 0; k<nodeCount ; k++ ) if (pointsToGraph[j+1]==nodeList[k]) {
 					break;
 				}
@@ -310,16 +301,16 @@ public class AutoRoomInstance  {
 	/// <summary>
 	/// Adds the alpha constraint edges that touch the newly placed node aPT. A constraint is
 	/// removed from Constraints once both of its ends are placed, so later steps see fewer
-	/// constraints. The counter ten ends as the number of alpha constraints still open, and
+	/// constraints. The counter openAlphaCount ends as the number of alpha constraints still open, and
 	/// landingComplete is set when it is zero.
 	/// </summary>
 	private void  addPointsto (int aPT ) {
-		int ten = 0;
+		int openAlphaCount = 0;
 		for (int i = 0; i<Constraints.Count; i++) {
 			System.Collections.Generic.Dictionary<string,object> constraint = Constraints[i] as System.Collections.Generic.Dictionary<string,object>;
 			System.Collections.Generic.List<object> conar = constraint["Constraints"] as System.Collections.Generic.List<object>;
 			if (conar[2].ToString()=="alpha" && conar[0].ToString()!="null" && conar[1].ToString()!="null") {
-				ten++;
+				openAlphaCount++;
 				if ((UnityScript.Lang.UnityBuiltins.parseInt(conar[0].ToString())==aPT) || (UnityScript.Lang.UnityBuiltins.parseInt(conar[1].ToString())==aPT)) {
 					int[] temp = new int[2];
 					temp[0] = UnityScript.Lang.UnityBuiltins.parseInt(conar[0].ToString());
@@ -330,7 +321,7 @@ public class AutoRoomInstance  {
 						// left.
 						Constraints.RemoveAt(i);
 						i--;
-						ten--;
+						openAlphaCount--;
 					}
 					if (Constraints.Count == 0) {
 						break;
@@ -338,7 +329,7 @@ public class AutoRoomInstance  {
 				}
 			}
 		}
-		if (ten == 0) landingComplete = true;
+		if (openAlphaCount == 0) landingComplete = true;
 	}
 	
 	/// <summary>
@@ -357,13 +348,12 @@ public class AutoRoomInstance  {
 	/// becomes the sum of those lengths. The return value is always 0.
 	/// </summary>
 	private int getCount () {
-		AutoRoomInstance self_ = this;
 		remaining = 0;
 		for (int i = 0; i<maxSteps; i++) {
-			self_.calculateStep( i);
+			calculateStep( i);
 			if (Boo.Lang.Runtime.RuntimeServices.ToBool(newLinks[i])) {
-				remaining += ((System.Array)(newLinks[i] as int[])).Length;
-				errNum[i] = ((System.Array)(newLinks[i] as int[])).Length;
+				remaining += (newLinks[i] as int[]).Length;
+				errNum[i] = (newLinks[i] as int[]).Length;
 			}
 		}
 		return 0;
@@ -375,7 +365,6 @@ public class AutoRoomInstance  {
 	/// destination would be equal are skipped. Group nodes are read as strings.
 	/// </summary>
 	private void  synergyUpdate () {
-		AutoRoomInstance self_ = this;
 		int l = Synergy.Count;
 		UnityScript.Lang.Array synNodeList =  new UnityScript.Lang.Array() ;
 		for (int i = 0; i<l; i++) {
@@ -384,25 +373,25 @@ public class AutoRoomInstance  {
 			int synListCount = sNodeList.Count;
 			for (int j = 0; j<synListCount; j++) {
 				int node = UnityScript.Lang.UnityBuiltins.parseInt(sNodeList[j] as string);
-				int[] tologs = self_.findFromOtherNodes(node);
-				int imgCount = ((System.Array)(tologs)).Length;
-				int[] tologsfrom = self_.findToOtherNodes(node);
-				int imgCountFrom = ((System.Array)(tologsfrom)).Length;
-				string lUt = string.Empty;
+				int[] sources = findFromOtherNodes(node);
+				int sourceCount = sources.Length;
+				int[] targets = findToOtherNodes(node);
+				int targetCount = targets.Length;
+				string linkText = string.Empty;
 				for (int olist = 0; olist<synListCount; olist++) {
 					int onode = UnityScript.Lang.UnityBuiltins.parseInt(sNodeList[olist] as string);
-					for (int ilist = 0; ilist<imgCount; ilist++ ) if ((tologs[ilist])!=onode) {
-						synNodeList.Add(tologs[ilist]);
+					for (int ilist = 0; ilist<sourceCount; ilist++ ) if ((sources[ilist])!=onode) {
+						synNodeList.Add(sources[ilist]);
 						synNodeList.Add(onode);
-						pointsToGraph = addif(new int[]{tologs[ilist], onode}, pointsToGraph);
-						lUt = Boo.Lang.Runtime.RuntimeServices.op_Addition(lUt, Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("[", (tologs[ilist])), ", "), onode), "],"));
+						pointsToGraph = addif(new int[]{sources[ilist], onode}, pointsToGraph);
+						linkText = Boo.Lang.Runtime.RuntimeServices.op_Addition(linkText, Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("[", (sources[ilist])), ", "), onode), "],"));
 					}
-					lUt = string.Empty;
-					for (int ilist = 0; ilist<imgCountFrom; ilist++ ) if ((tologsfrom[ilist])!=onode) {
+					linkText = string.Empty;
+					for (int ilist = 0; ilist<targetCount; ilist++ ) if ((targets[ilist])!=onode) {
 						synNodeList.Add(onode);
-						synNodeList.Add(tologsfrom[ilist]);
-						pointsToGraph = addif(new int[]{onode, tologsfrom[ilist]}, pointsToGraph);
-						lUt = Boo.Lang.Runtime.RuntimeServices.op_Addition(lUt, Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("[", onode), ", "), (tologsfrom[ilist])), "],"));
+						synNodeList.Add(targets[ilist]);
+						pointsToGraph = addif(new int[]{onode, targets[ilist]}, pointsToGraph);
+						linkText = Boo.Lang.Runtime.RuntimeServices.op_Addition(linkText, Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("[", onode), ", "), (targets[ilist])), "],"));
 					}
 				}
 			}
@@ -419,10 +408,9 @@ public class AutoRoomInstance  {
 	/// entry.
 	/// </summary>
 	private void  calculateStep (int tstepNum ) {
-		AutoRoomInstance self_ = this;
 		// Steps past the parsed constraint list are ignored, because maxSteps counts raw
 		// constraints while contType holds only those with both endpoints.
-		if ((tstepNum+1)>((System.Array)(contType)).Length) return;
+		if ((tstepNum+1)>contType.Length) return;
 		string tcontainsType = contType[tstepNum];
 		int dest1 = contmembers[tstepNum*2];
 		int dest2 = contmembers[1+tstepNum*2];
@@ -433,29 +421,29 @@ public class AutoRoomInstance  {
 		UnityScript.Lang.Array alreadyPointsToList =  new UnityScript.Lang.Array() ;
 		// Synergy propagation runs before every step evaluation, so pointsToGraph can grow each
 		// time this method is called.
-		self_.synergyUpdate();
-		tReasons.Add("vstep1", self_.findLinks(new int[]{0,dest1}));
-		if (((System.Array)(tReasons["vstep1"] as int[])).Length>0) {
+		synergyUpdate();
+		tReasons.Add("vstep1", findLinks(new int[]{0,dest1}));
+		if ((tReasons["vstep1"] as int[]).Length>0) {
 			if (tcontainsType=="beta") {
-				tReasons.Add("vstep2",self_.findLinks(tReasons["vstep1"] as int[]));
+				tReasons.Add("vstep2",findLinks(tReasons["vstep1"] as int[]));
 				tReasons.Add("wstep1", new int[0]);
-				if (((System.Array)(tReasons["vstep2"] as int[])).Length>0) legintersect = self_.connectLinks(new int[]{0,dest2}, tReasons["vstep2"] as int[]);
+				if ((tReasons["vstep2"] as int[]).Length>0) legintersect = connectLinks(new int[]{0,dest2}, tReasons["vstep2"] as int[]);
 			}
 			if (tcontainsType=="delta") {
-				tReasons.Add("vstep2",self_.findLinks(tReasons["vstep1"] as int[]));
-				tReasons.Add("wstep1", self_.findLinks(new int[]{0,dest2}));
-				if (((System.Array)(tReasons["vstep2"] as int[])).Length>0 && ((System.Array)(tReasons["wstep1"] as int[])).Length>0) legintersect = self_.connectLinks(tReasons["wstep1"] as int[], tReasons["vstep2"] as int[]);
+				tReasons.Add("vstep2",findLinks(tReasons["vstep1"] as int[]));
+				tReasons.Add("wstep1", findLinks(new int[]{0,dest2}));
+				if ((tReasons["vstep2"] as int[]).Length>0 && (tReasons["wstep1"] as int[]).Length>0) legintersect = connectLinks(tReasons["wstep1"] as int[], tReasons["vstep2"] as int[]);
 			}
 			if (tcontainsType=="gamma") {
 				tReasons.Add("vstep2", new int[0]);
-				tReasons.Add("wstep1", self_.findLinks(new int[]{0,dest2}));
-				if (((System.Array)(tReasons["wstep1"] as int[])).Length>0) legintersect = self_.connectLinks(tReasons["wstep1"] as int[], tReasons["vstep1"] as int[]);
+				tReasons.Add("wstep1", findLinks(new int[]{0,dest2}));
+				if ((tReasons["wstep1"] as int[]).Length>0) legintersect = connectLinks(tReasons["wstep1"] as int[], tReasons["vstep1"] as int[]);
 			}
 			// Pairs already in the graph go to "wstep2" for reference. Only pairs not yet present
 			// become newLinks for this step.
-			for (int i = 0; i<((System.Array)(legintersect)).Length; i += 2) {
+			for (int i = 0; i<legintersect.Length; i += 2) {
 				bool repeat = false;
-				for( int j = 0; j<((System.Array)(pointsToGraph)).Length; j += 2) if (pointsToGraph[j]==legintersect[i]&&pointsToGraph[j + 1]==legintersect[i + 1])  {
+				for( int j = 0; j<pointsToGraph.Length; j += 2) if (pointsToGraph[j]==legintersect[i]&&pointsToGraph[j + 1]==legintersect[i + 1])  {
 					repeat = true;
 					break;
 				}
@@ -470,7 +458,7 @@ public class AutoRoomInstance  {
 			newLinks[tstepNum] = newPointsToList.ToBuiltin(typeof(int));
 			tReasons.Add("wstep2", alreadyPointsToList.ToBuiltin(typeof(int)));
 			newReasons[tstepNum] = tReasons;
-			if (((System.Array)(newLinks[tstepNum] as int[])).Length>0 ) {
+			if ((newLinks[tstepNum] as int[]).Length>0 ) {
 			}
 		}
 	}
@@ -481,8 +469,8 @@ public class AutoRoomInstance  {
 	/// </summary>
 	private int[] connectLinks (int[] lista, int[] listb) {
 		int[] res = new int[0] ;
-		for (int i = 0; i<((System.Array)(lista)).Length; i+=2 ) {
-			for (int j = 0; j<((System.Array)(listb)).Length; j+=2 ) res = addif(new int[]{lista[i+1],listb[j+1]}, res);
+		for (int i = 0; i<lista.Length; i+=2 ) {
+			for (int j = 0; j<listb.Length; j+=2 ) res = addif(new int[]{lista[i+1],listb[j+1]}, res);
 		}
 		return res;
 	}
@@ -493,8 +481,8 @@ public class AutoRoomInstance  {
 	/// </summary>
 	private int[] findLinks (int[] srcLink) {
 		int[] res = new int[0] ;
-		for (int i = 0; i<((System.Array)(srcLink)).Length; i+=2 ) {
-			for (int j = 0; j<((System.Array)(pointsToGraph)).Length; j+=2 ) if (srcLink[i+1]==pointsToGraph[j]) res = addif(new int[]{srcLink[i+1],pointsToGraph[j+1]}, res);
+		for (int i = 0; i<srcLink.Length; i+=2 ) {
+			for (int j = 0; j<pointsToGraph.Length; j+=2 ) if (srcLink[i+1]==pointsToGraph[j]) res = addif(new int[]{srcLink[i+1],pointsToGraph[j+1]}, res);
 		}
 		return res;
 	}
@@ -504,16 +492,16 @@ public class AutoRoomInstance  {
 	/// </summary>
 	private int[] findFromOtherNodes (int srcNode) {
 		UnityScript.Lang.Array res =  new UnityScript.Lang.Array() ;
-		for (int i = 0; i<((System.Array)(pointsToGraph)).Length; i+=2 ) if ((srcNode==pointsToGraph[i+1])) {
-			bool newNode = false;
+		for (int i = 0; i<pointsToGraph.Length; i+=2 ) if ((srcNode==pointsToGraph[i+1])) {
+			bool alreadyListed = false;
 			int l = res.length;
 			for (int j = 0;(j<l); ++j) {
 				if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(res[j], pointsToGraph[i])) {
-					newNode = true;
+					alreadyListed = true;
 					break;
 				}
 			}
-			if (!(newNode)) {
+			if (!(alreadyListed)) {
 				res.Add(pointsToGraph[i]);
 			}
 		}
@@ -525,28 +513,28 @@ public class AutoRoomInstance  {
 	/// </summary>
 	private int[] findToOtherNodes (int srcNode) {
 		UnityScript.Lang.Array res =  new UnityScript.Lang.Array() ;
-		for (int i = 0; i<((System.Array)(pointsToGraph)).Length; i+=2 ) if ((srcNode==pointsToGraph[i])) {
-			bool newNode = false;
+		for (int i = 0; i<pointsToGraph.Length; i+=2 ) if ((srcNode==pointsToGraph[i])) {
+			bool alreadyListed = false;
 			int l = res.length;
 			for (int j = 0;(j<l); ++j) {
 				if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(res[j], pointsToGraph[i + 1])) {
-					newNode = true;
+					alreadyListed = true;
 					break;
 				}
 			}
-			if (!(newNode)) {
+			if (!(alreadyListed)) {
 				res.Add(pointsToGraph[i + 1]);
 			}
 		}
 		return res.ToBuiltin(typeof(int)) as int[];
 	}
 	
-	public virtual string  arToString (int[] junk) {
+	public virtual string  arToString (int[] values) {
 		string results = string.Empty;
-		int l = UnityScript.Lang.Extensions.get_length(junk);
+		int l = UnityScript.Lang.Extensions.get_length(values);
 		for (int i = 0; i < l; ++i) {
-			if (i==0) results = Boo.Lang.Runtime.RuntimeServices.op_Addition(string.Empty, junk[i]);
-			else results = Boo.Lang.Runtime.RuntimeServices.op_Addition(results, Boo.Lang.Runtime.RuntimeServices.op_Addition(", ", junk[i]));
+			if (i==0) results = Boo.Lang.Runtime.RuntimeServices.op_Addition(string.Empty, values[i]);
+			else results = Boo.Lang.Runtime.RuntimeServices.op_Addition(results, Boo.Lang.Runtime.RuntimeServices.op_Addition(", ", values[i]));
 		}
 		return results;
 	}
@@ -564,15 +552,15 @@ public class AutoRoomInstance  {
 			UnityScript.Lang.Array tres =  new UnityScript.Lang.Array() ;
 			int i = 0;
 			int j;
-			for (j = 0; j < ((System.Array)(list)).Length; j+=2) {
+			for (j = 0; j < list.Length; j+=2) {
 				if ((pair[i] == list[j]) && (pair[i + 1] == list[j + 1])) {
 					return list;
 				}
 			}
 			UnityScript.Lang.Array tlist =  new UnityScript.Lang.Array(list) ;
 			UnityScript.Lang.Array tpair =  new UnityScript.Lang.Array(pair) ;
-			UnityScript.Lang.Array tttt = tlist.Concat(tpair);
-			results = tttt.ToBuiltin(typeof(int)) as int[];
+			UnityScript.Lang.Array joined = tlist.Concat(tpair);
+			results = joined.ToBuiltin(typeof(int)) as int[];
 		}
 		return results;
 	}
