@@ -32,7 +32,7 @@ public static bool Inside(Vector2 aPT,Rect aRect)
 	
 	return tempHasFocus;
 }
-static Texture2D jText;
+static Texture2D glowTexture;
 static string LastGlow = null;
 static Hashtable GlowLibrary = new Hashtable();
 public static Color32 glowColor = new Color32(0,0,0,45);	
@@ -60,25 +60,25 @@ public static void GUIDrawGlow(Rect tRect,Texture2D tText,ScaleMode tMode,bool u
 		LastGlow = tText.name;
 		if(GlowLibrary.ContainsKey(LastGlow))
 		{
-			jText = GlowLibrary[LastGlow] as Texture2D;
+			glowTexture = GlowLibrary[LastGlow] as Texture2D;
 		}
 		else
 		{
-			jText = new Texture2D(tText.width,tText.height,TextureFormat.ARGB32,false);
+			glowTexture = new Texture2D(tText.width,tText.height,TextureFormat.ARGB32,false);
 			// GetPixels32 needs a texture readable from script; otherwise Unity throws here.
-			Color32[] tempPixles =  tText.GetPixels32();
-			for(int i = 0; i < tempPixles.Length; i++)
+			Color32[] tempPixels =  tText.GetPixels32();
+			for(int i = 0; i < tempPixels.Length; i++)
 			{
-				tempPixles[i].r = glowColor.r;
-				tempPixles[i].g = glowColor.g;
-				tempPixles[i].b = glowColor.b;
+				tempPixels[i].r = glowColor.r;
+				tempPixels[i].g = glowColor.g;
+				tempPixels[i].b = glowColor.b;
 				// Divide by 256 so the product always fits in a byte: source alpha 255 with glow
 				// alpha 45 gives 11475 / 256 = 44.
-				tempPixles[i].a = (byte)((tempPixles[i].a * glowColor.a)/256);
+				tempPixels[i].a = (byte)((tempPixels[i].a * glowColor.a)/256);
 			}
-			jText.SetPixels32(tempPixles);
-			jText.Apply(false);
-			GlowLibrary.Add(LastGlow,jText);
+			glowTexture.SetPixels32(tempPixels);
+			glowTexture.Apply(false);
+			GlowLibrary.Add(LastGlow,glowTexture);
 		}
 	}
 	// Draws every offset in the square except the centre: glowWidth 2 gives 24 copies. The
@@ -88,7 +88,7 @@ public static void GUIDrawGlow(Rect tRect,Texture2D tText,ScaleMode tMode,bool u
 		if(i != 0 || j != 0)
 		{
 			tempRect = new Rect(tRect.x + i, tRect.y + j, tRect.width, tRect.height);
-			GUI.DrawTexture(tempRect,jText,tMode,useAlpha);
+			GUI.DrawTexture(tempRect,glowTexture,tMode,useAlpha);
 		}					
 	GUI.DrawTexture(tRect,tText,tMode,useAlpha);
 
@@ -125,7 +125,6 @@ public static void GUILabelGlow( Rect tRect, GUIContent tText, GUIStyle tStyle,C
 public static void GUILabelGlow( Rect tRect, string tText, GUIStyle tStyle)
 {
 	
-	int tempGlowWidth = glowWidth;
 	Color tempContentColor  = GUI.contentColor;
 	Color tempNormalColor = tStyle.normal.textColor;
 	// White text lets GUI.contentColor tint the copies to exactly glowColor. Style and content
@@ -134,8 +133,8 @@ public static void GUILabelGlow( Rect tRect, string tText, GUIStyle tStyle)
 	
 	Rect tempRect  =new Rect();
 	GUI.contentColor = glowColor;
-	for(int i = -tempGlowWidth; i <= tempGlowWidth; i++)
-		for(int j = -tempGlowWidth; j <= tempGlowWidth; j++)
+	for(int i = -glowWidth; i <= glowWidth; i++)
+		for(int j = -glowWidth; j <= glowWidth; j++)
 			if(i != 0 || j != 0)
 		{
 				tempRect = new Rect(tRect.x + i, tRect.y + j, tRect.width, tRect.height);
@@ -147,15 +146,14 @@ public static void GUILabelGlow( Rect tRect, string tText, GUIStyle tStyle)
 }
 public static void GUILabelGlow( Rect tRect, GUIContent tText, GUIStyle tStyle)
 {
-	int tempGlowWidth = glowWidth;
 	Color tempContentColor  = GUI.contentColor;
 	Color tempNormalColor = tStyle.normal.textColor;
 	tStyle.normal.textColor = Color.white;
 	
 	Rect tempRect  =new Rect();
 	GUI.contentColor = glowColor;
-	for(int i = -tempGlowWidth; i <= tempGlowWidth; i++)
-		for(int j = -tempGlowWidth; j <= tempGlowWidth; j++)
+	for(int i = -glowWidth; i <= glowWidth; i++)
+		for(int j = -glowWidth; j <= glowWidth; j++)
 			if(i != 0 || j != 0)
 		{
 				tempRect = new Rect(tRect.x + i, tRect.y + j, tRect.width, tRect.height);
