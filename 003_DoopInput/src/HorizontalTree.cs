@@ -145,7 +145,7 @@ public class HorizontalTree : MonoBehaviour{
 
         if(visible==true){
 			
-			bool isComplete = false;
+			bool hasBuildable = false;
 			// ----------------------------------
 			// Background
 			// ----------------------------------
@@ -212,7 +212,6 @@ public class HorizontalTree : MonoBehaviour{
             // Content size is fixed by totalRect (1200x325) whatever the tree holds.
             scrollPos = GUI.BeginScrollView (scrollRect, scrollPos, new Rect(0, 0, totalRect.width, totalRect.height)); // Inside of ScrollView.
 			
-			bool ended = false;
 			// The hover highlight falls back to the current research 2 seconds after the mouse
 			// last left a tech.
 			if(Time.time>lastRoll){
@@ -281,7 +280,7 @@ public class HorizontalTree : MonoBehaviour{
 					else if(canBuild){
 						// Any buildable tech keeps research open. If none is found,
 						// allResearchComplete is set below.
-						isComplete = true;
+						hasBuildable = true;
                         GUI.color = Color.white;   
 						if(selectedTech==null){
 							// NO TECH
@@ -323,7 +322,7 @@ public class HorizontalTree : MonoBehaviour{
                     }
 				}
 			}
-			if(!isComplete){
+			if(!hasBuildable){
 				GlobalData.allResearchComplete = true;
 			}
             GUI.EndScrollView();
