@@ -75,9 +75,9 @@ public class FactoryData : DataClass
 		if (!myFactoryDef.ContainsKey ("name"))
 		{
 			Debug.Log ("setFactoryDefinition, myFactoryDef does NOT contain 'name' factory_type is:" + getProp ("factory_type"));
-			string  ft = (string)getProp ("factory_type");
+			string  factoryType = (string)getProp ("factory_type");
 
-			myFactoryDef =  GlobalData.getFactoryDef(ft);
+			myFactoryDef =  GlobalData.getFactoryDef(factoryType);
 		}
 
 		myName = (string)myFactoryDef ["name"];		
@@ -177,7 +177,7 @@ public class FactoryData : DataClass
 			// Gives a fraction from 0 to 1, not a percent, even though the fallback above is 100.
 			// Example: a 10-day run with 4 days remaining gives (10-4)/10 = 0.6. QuickProgress
 			// caps anything above 1, so the 100 fallback draws a full bar.
-			pct = (float)((float)(myProductiontime - DaysRemaining ())) / (float)myProductiontime;
+			pct = (float)(myProductiontime - DaysRemaining ()) / (float)myProductiontime;
 		}
 
 		return pct;
@@ -247,8 +247,8 @@ public class FactoryData : DataClass
 
 				else if (bld_qty >= myConsumeQty)
 				{
-					float pbrq = GlobalData.getResourceQty (myMissionID, "Robots");
-					if (pbrq < myConsumeRobQty)
+					float robotStock = GlobalData.getResourceQty (myMissionID, "Robots");
+					if (robotStock < myConsumeRobQty)
 					{
 						this.shortageResID = "Robots";
 					}
@@ -289,8 +289,8 @@ public class FactoryData : DataClass
 
 				else if (bld_qty >= myConsumeQty)
 				{
-					float pbrq = GlobalData.getResourceQty (myMissionID, "Robots");
-					if (pbrq < myConsumeRobQty)
+					float robotStock = GlobalData.getResourceQty (myMissionID, "Robots");
+					if (robotStock < myConsumeRobQty)
 					{
 						this.shortageResID = "Robots";
 					}
@@ -301,8 +301,8 @@ public class FactoryData : DataClass
 				}
 				break;
 			case "retrydismantling":
-				float pbrqu= GlobalData.getResourceQty (myMissionID, "Robots");
-				if (pbrqu < myBuildRobotReleaseQty)
+				float robotsHeld= GlobalData.getResourceQty (myMissionID, "Robots");
+				if (robotsHeld < myBuildRobotReleaseQty)
 				{
 					this.shortageResID = "Robots";
 				}
@@ -314,8 +314,8 @@ public class FactoryData : DataClass
 				bld_qty = GlobalData.getResourceQty (myMissionID, updef ["build_req_id"].ToString ());
 				if (bld_qty >= up_r_qty)
 				{
-					pbrqu = GlobalData.getResourceQty (myMissionID, "Robots");
-					if (pbrqu < up_r_r_qty)
+					robotsHeld = GlobalData.getResourceQty (myMissionID, "Robots");
+					if (robotsHeld < up_r_r_qty)
 					{
 						this.shortageResID = "Robots";
 					}
@@ -576,14 +576,12 @@ public class FactoryData : DataClass
 			}
 			else
 			{
-				float rneed = myBuildRobotReqQty - lastres;
 				this.shortageResID = "Robots";
 				setProp ("status", "retrybuilding");
 			}
 		}
 		else
 		{
-			float rneed = myBuildReqQty - lastres;
 			this.shortageResID = myBuildReqID;
 			setProp ("status", "retrybuilding");
 		}
@@ -618,7 +616,6 @@ public class FactoryData : DataClass
 		}
 		else
 		{
-			float rneed = myBuildRobotReleaseQty - lastres;
 			this.shortageResID = "Robots";
 			setProp ("status", "retrydismantling");
 		}
@@ -689,12 +686,12 @@ public class FactoryData : DataClass
 				{
 					setProp ("status", "producing");
 
-					float Ecrem = (-1 * myConsumeCredits);
-					float Ecreq = (-1 * cons_qty);
-					float cre = -1 * myConsumeRobQty;
-					GlobalData.DataBaseHandler.updatePlayerResource ("Earth", myConsumeID, Ecreq);
-					GlobalData.DataBaseHandler.updatePlayerResource ("Earth", "Credits", Ecrem);
-					GlobalData.DataBaseHandler.updatePlayerResource (myMissionID, "Robots", cre);
+					float creditChange = (-1 * myConsumeCredits);
+					float consumeChange = (-1 * cons_qty);
+					float robotChange = -1 * myConsumeRobQty;
+					GlobalData.DataBaseHandler.updatePlayerResource ("Earth", myConsumeID, consumeChange);
+					GlobalData.DataBaseHandler.updatePlayerResource ("Earth", "Credits", creditChange);
+					GlobalData.DataBaseHandler.updatePlayerResource (myMissionID, "Robots", robotChange);
 					int newProgress = (GlobalData.WorldTime + myProductiontime);
 					setProp ("production_progress", newProgress);
 					GlobalData.DataBaseHandler.savePlayerResources ();
@@ -709,7 +706,6 @@ public class FactoryData : DataClass
 			}
 			else
 			{
-				float qneed = myConsumeQty - lastres;
 				this.shortageResID = myConsumeID;
 				setProp ("status", "retryproducing");
 			}
@@ -734,7 +730,6 @@ public class FactoryData : DataClass
 			}
 			else
 			{
-				float qneed = cons_qty - lastres;
 				this.shortageResID = myConsumeID;
 				setProp ("status", "retryproducing");
 			}
@@ -742,15 +737,13 @@ public class FactoryData : DataClass
 
 		else if (lastres >= myConsumeQty)
 		{
-			float pbrq = GlobalData.getResourceQty (myMissionID, "Robots");
-			if (pbrq >= myConsumeRobQty)
+			float robotStock = GlobalData.getResourceQty (myMissionID, "Robots");
+			if (robotStock >= myConsumeRobQty)
 			{
-				string miii = myMissionID;
-
 				// When the source resource is used up, an exhausted event is logged and the
 				// factory goes idle. Nothing is deducted in that case. The exhausted status is
 				// overwritten at once, so only idle remains.
-				bool exhaust = GlobalData.resourceExhausted (miii, myProductionID);
+				bool exhaust = GlobalData.resourceExhausted (myMissionID, myProductionID);
 				if (exhaust)
 				{			
 					Dictionary<string, object> e_data = new Dictionary<string, object> ();
@@ -759,8 +752,8 @@ public class FactoryData : DataClass
 					e_data.Add ("name", "exhausted");
 					e_data.Add ("missionid", myMissionID);
 					e_data.Add ("resourceid", myProductionID);
-					MissionData mdl = GlobalData.getMissionData (myMissionID);
-					string evntMsg = "Mission:" + mdl.getProp ("name") + " Exhausted " + myProductionID; 
+					MissionData mission = GlobalData.getMissionData (myMissionID);
+					string evntMsg = "Mission:" + mission.getProp ("name") + " Exhausted " + myProductionID; 
 					GlobalData.addEvent ("REX", e_data, true, evntMsg);
 
 					setProp ("status", "exhausted");
@@ -781,14 +774,12 @@ public class FactoryData : DataClass
 			}
 			else
 			{
-				float rneed = myConsumeRobQty - pbrq;
 				this.shortageResID = "Robots";
 				setProp ("status", "retryproducing");
 			}
 		}
 		else
 		{
-			float qneed = myConsumeQty - lastres;
 			this.shortageResID = myConsumeID;
 			setProp ("status", "retryproducing");
 		}
@@ -854,8 +845,8 @@ public class FactoryData : DataClass
 
 			if (lastres >= up_r_qty)
 			{
-				float pbrq = GlobalData.getResourceQty ((string)GlobalData.selectedPlayerMission.getProp ("mission_id"), "Robots");
-				if (pbrq >= up_r_r_qty)
+				float robotStock = GlobalData.getResourceQty ((string)GlobalData.selectedPlayerMission.getProp ("mission_id"), "Robots");
+				if (robotStock >= up_r_r_qty)
 				{
 
 					string tr = (string)updef ["tech_req"];
@@ -886,7 +877,7 @@ public class FactoryData : DataClass
 				}
 				else
 				{
-					float rneed = up_r_r_qty - pbrq;
+					float rneed = up_r_r_qty - robotStock;
 					canres = "Need " + rneed + " robots";
 				}
 			}
@@ -922,8 +913,8 @@ public class FactoryData : DataClass
 			if (lastres >= up_r_qty)
 			{
 
-				float pbrq = GlobalData.getResourceQty (myMissionID, "Robots");
-				if (pbrq >= up_r_r_qty)
+				float robotStock = GlobalData.getResourceQty (myMissionID, "Robots");
+				if (robotStock >= up_r_r_qty)
 				{
 				
 					return updef;
@@ -956,8 +947,8 @@ public class FactoryData : DataClass
 			if (lastres >= up_r_qty)
 			{
 
-				float pbrq = GlobalData.getResourceQty (myMissionID, "Robots");
-				if (pbrq >= up_r_r_qty)
+				float robotStock = GlobalData.getResourceQty (myMissionID, "Robots");
+				if (robotStock >= up_r_r_qty)
 				{
 					setProp ("status", "upgrading");
 
@@ -974,14 +965,12 @@ public class FactoryData : DataClass
 				}
 				else
 				{
-					float rneed = up_r_r_qty - pbrq;
 					this.shortageResID = "Robots";
 					setProp ("status", "retryupgrading");
 				}
 			}
 			else
 			{
-				float qneed = up_r_qty - lastres;
 				this.shortageResID = updef ["build_req_id"].ToString ();
 				setProp ("status", "retryupgrading");
 			}
@@ -1038,8 +1027,8 @@ public class FactoryData : DataClass
 
 			if (lastres >= up_r_qty)
 			{
-				float pbrq = GlobalData.getResourceQty (myMissionID, "Robots");
-				if (pbrq >= up_r_r_qty)
+				float robotStock = GlobalData.getResourceQty (myMissionID, "Robots");
+				if (robotStock >= up_r_r_qty)
 				{
 					return repdef;
 				}
@@ -1061,8 +1050,8 @@ public class FactoryData : DataClass
 			float lastres = GlobalData.getResourceQty (myMissionID, repdef ["build_req_id"].ToString ());
 			if (lastres >= up_r_qty)
 			{
-				float pbrq = GlobalData.getResourceQty (myMissionID, "Robots");
-				if (pbrq >= up_r_r_qty)
+				float robotStock = GlobalData.getResourceQty (myMissionID, "Robots");
+				if (robotStock >= up_r_r_qty)
 				{
 					setProp ("status", "repairing");
 
@@ -1109,8 +1098,8 @@ public class FactoryData : DataClass
 
 			if (lastres >= up_r_qty)
 			{
-				float pbrq = GlobalData.getResourceQty (myMissionID, "Robots");
-				if (pbrq >= up_r_r_qty)
+				float robotStock = GlobalData.getResourceQty (myMissionID, "Robots");
+				if (robotStock >= up_r_r_qty)
 				{
 					return dmgdef;
 				}
@@ -1132,8 +1121,8 @@ public class FactoryData : DataClass
 			float lastres = GlobalData.getResourceQty (myMissionID, dmgdef ["build_req_id"].ToString ());
 			if (lastres >= up_r_qty)
 			{
-				float pbrq = GlobalData.getResourceQty (myMissionID, "Robots");
-				if (pbrq >= up_r_r_qty)
+				float robotStock = GlobalData.getResourceQty (myMissionID, "Robots");
+				if (robotStock >= up_r_r_qty)
 				{
 					setProp ("status", "damaging");
 
@@ -1168,9 +1157,9 @@ public class FactoryData : DataClass
 	public void GoIdle()
 	{
 
-		string stats = (string)getProp ("status");
+		string oldStatus = (string)getProp ("status");
 		setProp ("status", "idle");
-		if (stats != "idle")
+		if (oldStatus != "idle")
 		{
 			GlobalData.DataBaseHandler.updatePlayerFactory (this);
 		}
@@ -1186,8 +1175,8 @@ public class FactoryData : DataClass
 		setProp ("production_progress", (GlobalData.WorldTime - 1));
 		UpdateTime ();
 
-		MissionData mdl = GlobalData.getMissionData (myMissionID);
-		mdl.CheckGoals ();
+		MissionData mission = GlobalData.getMissionData (myMissionID);
+		mission.CheckGoals ();
 	}
 
 	public bool isBuilding()
@@ -1457,7 +1446,7 @@ public class FactoryData : DataClass
 
 			if (myBuildRobotReqQty > 0)
 			{
-				float brqty = GlobalData.getResourceQty (mission_id, "Robots");
+				float robotStock = GlobalData.getResourceQty (mission_id, "Robots");
 				res [36] = "S_Robots";
 				
 				res [40] = string.Empty + myBuildRobotReqQty + " " + "Bots";
@@ -1465,12 +1454,12 @@ public class FactoryData : DataClass
 				// When the robots are sufficient, the row shows the robots released on completion.
 				// When they are short, it shows the net change in red. Example: needing 5 and
 				// releasing 2 shows -3.
-				if (brqty >= myBuildRobotReqQty)
+				if (robotStock >= myBuildRobotReqQty)
 				{
 					res [30] = "S_Robots";
 					res [2] = "+" + myBuildRobotReleaseQty + " " + "Bots";
 				}
-				else if (brqty != myBuildRobotReqQty)
+				else if (robotStock != myBuildRobotReqQty)
 				{
 					res [30] = "S_Robots";
 					res [2] = "<color=#ff0000ff>-" + (myBuildRobotReqQty - myBuildRobotReleaseQty) + " " + "Bots</color>";
@@ -1503,30 +1492,30 @@ public class FactoryData : DataClass
 				res [28] = "PRODUCTION";
 				Dictionary<string,object> updef = UpgradeAvailable ();
 				res [18] = "UPGRADE|UpgradeFactoryID|" + (string)getProp ("factory_id");
-				Dictionary<string, object> updas = GlobalData.getResourceDef (updef ["build_req_id"].ToString ());
+				Dictionary<string, object> upgradeResDef = GlobalData.getResourceDef (updef ["build_req_id"].ToString ());
 
 				if (updef.ContainsKey ("name"))
 				{
 					res [17] = (string)updef ["name"];
 				}
-				if (updas != null)
+				if (upgradeResDef != null)
 				{
 					if (updef ["build_req_id"].ToString () != string.Empty)
 					{
-						float updasqty = GlobalData.getResourceQty (mission_id, updef ["build_req_id"].ToString ());
-						float uprqty = float.Parse (updef ["build_req_qty"].ToString ());
+						float upgradeResStock = GlobalData.getResourceQty (mission_id, updef ["build_req_id"].ToString ());
+						float upgradeResQty = float.Parse (updef ["build_req_qty"].ToString ());
 
-						if (updasqty >= uprqty)
+						if (upgradeResStock >= upgradeResQty)
 						{
-							res [16] = updas ["name"].ToString () + " " + uprqty + " " + updas ["unit_display"].ToString ();
+							res [16] = upgradeResDef ["name"].ToString () + " " + upgradeResQty + " " + upgradeResDef ["unit_display"].ToString ();
 						}
 						else
 						{
-							res [16] = "<color=#ff0000ff>" + uprqty + " " + updas ["unit_display"].ToString () + " of " + updas ["name"].ToString () + "</color>";
+							res [16] = "<color=#ff0000ff>" + upgradeResQty + " " + upgradeResDef ["unit_display"].ToString () + " of " + upgradeResDef ["name"].ToString () + "</color>";
 						}
 
 					}
-					res [21] = "S_" + (string)updas ["icon"];
+					res [21] = "S_" + (string)upgradeResDef ["icon"];
 				}
 				else
 				{
@@ -1539,12 +1528,12 @@ public class FactoryData : DataClass
 				res [31] = "S_Robots";
 
 
-				updas = GlobalData.getResourceDef (updef ["consumes"].ToString ());
+				upgradeResDef = GlobalData.getResourceDef (updef ["consumes"].ToString ());
 
-				if (updas != null)
+				if (upgradeResDef != null)
 				{
-					res [25] = "Consumes:\n" + updas ["name"].ToString () + " " + updef ["consume_quantity"] + " " + updas ["unit_display"].ToString ();
-					res [22] = "S_" + (string)updas ["icon"];
+					res [25] = "Consumes:\n" + upgradeResDef ["name"].ToString () + " " + updef ["consume_quantity"] + " " + upgradeResDef ["unit_display"].ToString ();
+					res [22] = "S_" + (string)upgradeResDef ["icon"];
 				}
 				else
 				{
@@ -1557,12 +1546,12 @@ public class FactoryData : DataClass
 					res [25] += "Uses " + updef ["consume_rquantity"] + " Robots";
 				}
 
-				updas = GlobalData.getResourceDef (updef ["production_type"].ToString ());
+				upgradeResDef = GlobalData.getResourceDef (updef ["production_type"].ToString ());
 
-				if (updas != null)
+				if (upgradeResDef != null)
 				{
-					res [23] = "S_" + (string)updas ["icon"];
-					res [26] = "Produces: " + updas ["name"].ToString () + " " + updef ["production_quantity"] + " " + updas ["unit_display"].ToString () + " in " + updef ["production_time"] + "days";
+					res [23] = "S_" + (string)upgradeResDef ["icon"];
+					res [26] = "Produces: " + upgradeResDef ["name"].ToString () + " " + updef ["production_quantity"] + " " + upgradeResDef ["unit_display"].ToString () + " in " + updef ["production_time"] + "days";
 				}
 				else
 				{
@@ -1593,15 +1582,15 @@ public class FactoryData : DataClass
 			res [18] = "REPAIR|RepairFactoryID|" + (string)getProp ("factory_id");
 
 			res [16] = string.Empty;
-			Dictionary<string, object> repdas = GlobalData.getResourceDef (repdef ["build_req_id"].ToString ());
+			Dictionary<string, object> repairResDef = GlobalData.getResourceDef (repdef ["build_req_id"].ToString ());
 
 
-			if (repdas != null && repdef.ContainsKey ("name"))
+			if (repairResDef != null && repdef.ContainsKey ("name"))
 			{
 				res [17] = "Repair to " + repdef ["name"];
-				res [16] += repdas ["name"].ToString () + ":" + repdef ["build_req_qty"] + " " + repdas ["unit_display"].ToString () + "\n";
+				res [16] += repairResDef ["name"].ToString () + ":" + repdef ["build_req_qty"] + " " + repairResDef ["unit_display"].ToString () + "\n";
 
-				res [19] = repdas ["icon"].ToString ();
+				res [19] = repairResDef ["icon"].ToString ();
 			}
 
 			res [16] += "Repair requires " + repdef ["build_r_require"] + " Robots";
@@ -1648,8 +1637,8 @@ public class FactoryData : DataClass
 			logstring += GlobalData.WorldTime.ToString ();
 
 			//misname
-			MissionData mdl = GlobalData.getMissionData (myMissionID);
-			logstring = logstring + "|" + mdl.getProp ("name");
+			MissionData mission = GlobalData.getMissionData (myMissionID);
+			logstring = logstring + "|" + mission.getProp ("name");
 
 			//name
 			logstring = logstring + "|" + myName;
