@@ -247,21 +247,21 @@ public class GameMaster : MonoBehaviour
 					List<FactoryData> missionFacs = GlobalData.getMissionFactories((string)GlobalData.selectedPlayerMission.getProp("mission_id"));
 					if (missionFacs.Count > 0)
 					{
-						int nf = missionFacs.Count;
+						int factoryCount = missionFacs.Count;
 						
-						int nr = UnityEngine.Random.Range(0,nf);
+						int factoryIndex = UnityEngine.Random.Range(0,factoryCount);
 						
-						FactoryData df = missionFacs[nr];
-						Dictionary<string,object> canDamage = df.DamageAvailable();
+						FactoryData factory = missionFacs[factoryIndex];
+						Dictionary<string,object> canDamage = factory.DamageAvailable();
 						if (canDamage != null)
 						{
-							if ((string)df.getProp("status") == "producing")
+							if ((string)factory.getProp("status") == "producing")
 							{
 								string planetID = (string)GlobalData.selectedPlayerMission.getProp("planet_id");
 								Dictionary<string,object> histObj = new Dictionary<string,object>();
 								
 								histObj["disastertype"] = "f";
-								histObj["targettype"] = df.getProp("factory_type");
+								histObj["targettype"] = factory.getProp("factory_type");
 								histObj["missionplanet"] = planetID;
 								histObj["worldtime"] = GlobalData.WorldTime.ToString();
 								
@@ -273,8 +273,8 @@ public class GameMaster : MonoBehaviour
 								if (!GlobalData.DisasterExist(histString))
 								{
 									GlobalData.addToDisasterHistory(histString);	
-									GlobalData.addEvent("disaster", df, true, "Disaster on " + (string)GlobalData.selectedPlayerMission.getProp("game_name") + "!\nFactory Damaged:" + canDamage["name"]);
-									df.Damage();
+									GlobalData.addEvent("disaster", factory, true, "Disaster on " + (string)GlobalData.selectedPlayerMission.getProp("game_name") + "!\nFactory Damaged:" + canDamage["name"]);
+									factory.Damage();
 								}
 								else
 								{
@@ -304,7 +304,7 @@ public class GameMaster : MonoBehaviour
 		// event with eventTime equal to WorldTime is returned.
 		for (int i=0,s=GlobalData.WorldEventStack.Count; i<s; i++)
 		{
-			EventData ev = (EventData)GlobalData.WorldEventStack[i];
+			EventData ev = GlobalData.WorldEventStack[i];
 			
 			if (ev.eventTime == GlobalData.WorldTime)
 			{
@@ -323,14 +323,14 @@ public class GameMaster : MonoBehaviour
 		ShowEventMessage = true;
 	}
 	
-	public void ShowCriticalError(string sss = "")
+	public void ShowCriticalError(string extraMessage = "")
 	{
 		// Errors raised while the game is closing are ignored, so leaving the page does not bring
 		// up the error screen.
 		if (!GlobalData.DataBaseHandler.gameIsClosing)
 		{
 			criticalError = true;
-			criticalErrorExtraMsg = sss;
+			criticalErrorExtraMsg = extraMessage;
 		}
 	}
 		
@@ -340,8 +340,6 @@ public class GameMaster : MonoBehaviour
 		string theMessage = (string)helpObj["message"];
 		GlobalData.debugIt("[GameMaster.ShowHelp] help_id["+((string)helpObj["help_id"]) + "] eventId[" + ((string)helpObj["trigger_event"])+"]");
 		
-		string[] oResIncoming = null;
-	    string[] oResGoing = null;
 	    	
 		HelpImageName = string.Empty;	
 		HelpCompleteEvent = string.Empty;	
@@ -363,9 +361,9 @@ public class GameMaster : MonoBehaviour
 		if (allow)
 		{
 			ShowHelpMessage = true;
-			string p = (string)helpObj["multipage"]  ;
+			string multipage = (string)helpObj["multipage"]  ;
 					 
-			if (p == "1")
+			if (multipage == "1")
 			{
 				multipageHelpFollowupPages = new List<string>();
 				multipageHelpshowing = true;
@@ -399,9 +397,7 @@ public class GameMaster : MonoBehaviour
 	
 	public bool helpWait(string screen, string button, string data)
 	{
-		bool retVal = false;
-	
-		return retVal;
+		return false;
 	}
 	
 	public void helpDismissed()
@@ -625,19 +621,19 @@ public class GameMaster : MonoBehaviour
 				
 				if (nEvents > 0)
 				{
-					EventData evDat_0 = (EventData)evDat[0];
+					EventData firstEvent = evDat[0];
 					
 					bool doEventIt = true;
 					
 					// An event with a blank description opens its game help instead of a popup,
 					// and is marked dismissed right away.
-					if (evDat_0.eventDescription == string.Empty)
+					if (firstEvent.eventDescription == string.Empty)
 					{
-						Dictionary<string,object> helpInfo = GlobalData.findGameHelpForEvent(evDat_0.eventKey);
-						GlobalData.debugIt("[GameMaster.ongui] Help  - Event key="+evDat_0.eventKey);
+						Dictionary<string,object> helpInfo = GlobalData.findGameHelpForEvent(firstEvent.eventKey);
+						GlobalData.debugIt("[GameMaster.ongui] Help  - Event key="+firstEvent.eventKey);
 						if (helpInfo == null)
 						{
-							GlobalData.debugIt("[GameMaster.onGUI] cant find gamehelp for event with blank descr ["+evDat_0.eventKey+"]");
+							GlobalData.debugIt("[GameMaster.onGUI] cant find gamehelp for event with blank descr ["+firstEvent.eventKey+"]");
 						}
 						else
 						{
@@ -645,7 +641,7 @@ public class GameMaster : MonoBehaviour
 						}
 						
 						doEventIt = false;
-						evDat_0.dismissed = true;
+						firstEvent.dismissed = true;
 					
 					}
 					
@@ -659,7 +655,7 @@ public class GameMaster : MonoBehaviour
 						
 						Texture2D theBkg = displayBkgBlack;
 						
-						switch (evDat_0.eventType)
+						switch (firstEvent.eventType)
 						{
 							case "MC":
 								theBkg = displayBkg_MC;
@@ -680,15 +676,15 @@ public class GameMaster : MonoBehaviour
 						
 						// Only an eventObject that is a dictionary may name an icon (a disaster's is
 						// the damaged FactoryData). Without an icon, a default one is loaded.
-						if (evDat_0 != null)
+						if (firstEvent != null)
 						{
-							string ss = evDat_0.eventObject.ToString();
+							string ss = firstEvent.eventObject.ToString();
 							
-							if ((evDat_0.eventObject is Dictionary<string,object>)  && ((Dictionary<string,object>)evDat_0.eventObject).ContainsKey("image"))
+							if ((firstEvent.eventObject is Dictionary<string,object>)  && ((Dictionary<string,object>)firstEvent.eventObject).ContainsKey("image"))
 							{
-								string ssi = (string)((Dictionary<string,object>)evDat_0.eventObject)["image"];
+								string imageName = (string)((Dictionary<string,object>)firstEvent.eventObject)["image"];
 						
-								EventdisplayBkg = (Texture2D)Resources.Load("icons/"+ssi);
+								EventdisplayBkg = (Texture2D)Resources.Load("icons/"+imageName);
 							}
 							
 							if (EventdisplayBkg == null)
@@ -697,16 +693,16 @@ public class GameMaster : MonoBehaviour
 							}
 						}
 						GUI.DrawTexture(new Rect(10+(UnityEngine.Screen.width-600)/2, 10+(UnityEngine.Screen.height - 276), 256, 256), EventdisplayBkg);
-						GUI.Label(new Rect(276+(UnityEngine.Screen.width-600)/2, UnityEngine.Screen.height - 276, 320,256), evDat_0.eventDescription, GUI.skin.customStyles[0]);
+						GUI.Label(new Rect(276+(UnityEngine.Screen.width-600)/2, UnityEngine.Screen.height - 276, 320,256), firstEvent.eventDescription, GUI.skin.customStyles[0]);
 						
 						if (closeBox == null)
 						{
 							closeBox = (Texture2D)Resources.Load("UI/closeBox");
 						}
 						
-						bool b0 = false;
+						bool clickedAnywhere = false;
 						
-						if(evDat_0.eventType == "R")
+						if(firstEvent.eventType == "R")
         				{
 							if(GUI.Button(new Rect(349+(UnityEngine.Screen.width-600)/2, 220+(UnityEngine.Screen.height-276), 176, 40), new GUIContent("Research","Open Research Window"),mySkin.customStyles[12]))
 							{
@@ -715,12 +711,12 @@ public class GameMaster : MonoBehaviour
 									ShowEventMessage = false;
 								}
 								EventdisplayBkg = null;
-								evDat_0.dismissed = true;
-								GlobalData.checkForDismissHelp(evDat_0.eventKey);
+								firstEvent.dismissed = true;
+								GlobalData.checkForDismissHelp(firstEvent.eventKey);
 								
-								Camera cc = Camera.main;
+								Camera mainCamera = Camera.main;
 								playSound("bleep1");
-								cc.SendMessage("ShowTechnology");
+								mainCamera.SendMessage("ShowTechnology");
 								// Returning here skips the rest of OnGUI for this call, after the
 								// research window has been asked to open.
 								return;
@@ -739,7 +735,7 @@ public class GameMaster : MonoBehaviour
 								GM_MouseDown = false;
 								if (!bMouseClickUsed)
 								{
-									b0 = oldMouseState;
+									clickedAnywhere = oldMouseState;
 									bMouseClickUsed = true;
 								}
 							}
@@ -748,13 +744,13 @@ public class GameMaster : MonoBehaviour
 								bMouseClickUsed = false;
 							}
 						}
-						bool b1 = (GUI.Button(new Rect(dispArea.x+dispArea.width-32, dispArea.y+2, 30, 25), new GUIContent(closeBox,"Close Window"),new GUIStyle()));
-						if (b1)
+						bool closeClicked = (GUI.Button(new Rect(dispArea.x+dispArea.width-32, dispArea.y+2, 30, 25), new GUIContent(closeBox,"Close Window"),new GUIStyle()));
+						if (closeClicked)
 						{
 							GM_MouseDown = false;
 						}
-						bool b2 = (b0 || b1);
-						if (b2 && (Time.time > lastPopupDismiss))
+						bool dismiss = (clickedAnywhere || closeClicked);
+						if (dismiss && (Time.time > lastPopupDismiss))
 					    {
 					    	lastPopupDismiss = Time.time + 0.25f;
 					    	playSound("button2");
@@ -765,9 +761,9 @@ public class GameMaster : MonoBehaviour
 								ShowEventMessage = false;
 							}
 							EventdisplayBkg = null;
-							evDat_0.dismissed = true;
+							firstEvent.dismissed = true;
 						
-							GlobalData.checkForDismissHelp(evDat_0.eventKey);
+							GlobalData.checkForDismissHelp(firstEvent.eventKey);
 						}
 					}
 				}
@@ -780,9 +776,6 @@ public class GameMaster : MonoBehaviour
 			{
 				int areawidth = 560;
 				int areahigh = 250;
-				int areaXstart = 0;
-				int areaYstart = 114;
-				int adjx = 30;		  //inset from left of screen
 				
 				// -1000 marks a help box that has never been placed. It is centred once, and after
 				// that the dragged position is kept because the rect is static.
@@ -796,7 +789,6 @@ public class GameMaster : MonoBehaviour
 				
 				if (isTutorial) 
 				{
-					string tempText = tutorialText;
 					if (tutorialStepList.Contains(tutorialStep))
 					{
 						tutorialTarget = helpBoxRect;
@@ -856,16 +848,16 @@ public class GameMaster : MonoBehaviour
 			
 			if (nEvents > 0)
 			{
-				EventData evDat_0 = (EventData)evDat[0];
-				if (evDat_0.eventType == "R")
+				EventData firstEvent = evDat[0];
+				if (firstEvent.eventType == "R")
         		{
 					if (nEvents == 1)
 					{
 						_instance.ShowEventMessage = false;
 					}
 					_instance.EventdisplayBkg = null;
-					evDat_0.dismissed = true;
-					GlobalData.checkForDismissHelp(evDat_0.eventKey);
+					firstEvent.dismissed = true;
+					GlobalData.checkForDismissHelp(firstEvent.eventKey);
 				}
 			}
 		}
@@ -876,25 +868,25 @@ public class GameMaster : MonoBehaviour
 		{
 			// The factory log line holds the world time, "END TURN", then 14 empty fields, so it
 			// keeps the same column count as other log lines.
-			string stringo = string.Empty;
-			stringo += GlobalData.WorldTime.ToString();
-			stringo += "|" + "END TURN";
-			stringo += "|" + "";
-			stringo += "|" + "";
-			stringo += "|" + "";
-			stringo += "|" + "";
-			stringo += "|" + "";
-			stringo += "|" + "";
-			stringo += "|" + "";
-			stringo += "|" + "";
-			stringo += "|" + "";
-			stringo += "|" + "";
-			stringo += "|" + "";
-			stringo += "|" + "";
-			stringo += "|" + "";
-			stringo += "|" + "";
+			string logLine = string.Empty;
+			logLine += GlobalData.WorldTime.ToString();
+			logLine += "|" + "END TURN";
+			logLine += "|" + "";
+			logLine += "|" + "";
+			logLine += "|" + "";
+			logLine += "|" + "";
+			logLine += "|" + "";
+			logLine += "|" + "";
+			logLine += "|" + "";
+			logLine += "|" + "";
+			logLine += "|" + "";
+			logLine += "|" + "";
+			logLine += "|" + "";
+			logLine += "|" + "";
+			logLine += "|" + "";
+			logLine += "|" + "";
 	
-			GlobalData.logFactory(stringo);
+			GlobalData.logFactory(logLine);
 			
 			float startTime = UnityEngine.Time.realtimeSinceStartup;
 			
@@ -978,9 +970,6 @@ public class GameMaster : MonoBehaviour
 			
 		int areawidth = 560;
 		int areahigh = 250;
-		int areaXstart = 0;
-		int areaYstart = 114;
-		int adjx = 30;		  //inset from left of screen
 		
 		Vector2 vPos = new Vector2(0,0);
 		Rect dispArea = new Rect (vPos.x, vPos.y, areawidth, areahigh);
@@ -1000,30 +989,30 @@ public class GameMaster : MonoBehaviour
 			acceptMessage = false;
 			messegeType = "INCOMING MESSAGE";
 			
-			// Random.Range with int bounds excludes the upper bound, so hvn is 0, 1 or 2.
-			int hvn = UnityEngine.Random.Range(0, 3);
-			string hvupath;
+			// Random.Range with int bounds excludes the upper bound, so videoChoice is 0, 1 or 2.
+			int videoChoice = UnityEngine.Random.Range(0, 3);
+			string videoPath;
 			
-			switch (hvn)
+			switch (videoChoice)
 			{
 				case 0:
 					messenger = "Station Master GSC Scott";
-					hvupath = "UI/MrScott";
+					videoPath = "UI/MrScott";
 					break;
 				case 1:
 					messenger = "Station Master GSC Scott";
-					hvupath = "UI/MrScott02";
+					videoPath = "UI/MrScott02";
 					break;
 				case 2:
 				default:
 					messenger = "Training Coordinator TC Ridley";
-					hvupath = "UI/MissScott";
+					videoPath = "UI/MissScott";
 					break;
 			}
 			
 			// A new clip is picked only when helpVideo is null, which happens when the help box
 			// closes. Pages of one multipage help therefore share a clip.
-			helpVideo = (MovieTexture) Resources.Load(hvupath);
+			helpVideo = (MovieTexture) Resources.Load(videoPath);
 			helpVideo.loop = true;
 		}
 		else
@@ -1044,8 +1033,8 @@ public class GameMaster : MonoBehaviour
 		GUI.Label(dispArea , "FROM: "+messenger, panelStyle_3);
 		
 	
-		int ihoff = 200;
-		int ioffHigh = 65;
+		int textOffsetX = 200;
+		int textOffsetY = 65;
 		
 		GUIContent content = new GUIContent(HelpMessage);
 		float height = panelStyle_3.CalcHeight(content, 320);
@@ -1054,10 +1043,10 @@ public class GameMaster : MonoBehaviour
 		// plain label.
 		if (height > 160)
 		{
-			dispArea = new Rect(vPos.x + 20+ihoff, vPos.y + ioffHigh, 340, 160);  
+			dispArea = new Rect(vPos.x + 20+textOffsetX, vPos.y + textOffsetY, 340, 160);  
 			helpScrollPos = GUI.BeginScrollView(dispArea, helpScrollPos,  new Rect( 0, 0, 320, height+10));
 			
-			dispArea = new Rect(ihoff, 0, 320, height);
+			dispArea = new Rect(textOffsetX, 0, 320, height);
 			
 			GUI.Label(dispArea , HelpMessage, panelStyle_3);
 			
@@ -1065,11 +1054,10 @@ public class GameMaster : MonoBehaviour
 		}
 		else
 		{
-			dispArea = new Rect (vPos.x + 20 + ihoff, vPos.y +   ioffHigh, 320, 160);
+			dispArea = new Rect (vPos.x + 20 + textOffsetX, vPos.y +   textOffsetY, 320, 160);
 			GUI.Label(dispArea , HelpMessage, panelStyle_3);
 		}
 		
-		bool doHelpIt = ShowHelpMessage;
 		// Any mouse press, inside or outside the box, closes the current page.
 		if (GM_MouseDown)
 		{
@@ -1170,8 +1158,7 @@ public class GameMaster : MonoBehaviour
 	
 	public int TransitionGUI()
 	{
-		int retVal = 0;
-		return retVal;
+		return 0;
 	}
 	
 	public void TimeGUI(Rect tRect)
@@ -1402,7 +1389,7 @@ public class GameMaster : MonoBehaviour
 	 
 	// ----------------------------------- DATA LINK STUFF
 	
-	public static IEnumerator LoadScene(string n)
+	public static IEnumerator LoadScene(string sceneName)
 	{
 		String theURL = Application.absoluteURL;
 		if (theURL == string.Empty)
@@ -1414,16 +1401,16 @@ public class GameMaster : MonoBehaviour
 		theURL = theURL.Substring(0, theURL.LastIndexOf("/"));
 		// Version 1 is passed to the cache, so a cached bundle with that version is reused rather
 		// than downloaded again.
-		WWW download = WWW.LoadFromCacheOrDownload(theURL + "/Bundles/" + n + ".unity3d", 1);
+		WWW download = WWW.LoadFromCacheOrDownload(theURL + "/Bundles/" + sceneName + ".unity3d", 1);
 		yield return download;
 		if(download.error != null){
 			GlobalData.debugIt(download.error);
 			yield break;
 		}
 	    AssetBundle bundle = download.assetBundle;
-		GlobalData.debugIt(Application.CanStreamedLevelBeLoaded(n));
+		GlobalData.debugIt(Application.CanStreamedLevelBeLoaded(sceneName));
 		GlobalData.debugIt("LoadScene:"+Application.levelCount);
-		Application.LoadLevel(n);
+		Application.LoadLevel(sceneName);
 	}
 	
 	public static List<Texture2D> getTutorialImages(string levelName)
@@ -1441,21 +1428,21 @@ public class GameMaster : MonoBehaviour
 		for (int i = 0; i<tutImages.Count; i++) {
 			Texture2D temp = new Texture2D(700,460);
 			
-			string s = "http://www.games.example/Circuitbot/tutorialimages/";
+			string imageFolder = "http://www.games.example/Circuitbot/tutorialimages/";
 			if (GlobalData.DataBaseHandler != null)
-				s = GlobalData.DataBaseHandler.strImageFolder;
-			GlobalData.debugIt("TUTORIAL IMAGE" + "["+s+tutImages[i]+"]");
+				imageFolder = GlobalData.DataBaseHandler.strImageFolder;
+			GlobalData.debugIt("TUTORIAL IMAGE" + "["+imageFolder+tutImages[i]+"]");
 			// An entry naming an .ogg file loads the .jpg with the same base name as its picture.
 			// The full .ogg path is kept in the texture name, and other images get an empty name.
 			if (tutImages[i].IndexOf(".ogg") > -1)
 			{
-				string s1 = tutImages[i].Split(new char[] {"."[0]})[0];
-				loadExtImage(s + s1 + ".jpg", temp);
-				temp.name = s+tutImages[i];
+				string baseName = tutImages[i].Split(new char[] {"."[0]})[0];
+				loadExtImage(imageFolder + baseName + ".jpg", temp);
+				temp.name = imageFolder+tutImages[i];
 			}
 			else
 			{
-				loadExtImage(s + tutImages[i], temp);
+				loadExtImage(imageFolder + tutImages[i], temp);
 				temp.name = string.Empty;
 			}
 			tempTutorials.Add(temp);
@@ -1494,7 +1481,6 @@ public class GameMaster : MonoBehaviour
 					
 					if (GlobalData._GameMaster != null)
 					{
-						AudioSource aa = GlobalData._GameMaster.transform.audio;
 						sourceBackground = (AudioSource)GlobalData._GameMaster.transform.gameObject.AddComponent("AudioSource");
 						sourceBackground.volume = inGameVolume;
 					}
@@ -1506,16 +1492,16 @@ public class GameMaster : MonoBehaviour
 		
 				AudioListener.volume = inGameVolume;
 				
-				AudioClip a;
+				AudioClip clip;
 				
 				// Clips in soundLib are used before falling back to Resources under sfx/.
 				if (soundLib.ContainsKey(sndFile))
 				{
-					a = soundLib[sndFile];
+					clip = soundLib[sndFile];
 				}
 				else
 				{
-		        	a = Resources.Load("sfx/"+sndFile) as AudioClip;
+		        	clip = Resources.Load("sfx/"+sndFile) as AudioClip;
 				}
 				
 				if (looping)
@@ -1527,9 +1513,9 @@ public class GameMaster : MonoBehaviour
 					sourceBackground.loop = false;
 				}
 				
-				if (sourceBackground && a) 
+				if (sourceBackground && clip) 
 				    {
-		            	sourceBackground.clip = a;
+		            	sourceBackground.clip = clip;
 		            	sourceBackground.Play();
 				    }
 			}
@@ -1550,15 +1536,15 @@ public class GameMaster : MonoBehaviour
 				
 				source.volume = inGameVolume ;
 				
-				AudioClip a;
+				AudioClip clip;
 				
 				if (soundLib.ContainsKey(sndFile))
 				{
-					a = soundLib[sndFile];
+					clip = soundLib[sndFile];
 				}
 				else
 				{
-		        	a = Resources.Load("sfx/"+sndFile) as AudioClip;
+		        	clip = Resources.Load("sfx/"+sndFile) as AudioClip;
 				}
 				
 				
@@ -1571,12 +1557,12 @@ public class GameMaster : MonoBehaviour
 					source.loop = false;
 				}
 				
-				if (source && a) 
+				if (source && clip) 
 				    {
-		            	source.clip = a;
+		            	source.clip = clip;
 						
 						source.volume = inGameVolume;
-						source.PlayOneShot(a);
+						source.PlayOneShot(clip);
 				    }
 			}
 			// cache the player volume to init next level
@@ -1600,13 +1586,12 @@ public class GameMaster : MonoBehaviour
 		
 		
 		AudioListener.volume = inGameVolume;
-		AudioClip snd = soundObj;
 		
-		source.clip = snd;
+		source.clip = soundObj;
 		if (source) 
 		    {
 		
-		            source.PlayOneShot(snd,1f);
+		            source.PlayOneShot(soundObj,1f);
 		    }
 		GlobalData.setPlayerVolume(inGameVolume);
 		
@@ -1619,16 +1604,16 @@ public class GameMaster : MonoBehaviour
 		{
 			// The volume falls in a straight line from inGameVolume to 0 over one second of real
 			// time. For example, 0.8 at the halfway point gives 0.4.
-			float timediff = inGameVolume * (fadeTime - Time.realtimeSinceStartup);
+			float fadedVolume = inGameVolume * (fadeTime - Time.realtimeSinceStartup);
 			
-			AudioListener.volume = timediff;
+			AudioListener.volume = fadedVolume;
 			if (sourceBackground != null)
 			{
-				sourceBackground.volume = timediff;
+				sourceBackground.volume = fadedVolume;
 			}
 			if (source != null)
 			{
-				source.volume = timediff;
+				source.volume = fadedVolume;
 			}
 			
 			yield return new WaitForSeconds(0.05f);
@@ -1654,16 +1639,16 @@ public class GameMaster : MonoBehaviour
 		float fadeTime = Time.realtimeSinceStartup + 1.0f;
 		while (Time.realtimeSinceStartup < fadeTime)
 		{
-			float timediff = inGameVolume * (fadeTime - Time.realtimeSinceStartup);
+			float fadedVolume = inGameVolume * (fadeTime - Time.realtimeSinceStartup);
 			
-			AudioListener.volume = timediff;
+			AudioListener.volume = fadedVolume;
 			if (sourceBackground != null)
 			{
-				sourceBackground.volume = timediff;
+				sourceBackground.volume = fadedVolume;
 			}
 			if (source != null)
 			{
-				source.volume = timediff;
+				source.volume = fadedVolume;
 			}
 			
 			yield return new WaitForSeconds(0.05f);
@@ -1708,11 +1693,11 @@ public class GameMaster : MonoBehaviour
 	
 	public static Dictionary<string,object> getBankLevel()
 	{
-		int nc = GlobalData.levelBankDict.Count;
-		if (nc > 0)
+		int bankedCount = GlobalData.levelBankDict.Count;
+		if (bankedCount > 0)
 		{
 			// Levels are taken first in, first out.
-			Dictionary<string,object> instObject = (Dictionary<string,object>)GlobalData.levelBankDict[0];
+			Dictionary<string,object> instObject = GlobalData.levelBankDict[0];
 			GlobalData.levelBankDict.RemoveAt(0);
 			return instObject;
 		}
