@@ -325,10 +325,10 @@ public class BotController : MonoBehaviour
                     }
                 // Zeroes the x and z quaternion parts to pull the body upright around y after a
                 // click on it.
-                Quaternion BadForce = this.rigidbody.rotation;
-                BadForce[0] = 0;
-                BadForce[2] = 0;
-                this.rigidbody.rotation = BadForce;
+                Quaternion uprightRotation = this.rigidbody.rotation;
+                uprightRotation[0] = 0;
+                uprightRotation[2] = 0;
+                this.rigidbody.rotation = uprightRotation;
             }
         }
     }
@@ -585,8 +585,8 @@ public class BotController : MonoBehaviour
                         {
 
                             string rollName = GUICursor.rollObj.name;
-                            string name = rollName.Substring(0, 1);
-                            if (name ==  "R" )
+                            string firstLetter = rollName.Substring(0, 1);
+                            if (firstLetter ==  "R" )
                             {
                                 delivering = GUICursor.rollObj;
                                 destination = GUICursor.rollObj.transform.position;
