@@ -43,13 +43,13 @@ public class GUICursor : MonoBehaviour
         // array.
         if (RuntimeServices.op_Equality(cursors, (Texture[])null))
         {
-            UnityEngine.Object[] objArray1 = Resources.LoadAll("cursors", typeof(Texture2D));
-            cursors = (Texture[])new Texture2D[objArray1.Length];
-            int num1 = 0;
-            while (num1 < objArray1.Length)
+            UnityEngine.Object[] loadedCursors = Resources.LoadAll("cursors", typeof(Texture2D));
+            cursors = (Texture[])new Texture2D[loadedCursors.Length];
+            int i = 0;
+            while (i < loadedCursors.Length)
             {
-                cursors[num1] = objArray1[num1] as Texture2D;
-                num1 = num1 + 1;
+                cursors[i] = loadedCursors[i] as Texture2D;
+                i = i + 1;
             }
         }
     }
@@ -65,20 +65,20 @@ public class GUICursor : MonoBehaviour
         {
             return;
         }
-        Camera camera1 = this.FindCamera();
-        RaycastHit hit1 = new RaycastHit();
+        Camera viewCamera = this.FindCamera();
+        RaycastHit hit = new RaycastHit();
         // Nothing within 500 units leaves the cursor and the static hover state as they were last
         // frame.
-        if (!Physics.Raycast(camera1.ScreenPointToRay(Input.mousePosition), out hit1, 500f))
+        if (!Physics.Raycast(viewCamera.ScreenPointToRay(Input.mousePosition), out hit, 500f))
         {
             return;
         }
-        int num1 = 0;
+        int pickedIndex = 0;
         rollID = -1;
-        if (hit1.transform.name != "Plane")
+        if (hit.transform.name != "Plane")
         {
-            rolling = hit1.transform.name;
-            rollObj = hit1.transform;
+            rolling = hit.transform.name;
+            rollObj = hit.transform;
             // Names longer than ten characters are taken as resources; shorter names containing a
             // colon are taken as bots.
             if (rolling.Length > 10)
@@ -88,56 +88,56 @@ public class GUICursor : MonoBehaviour
                     // Drops the first two and the last seven characters; a 12-character name
                     // yields Substring(2, 3), the three middle characters.
                     rolling = rolling.Substring(2, rolling.Length - 9).ToUpper();
-                    num1 = 1;
+                    pickedIndex = 1;
                     if (!RoomInstance.FindRes(rollObj))
                     {
-                        num1 = -1;
+                        pickedIndex = -1;
                         rollObj = null;
                         rolling = string.Empty;
                     }
                 }
             }
-            else if (hit1.transform.name.IndexOf(":") > -1)
+            else if (hit.transform.name.IndexOf(":") > -1)
             {
-                BotController component = ((BotController)hit1.transform.gameObject.GetComponent(typeof(BotController)));
+                BotController botController = ((BotController)hit.transform.gameObject.GetComponent(typeof(BotController)));
                 rolling = "bot";
-                if (component)
+                if (botController)
                 {
-                    rolling = component.NodeText + "\n" + hit1.transform.name;
+                    rolling = botController.NodeText + "\n" + hit.transform.name;
                 }
-                num1 = 2;
-                if (component)
-                rollID = component.ID;
+                pickedIndex = 2;
+                if (botController)
+                rollID = botController.ID;
             }
             else
             {
-                num1 = -1;
+                pickedIndex = -1;
                 rollObj = null;
                 rolling = string.Empty;
             }
-            this.rollPoint = hit1.point;
-            this.transform.position = hit1.point;
+            this.rollPoint = hit.point;
+            this.transform.position = hit.point;
         }
         // Ground hits and rejected objects share this path: the cursor floats 1.25 units above the
         // hit point and spins 90 degrees per second.
-        if (hit1.transform.name == "Plane" || num1 < 0)
+        if (hit.transform.name == "Plane" || pickedIndex < 0)
         {
-            num1 = 0;
+            pickedIndex = 0;
             rolling = string.Empty;
             rollObj = null;
-            this.transform.position = hit1.point + Vector3.up;
-            float num2 = this.transform.position.y + 0.25f;
-            Vector3 vector1 = this.transform.position;
-            float num3 = vector1.y = num2;
-            Vector3 vector2 = this.transform.position = vector1;
-            this.transform.LookAt(hit1.point + hit1.normal + (Vector3.up * 2));
+            this.transform.position = hit.point + Vector3.up;
+            float raisedY = this.transform.position.y + 0.25f;
+            Vector3 position = this.transform.position;
+            position.y = raisedY;
+            this.transform.position = position;
+            this.transform.LookAt(hit.point + hit.normal + (Vector3.up * 2));
             this.transform.Rotate(Vector3.left, -90);
             this.transform.Rotate(Vector3.up, Time.time * 90);
         }
         // The material texture is only reassigned when the index changes.
-        if (this.cursorIndex != num1)
+        if (this.cursorIndex != pickedIndex)
         {
-            this.cursorIndex = num1;
+            this.cursorIndex = pickedIndex;
             this.renderer.material.mainTexture = cursors[this.cursorIndex];
         }
         if (rolling != string.Empty)
@@ -149,10 +149,10 @@ public class GUICursor : MonoBehaviour
             }
             else
             {
-                string text1 = RoomInstance.RobotTooltip(rollID);
-                if (text1 != string.Empty)
+                string tooltip = RoomInstance.RobotTooltip(rollID);
+                if (tooltip != string.Empty)
                 {
-                    GUI_tools.RobotToolTipStorage = text1;
+                    GUI_tools.RobotToolTipStorage = tooltip;
                 }
             }
         }
