@@ -89,48 +89,48 @@ public class GUIFactory : MonoBehaviour
 		// Icon and UI textures are loaded once and shared by every instance.
 		if (RuntimeServices.op_Equality(iconLib, (Texture2D[])null))
 		{
-			UnityEngine.Object[] objArray1 = Resources.LoadAll("icons", typeof(Texture2D));
-			iconLib = (Texture2D[])new Texture2D[objArray1.Length];
-			int num1 = 0;
-			while (num1 < objArray1.Length)
+			UnityEngine.Object[] loadedTextures = Resources.LoadAll("icons", typeof(Texture2D));
+			iconLib = new Texture2D[loadedTextures.Length];
+			int i = 0;
+			while (i < loadedTextures.Length)
 			{
-				iconLib[num1] = objArray1[num1] as Texture2D;
-				num1 = num1 + 1;
+				iconLib[i] = loadedTextures[i] as Texture2D;
+				i = i + 1;
 			}
-			objArray1 = Resources.LoadAll("UI", typeof(Texture2D));
-			UITextures = (Texture2D[])new Texture2D[objArray1.Length];
-			num1 = 0;
-			while (num1 < objArray1.Length)
+			loadedTextures = Resources.LoadAll("UI", typeof(Texture2D));
+			UITextures = new Texture2D[loadedTextures.Length];
+			i = 0;
+			while (i < loadedTextures.Length)
 			{
-				UITextures[num1] = objArray1[num1] as Texture2D;
-				num1 = num1 + 1;
+				UITextures[i] = loadedTextures[i] as Texture2D;
+				i = i + 1;
 			}
 		}
 		// The bounds of viewRect are accumulated with a 3-pixel margin, but the result is replaced
 		// by UIRect[0] right after the loop.
 		this.totalRect = new Rect(2000, 2000, -2000, -2000);
-		int num2 = 0;
-		while (num2 < this.viewRect.Length)
+		int viewIndex = 0;
+		while (viewIndex < this.viewRect.Length)
 		{
-			if (this.viewRect[num2].x < this.totalRect.x)
+			if (this.viewRect[viewIndex].x < this.totalRect.x)
 			{
-				this.totalRect.width = this.totalRect.width + this.totalRect.x - this.viewRect[num2].x + 3;
-				this.totalRect.x = this.viewRect[num2].x - 3;
+				this.totalRect.width = this.totalRect.width + this.totalRect.x - this.viewRect[viewIndex].x + 3;
+				this.totalRect.x = this.viewRect[viewIndex].x - 3;
 			}
-			if (this.viewRect[num2].y < this.totalRect.y)
+			if (this.viewRect[viewIndex].y < this.totalRect.y)
 			{
-				this.totalRect.height = this.totalRect.height + this.totalRect.y - this.viewRect[num2].y + 3;
-				this.totalRect.y = this.viewRect[num2].y - 3;
+				this.totalRect.height = this.totalRect.height + this.totalRect.y - this.viewRect[viewIndex].y + 3;
+				this.totalRect.y = this.viewRect[viewIndex].y - 3;
 			}
-			if (this.viewRect[num2].x + this.viewRect[num2].width > this.totalRect.x + this.totalRect.width)
+			if (this.viewRect[viewIndex].x + this.viewRect[viewIndex].width > this.totalRect.x + this.totalRect.width)
 			{
-				this.totalRect.width = this.viewRect[num2].x + this.viewRect[num2].width + 3 - this.totalRect.x;
+				this.totalRect.width = this.viewRect[viewIndex].x + this.viewRect[viewIndex].width + 3 - this.totalRect.x;
 			}
-			if (this.viewRect[num2].y + this.viewRect[num2].height > this.totalRect.y + this.totalRect.height)
+			if (this.viewRect[viewIndex].y + this.viewRect[viewIndex].height > this.totalRect.y + this.totalRect.height)
 			{
-				this.totalRect.height = this.viewRect[num2].y + this.viewRect[num2].height + 3 - this.totalRect.y;
+				this.totalRect.height = this.viewRect[viewIndex].y + this.viewRect[viewIndex].height + 3 - this.totalRect.y;
 			}
-			num2 = num2 + 1;
+			viewIndex = viewIndex + 1;
 		}
 		// UIRect[0] is the panel frame, so UIRect must hold at least one element.
 		this.totalRect = this.UIRect[0];
@@ -184,12 +184,10 @@ public class GUIFactory : MonoBehaviour
 		}
 		this.ttext = @params;
 		this.nextRefresh = Time.time;
-		bool flag1 = true;
-		bool flag2 = true;
 		this.step[0] = 0;
 		this.step[1] = 0;
-		this.isOpen = flag2;
-		this.clearAll = flag1;
+		this.isOpen = true;
+		this.clearAll = true;
 		// The array is kept by reference, so later changes the caller makes to it show up here.
 		this.last = @params;
 	}
@@ -203,19 +201,19 @@ public class GUIFactory : MonoBehaviour
 
 	private Texture2D findIcon( string rawname)
 	{
-		string text1 = rawname;
+		string iconName = rawname;
 		{
 			int i = 0;
 			int length = iconLib.Length;
 			for (; i < length; i++)
 			{
-				if (iconLib[i].name == text1)
+				if (iconLib[i].name == iconName)
 				{
 					return iconLib[i];
 				}
 			}
 		}
-		Debug.Log("GUIFactory: ICON NOT FOUND NAME=[" + text1 + "] ORIGNAME=[" + rawname + "]");
+		Debug.Log("GUIFactory: ICON NOT FOUND NAME=[" + iconName + "] ORIGNAME=[" + rawname + "]");
 		// A missing icon falls back to the first library texture, so the icons folder must not be
 		// empty.
 		return iconLib[0];
@@ -233,19 +231,17 @@ public class GUIFactory : MonoBehaviour
 		}
 		GUI.skin = this.skin;
 		GUI.depth = -1;
-		int i = default(int);
 		float t = default(float);
-		string text1 = null;
-		int num1 = default(int);
+		string alignCode = null;
+		int fontSize = default(int);
 		// While animating, only the background is drawn, growing from a 2-pixel strip to full
 		// size; items appear once the animation ends.
 		if ((this.animMode > 0 && this.framed))
 		{
-			int num2 = this.animMode;
-			if (num2 == 1)
+			if (this.animMode == 1)
 			{
-				float num3 = Time.time - this.animTime;
-				if (num3 > 1)
+				float elapsed = Time.time - this.animTime;
+				if (elapsed > 1)
 				{
 					t = 1;
 					this.animMode = 0;
@@ -254,28 +250,28 @@ public class GUIFactory : MonoBehaviour
 				{
 					// Easing is applied twice for a sharper ease in and out; halfway through, t is
 					// 0.5 after each pass.
-					t = 0.5f - 0.5f * Mathf.Cos(num3 * Mathf.PI);
+					t = 0.5f - 0.5f * Mathf.Cos(elapsed * Mathf.PI);
 					t = 0.5f - 0.5f * Mathf.Cos(t * Mathf.PI);
 				}
 			}
-			else if (num2 == 2)
+			else if (this.animMode == 2)
 			{
 				// Mode 2 runs the same curve backwards, from 1 down to 0, over one second.
-				float num3 = 1 - (Time.time - this.animTime);
-				if (num3 < 0)
+				float remaining = 1 - (Time.time - this.animTime);
+				if (remaining < 0)
 				{
 					t = 0;
 					this.animMode = 0;
 				}
 				else
 				{
-					t = 0.5f - 0.5f * Mathf.Cos(num3 * Mathf.PI);
+					t = 0.5f - 0.5f * Mathf.Cos(remaining * Mathf.PI);
 					t = 0.5f - 0.5f * Mathf.Cos(t * Mathf.PI);
 				}
 			}
-			Rect rect1 = new Rect(this.totalRect.x, this.totalRect.y, this.totalRect.width, 2);
-			Rect rect2 = this.RectLerp(rect1, this.totalRect, t);
-			GUI_tools.GUI_NiceRect(rect2, this.displayBkg);
+			Rect startRect = new Rect(this.totalRect.x, this.totalRect.y, this.totalRect.width, 2);
+			Rect drawnRect = this.RectLerp(startRect, this.totalRect, t);
+			GUI_tools.GUI_NiceRect(drawnRect, this.displayBkg);
 		}
 		else
 		{
@@ -283,29 +279,29 @@ public class GUIFactory : MonoBehaviour
 			{
 				GUI_tools.GUI_NiceRect(this.totalRect, this.displayBkg);
 				GUI.skin.label.active.textColor = new Color(255f, 255f, 255f, 255f);
-				int num4 = 1;
-				while (num4 < this.ttext.Length)
+				int i = 1;
+				while (i < this.ttext.Length)
 				{
-					if ((this.ttext[num4] != null && this.ttext[num4].Length > 0))
+					if ((this.ttext[i] != null && this.ttext[i].Length > 0))
 					{
 						// The first character of UIConfig picks how the item is drawn: T small
 						// icon, t icon, S glowing label, s plain label, b button.
-						string text2 = this.UIConfig[num4].Substring(0, 1);
-						if (text2 == "T")
+						string itemKind = this.UIConfig[i].Substring(0, 1);
+						if (itemKind == "T")
 						{
-							GUI.DrawTexture(this.UIRect[num4], this.findSmallIcon(this.ttext[num4]));
+							GUI.DrawTexture(this.UIRect[i], this.findSmallIcon(this.ttext[i]));
 						}
-						else if (text2 == "t")
+						else if (itemKind == "t")
 						{
-							GUI.DrawTexture(this.UIRect[num4], this.findIcon(this.ttext[num4]));
+							GUI.DrawTexture(this.UIRect[i], this.findIcon(this.ttext[i]));
 						}
-						else if (text2 == "S")
+						else if (itemKind == "S")
 						{
-							text1 = this.UIConfig[num4].Substring(1, 1);
+							alignCode = this.UIConfig[i].Substring(1, 1);
 							// Characters 1 and 2 to 3 give alignment (r, l, or anything else for
 							// centre) and a two-digit font size, so "Sr14" is right-aligned at 14.
-							num1 = int.Parse(this.UIConfig[num4].Substring(2, 2));
-							if (text1 == "r")
+							fontSize = int.Parse(this.UIConfig[i].Substring(2, 2));
+							if (alignCode == "r")
 							{
 								// customStyles[0] is shared by the whole skin, so its alignment
 								// and size stay changed for later users.
@@ -313,37 +309,37 @@ public class GUIFactory : MonoBehaviour
 							}
 							else
 							{
-								GUI.skin.customStyles[0].alignment = (!(text1 == "l") ? TextAnchor.UpperCenter : TextAnchor.UpperLeft);
+								GUI.skin.customStyles[0].alignment = (!(alignCode == "l") ? TextAnchor.UpperCenter : TextAnchor.UpperLeft);
 							}
-							GUI.skin.customStyles[0].fontSize = num1;
-							GUI_tools.GUILabelGlow(this.UIRect[num4], this.ttext[num4], GUI.skin.customStyles[0]);
+							GUI.skin.customStyles[0].fontSize = fontSize;
+							GUI_tools.GUILabelGlow(this.UIRect[i], this.ttext[i], GUI.skin.customStyles[0]);
 						}
-						else if (text2 == "s")
+						else if (itemKind == "s")
 						{
-							text1 = this.UIConfig[num4].Substring(1, 1);
-							num1 = int.Parse(this.UIConfig[num4].Substring(2, 2));
-							if (text1 == "r")
+							alignCode = this.UIConfig[i].Substring(1, 1);
+							fontSize = int.Parse(this.UIConfig[i].Substring(2, 2));
+							if (alignCode == "r")
 							{
 								GUI.skin.customStyles[0].alignment = TextAnchor.UpperRight;
 							}
 							else
 							{
-								GUI.skin.customStyles[0].alignment = (!(text1 == "l") ? TextAnchor.UpperCenter : TextAnchor.UpperLeft);
+								GUI.skin.customStyles[0].alignment = (!(alignCode == "l") ? TextAnchor.UpperCenter : TextAnchor.UpperLeft);
 							}
-							GUI.skin.customStyles[0].fontSize = num1;
-							GUI.Label(this.UIRect[num4], this.ttext[num4], GUI.skin.customStyles[0]);
+							GUI.skin.customStyles[0].fontSize = fontSize;
+							GUI.Label(this.UIRect[i], this.ttext[i], GUI.skin.customStyles[0]);
 						}
-						else if (text2 == "b")
+						else if (itemKind == "b")
 						{
 							// Button text is "label|message"; a button without a message draws but
 							// does nothing when clicked.
-							string[] text3 = this.ttext[num4].Split(new char[]{(char)124});
-							if (GameMaster.isTutorial && GameMaster.tutorialStep == 109 && text3[0] == "SIMULATE")
+							string[] buttonParts = this.ttext[i].Split(new char[]{(char)124});
+							if (GameMaster.isTutorial && GameMaster.tutorialStep == 109 && buttonParts[0] == "SIMULATE")
 							{
-								GameMaster.tutorialTarget = this.UIRect[num4];
+								GameMaster.tutorialTarget = this.UIRect[i];
 								GameMaster.tutorialText = "Start the simulation";
 							}
-							if (GUI.Button(this.UIRect[num4], text3[0], GUI.skin.customStyles[12]) && text3.Length > 1)
+							if (GUI.Button(this.UIRect[i], buttonParts[0], GUI.skin.customStyles[12]) && buttonParts.Length > 1)
 							{
 								if (GameMaster.isTutorial && GameMaster.tutorialStep == 109)
 								{
@@ -352,12 +348,12 @@ public class GUIFactory : MonoBehaviour
 								GameMaster.playSound("button2");
 								// The whole split array goes to the handler, so it receives the
 								// label at index 0.
-								this.SendMessage(text3[1], text3);
+								this.SendMessage(buttonParts[1], buttonParts);
 								this.nextRefresh = 0;
 							}
 						}
 					}
-					num4 = num4 + 1;
+					i = i + 1;
 				}
 			}
 			if (Input.GetMouseButton(0))
