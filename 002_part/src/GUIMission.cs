@@ -94,46 +94,46 @@ public partial class GUIMission : MonoBehaviour
 		this.redrawDelay = 60;
 		if (RuntimeServices.op_Equality(iconLib, (Texture2D[])null))
 		{
-			UnityEngine.Object[] objArray1 = Resources.LoadAll("icons", typeof(Texture2D));
-			iconLib = (Texture2D[])new Texture2D[objArray1.Length];
-			int num1 = 0;
-			while (num1 < objArray1.Length)
+			UnityEngine.Object[] loadedTextures = Resources.LoadAll("icons", typeof(Texture2D));
+			iconLib = new Texture2D[loadedTextures.Length];
+			int i = 0;
+			while (i < loadedTextures.Length)
 			{
-				iconLib[num1] = objArray1[num1] as Texture2D;
-				num1 = num1 + 1;
+				iconLib[i] = loadedTextures[i] as Texture2D;
+				i = i + 1;
 			}
-			objArray1 = Resources.LoadAll("UI", typeof(Texture2D));
-			UITextures = (Texture2D[])new Texture2D[objArray1.Length];
-			num1 = 0;
-			while (num1 < objArray1.Length)
+			loadedTextures = Resources.LoadAll("UI", typeof(Texture2D));
+			UITextures = new Texture2D[loadedTextures.Length];
+			i = 0;
+			while (i < loadedTextures.Length)
 			{
-				UITextures[num1] = objArray1[num1] as Texture2D;
-				num1 = num1 + 1;
+				UITextures[i] = loadedTextures[i] as Texture2D;
+				i = i + 1;
 			}
 		}
 		this.totalRect = new Rect(2000, 2000, -2000, -2000);
-		int num2 = 0;
-		while (num2 < this.viewRect.Length)
+		int viewIndex = 0;
+		while (viewIndex < this.viewRect.Length)
 		{
-			if (this.viewRect[num2].x < this.totalRect.x)
+			if (this.viewRect[viewIndex].x < this.totalRect.x)
 			{
-				this.totalRect.width = this.totalRect.width + this.totalRect.x - this.viewRect[num2].x + 3;
-				this.totalRect.x = this.viewRect[num2].x - 3;
+				this.totalRect.width = this.totalRect.width + this.totalRect.x - this.viewRect[viewIndex].x + 3;
+				this.totalRect.x = this.viewRect[viewIndex].x - 3;
 			}
-			if (this.viewRect[num2].y < this.totalRect.y)
+			if (this.viewRect[viewIndex].y < this.totalRect.y)
 			{
-				this.totalRect.height = this.totalRect.height + this.totalRect.y - this.viewRect[num2].y + 3;
-				this.totalRect.y = this.viewRect[num2].y - 3;
+				this.totalRect.height = this.totalRect.height + this.totalRect.y - this.viewRect[viewIndex].y + 3;
+				this.totalRect.y = this.viewRect[viewIndex].y - 3;
 			}
-			if (this.viewRect[num2].x + this.viewRect[num2].width > this.totalRect.x + this.totalRect.width)
+			if (this.viewRect[viewIndex].x + this.viewRect[viewIndex].width > this.totalRect.x + this.totalRect.width)
 			{
-				this.totalRect.width = this.viewRect[num2].x + this.viewRect[num2].width + 3 - this.totalRect.x;
+				this.totalRect.width = this.viewRect[viewIndex].x + this.viewRect[viewIndex].width + 3 - this.totalRect.x;
 			}
-			if (this.viewRect[num2].y + this.viewRect[num2].height > this.totalRect.y + this.totalRect.height)
+			if (this.viewRect[viewIndex].y + this.viewRect[viewIndex].height > this.totalRect.y + this.totalRect.height)
 			{
-				this.totalRect.height = this.viewRect[num2].y + this.viewRect[num2].height + 3 - this.totalRect.y;
+				this.totalRect.height = this.viewRect[viewIndex].y + this.viewRect[viewIndex].height + 3 - this.totalRect.y;
 			}
-			num2 = num2 + 1;
+			viewIndex = viewIndex + 1;
 		}
 		// The frame is extended 25 pixels upward for the title line above the viewRect bounds.
 		this.totalRect.y = this.totalRect.y - 25;
@@ -190,32 +190,30 @@ public partial class GUIMission : MonoBehaviour
 				Debug.Log("[GUIMission] text is:" + @params[1]);
 				// Items are counted by '[' characters: "a[b[c" splits into three parts, giving two
 				// items.
-				string[] text1 = this.ttext[0].Split(new char[]{(char)91});
+				string[] itemParts = this.ttext[0].Split(new char[]{(char)91});
 				this.itemCount = 0;
-				if (text1.Length > 0)
+				if (itemParts.Length > 0)
 				{
-					this.itemCount = text1.Length - 1;
+					this.itemCount = itemParts.Length - 1;
 				}
 				this.nextRefresh = -1;
-				bool flag1 = true;
-				bool flag2 = true;
 				this.step[0] = 0;
 				this.step[1] = 0;
-				this.isOpen = flag2;
-				this.clearAll = flag1;
+				this.isOpen = true;
+				this.clearAll = true;
 				// Pads the value text with newlines until it has as many lines as the item text,
 				// so line-by-line pairing lines up.
 				this.fieldheight = this.ttext[0].Split(new char[]{(char)10}).Length;
-				int num1 = this.ttext[1].Split(new char[]{(char)10}).Length;
-				if (num1 < this.fieldheight)
+				int valueLines = this.ttext[1].Split(new char[]{(char)10}).Length;
+				if (valueLines < this.fieldheight)
 				{
-					string text2 = this.ttext[1];
-					while (num1 < this.fieldheight)
+					string paddedValue = this.ttext[1];
+					while (valueLines < this.fieldheight)
 					{
-						text2 = text2 + "\n";
-						num1 = num1 + 1;
+						paddedValue = paddedValue + "\n";
+						valueLines = valueLines + 1;
 					}
-					this.ttext[1] = text2;
+					this.ttext[1] = paddedValue;
 				}
 			}
 			// Stored even when nothing changed, so the next call compares against this one.
@@ -248,43 +246,41 @@ public partial class GUIMission : MonoBehaviour
 			GUI.depth = -1;
 			int i = default(int);
 			float t = default(float);
-			string text1;
-			string text2 = null;
-			int num1 = default(int);
+			string lineText;
+			string rowColor = null;
 			if ((this.animMode > 0 && this.framed))
 			{
-				int num2 = this.animMode;
-				if (num2 == 1)
+				if (this.animMode == 1)
 				{
-					float num3 = Time.realtimeSinceStartup - this.animTime;
-					if (num3 > 1)
+					float elapsed = Time.realtimeSinceStartup - this.animTime;
+					if (elapsed > 1)
 					{
 						t = 1;
 						this.animMode = 0;
 					}
 					else
 					{
-						t = 0.5f - 0.5f * Mathf.Cos(num3 * Mathf.PI);
+						t = 0.5f - 0.5f * Mathf.Cos(elapsed * Mathf.PI);
 						t = 0.5f - 0.5f * Mathf.Cos(t * Mathf.PI);
 					}
 				}
-				else if (num2 == 2)
+				else if (this.animMode == 2)
 				{
-					float num3 = 1 - (Time.realtimeSinceStartup - this.animTime);
-					if (num3 < 0)
+					float remaining = 1 - (Time.realtimeSinceStartup - this.animTime);
+					if (remaining < 0)
 					{
 						t = 0;
 						this.animMode = 0;
 					}
 					else
 					{
-						t = 0.5f - 0.5f * Mathf.Cos(num3 * Mathf.PI);
+						t = 0.5f - 0.5f * Mathf.Cos(remaining * Mathf.PI);
 						t = 0.5f - 0.5f * Mathf.Cos(t * Mathf.PI);
 					}
 				}
-				Rect rect1 = new Rect(this.totalRect.x, this.totalRect.y, this.totalRect.width, 2);
-				Rect rect2 = this.RectLerp(rect1, this.totalRect, t);
-				GUI_tools.GUI_NiceRect(rect2, this.displayBkg);
+				Rect startRect = new Rect(this.totalRect.x, this.totalRect.y, this.totalRect.width, 2);
+				Rect drawnRect = this.RectLerp(startRect, this.totalRect, t);
+				GUI_tools.GUI_NiceRect(drawnRect, this.displayBkg);
 			}
 			else
 			{
@@ -308,58 +304,39 @@ public partial class GUIMission : MonoBehaviour
 					GUI.skin.customStyles[3].alignment = TextAnchor.MiddleLeft;
 					GUI.skin.customStyles[3].fontSize = 12;
 					GUI.skin.customStyles[3].normal.textColor = new Color(1, 1, 1, 1);
-					int num4 = 4;
-					string text3 = this.ttext[0];
-					bool flag1 = false;
-					int num5 = 0;
-					while (num5 < this.itemCount)
-					{
-						// Adds one "Placeholder" line per item to the text before it is split for
-						// layout.
-						text3 = text3 + "Placeholder\n";
-						num5 = num5 + 1;
-					}
-					string[] text4 = text3.Split(new char[]
-					{
-						'\n'
-					});
-					string[] text5 = this.ttext[1].Split(new char[]
-					{
-						'\n'
-					});
 					this.buttonList.Clear();
-					string text6 = string.Empty;
-					string text7 = string.Empty;
+					string rowTitle = string.Empty;
+					string rowDescription = string.Empty;
 					GUI_tools.GUI_NiceRect(this.totalRect, this.displayBkg);
-					text1 = "WELCOME TO PRIMORDIAL SOUP";
-					GUI.Label(new Rect(this.totalRect.x + 15, this.totalRect.y + 20, this.totalRect.width - 30, 25), text1, GUI.skin.customStyles[7]);
-					object[] text8 = new object[6];
-					text8[0] = "QUARTER: ";
-					text8[1] = GameMaster.currentStats[0] + 1;
-					text8[2] = " of ";
-					text8[3] = GameMaster.MaxIterations;
-					text8[4] = " | TREND: ";
-					text8[5] = GameMaster.trendString;
-					text1 = string.Concat(text8) + " " + GameMaster.trendPercent + "% " + GameMaster.trend;
-					GUI.Label(new Rect(this.totalRect.x + 15, (this.totalRect.y + this.totalRect.height) - 30, this.totalRect.width - 30, 25), text1, GUI.skin.customStyles[7]);
+					lineText = "WELCOME TO PRIMORDIAL SOUP";
+					GUI.Label(new Rect(this.totalRect.x + 15, this.totalRect.y + 20, this.totalRect.width - 30, 25), lineText, GUI.skin.customStyles[7]);
+					object[] quarterParts = new object[6];
+					quarterParts[0] = "QUARTER: ";
+					quarterParts[1] = GameMaster.currentStats[0] + 1;
+					quarterParts[2] = " of ";
+					quarterParts[3] = GameMaster.MaxIterations;
+					quarterParts[4] = " | TREND: ";
+					quarterParts[5] = GameMaster.trendString;
+					lineText = string.Concat(quarterParts) + " " + GameMaster.trendPercent + "% " + GameMaster.trend;
+					GUI.Label(new Rect(this.totalRect.x + 15, (this.totalRect.y + this.totalRect.height) - 30, this.totalRect.width - 30, 25), lineText, GUI.skin.customStyles[7]);
 					// Content height is (line count + 4) times 17 pixels: 10 lines give 238.
 					this.scrollPos = GUI.BeginScrollView(this.scrollRect, this.scrollPos, new Rect(0, 0, this.scrollRect.width - 20, (this.linecount(this.ttext[0]) + 4) * 17));
 
 					i = 0;
 					while (i < this.itemCount)
 					{
-						bool flag2 = false;
+						bool upgradeAvailable = false;
 						// Outside the tutorial, rows past the end of problemNames keep the
 						// previous row's texts.
 						if (!GameMaster.isTutorial)
 						{
 							if (i < GameMaster.problemNames.Length)
 							{
-								text6 = GameMaster.problemNames[i];
+								rowTitle = GameMaster.problemNames[i];
 								// properties is indexed by problem name; entry 0 is the
 								// description text, entry 2 holds the upgrade flag.
-								text7 = GameMaster.properties[(GameMaster.problemNames[i] as string)][0];
-								flag2 = (bool)(GameMaster.properties[(GameMaster.problemNames[i] as string)][2][0]);
+								rowDescription = GameMaster.properties[GameMaster.problemNames[i]][0];
+								upgradeAvailable = (bool)(GameMaster.properties[GameMaster.problemNames[i]][2][0]);
 							}
 						}
 						else
@@ -369,27 +346,27 @@ public partial class GUIMission : MonoBehaviour
 							// row's description.
 							if (GameMaster.tutorialStep == 41)
 							{
-								text6 = "High Water";
+								rowTitle = "High Water";
 								if (i < GameMaster.problemNames.Length)
 								{
-									text7 = GameMaster.properties[GameMaster.problemNames[0] as string][0];
-									flag2 = (bool)(GameMaster.properties[(GameMaster.problemNames[i] as string)][2][0]);
+									rowDescription = GameMaster.properties[GameMaster.problemNames[0]][0];
+									upgradeAvailable = (bool)(GameMaster.properties[GameMaster.problemNames[i]][2][0]);
 								}
 							}
 							if (GameMaster.tutorialStep == 68)
 							{
-								text6 = "Robot Death";
+								rowTitle = "Robot Death";
 								if (i < GameMaster.problemNames.Length)
 								{
-									text7 = GameMaster.properties[GameMaster.problemNames[0] as string][0];
-									flag2 = (bool)(GameMaster.properties[(GameMaster.problemNames[i] as string)][2][0]);
+									rowDescription = GameMaster.properties[GameMaster.problemNames[0]][0];
+									upgradeAvailable = (bool)(GameMaster.properties[GameMaster.problemNames[i]][2][0]);
 								}
-								// Rows are only drawn once text2 is "red", set only at tutorial
+								// Rows are only drawn once rowColor is "red", set only at tutorial
 								// step 68; it stays set for later rows in the same pass.
-								text2 = "red";
+								rowColor = "red";
 							}
 						}
-						if (text2 == "red")
+						if (rowColor == "red")
 						{
 							if (i > 0)
 							{
@@ -397,11 +374,9 @@ public partial class GUIMission : MonoBehaviour
 								// behind row i starts at the previous row's top.
 								GUI.DrawTexture(new Rect(this.scrollRect.x, (this.scrollRect.y + (3 * 17)) + (i - 1) * 25, this.scrollRect.width - 20, 50), this.whiteRect);
 							}
-							GUI.Label(new Rect(20, ((3 * 17) + (i * 25)) + 2, this.totalRect.width, 20), text6, GUI.skin.customStyles[3]);
-							GUI.Label(new Rect(20, (((3 * 17) + (i * 25)) + 2) + 17, this.totalRect.width, 20), text7, GUI.skin.customStyles[4]);
-							flag1 = true;
-							flag1 = false;
-							if (flag2)
+							GUI.Label(new Rect(20, ((3 * 17) + (i * 25)) + 2, this.totalRect.width, 20), rowTitle, GUI.skin.customStyles[3]);
+							GUI.Label(new Rect(20, (((3 * 17) + (i * 25)) + 2) + 17, this.totalRect.width, 20), rowDescription, GUI.skin.customStyles[4]);
+							if (upgradeAvailable)
 							{
 								// Drawn 8 pixels below the row top, between the title and
 								// description lines.
@@ -459,14 +434,14 @@ public partial class GUIMission : MonoBehaviour
 		{
 			Rect line = new Rect(x, y + i * 17, this.viewRect[0].width, 17);
 			string text = left[i];
-			string text2 = i < right.Length ? right[i] : string.Empty;
+			string rightText = i < right.Length ? right[i] : string.Empty;
 			if (text.StartsWith("$") || text.StartsWith("!"))
 			{
 				this.buttonList.Add(line);
 				text = text.Substring(1);
-				if (text2.StartsWith("$") || text2.StartsWith("!"))
+				if (rightText.StartsWith("$") || rightText.StartsWith("!"))
 				{
-					text2 = text2.Substring(1);
+					rightText = rightText.Substring(1);
 				}
 				int close = text.IndexOf(']');
 				if (text.StartsWith("[") && close > 0)
@@ -502,10 +477,10 @@ public partial class GUIMission : MonoBehaviour
 				style.alignment = TextAnchor.MiddleLeft;
 				GUI.Label(new Rect(line.x + 40, line.y, line.width - 40, 17), text, style);
 			}
-			if (text2.Trim().Length > 0)
+			if (rightText.Trim().Length > 0)
 			{
 				style.alignment = TextAnchor.MiddleRight;
-				GUI.Label(line, text2, style);
+				GUI.Label(line, rightText, style);
 			}
 			i = i + 1;
 		}
