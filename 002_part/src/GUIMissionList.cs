@@ -142,31 +142,30 @@ public class GUIMissionList : MonoBehaviour {
 				ttext[1] = @params[2];
 				// Each '[' in the first column counts as one mission item, so "a[b[c" gives
 				// itemCount 2; with no '[' the count is 0.
-				string[] ils = ttext[0].Split('[');
+				string[] itemParts = ttext[0].Split('[');
 				itemCount = 0;
-				if (ils.Length > 0) {
-					itemCount = ils.Length - 1;
+				if (itemParts.Length > 0) {
+					itemCount = itemParts.Length - 1;
 				}
 				nextRefresh = Time.time;
-				bool justOpened = true;
-				bool b = ttext[0].Length > 3;
+				bool hasText = ttext[0].Length > 3;
 				step[0] = 0;
 				step[1] = 0;
 				// Text of 3 characters or fewer is treated as empty, which hides and closes the
 				// panel.
 				hide = (ttext[0].Length <= 3); //Relies on an empty screen having a screen length of 3
-				isOpen = b;
+				isOpen = hasText;
 				animTime = Time.time + initDelay;
 				print("isOpen:" + isOpen);
-				clearAll = justOpened;
+				clearAll = true;
 				fieldheight = ttext[0].Split('\n').Length;
 
 				// The second column is padded with newlines until it has as many lines as the
 				// first, e.g. 5 lines against 2 gets 3 more, so both columns line up row by row.
-				int tl = ttext[1].Split('\n').Length;
-				if (tl < fieldheight) {
+				int valueLines = ttext[1].Split('\n').Length;
+				if (valueLines < fieldheight) {
 					string s = ttext[1];
-					for (; tl < fieldheight; tl++) {
+					for (; valueLines < fieldheight; valueLines++) {
 						s += "\n";
 					}
 					ttext[1] = s;

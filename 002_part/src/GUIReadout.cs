@@ -190,22 +190,21 @@ public class GUIReadout : MonoBehaviour {
 				ttext[0] = @params[1];
 				ttext[1] = @params[2];
 				nextRefresh = Time.time;
-				bool justOpened = true;
-				bool b = ttext[0].Length > 3;
+				bool hasText = ttext[0].Length > 3;
 				step[0] = 0;
 				step[1] = 0;
 				// Text of 3 characters or fewer counts as empty and hides the panel.
 				hide = (ttext[0].Length <= 3); //Relies on an empty screen having a screen length of 3
-				isOpen = b;
-				clearAll = justOpened;
+				isOpen = hasText;
+				clearAll = true;
 				fieldheight = ttext[0].Split('\n').Length;
 
 				// The second column is padded with newlines to the first column's line count so
 				// rows stay aligned.
-				int tl = ttext[1].Split('\n').Length;
-				if (tl < fieldheight) {
+				int valueLines = ttext[1].Split('\n').Length;
+				if (valueLines < fieldheight) {
 					string s = ttext[1];
-					for (; tl < fieldheight; tl++) {
+					for (; valueLines < fieldheight; valueLines++) {
 						s += "\n";
 					}
 					ttext[1] = s;
