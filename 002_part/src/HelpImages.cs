@@ -20,7 +20,7 @@ public class HelpImages : MonoBehaviour {
 
 	private Rect fullRect;
 
-	private bool sawalldem;
+	private bool sawAllImages;
 
 	private GUISkin blankSkin;
 
@@ -80,14 +80,14 @@ public class HelpImages : MonoBehaviour {
 			tLevelID = "missionselectionfirsttime";
 			print(">>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>HelpImages calling GameMaster.getTutorialImages( " + tLevelID + " )");
 			tList = GameMaster.getTutorialImages(tLevelID);
-			sawalldem = false;
+			sawAllImages = false;
 			timing = Time.time;
 			movieTexture = null;
 			incoming = 0;
 		}
 
 		// Once every image has been seen the overview flags are cleared so it does not open again.
-		if (GameMaster.showFirstTimeOverview && Open && sawalldem) {
+		if (GameMaster.showFirstTimeOverview && Open && sawAllImages) {
 			GameMaster.showFirstTimeOverview = false;
 			GameMaster.sawFirstTimeOverview = true;
 			GameMaster.tutorialImagesOpen = false;
@@ -96,15 +96,15 @@ public class HelpImages : MonoBehaviour {
 		float tx = 0;
 		float ty = 0;
 		float topBuffer = 55;
-		float tgr = 1;
-		Rect tr = new Rect();
-		Rect tr2 = new Rect();
-		Texture2D tobj = null;
+		float grow = 1;
+		Rect drawRect = new Rect();
+		Rect thumbRect = new Rect();
+		Texture2D image = null;
 		GUI.depth = -100;
 		GUI.skin = blankSkin;
 		if (!inited) {
 			inited = true;
-			sawalldem = false;
+			sawAllImages = false;
 			tLevelID = GlobalData.CurrentScreen;
 			print("HELPIMAGES: GlobalData.CurrentScreen=" + GlobalData.CurrentScreen);
 			tList = GameMaster.getTutorialImages(tLevelID);
@@ -116,22 +116,20 @@ public class HelpImages : MonoBehaviour {
 			if (Open) {
 				if (outgoing > -1) {
 					// A 70% black layer dims the whole screen behind an enlarged image.
-					float amfc = 0.7f;
 					Color dimmed = GUI.color;
-					dimmed.a = amfc;
+					dimmed.a = 0.7f;
 					GUI.color = dimmed;
 					GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), blackBox, ScaleMode.StretchToFill, true);
-					int off = 1;
 					Color restored = GUI.color;
-					restored.a = off;
+					restored.a = 1;
 					GUI.color = restored;
 				}
 				if (timing > -1) {
-					// The grow animation lasts half a second: tgr goes from 0 to 1 at twice the
+					// The grow animation lasts half a second: grow goes from 0 to 1 at twice the
 					// elapsed time.
-					tgr = (Time.time - timing) * 2; //How long we're spending on the larger image
-					if (tgr > 1) {
-						tgr = 1;
+					grow = (Time.time - timing) * 2; //How long we're spending on the larger image
+					if (grow > 1) {
+						grow = 1;
 						timing = -1;
 						// When the animation ends the incoming image becomes the shown one, and
 						// its texture name is used as the movie address to load.
@@ -151,7 +149,7 @@ public class HelpImages : MonoBehaviour {
 				}
 
 				for (int i = 0; i < tList.Count; i++) {
-					tobj = tList[i];
+					image = tList[i];
 					// The images being enlarged or shown are left out of the thumbnail column.
 					if (i != incoming && i != outgoing) {
 						if (needScroll) { //setting for scroll window
@@ -162,11 +160,11 @@ public class HelpImages : MonoBehaviour {
 							tx = Screen.width - 75;
 						}
 						ty = ((topBuffer) + (i * tScale));
-						tr = new Rect(tx, ty, tobj.width * tScale / tobj.height, tScale); //True Measurement
+						drawRect = new Rect(tx, ty, image.width * tScale / image.height, tScale); //True Measurement
 
 						// Thumbnails take clicks only after the whole set has been seen; until
 						// then the images must be stepped through in order.
-						if (sawalldem == true && GUI.Button(tr, "")) {
+						if (sawAllImages == true && GUI.Button(drawRect, "")) {
 							GameMaster.playSound("RobotSpawn");
 							timing = Time.time;
 							movieTexture = null;
@@ -174,19 +172,19 @@ public class HelpImages : MonoBehaviour {
 							if (incoming != -1) outgoing = incoming;
 							incoming = i;
 						}
-						GUI.DrawTexture(tr, tobj);
+						GUI.DrawTexture(drawRect, image);
 					}
 				}
 				if (needScroll) GUI.EndScrollView();
 				if (outgoing > -1) {
-					tobj = tList[outgoing];
+					image = tList[outgoing];
 					// A texture with Repeat wrap mode keeps restarting the timer every frame, so
 					// it stays in its shrink or grow animation.
-					if (tobj.wrapMode == TextureWrapMode.Repeat) {
+					if (image.wrapMode == TextureWrapMode.Repeat) {
 						timing = Time.time;
-						tgr = 0;
+						grow = 0;
 					}
-					fullRect = maxRect(tobj);
+					fullRect = maxRect(image);
 					fullRect = new Rect((Screen.width - fullRect.width) / 2, (Screen.height - fullRect.height) / 2, fullRect.width, fullRect.height);
 					ty = topBuffer + outgoing * tScale;
 					tx = Screen.width - 75;
@@ -194,58 +192,58 @@ public class HelpImages : MonoBehaviour {
 					// and scroll offset are applied to move between thumbnail and full-screen
 					// positions.
 					if (needScroll) ty += 50 - scrollPos.y;
-					tr = new Rect(tx, ty, fullRect.width * tScale / fullRect.height, tScale);
+					drawRect = new Rect(tx, ty, fullRect.width * tScale / fullRect.height, tScale);
 					// The shown image shrinks back toward its thumbnail while timing runs, which
 					// happens after a close or a step to the next image.
-					if (timing > -1) tr = LerpRect(fullRect, tr, tgr);
-					else tr = fullRect;
+					if (timing > -1) drawRect = LerpRect(fullRect, drawRect, grow);
+					else drawRect = fullRect;
 
 					if (movieTexture != null) {
-						GUI.DrawTexture(new Rect(tr.x - 1, tr.y - 1, tr.width + 2, tr.height + 2), tobj);
-						GUI.DrawTexture(tr, movieTexture);
+						GUI.DrawTexture(new Rect(drawRect.x - 1, drawRect.y - 1, drawRect.width + 2, drawRect.height + 2), image);
+						GUI.DrawTexture(drawRect, movieTexture);
 
-						tr = new Rect(fullRect.x, fullRect.y + fullRect.height + 4, 90, 25);
-						GUI.DrawTexture(new Rect(tr.x - 2, tr.y - 2, tr.width + 4, tr.height + 2), buttonback);
-						GUI.Label(tr, "REWIND", blankSkin.label);
-						if (GUI.Button(tr, "")) {
+						drawRect = new Rect(fullRect.x, fullRect.y + fullRect.height + 4, 90, 25);
+						GUI.DrawTexture(new Rect(drawRect.x - 2, drawRect.y - 2, drawRect.width + 4, drawRect.height + 2), buttonback);
+						GUI.Label(drawRect, "REWIND", blankSkin.label);
+						if (GUI.Button(drawRect, "")) {
 							movieTexture.Stop();
 							movieTexture.Play();
 						}
-					} else GUI.DrawTexture(tr, tobj);
+					} else GUI.DrawTexture(drawRect, image);
 
 					if (tList[outgoing].name != String.Empty && movieTexture == null && www != null) {
-						GUI_tools.GUILabelGlow(new Rect(tr.x, tr.y - 25, tr.width, 25), "<size=18>LOADING VIDEO " + Mathf.Floor(www.progress * 100) + "%</size>", Color.white);
+						GUI_tools.GUILabelGlow(new Rect(drawRect.x, drawRect.y - 25, drawRect.width, 25), "<size=18>LOADING VIDEO " + Mathf.Floor(www.progress * 100) + "%</size>", Color.white);
 					}
 				}
 				if (incoming > -1) {
-					tobj = tList[incoming];
-					if (tobj.wrapMode == TextureWrapMode.Repeat) {
+					image = tList[incoming];
+					if (image.wrapMode == TextureWrapMode.Repeat) {
 						timing = Time.time;
-						tgr = 0;
+						grow = 0;
 					}
-					fullRect = maxRect(tobj);
+					fullRect = maxRect(image);
 					fullRect = new Rect((Screen.width - fullRect.width) / 2, (Screen.height - fullRect.height) / 2, fullRect.width, fullRect.height);
 
 					ty = topBuffer + incoming * tScale;
 					tx = Screen.width - 75;
 					if (needScroll) ty += 50 - scrollPos.y;
-					tr2 = new Rect(tx, ty, fullRect.width * tScale / fullRect.height, tScale);
-					GUI.DrawTexture(LerpRect(tr2, fullRect, tgr), tobj);
+					thumbRect = new Rect(tx, ty, fullRect.width * tScale / fullRect.height, tScale);
+					GUI.DrawTexture(LerpRect(thumbRect, fullRect, grow), image);
 				}
 				// Other code can read this flag to know an enlarged image is on screen.
 				GameMaster.tutorialImagesOpen = outgoing > -1;
 				if (outgoing > -1) {
 					if (timing == -1) {
-						tr = new Rect(fullRect.x + (fullRect.width - 150) / 2, fullRect.y + fullRect.height + 4, 150, 25);
+						drawRect = new Rect(fullRect.x + (fullRect.width - 150) / 2, fullRect.y + fullRect.height + 4, 150, 25);
 
-						GUI.DrawTexture(new Rect(tr.x - 2, tr.y - 2, tr.width + 4, tr.height + 2), buttonback);
-						GUI.Label(tr, (!sawalldem ? "SKIP" : "CLOSE"), blankSkin.label);
-						if (GUI.Button(tr, "")) {
+						GUI.DrawTexture(new Rect(drawRect.x - 2, drawRect.y - 2, drawRect.width + 4, drawRect.height + 2), buttonback);
+						GUI.Label(drawRect, (!sawAllImages ? "SKIP" : "CLOSE"), blankSkin.label);
+						if (GUI.Button(drawRect, "")) {
 							GameMaster.playSound("Null-Placement");
 							movieTexture = null;
 							displayVideo = false;
 							timing = Time.time;
-							sawalldem = true;
+							sawAllImages = true;
 
 						}
 					}
@@ -258,19 +256,19 @@ public class HelpImages : MonoBehaviour {
 						movieTexture = null;
 						displayVideo = false;
 						timing = Time.time;
-						if (sawalldem == false) {
+						if (sawAllImages == false) {
 							if (outgoing < tList.Count - 1) incoming = outgoing + 1;
-							else sawalldem = true;
+							else sawAllImages = true;
 						}
 					}
 				}
 			}
 			ty = 0;
 			tx = Screen.width - 75;
-			tr = new Rect(tx, ty, 75, 50);
+			drawRect = new Rect(tx, ty, 75, 50);
 			// The help button always marks the set as seen and resets the view, so reopening shows
 			// only thumbnails.
-			if (GUI.Button(tr, new GUIContent("", "View help graphics"), helpButton)) {
+			if (GUI.Button(drawRect, new GUIContent("", "View help graphics"), helpButton)) {
 				HelpButtonPressed();
 			}
 		}
@@ -281,7 +279,7 @@ public class HelpImages : MonoBehaviour {
 
 	// The time bar's View help graphics icon sends this to the Main Camera; the help button calls it too.
 	public void HelpButtonPressed() {
-				sawalldem = true;
+				sawAllImages = true;
 				timing = -1;
 				incoming = -1;
 				print("HELPIMAGES help button clicked 2");
@@ -301,7 +299,6 @@ public class HelpImages : MonoBehaviour {
 		return new Rect(xGauge, yGauge, wGauge, hGauge);
 	}
 	private IEnumerator loadWWWMovie(string movieURL) {
-		bool cont = true;
 		Debug.Log("LOADMOVIE URL[" + movieURL + "]");
 		WWW request = www = new WWW(movieURL);
 		displayVideo = true;
@@ -312,7 +309,7 @@ public class HelpImages : MonoBehaviour {
 		while (!request.isDone) yield return new WaitForSeconds(0.1f);
 		//We are in the middle of some other call if displayvideo gets set to false, and a later
 		//request replaces this one in www
-		if (displayVideo == cont && www == request) { //Don't draw the video if we've stopped it!
+		if (displayVideo == true && www == request) { //Don't draw the video if we've stopped it!
 			AudioClip audio = request.GetAudioClip(true, true);
 			if (!audio.isReadyToPlay) yield return null;
 			GameMaster.playSoundClip(audio);
@@ -321,28 +318,28 @@ public class HelpImages : MonoBehaviour {
 		}
 
 	}
-	private Rect maxRect(Texture2D tObj) {
-		Rect tr = new Rect(0, 0, tObj.width, tObj.height);
-		float rat;
+	private Rect maxRect(Texture2D image) {
+		Rect fitted = new Rect(0, 0, image.width, image.height);
+		float scale;
 		// Limits never go below 700x460, even on smaller screens.
 		float maxW = Mathf.Max(700, Screen.width - 200);
 		float maxH = Mathf.Max(460, Screen.height - 90);
-		if (tr.width > maxW || tr.height > maxH) {
-			float tAspect = maxW / maxH;
-			float mAspect = 700f / 460f;
+		if (fitted.width > maxW || fitted.height > maxH) {
+			float limitAspect = maxW / maxH;
+			float targetAspect = 700f / 460f;
 
 			// The limit box is reshaped to a 700:460 ratio, then the image is scaled to fit inside
 			// it, e.g. 1400x920 into 700x460 gives a scale of 0.5.
-			if (tAspect > mAspect) maxW = maxH * 700f / 460f; //700 was the img width
+			if (limitAspect > targetAspect) maxW = maxH * 700f / 460f; //700 was the img width
 			else maxH = maxW * 460f / 700f;
 
 			// A wider image is scaled by width, a taller one by height. Images already inside the
 			// limits keep their own size.
-			if (tr.width / tr.height > maxW / maxH) rat = maxW / tr.width;
-			else rat = maxH / tr.height;
-			tr.width *= rat;
-			tr.height *= rat;
+			if (fitted.width / fitted.height > maxW / maxH) scale = maxW / fitted.width;
+			else scale = maxH / fitted.height;
+			fitted.width *= scale;
+			fitted.height *= scale;
 		}
-		return tr;
+		return fitted;
 	}
 }

@@ -11,7 +11,7 @@ public class TutorialImages : MonoBehaviour {
 	private float timing = -1;
 	private float tScale = 60.0F;
 	private Rect fullRect = new Rect();
-	private bool sawalldem = false;
+	private bool sawAllImages = false;
 	private GUISkin blankSkin;
 	private string tLevelID = "GENERAL";
 	private bool Open = false;
@@ -45,7 +45,7 @@ public class TutorialImages : MonoBehaviour {
 	void OnGUI () {
 		float py=0;
 		float px=0;
-		Texture2D tObj = null;
+		Texture2D image = null;
 		float gauge = 1;
 		Rect rect = new Rect();
 		Rect mRect = new Rect();
@@ -72,7 +72,7 @@ public class TutorialImages : MonoBehaviour {
 				print(tLevelID+"  "+tList.Count);
 			}
 
-			sawalldem = false;
+			sawAllImages = false;
 			timing = Time.time;
 			movieTexture = null;
 			incoming = 0;
@@ -115,7 +115,7 @@ public class TutorialImages : MonoBehaviour {
 				}
 
 				for(int i=0; i<tList.Count; i++) {
-					tObj = tList[i];
+					image = tList[i];
 					// The enlarged and the growing image are drawn separately below, so they are
 					// left out of the thumbnail column.
 					if(i!=incoming && i!=outgoing) {
@@ -129,10 +129,10 @@ public class TutorialImages : MonoBehaviour {
 						py = tOffset + i*tScale;
 						// Width keeps the aspect ratio at 60 px height: a 200x100 texture becomes
 						// 120x60.
-						rect = new Rect(px, py, tObj.width * tScale / tObj.height, tScale);
+						rect = new Rect(px, py, image.width * tScale / image.height, tScale);
 						// Thumbnails only react to clicks once every image has been seen or the
 						// panel was closed; before that, clicks step through the images in order.
-						if(sawalldem) {
+						if(sawAllImages) {
 							if(GUI.Button(rect, string.Empty)) {
 								GameMaster.playSound("detect3");
 								timing = Time.time;
@@ -146,21 +146,21 @@ public class TutorialImages : MonoBehaviour {
 								incoming = i;
 							}
 						}
-						GUI.DrawTexture(rect, tObj);
+						GUI.DrawTexture(rect, image);
 					}
 				}
 				
 				if(useScrollbar) GUI.EndScrollView();
 				
 				if(outgoing>-1) {
-					tObj = tList[outgoing];
+					image = tList[outgoing];
 					// A Repeat wrap mode texture restarts the timer every frame, so its animation
 					// stays at gauge 0.
-					if(tObj.wrapMode == TextureWrapMode.Repeat) {
+					if(image.wrapMode == TextureWrapMode.Repeat) {
 						timing = Time.time;
 						gauge = 0;
 					}
-					mRect = maxRect(tObj);
+					mRect = maxRect(image);
 					fullRect = new Rect(Screen.width - mRect.width - 75, (Screen.height-mRect.height)/2, mRect.width, mRect.height);
 				
 					py = tOffset + outgoing * tScale;
@@ -173,7 +173,7 @@ public class TutorialImages : MonoBehaviour {
 					if(timing>-1) rect = LerpRect(fullRect, rect, gauge);
 					else rect = fullRect;
 					if(movieTexture!=null) {
-						GUI.DrawTexture(new Rect(rect.x-2,rect.y-2,rect.width+4,rect.height+4), tObj);
+						GUI.DrawTexture(new Rect(rect.x-2,rect.y-2,rect.width+4,rect.height+4), image);
 						GUI.DrawTexture(rect, movieTexture);
 						rect = new Rect(fullRect.x, fullRect.y + fullRect.height +4, 90, 25);
 						GUI.DrawTexture(new Rect(rect.x-2,rect.y-2,rect.width+4,rect.height+2), buttonback);
@@ -186,7 +186,7 @@ public class TutorialImages : MonoBehaviour {
 						}
 						if(!movieTexture.isPlaying) GUI_tools.GUILabelGlow(new Rect(rect.x + (rect.width)/2 - 75, rect.y + rect.height/2, rect.width, 25), "<size=18>VIDEO COMPLETE</size>\nCLICK ANYWHERE", Color.white);
 					} else {
-						GUI.DrawTexture(rect, tObj);
+						GUI.DrawTexture(rect, image);
 					}
 					
 					if(tList[outgoing].name != string.Empty && movieTexture==null && www!=null) {
@@ -195,12 +195,12 @@ public class TutorialImages : MonoBehaviour {
 				}
 				
 				if(incoming>-1) {
-					tObj = tList[incoming];
-					if(tObj.wrapMode == TextureWrapMode.Repeat) {
+					image = tList[incoming];
+					if(image.wrapMode == TextureWrapMode.Repeat) {
 						timing = Time.time;
 						gauge = 0;
 					}
-					mRect = maxRect(tObj);
+					mRect = maxRect(image);
 					fullRect = new Rect(Screen.width - mRect.width - tScale - 5, (Screen.height-mRect.height)/2, mRect.width, mRect.height);
 				
 					py = tOffset + incoming * tScale;
@@ -208,7 +208,7 @@ public class TutorialImages : MonoBehaviour {
 					if(useScrollbar) py += 50 - scrollPos.y;
 					
 					rect = new Rect(px, py, mRect.width * tScale / mRect.height, tScale);
-					GUI.DrawTexture(LerpRect(rect, fullRect, gauge), tObj);
+					GUI.DrawTexture(LerpRect(rect, fullRect, gauge), image);
 				}
 				
 				// Tells other code whether an image is currently enlarged.
@@ -218,7 +218,7 @@ public class TutorialImages : MonoBehaviour {
 					if(timing==-1) {
 						rect = new Rect(fullRect.x + (fullRect.width-150)/2, fullRect.y + fullRect.height +4, 150, 25);
 						GUI.DrawTexture(new Rect(rect.x-2,rect.y-2,rect.width+4,rect.height+2), buttonback);
-						GUI.Label(rect, sawalldem ? "CLOSE" : "CLOSE TUTORIAL", blankSkin.label);
+						GUI.Label(rect, sawAllImages ? "CLOSE" : "CLOSE TUTORIAL", blankSkin.label);
 						if(GUI.Button(rect, string.Empty)) {
 							GameMaster.playSound("Null-Placement");
 							movieTexture = null;
@@ -230,7 +230,7 @@ public class TutorialImages : MonoBehaviour {
 							// Closing starts an animation while nothing is growing, so the image
 							// shrinks away and outgoing becomes -1.
 							timing = Time.time;
-							sawalldem = true;
+							sawAllImages = true;
 						}
 					}
 					if(GUI.Button(new Rect(0,0,Screen.width, Screen.height), string.Empty)) {
@@ -242,11 +242,11 @@ public class TutorialImages : MonoBehaviour {
 						}
 						displayVideo = false;
 						timing = Time.time;
-						if(!sawalldem) {
+						if(!sawAllImages) {
 							// On the first pass each click advances to the next image; past the
 							// last one the pass ends.
 							if(outgoing < tList.Count-1) incoming = outgoing + 1;
-							else sawalldem = true;
+							else sawAllImages = true;
 						}
 					}
 				}
@@ -276,7 +276,7 @@ public class TutorialImages : MonoBehaviour {
 					GameMaster.isTutorial = false;
 					GameMaster.tutorialStep = -100;
 					GameMaster.tutorialTarget.x = -1000;
-					sawalldem = false;
+					sawAllImages = false;
 					timing = Time.time;
 					incoming = 0;
 					
@@ -286,7 +286,7 @@ public class TutorialImages : MonoBehaviour {
 				
 		        else {
 		        	// Outside that step the button only toggles the panel, with no image enlarged.
-		        	sawalldem = true;
+		        	sawAllImages = true;
 					timing = -1;
 					incoming = -1;
 					Open = !Open;
@@ -312,7 +312,6 @@ public class TutorialImages : MonoBehaviour {
 	/// Waits for the movie to be playable, then for the whole download, polling every 0.1 s.
 	/// </summary>
 	IEnumerator loadWWWMovie(string movieURL) {
-		bool localshowvid = true;
         Debug.Log("LOADMOVIE URL["+movieURL+"]");
         WWW request = www = new WWW(movieURL);
         displayVideo = true;
@@ -324,7 +323,7 @@ public class TutorialImages : MonoBehaviour {
 		}
 		// Closing or clicking during loading clears displayVideo, and a later request replaces
 		// this one in www, so the movie is then not shown.
-		if(displayVideo==localshowvid && www==request) {
+		if(displayVideo==true && www==request) {
 			wwwaudio = request.GetAudioClip(true,true);
 			// Waits only one frame for the audio.
 			if (!wwwaudio.isReadyToPlay)
@@ -337,8 +336,8 @@ public class TutorialImages : MonoBehaviour {
 		}
 	}
 	
-	Rect maxRect(Texture2D tObj) {
-		Rect mRect = new Rect(0,0,tObj.width, tObj.height);
+	Rect maxRect(Texture2D image) {
+		Rect mRect = new Rect(0,0,image.width, image.height);
 		float scale;
 		
 		// Bounds are at least 700x460; a 1280x720 screen gives 1080x630.
