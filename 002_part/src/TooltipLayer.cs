@@ -61,12 +61,12 @@ public class TooltipLayer : MonoBehaviour
 		{
 			for (int j = 0; j < 64; j++)
 			{
-				int nTarget = j * 64 + i;
+				int pixelIndex = j * 64 + i;
 				int glowVal = 0;
 				if ((i < 2 || ((i > 62 || (j < 2 || j > 62)))))
 					glowVal = 255;
 				glowColor.a = (byte)glowVal;
-				cols[nTarget] = glowColor;
+				cols[pixelIndex] = glowColor;
 			}
 		}
 		glowBox.SetPixels32(cols);
@@ -76,19 +76,19 @@ public class TooltipLayer : MonoBehaviour
 		{
 			for (int j = 0; j < 128; j++)
 			{
-				int nTarget = j * 128 + i;
+				int pixelIndex = j * 128 + i;
 				float d = Mathf.Sqrt(Mathf.Pow(i-64,2) + Mathf.Pow(j-64,2));
 				// A white ring from radius 60 up to 63 around the centre, semi-transparent black
 				// outside 62, clear inside.
 				if (d < 63 && d >= 60)
 				{
-					cols[nTarget] = glowColor;
+					cols[pixelIndex] = glowColor;
 				}
 				else
 				{
 					int glowVal = d >= 62 ? 128 : 0;
 					fillColor.a = (byte)glowVal;
-					cols[nTarget] = fillColor;
+					cols[pixelIndex] = fillColor;
 					
 				}
 			}
@@ -122,8 +122,7 @@ public class TooltipLayer : MonoBehaviour
 					lastHideTime = Time.time;
 					GUIContent guiContent = new GUIContent(GUI_tools.toolTipStorage);
 					tipRect = new Rect((Input.mousePosition.x - 100), (Screen.height - Input.mousePosition.y + 30), 200, 25);
-					float aHeight = (10 + GUI.skin.customStyles[1].CalcHeight(guiContent, 200));
-					tipRect.height = aHeight;
+					tipRect.height = (10 + GUI.skin.customStyles[1].CalcHeight(guiContent, 200));
 					// Tips are kept at x of 200 or more, and off the right and bottom screen
 					// edges.
 					if (!((tipRect.x >= 200)))
