@@ -75,14 +75,14 @@ public class Manager : MonoBehaviour{
 		nodeObjectList = new Rigidbody[nodeCount];
 		List<Vector3> locationList = new List<Vector3>();
 		for ( int i = 0; i < nodeList.Length; i++){
-			var  o = GameObject.Find("Node"+nodeList[i]);	
+			var  nodeObject = GameObject.Find("Node"+nodeList[i]);	
 			//if we don't have this pre-created we need to create it now
-			if (o == null){
-				o = ( Instantiate(node, findEmpty(locationList), Quaternion.identity) as Transform).gameObject;
-				o.name = "Node"+nodeList[i];
+			if (nodeObject == null){
+				nodeObject = ( Instantiate(node, findEmpty(locationList), Quaternion.identity) as Transform).gameObject;
+				nodeObject.name = "Node"+nodeList[i];
 	    	}		
-			locationList.Add(o.transform.position);
-			nodeObjectList[i] = o.rigidbody; //save our Rigidbody reference pointer		
+			locationList.Add(nodeObject.transform.position);
+			nodeObjectList[i] = nodeObject.rigidbody; //save our Rigidbody reference pointer		
 		}
 		currentSelection = GameObject.Find("Plane").transform;
 		cameraFocus = currentSelection.position;
@@ -102,9 +102,7 @@ public class Manager : MonoBehaviour{
 	/// Always returns the origin, so every node created in Start starts at the same point.
 	/// </summary>
 	private Vector3 findEmpty( List<Vector3> locList){
-		float dr = 0;
-		Vector3 loc = new Vector3();
-		return loc;
+		return new Vector3();
 	}
 
 	/// <summary>
@@ -113,12 +111,12 @@ public class Manager : MonoBehaviour{
 	/// </summary>
 	private string findPairHilite( int srcID, int destID){
 		if (newReasons.ContainsKey(stepNum)){
-			var vhash = newReasons[stepNum] as Hashtable;
+			var stepReasons = newReasons[stepNum] as Hashtable;
 			for (int i = 0; i < linkHiliteList.Length; i++){					
-				var testit = vhash[linkHiliteList[i]] as int[];
-				if (testit != null)
-					for (int j = 0; j < testit.Length; j+=2)
-						if (testit[j] == srcID && testit[j+1] == destID){//found
+				var hilitePairs = stepReasons[linkHiliteList[i]] as int[];
+				if (hilitePairs != null)
+					for (int j = 0; j < hilitePairs.Length; j+=2)
+						if (hilitePairs[j] == srcID && hilitePairs[j+1] == destID){//found
 							return linkHiliteList[i];
 						}
 			}
@@ -155,107 +153,105 @@ public class Manager : MonoBehaviour{
 	        var src = getBody(pointsToGraph[i]);
 			var dest = getBody(pointsToGraph[i+1]);
 
-			var lt = findPairHilite(pointsToGraph[i], pointsToGraph[i+1]);
+			var pairHilite = findPairHilite(pointsToGraph[i], pointsToGraph[i+1]);
 	        // forceVector is never assigned, so it stays 0 and these forces add nothing.
-	        var direction = (dest.transform.position-src.transform.position)*forceVector;
 
 	        src.AddForce(-src.transform.position*forceVector);
 	        dest.AddForce(-dest.transform.position*forceVector);	
 			if (bUpdatePosition){
-				if (lt != "nan" || showAllPoints || src.transform == currentSelection || dest.transform == currentSelection){		
-					Transform mynewObj;
+				if (pairHilite != "nan" || showAllPoints || src.transform == currentSelection || dest.transform == currentSelection){		
+					Transform marker;
 					if (pointstep > 1)
-						mynewObj = (Instantiate(pointer , src.position,Quaternion.identity)as Transform);
+						marker = (Instantiate(pointer , src.position,Quaternion.identity)as Transform);
 					else
-						mynewObj = (Instantiate(arrow , src.position,Quaternion.identity)as Transform);
+						marker = (Instantiate(arrow , src.position,Quaternion.identity)as Transform);
 
-					Vector3 scale = mynewObj.localScale;
+					Vector3 scale = marker.localScale;
 					scale.x = newScale;
 					scale.y = newScale;
-					mynewObj.localScale = scale;
+					marker.localScale = scale;
 								
-					bool bFound = true;
-					switch (lt){
+					switch (pairHilite){
 						case "vstep1":
-							mynewObj.renderer.material.mainTexture = colors[0];
+							marker.renderer.material.mainTexture = colors[0];
 							break;
 						case "vstep2":
-							mynewObj.renderer.material.mainTexture = colors[1];
-							mynewObj.position += new Vector3(0, 0.5f, 0);	
+							marker.renderer.material.mainTexture = colors[1];
+							marker.position += new Vector3(0, 0.5f, 0);	
 							break;
 						case "wstep1":
-							mynewObj.renderer.material.mainTexture = colors[3];
+							marker.renderer.material.mainTexture = colors[3];
 							break;
 						case "wstep2":
-							mynewObj.renderer.material.mainTexture = colors[5];
-							mynewObj.position += new Vector3(0.5f, 0, 0);	
+							marker.renderer.material.mainTexture = colors[5];
+							marker.position += new Vector3(0.5f, 0, 0);	
 							break;
 						default:
-							mynewObj.renderer.material.mainTexture = colors[4];
-							scale = mynewObj.localScale;
+							marker.renderer.material.mainTexture = colors[4];
+							scale = marker.localScale;
 							scale.x = newScale*0.6f;
 							scale.y = newScale*0.6f;
-							mynewObj.localScale = scale;		
+							marker.localScale = scale;		
 							break;
 					}	
-					var myPointer = mynewObj.GetComponent(typeof(Pointer )) as Pointer;
-					myPointer.Init(src.transform,dest.transform,pointsToGraph[i+1],mynewObj.position);
+					var myPointer = marker.GetComponent(typeof(Pointer )) as Pointer;
+					myPointer.Init(src.transform,dest.transform,pointsToGraph[i+1],marker.position);
 				}
 			}
 		}
 
-		Pather tr = null;
+		Pather path = null;
 		// Walks paths as six source/dest pairs, so paths needs at least 12 entries.
-		for (int iSk = 0; iSk < 12;iSk+=2){
-			var src = paths[iSk];
-			var dest = paths[iSk+1];
+		for (int i = 0; i < 12;i+=2){
+			var src = paths[i];
+			var dest = paths[i+1];
 			if (bUpdatePosition){
-				Transform mynewObj;
+				Transform marker;
 				if (pointstep > 1)
-					mynewObj = (Instantiate(pather , src.position,Quaternion.identity)as Transform);
+					marker = (Instantiate(pather , src.position,Quaternion.identity)as Transform);
 				else
-					mynewObj = (Instantiate(arrowPath , src.position,Quaternion.identity)as Transform);
+					marker = (Instantiate(arrowPath , src.position,Quaternion.identity)as Transform);
 				
-				Vector3 scale = mynewObj.localScale;
-				// iSk/4 is integer division: pairs 0 and 2 map to constraint 0, 4 and 6 to 1, 8
+				Vector3 scale = marker.localScale;
+				// i/4 is integer division: pairs 0 and 2 map to constraint 0, 4 and 6 to 1, 8
 				// and 10 to 2; the pairs of the selected constraint are drawn larger.
-				if (Mathf.Ceil(iSk/4) == stepNum){
+				if (Mathf.Ceil(i/4) == stepNum){
 					scale.x = 0.3f;
 					scale.y = 0.3f;
 				}else{
 					scale.x = 0.1f;
 					scale.y = 0.1f;				
 				}
-				mynewObj.localScale = scale;
+				marker.localScale = scale;
 				
-				mynewObj.renderer.material.mainTexture = colors[2];
-				tr = mynewObj.GetComponent(typeof(Pather )) as Pather;
-				tr.Init(src,dest);
+				marker.renderer.material.mainTexture = colors[2];
+				path = marker.GetComponent(typeof(Pather )) as Pather;
+				path.Init(src,dest);
 			}
 		}
 		
 		// newLinks must already hold an entry for stepNum, which Start guarantees by running
 		// calculateStep before the first physics step.
-		var ftest = newLinks[stepNum] as int[];
-		for (int i = 0; i < ftest.Length;i+=2){
-			var src = getBody(ftest[i]);
-			var dest = getBody(ftest[i+1]);
+		var missingLinks = newLinks[stepNum] as int[];
+		for (int i = 0; i < missingLinks.Length;i+=2){
+			var src = getBody(missingLinks[i]);
+			var dest = getBody(missingLinks[i+1]);
 			if (bUpdatePosition){
 				var start = src.position;
 				start.y+=0.5f;
-				Transform mynewObj;
+				Transform marker;
 				if (pointstep > 1)
-					mynewObj = (Instantiate(pather , start ,Quaternion.identity)as Transform);
+					marker = (Instantiate(pather , start ,Quaternion.identity)as Transform);
 				else
-					mynewObj = (Instantiate(arrowPath , start ,Quaternion.identity)as Transform);
+					marker = (Instantiate(arrowPath , start ,Quaternion.identity)as Transform);
 
-				Vector3 scale = mynewObj.localScale;
+				Vector3 scale = marker.localScale;
 				scale.x = newScale;
 				scale.y = newScale;
-				mynewObj.localScale = scale;				
+				marker.localScale = scale;				
 
-				tr = mynewObj.GetComponent(typeof(Pather )) as Pather;
-				tr.Init(src.transform,dest.transform);
+				path = marker.GetComponent(typeof(Pather )) as Pather;
+				path.Init(src.transform,dest.transform);
 			}
 		}
 		
@@ -278,10 +274,10 @@ public class Manager : MonoBehaviour{
 		}
 		
 		//set color of all nodes back to standard
-		var o = FindObjectsOfType(typeof(Rigidbody)) as Rigidbody[];	
-		for (int i = 0; i < o.Length; i++){
-			if (o[i].renderer)
-				o[i].renderer.material.mainTexture = colors[6];		
+		var bodies = FindObjectsOfType(typeof(Rigidbody)) as Rigidbody[];	
+		for (int i = 0; i < bodies.Length; i++){
+			if (bodies[i].renderer)
+				bodies[i].renderer.material.mainTexture = colors[6];		
 		}
 		
 		return 0;
@@ -297,7 +293,7 @@ public class Manager : MonoBehaviour{
 		if (GUI.Button(new Rect(Screen.width-95, 75, 90, 70), (showAllPoints == false) ? "SHOW\nGRAPH" : "HIDE\nGRAPH"))
 			showAllPoints = !showAllPoints;
 		
-		bool startMe = false;
+		bool connectShown = false;
 		for ( int i = 0; i < maxSteps; i++){
 			GUI.DrawTexture(new Rect(5, 5+i*95, 100, 90), (errNum[i] <= 0) ? colors[5] : colors[7]);			
 			if (GUI.Button(new Rect(5, 5+i*95, 100, 90), "CONSTRAINT \n"+contType[i]+"\n"+contmembers[i*2]+"->"+contmembers[1+i*2]+"\nUNLINKED:"+(errNum[i]/2))){
@@ -309,9 +305,9 @@ public class Manager : MonoBehaviour{
 			// Only the selected constraint gets a CONNECT button, and only while it still has
 			// missing links.
 			if (i == stepNum)
-			if (startMe == false) 	
+			if (connectShown == false) 	
 			if (errNum[i] > 0) {
-				startMe = true;
+				connectShown = true;
 				if (GUI.Button(new Rect(105, 25+i*95, 100, 30),"CONNECT")){
 					print("Connect");
 					numAdditions++;
@@ -352,51 +348,50 @@ public class Manager : MonoBehaviour{
 		var constA = contmembers[tstepNum*2];
 		var constB = contmembers[1+tstepNum*2];
 		
-		var useHashTable = newReasons[tstepNum] as Hashtable;
 		// Every call starts a fresh table, replacing the previous reasons for this constraint.
-		useHashTable = new Hashtable();
-		int[] locResult = null;
+		var useHashTable = new Hashtable();
+		int[] candidates = null;
 			
-		List<int> xlst = new List<int>();
-		List<int> ilst = new List<int>();
+		List<int> missingLinks = new List<int>();
+		List<int> presentLinks = new List<int>();
 			
 		useHashTable.Add("vstep1",findLinks(new int[] {0,constA}));
 
 		if (constType == "beta"){
 			useHashTable.Add("vstep2",findLinks(useHashTable["vstep1"] as int[]));
 			useHashTable.Add("wstep1",new int[0]);
-			locResult = connectLinks(new int[] {0,constB}, useHashTable["vstep2"] as int[]);
+			candidates = connectLinks(new int[] {0,constB}, useHashTable["vstep2"] as int[]);
 		
 		}else if (constType == "delta"){
 			useHashTable.Add("vstep2",findLinks(useHashTable["vstep1"] as int[])); //only generate answers from the source matches
 			useHashTable.Add("wstep1",findLinks(new int[] {0,constB}));
-			locResult = connectLinks(useHashTable["wstep1"] as int[], useHashTable["vstep2"] as int[]);
+			candidates = connectLinks(useHashTable["wstep1"] as int[], useHashTable["vstep2"] as int[]);
 			
 		}
 		else if (constType == "gamma"){
 			useHashTable.Add("vstep2",new int[0]);
 			useHashTable.Add("wstep1",findLinks(new int[] {0,constB}));
-			locResult = connectLinks(useHashTable["wstep1"] as int[], useHashTable["vstep1"] as int[]);
+			candidates = connectLinks(useHashTable["wstep1"] as int[], useHashTable["vstep1"] as int[]);
 		}
 		//split into links already in the graph and links that are not
-		for (int i = 0; i < locResult.Length;i+=2){
+		for (int i = 0; i < candidates.Length;i+=2){
 			var bFound = false;
 			for (int j = 0; j < pointsToGraph.Length;j+=2){				
-				if (pointsToGraph[j] == locResult[i] && pointsToGraph[j+1] == locResult[i+1]){
+				if (pointsToGraph[j] == candidates[i] && pointsToGraph[j+1] == candidates[i+1]){
 					bFound = true;
 					break;
 				}
 			}
 			if (bFound){
-				ilst.Add(locResult[i]);
-				ilst.Add(locResult[i+1]);
+				presentLinks.Add(candidates[i]);
+				presentLinks.Add(candidates[i+1]);
 			}else{
-				xlst.Add(locResult[i]);
-				xlst.Add(locResult[i+1]);
+				missingLinks.Add(candidates[i]);
+				missingLinks.Add(candidates[i+1]);
 			}
 		}
-		newLinks[tstepNum] = xlst.ToArray();
-		useHashTable.Add("wstep2",ilst.ToArray());		
+		newLinks[tstepNum] = missingLinks.ToArray();
+		useHashTable.Add("wstep2",presentLinks.ToArray());		
 		newReasons[tstepNum] = useHashTable;
 		
 		//color our constraint points
@@ -451,16 +446,15 @@ public class Manager : MonoBehaviour{
 	public int[] addif( int[] pair, int[] list) {		
 		if (list == null)
 			return (int[])pair.Clone();
-		int ist = 0;
 		for (int j = 0; j < list.Length; j+=2)
-			if (pair[ist] == list[j])
-				if (pair[ist+1] == list[j+1])
+			if (pair[0] == list[j])
+				if (pair[1] == list[j+1])
 					return list; //list already contains input pair
-		var newlist2 = new int[list.Length + pair.Length];
-		list.CopyTo(newlist2, 0);
-		pair.CopyTo(newlist2, list.Length);
+		var extended = new int[list.Length + pair.Length];
+		list.CopyTo(extended, 0);
+		pair.CopyTo(extended, list.Length);
 		
-		return newlist2;
+		return extended;
 	}//end add if
 		
 	/// <summary>
@@ -468,9 +462,9 @@ public class Manager : MonoBehaviour{
 	/// </summary>
 	public Rigidbody getBody ( int ind ){
 		//retrieve the references to rigidbodies we've already precalculated when starting
-		for (int iSk = 0; iSk < nodeCount; iSk++){
-			if (ind == nodeList[iSk])
-				return nodeObjectList[iSk];
+		for (int i = 0; i < nodeCount; i++){
+			if (ind == nodeList[i])
+				return nodeObjectList[i];
 		}
 		return null;
 	}
