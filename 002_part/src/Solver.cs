@@ -56,8 +56,6 @@ public class Solver
 	{
 		_instance.Variables = new List<object>();
 		_instance.Constraints = new List<object>();
-		bool loadTutorial = false;
-		string levelName = string.Empty;
 		String levelNumber;
 
 		if (!RuntimeServices.EqualityOperator(GlobalData.PlayerFactories, null))
@@ -74,7 +72,7 @@ public class Solver
 			strData			= (Resources.Load("Tutorial1") as TextAsset).text;
 		 }
 
-		String tutorialFile = null;
+		String modelData = null;
 		tutorialNumber = 10;
 		if (levelNumber.IndexOf("Tutorial") > -1)
 		{
@@ -108,47 +106,47 @@ public class Solver
 
 			// The dictionary resource name has a space before the number, as in "TutorialDict 3";
 			// the level resource has none.
-			tutorialFile = (Resources.Load("Tutorial" + tutorialNumber) as TextAsset).text;
+			modelData = (Resources.Load("Tutorial" + tutorialNumber) as TextAsset).text;
 			strDictionary = (Resources.Load("TutorialDict " + tutorialNumber) as TextAsset).text;
 		}
 		 else
 		 {
 			isTutorial = false;
-			tutorialFile = strData;
+			modelData = strData;
 			if (GlobalData.demoMode || Application.isEditor)
 			 {
 				// Demo files are loaded once and cached for every later level.
 				if (RuntimeServices.EqualityOperator(demoDayInst, null))
 				 {
-					TextAsset[] uberStrings = Resources.LoadAll<TextAsset>("demoday");
+					TextAsset[] demoFiles = Resources.LoadAll<TextAsset>("demoday");
 					demoDayInst = new List<String>();
-					for (int i = 0; i < uberStrings.Length; i++)
-						demoDayInst.Add(uberStrings[i].text);
+					for (int i = 0; i < demoFiles.Length; i++)
+						demoDayInst.Add(demoFiles[i].text);
 				}
 				// Banks random samples until the total model text reaches 20000 characters; an
 				// empty sample adds zero length and never ends the loop.
-				for (int c = 0; c < 20000; c += tutorialFile.Length)
+				for (int totalLength = 0; totalLength < 20000; totalLength += modelData.Length)
 				{
-					string p	= demoDayInst[UnityEngine.Random.Range(0, demoDayInst.Count)];
-					tutorialFile = getElement(p, "model_data");
-					strDictionary = getElement(p, "dictionary");
-					strResults = getElement(p, "points_to_graph");
-					GameInstance.bankGameStrings(tutorialFile, strDictionary, strResults);
+					string sample	= demoDayInst[UnityEngine.Random.Range(0, demoDayInst.Count)];
+					modelData = getElement(sample, "model_data");
+					strDictionary = getElement(sample, "dictionary");
+					strResults = getElement(sample, "points_to_graph");
+					GameInstance.bankGameStrings(modelData, strDictionary, strResults);
 					
 					// Each sample is banked a second time, wrapped with one made-up memcpy
 					// constraint built from its own var-offset uids.
-					String strC = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n" +
+					String fakeConstraintXml = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n" +
     				"<upsio-pointer-constraints>\n  " +
-					makeFakeMemcpyXML(tutorialFile) + 
+					makeFakeMemcpyXML(modelData) + 
 					"  </upsio-pointer-constraints>\n";
-					Debug.Log(strC);
+					Debug.Log(fakeConstraintXml);
 					
-					GameInstance.bankGameStrings(strC, strDictionary, strResults);
+					GameInstance.bankGameStrings(fakeConstraintXml, strDictionary, strResults);
 				}
 				
 				// The banked totals replace the single level, and results are cleared so the
 				// default empty arcs are used.
-				tutorialFile = GameInstance.bankGameInstanceXml;
+				modelData = GameInstance.bankGameInstanceXml;
 				strDictionary = GameInstance.bankDictionaryXml;
 				strResults = string.Empty;
 			}
@@ -160,10 +158,9 @@ public class Solver
 			strResults="<?xml version=\"1.0\" encoding=\"UTF-8\"?><arcs />";
 		if (strDictionary == string.Empty)
 			strDictionary="<?xml version=\"1.0\" encoding=\"UTF-8\"?><uid-dictionary> </uid-dictionary>";
-		String strResults2 = strDictionary;
 		
 		// Pass new stng to and build a new parser
-		_instance.newGameInstance = new GameInstance(tutorialFile,strResults2,strResults);
+		_instance.newGameInstance = new GameInstance(modelData,strDictionary,strResults);
 		_instance.newGameInstance.tutorialNumber = tutorialNumber;
 	}
 
@@ -173,24 +170,23 @@ public class Solver
 		SetData(gameInstance, uberString.text);
 	}
 
-	public static String getElement(String J, String seek)
+	public static String getElement(String json, String seek)
 	{
 		// Finds seek, skips to the colon and takes text up to the next quote-comma, skipping two
 		// characters to pass ':"'. For "model_data":"ab", gives ab; the last value of an object
 		// ends at the quote-brace instead.
-		int nMID			= J.IndexOf(seek);
-		String r			= string.Empty;
-		if (nMID == -1) return r;
-		nMID				= J.IndexOf(":", nMID);
-		int nMEND			= J.IndexOf("\",", nMID);
-		if (nMEND == -1)
-			nMEND			= J.IndexOf("\"}", nMID);
-		String strMID		= J.Substring(nMID + 2, nMEND - nMID - 2);
+		int start			= json.IndexOf(seek);
+		if (start == -1) return string.Empty;
+		start				= json.IndexOf(":", start);
+		int end			= json.IndexOf("\",", start);
+		if (end == -1)
+			end			= json.IndexOf("\"}", start);
+		String value		= json.Substring(start + 2, end - start - 2);
 		
-		strMID				= strMID.Replace("\\n","\n"); 
-		strMID				= strMID.Replace("\\\"","\"");
+		value				= value.Replace("\\n","\n"); 
+		value				= value.Replace("\\\"","\"");
 		
-		return strMID;
+		return value;
 	}
 
 	public static string reQuote(String str)
