@@ -60,9 +60,9 @@ public class Pather : MonoBehaviour
 				newPos.x+= Mathf.Sin(dTime*2*Mathf.PI)*4;
 				// Stretches z to four times the step length so the marker spans its own motion as
 				// it faces the new point.
-				var wwSx = 4 * Vector3.Distance(transform.position,newPos);
+				var stretchLength = 4 * Vector3.Distance(transform.position,newPos);
 				Vector3 stretch = transform.localScale;
-				stretch.z = wwSx;
+				stretch.z = stretchLength;
 				transform.localScale = stretch;
 		    	transform.LookAt(newPos);
 		   		transform.position = newPos;
@@ -74,9 +74,9 @@ public class Pather : MonoBehaviour
 			  	scale.y = 10*(1-dTime);			//polish, let's have them shrink and disappear when they connect
 			  	transform.localScale = scale;
 			  }
-			var newSx = 4 * Vector3.Distance(transform.position,newPos);
+			var stretchLength = 4 * Vector3.Distance(transform.position,newPos);
 			Vector3 stretch = transform.localScale;
-			stretch.z = newSx;
+			stretch.z = stretchLength;
 			transform.localScale = stretch;
 	        transform.LookAt(newPos);
     	    transform.position = newPos;

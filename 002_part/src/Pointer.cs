@@ -30,7 +30,7 @@ public class Pointer : MonoBehaviour
 		travelheight = Vector3.Distance(tsrc.position, tdest.position);
 		if (BotController.focusedObject == source.rigidbody)
 		{
-			transform.localScale = new Vector3((float)(transform.localScale.x * 2), (float)(transform.localScale.y * 2), transform.localScale.z);
+			transform.localScale = new Vector3(transform.localScale.x * 2, transform.localScale.y * 2, transform.localScale.z);
 		}
 		sourcePosition = tSPos;
 	}
@@ -60,7 +60,7 @@ public class Pointer : MonoBehaviour
 				// height up to 4 above it and back.
 				newPos.y += (1 - Mathf.Cos(dTime * (float)2 * (float)3.141593)) * 2;
 				newPos.x += Mathf.Sin(dTime * (float)2 * (float)3.141593) * 2;
-				transform.localScale = new Vector3(transform.localScale.x, transform.localScale.y, (float)(float)0.5);
+				transform.localScale = new Vector3(transform.localScale.x, transform.localScale.y, (float)0.5);
 				transform.LookAt(newPos);
 				transform.position = newPos;
 			}
@@ -71,7 +71,7 @@ public class Pointer : MonoBehaviour
 				newPos.y += (float)0.5 * Mathf.Sin(dTime * (float)3.141593) * travelheight;
 				// Stretches the marker along its direction of travel, five times this step's
 				// displacement.
-				transform.localScale = new Vector3(transform.localScale.x, transform.localScale.y, (float)(5 * Vector3.Distance(transform.position, newPos)));
+				transform.localScale = new Vector3(transform.localScale.x, transform.localScale.y, 5 * Vector3.Distance(transform.position, newPos));
 				transform.LookAt(newPos);
 				transform.position = newPos;
 			}
