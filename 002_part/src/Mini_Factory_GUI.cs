@@ -18,9 +18,9 @@ public class Mini_Factory_GUI : MonoBehaviour{
 		
 		// Draws nothing until an ID has been set.
 		if (myID != string.Empty){
-		// Screen y grows upward while GUI y grows downward, hence Screen.height - v2.y.
-		var v2   = FindCamera().WorldToScreenPoint(transform.position);
-		GUI_tools.GUILabelGlow(new Rect(v2.x -50 ,Screen.height - v2.y - 30, 100, 30),
+		// Screen y grows upward while GUI y grows downward, hence Screen.height - screenPos.y.
+		var screenPos   = FindCamera().WorldToScreenPoint(transform.position);
+		GUI_tools.GUILabelGlow(new Rect(screenPos.x -50 ,Screen.height - screenPos.y - 30, 100, 30),
 							myID,					   
 							GUI.skin.customStyles[13],
 							new Color(255,255,255,255));

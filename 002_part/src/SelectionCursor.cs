@@ -15,7 +15,6 @@ public class SelectionCursor : MonoBehaviour
 	public virtual void Update()
 	{
 		RaycastHit hit = default(RaycastHit);
-		Camera cam = FindCamera();
 		if (RoomInstance.currentSelection)
 		{
 			this.transform.position = RoomInstance.currentSelection.position;
