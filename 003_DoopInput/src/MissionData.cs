@@ -64,8 +64,6 @@ public class MissionData : DataClass
 		String retVal = String.Empty;
 		String factString = String.Empty;
 		bool prevComplete = MissionComplete;
-		string testStr = String.Empty;
-		float t1 = Time.realtimeSinceStartup;
 		
 		// When no time has passed, facilities and goals are left untouched, and with returnStatus
 		// the result still carries the mission id and an empty facility part.
@@ -76,11 +74,9 @@ public class MissionData : DataClass
 			{
 				// blank for now
 			} else {
-				bool prevMissionComplete = MissionComplete;
 				missionString = String.Empty;
 				
 				List<FactoryData>missionFactories = GlobalData.getMissionFactories(missionId);
-				int numMissionFactories = missionFactories.Count;
 							
 				if (returnStatus)
 				{
@@ -123,9 +119,6 @@ public class MissionData : DataClass
 	{
 		attentionString = new List<string>();
 		attentionIcon = new List<string>();
-		
-		string missionId = (string)getProp("mission_id");
-		string planetId = (string)getProp("planet_id");
 	}
 	
 	public bool DoesToEarthGoalExist(string inString)
@@ -235,14 +228,13 @@ public class MissionData : DataClass
 				List<string>goalsToCheck = new List<string>();
 				goalsToCheck.Add((string)goal["prereq"]);
 
-				int gCSize = goalsToCheck.Count;			// initial prereqs
 				bool keepChecking = true;
 				
 				while(keepChecking)
 				{
 					// Prereqs are walked one per step along the chain; each goal names at most one
 					// prereq, so the list never holds more than one entry.
-					string cGoal = (string)goalsToCheck[0];		// get first prereq goal id
+					string cGoal = goalsToCheck[0];		// get first prereq goal id
 					goalsToCheck.RemoveAt(0);			// remove the first entry
 					
 					// A goal seen twice means the chain loops; the goal is treated as unmet
@@ -335,7 +327,6 @@ public class MissionData : DataClass
 					{
 						doStatement = false;		// don't display a statement
 					} else {
-						float resQty = Mathf.Floor(currStatus * 10 / 10);
 						if (isTutorial)
 						{
 							missionString += "*B*" + (string)goal["goal_id"] + "*B*<color=#88ffffff>Goal " + (string)goal["goal_title"] + "</color>\n";
@@ -357,7 +348,6 @@ public class MissionData : DataClass
 				} else {
 					if ((string)goal["display"] != String.Empty)
 					{
-						float resQty = Mathf.Floor(currStatus * 10 / 10);
 						if (isTutorial)
 						{
 							missionString += "*B*" + (string)goal["goal_id"] + "*B*<color=#ff0000ff>Goal " + (string)goal["goal_title"] + "</color>\n";
@@ -387,10 +377,10 @@ public class MissionData : DataClass
 		{
 			missionString += "MISSION COMPLETE\n";
 			setProp("completion", "100%");
-			setProp("is_complete", (int)1);
+			setProp("is_complete", 1);
 			
 			Dictionary<string, object>missionComplete = new Dictionary<string, object>();
-			missionComplete["mission_id"] = (string)missionId;
+			missionComplete["mission_id"] = missionId;
 			missionComplete["game_name"] = (string)getProp("name");
 			missionComplete["w_time"] = String.Empty + GlobalData.WorldTime.ToString();
 			
