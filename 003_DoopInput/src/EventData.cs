@@ -46,9 +46,9 @@ public abstract class DataClass {
     /// </summary>
     public int checkAndUpdateClock() {
         if (GlobalData.WorldTime != lastUpdateClock) {
-            int _return = (GlobalData.WorldTime - lastUpdateClock);
+            int elapsed = (GlobalData.WorldTime - lastUpdateClock);
             lastUpdateClock = GlobalData.WorldTime;
-            return _return;
+            return elapsed;
         }
         else {
             return 0;
@@ -60,12 +60,12 @@ public abstract class DataClass {
     }
 
     public void debugme() {
-        string _out = string.Empty;
+        string dump = string.Empty;
         // Throws if myData is null, unlike getProp and setProp.
         foreach (KeyValuePair<string, object> pair in this.myData) {
-            _out += ("\n key[" + pair.Key + "] val[" + pair.Value + "]");
+            dump += ("\n key[" + pair.Key + "] val[" + pair.Value + "]");
         }
-        Debug.Log(_out);
+        Debug.Log(dump);
     }
 }
 
