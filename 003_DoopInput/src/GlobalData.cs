@@ -258,7 +258,6 @@ public static class GlobalData
   // --------------
   public static void StopTime() 
   {
-    bool old= GlobalData.WorldTimeRunning;
     GlobalData.WorldTimeRunning = false;
   }
   // --------------
@@ -420,10 +419,10 @@ public static class GlobalData
         if (researchqty > 0f)
         {
           
-          float win              = (earthresearchqty / researchqty);
+          float fraction         = (earthresearchqty / researchqty);
           // Example: 30 research collected against a cost of 120 gives FloorToInt(25.0) = 25%. The
           // result is capped at 100 when collection overshoots.
-          GlobalData.researchPercentComplete = Mathf.FloorToInt(100f * win);
+          GlobalData.researchPercentComplete = Mathf.FloorToInt(100f * fraction);
           if (GlobalData.researchPercentComplete > 100)
           {
             GlobalData.researchPercentComplete = 100;
@@ -638,8 +637,6 @@ public static class GlobalData
   //
   public static string CreateHistoryString(Dictionary<string, object> db)
   {
-    Dictionary<string, System.Object> eventstats = new Dictionary<string, System.Object>();
-    
     string eventname   = String.Empty; 
     string disastertype = string.Empty;
     string targettype   = string.Empty;
@@ -721,7 +718,6 @@ public static class GlobalData
       
       // losing any other search terms
       int nevents = eventarr.Length;
-      bool foundit = false;
       for (int ii=0; ii< nevents; ii++)
       {
         // Prefix match at position 0. The stored entry need only begin with the search key.
@@ -1282,10 +1278,10 @@ public static class GlobalData
   {
     for (int ii=0; ii < GlobalData.PlayerMissions.Count; ii++)
     {
-      MissionData missiondataArray = GlobalData.PlayerMissions[ii];
-      if (missionid == missiondataArray.getProp("mission_id").ToString())
+      MissionData missionData = GlobalData.PlayerMissions[ii];
+      if (missionid == missionData.getProp("mission_id").ToString())
       {
-        missiondataArray.setProp("completion", newval); 
+        missionData.setProp("completion", newval); 
       }
     }
   }
@@ -1374,7 +1370,6 @@ public static class GlobalData
   }
   public static float getResourceQtyTotal(string resource_id)
   {
-    int nres = GlobalData.PlayerResources.Count;
     float val = 0f;
     foreach (ResourceData pr in GlobalData.PlayerResources)
     {
@@ -1402,7 +1397,6 @@ public static class GlobalData
   }
   public static float getResourceMaxQtyTotal(string resource_id)
   {
-    int nres = GlobalData.PlayerResources.Count;
     float val = 0f;
     foreach (ResourceData pr in GlobalData.PlayerResources)
     {
@@ -1418,8 +1412,7 @@ public static class GlobalData
   // --------------
   public static ResourceData getResource(string mission_id, string resource_id)
   {
-    int nres = GlobalData.PlayerResources.Count;
-    ResourceData oRes = GlobalData.PlayerResources.Find
+    return GlobalData.PlayerResources.Find
       (delegate(ResourceData matchresource) {
       
       bool missiomatch = ((string)matchresource.getProp("mission_id") == mission_id);
@@ -1427,20 +1420,16 @@ public static class GlobalData
       return (missiomatch  &&  resoucematch);
     }
     );
-    return oRes;
   }
   public static ResourceData getResource(string resource_id)
   {
-    int nres = GlobalData.PlayerResources.Count;
-    
-    ResourceData oRes = GlobalData.PlayerResources.Find
+    return GlobalData.PlayerResources.Find
       (delegate(ResourceData matchresource) {
       
       bool resoucematch = ((string)matchresource.getProp("resource_instance_id") == resource_id);
       return resoucematch;
     }
     );
-    return oRes;
   }
   // ---  per GAME function ------------------------
   public static List<ResourceData> getPlayerMissionResources(string mission_id)
@@ -1451,8 +1440,8 @@ public static class GlobalData
     {
       // for each gresource, add to matched resource owned by player
       ResourceData pr = GlobalData.PlayerResources[ii];
-      string jjmissionid = (string)pr.getProp("mission_id");
-      if (jjmissionid == mission_id)
+      string resMissionId = (string)pr.getProp("mission_id");
+      if (resMissionId == mission_id)
       {
         mresources.Add (pr);
       }
@@ -1472,11 +1461,11 @@ public static class GlobalData
     List<FactoryData> mfacts = new List<FactoryData>();
     for (int ii=0; ii < nfact; ii++)
     {
-      string jjmissionid = (string)(GlobalData.PlayerFactories[ii].getProp("mission_id"));
+      string factMissionId = (string)(GlobalData.PlayerFactories[ii].getProp("mission_id"));
       string stat = (string)(GlobalData.PlayerFactories[ii].getProp("status"));
       
       // Factories with status "ghost" are left out of every mission factory lookup.
-      if ((jjmissionid == mission_id)  &&  (stat != "ghost"))
+      if ((factMissionId == mission_id)  &&  (stat != "ghost"))
       {
         mfacts.Add (GlobalData.PlayerFactories[ii]);
       }
@@ -1493,14 +1482,13 @@ public static class GlobalData
     }
     
     int nfact = GlobalData.PlayerFactories.Count;
-    List<FactoryData> mfacts = new List<FactoryData>();
     for (int ii=0; ii < nfact; ii++)
     {
-      string jjmissionid = (string)(GlobalData.PlayerFactories[ii].getProp("mission_id"));
+      string factMissionId = (string)(GlobalData.PlayerFactories[ii].getProp("mission_id"));
       string ftype = (string)(GlobalData.PlayerFactories[ii].getProp("factory_type"));
       string stat = (string)(GlobalData.PlayerFactories[ii].getProp("status"));
       
-      if ((jjmissionid == mission_id)  &&  (ftype == factoryType)  &&  (stat != "ghost"))
+      if ((factMissionId == mission_id)  &&  (ftype == factoryType)  &&  (stat != "ghost"))
       {
         return GlobalData.PlayerFactories[ii];
       }
@@ -1517,14 +1505,13 @@ public static class GlobalData
     }
     
     int nfact = GlobalData.PlayerFactories.Count;
-    List<FactoryData> mfacts = new List<FactoryData>();
     for (int ii=0; ii < nfact; ii++)
     {
-      string jjmissionid = (string)(GlobalData.PlayerFactories[ii].getProp("mission_id"));
+      string factMissionId = (string)(GlobalData.PlayerFactories[ii].getProp("mission_id"));
       string ftype = GlobalData.PlayerFactories[ii].myName;
       string stat = (string)(GlobalData.PlayerFactories[ii].getProp("status"));
       
-      if ((jjmissionid == mission_id)  &&  (factoryName == ftype)  &&  (stat != "ghost"))
+      if ((factMissionId == mission_id)  &&  (factoryName == ftype)  &&  (stat != "ghost"))
       {
         return GlobalData.PlayerFactories[ii];
       }
@@ -1536,8 +1523,7 @@ public static class GlobalData
   public static FactoryData getFactory(string factory_id)
   {
     // Find returns null when no factory has this id.
-    FactoryData fresult = GlobalData.PlayerFactories.Find(delegate(FactoryData ofact) { return (string)ofact.getProp("factory_id") == factory_id;});
-    return fresult;
+    return GlobalData.PlayerFactories.Find(delegate(FactoryData ofact) { return (string)ofact.getProp("factory_id") == factory_id;});
   }
   //
   public static int getFactoryOffset(string factory_id)
@@ -1647,8 +1633,7 @@ public static class GlobalData
   // --- per GAME function ------------------------
   public static void setResourceDefs(Dictionary<string, System.Object> data)
   {
-    Dictionary<string, System.Object> resDefs = data;
-    GlobalData.ResourceDefs = resDefs;
+    GlobalData.ResourceDefs = data;
   }
   
   
@@ -1676,8 +1661,7 @@ public static class GlobalData
   }
   public static void setAwardDefs(Dictionary<string, System.Object> data)
   {
-    Dictionary<string, System.Object> aDefs = data;
-    GlobalData.AwardDefs = aDefs;
+    GlobalData.AwardDefs = data;
   }
   
   //
@@ -1703,8 +1687,7 @@ public static class GlobalData
   }
   public static void setBadgeDefs(Dictionary<string, System.Object> data)
   {
-    Dictionary<string, System.Object> bDefs = data;
-    GlobalData.BadgeDefs = bDefs;
+    GlobalData.BadgeDefs = data;
   }
   
   
@@ -1730,8 +1713,7 @@ public static class GlobalData
   }
   public static void setPlanetDefs(Dictionary<string, System.Object> data)
   {
-    Dictionary<string, System.Object> resDefs = data;
-    GlobalData.PlanetDefs = resDefs;
+    GlobalData.PlanetDefs = data;
   }
   // ----------------- GAME HELP LOOKUP ------------------------
   public static Dictionary<string, System.Object> getGameHelp(string help_id)
@@ -1798,10 +1780,10 @@ public static class GlobalData
       // when research completes.
       if (tech_id.StartsWith("TECH"))
       {
-        string[] lurtech = tech_id.Split('_');
-        if (lurtech.Length > 1)
+        string[] techParts = tech_id.Split('_');
+        if (techParts.Length > 1)
         {
-          lookupkey = lurtech[1];
+          lookupkey = techParts[1];
         }
       }
       
@@ -1859,8 +1841,6 @@ public static class GlobalData
     // Records an event once per e_keystring. Events with a history key are also appended to the
     // persisted "ehist". Returns false when the event was already present, or when an NG or GC
     // event names an unknown goal.
-    bool added = false;
-    bool allowEvent = true;
     // figure out if this event can happen once only
     // verify need to add to event stack:
     string h_keystring = string.Empty;
@@ -1930,7 +1910,6 @@ public static class GlobalData
       break;
       
     case "GC":
-      added = true;
       goalid = (string)(((Dictionary<string,object>)eTarget)["goal_id"]);
       Dictionary<string, System.Object> eventdata = (Dictionary<string, object>)eTarget;
       if ((eventdata != null) && (((Dictionary<string,object>)eTarget).ContainsKey("image")))
@@ -1983,7 +1962,6 @@ public static class GlobalData
       break;
       
     case "MC":
-      added = true;
       MissionData missiondef = getMissionData((string)(((Dictionary<string,object>)eTarget)["mission_id"]));
       string planet_id1 = (string)missiondef.getProp("planet_id");
       description = "<size=24>Mission Completed.</size>\n\n<size=36><color=#67B9FF>" + missiondef.getProp("name") + "</color></size>\n";
@@ -2069,8 +2047,6 @@ public static class GlobalData
         else if (eType == "MC")
         {
           MissionData misso = getMissionData((string)(((Dictionary<string,object>)eTarget)["mission_id"]));
-          string str1 = "Mission '" + misso.getProp("name") +  "' Completed. ";
-          
           string msg1 = String.Empty;
           msg1  += GlobalData.WorldTime;
           msg1 += "|" + misso.getProp("name");
@@ -2377,7 +2353,7 @@ public static class GlobalData
     // it. Example: arrival 400 gives year 1 (printed as 2028) and day-of-year 36, which falls in
     // the range 32..46 and so uses letter "C".
     int arrDate = int.Parse(misso.getProp("arrival").ToString());
-    int arrYear = (int)(arrDate / 365);
+    int arrYear = (arrDate / 365);
     // Day-of-year is 1-based, giving 1..365 for the DateRanges lookup. Arrival 0 gives 1, arrival
     // 364 gives 365, and arrival 365 rolls over to year 1, day 1.
     int arrRem  = 1 + (arrDate - (arrYear * 365));
@@ -2394,8 +2370,8 @@ public static class GlobalData
       int end   = DateRanges[ii+1];
       if ((start <= arrRem)  &&  (arrRem <= end))
       {
-        int plusOne = (int)(ii / 2);
-        moy = monthsOfYear[plusOne];
+        int monthIndex = (ii / 2);
+        moy = monthsOfYear[monthIndex];
         break;
       }
     }
@@ -2410,11 +2386,11 @@ public static class GlobalData
     // gives 0*2 + 1*11 = 11.
     for (int ii=0; ii< midl; ii++)
     {
-      string midIndex = mid.Substring(ii,1).ToUpper();
+      string idChar = mid.Substring(ii,1).ToUpper();
       int computeid = 0; // assign value based on alpha definition
       for (int jj=0; jj<nAlpha; jj++)
       {
-        if (alphad[jj] == midIndex)
+        if (alphad[jj] == idChar)
         {
           computeid = jj+1;
           break;
@@ -2427,11 +2403,11 @@ public static class GlobalData
     //   numid is the "offset" from the NameChoices list
     // now I need to divide the idnumber by the range of NameChoices
     int namesz = NameChoices.Length;
-    int lev = (int)(numid / namesz);
+    int wrapCount = (numid / namesz);
     // This is numid modulo the NameChoices length, which keeps the index inside the array for any
     // non-negative numid.
-    int plon = numid - (lev * namesz);
-    string name = NameChoices[plon];
+    int nameIndex = numid - (wrapCount * namesz);
+    string name = NameChoices[nameIndex];
     
     // now we need to check if any others in the existing GlobalData Mission array ends with this name:
     bool okname = false;
@@ -2440,7 +2416,7 @@ public static class GlobalData
     int loops = 0;
     // When a name collides, the search steps forward starting 11 entries past the original choice
     // (10 here, plus the ++ inside the loop) and wraps to 0 at the end of the list.
-    int nextChoice = plon + 10;
+    int nextChoice = nameIndex + 10;
     while (okname == false)
     {
       int nmiss = GlobalData.PlayerMissions.Count;
@@ -2497,7 +2473,7 @@ public static class GlobalData
   {
     int arrDate = int.Parse(misso.getProp("arrival").ToString());
     
-    int arrYear = (int)(arrDate / 365);
+    int arrYear = (arrDate / 365);
     int arrRem  = 1 + (arrDate - (arrYear * 365));
     
     string[] monthsOfYear = {"A","B","C","D","E","F","G","H","J","K","L","M",
@@ -2511,8 +2487,8 @@ public static class GlobalData
       int end   = DateRanges[ii+1];
       if ((start <= arrRem)  &&  (arrRem <= end))
       {
-        int plusOne = (int)(ii / 2);
-        moy = monthsOfYear[plusOne];
+        int monthIndex = (ii / 2);
+        moy = monthsOfYear[monthIndex];
         break;
       }
     }
@@ -2525,11 +2501,11 @@ public static class GlobalData
     int midl = mid.Length;
     for (int ii=0; ii< midl; ii++)
     {
-      string midIndex = mid.Substring(ii,1).ToUpper();
+      string idChar = mid.Substring(ii,1).ToUpper();
       int computeid = 0; // assign value based on alpha definition
       for (int jj=0; jj<nAlpha; jj++)
       {
-        if (alphad[jj] == midIndex)
+        if (alphad[jj] == idChar)
         {
           computeid = jj+1;
           break;
@@ -2541,15 +2517,15 @@ public static class GlobalData
     //   numid is the "offset" from the NameChoices list
     // now I need to divide the idnumber by the range of NameChoices
     int namesz = NameChoices.Length;
-    int lev = (int)(numid / namesz);
-    int plon = numid - (lev * namesz);
-    string name = NameChoices[plon];
+    int wrapCount = (numid / namesz);
+    int nameIndex = numid - (wrapCount * namesz);
+    string name = NameChoices[nameIndex];
     
     string future = (arrYear + 2027).ToString() + moy + " " + name;
     
     // Example output: "2027A Anna|nameoffset:8|ldiv:0|nleftover:8". The pipe-separated fields are
     // numid, numid / names and numid % names.
-    string mstring = future+ "|nameoffset:"+ numid +"|ldiv:" +lev + "|nleftover:" + plon;
+    string mstring = future+ "|nameoffset:"+ numid +"|ldiv:" +wrapCount + "|nleftover:" + nameIndex;
     return mstring;
   }
   
@@ -2608,7 +2584,7 @@ public static class GlobalData
   public static string createDate(int offset)
   {
     // The year here counts from 2023 and the day is 0-based (0..364), unlike GenerateMissionName.
-    int year = 2023 + (int)((offset) / 365);
+    int year = 2023 + ((offset) / 365);
     return ""+year+" day "+((offset)%365);
   }
   // ----------
@@ -2695,17 +2671,17 @@ public static class GlobalData
   public static string FormatNumber(string numstring, string whatformat)
   {
     
-    float num = float.Parse(numstring);
-    string res=num.ToString();
+    float value = float.Parse(numstring);
+    string res=value.ToString();
     switch (whatformat)
     {
     case "F1": // usually 1 decimal
       // Truncates toward negative infinity at one decimal, so 2.79 becomes "2.7" and -2.71 becomes
       // "-2.8". float.Parse uses the current culture.
-      res = ""+(Mathf.Floor(num*10f)/10d);
+      res = ""+(Mathf.Floor(value*10f)/10d);
       break;
     default:
-      res = num.ToString();
+      res = value.ToString();
       break;
     }
     return res;
@@ -2752,14 +2728,12 @@ public static class GlobalData
   // ---
   public static int[] centeredOffset(int wid, int hei)
   {
-    int lcentx = (UnityEngine.Screen.width / 2);
-    int lcenty = (UnityEngine.Screen.height / 2);
+    int centerX = (UnityEngine.Screen.width / 2);
+    int centerY = (UnityEngine.Screen.height / 2);
     
-    int leftpos = lcentx - (int)(wid/2);
-    int rgtpos  = (lcentx + (int)(wid/2));
+    int leftpos = centerX - (wid/2);
     
-    int toppos  = lcenty - (int)(hei/2);
-    int botpos  = lcenty + (int)(hei/2);
+    int toppos  = centerY - (hei/2);
     // Only the top-left corner is returned, as {left, top}.
     int[] res = {leftpos, toppos}; 
     return res;
@@ -2829,35 +2803,35 @@ public static class GlobalData
   {
     // Example: 90061 seconds gives "1 days\n01:01:01". With zero hours the hour field is dropped,
     // so 61 gives "01:01".
-    int dayl = (int)(intime / 86400);
-    intime -= dayl * 86400;
-    int hrz  = (int)(intime / 3600);
-    intime -= hrz * 3600;
-    int mez  = (int)(intime / 60);
-    string sez = "" + (intime - (mez*60));
+    int days = (intime / 86400);
+    intime -= days * 86400;
+    int hours  = (intime / 3600);
+    intime -= hours * 3600;
+    int minutes  = (intime / 60);
+    string seconds = "" + (intime - (minutes*60));
     
     string result = string.Empty;
-    if (dayl > 0)
+    if (days > 0)
     {
-      result += dayl + " days\n";
+      result += days + " days\n";
     }
-    if ((hrz > 0)  &&  (hrz < 10))
+    if ((hours > 0)  &&  (hours < 10))
     {
       result += "0";
     }
-    if (hrz >  0)
+    if (hours >  0)
     {
-      result += hrz + ":";
+      result += hours + ":";
     }
-    if (mez > 0)
+    if (minutes > 0)
     {
-      if (mez < 10)
+      if (minutes < 10)
       {
-        result += "0" + mez + ":";
+        result += "0" + minutes + ":";
       }
       else
       {
-        result += mez + ":";
+        result += minutes + ":";
       }
     }
     else
@@ -2865,16 +2839,16 @@ public static class GlobalData
       // Minutes always print as two digits, so zero minutes show as "00:".
       result += "00:";
     }
-    if (sez.Length < 2)
+    if (seconds.Length < 2)
     {
-      sez = "0" + sez;
+      seconds = "0" + seconds;
     }
-    result += sez;
+    result += seconds;
     return result;
   }
   // ---
   
-  public static void debugIt(System.Object ooo)
+  public static void debugIt(System.Object message)
   {
   }
   
