@@ -188,7 +188,6 @@ public class DataBase : MonoBehaviour {
 
 				if(GlobalData.demoMode)
 				{
-					string result = "";
 					string commandUrl = strServerBase + "circuitbot_prefs_save.txt";
 					GlobalData.debugIt("[ReadData] demo mode, reading saved prefs file[" + commandUrl + "]");
 					WWW www = new WWW(commandUrl);
@@ -335,7 +334,6 @@ public class DataBase : MonoBehaviour {
 			sep[0] = "(__GAP__)";
 			string [] sections = rawtext.Split(sep, System.StringSplitOptions.None);
 			
-			int onOF = rawtext.IndexOf("_TAB_");
 			Dictionary<string, object> PIDic = new Dictionary<string, object>();
 			// Defaults used when the server sends no "player" object; otherwise the whole
 			// dictionary is replaced below.
@@ -368,13 +366,13 @@ public class DataBase : MonoBehaviour {
 					case "first_to_play":
 						if(o.Value==null)
 						{
-							int bob3 = 0;
-							PIDic.Add (keyname,bob3);
+							int counter = 0;
+							PIDic.Add (keyname,counter);
 						}
 						else
 						{
-							int bob3 =	GlobalData.convert64to32int((System.Int64) o.Value);
-							PIDic.Add (keyname,bob3);
+							int counter =	GlobalData.convert64to32int((System.Int64) o.Value);
+							PIDic.Add (keyname,counter);
 						}
 						break;
 					default:
@@ -395,8 +393,8 @@ public class DataBase : MonoBehaviour {
 				// it.
 				if(!PIDic.ContainsKey("total_points"))
 				{
-					int bobt = 0;
-					PIDic.Add ("total_points",bobt);
+					int totalPoints = 0;
+					PIDic.Add ("total_points",totalPoints);
 				}
 			}
 			
@@ -413,8 +411,8 @@ public class DataBase : MonoBehaviour {
 				// The stored anonymous prefs must hold a "preferences" JSON string with an "ehist"
 				// field; if either is missing this throws.
 				string stringHeader = (string) oldpreflocaldata["preferences"];
-				Dictionary<string,object> head2 =  (Dictionary<string,object>)MiniJSON.Json.Deserialize(stringHeader);
-				string localEh = (string) head2["ehist"];
+				Dictionary<string,object> headerData =  (Dictionary<string,object>)MiniJSON.Json.Deserialize(stringHeader);
+				string localEh = (string) headerData["ehist"];
 				
 				string [] tSeps = new string[] {"|"};
 				string [] localEhSep = localEh.Split(tSeps,System.StringSplitOptions.None);
@@ -525,9 +523,9 @@ public class DataBase : MonoBehaviour {
 			List<object> factoryData = (List<object>) MiniJSON.Json.Deserialize(sections[1]);
 			if(factoryData == null)
 				factoryData = new List<object>();
-			int qqq = factoryData.Count;
+			int entryCount = factoryData.Count;
 			strLiveFactoryData = "";
-			for(int i=0;i<qqq;i++)
+			for(int i=0;i<entryCount;i++)
 			{
 				Dictionary<string, object> holder = (Dictionary<string, object>) factoryData[i];
 				Dictionary<string, object> outdata = (Dictionary<string, object>) holder["factory"];
@@ -538,9 +536,9 @@ public class DataBase : MonoBehaviour {
 			List<object> missionData = (List<object>) MiniJSON.Json.Deserialize(sections[2]);
 			if(missionData == null)
 				missionData = new List<object>();
-			qqq = missionData.Count;
+			entryCount = missionData.Count;
 			strLiveMissionData = "";
-			for(int i=0;i<qqq;i++)
+			for(int i=0;i<entryCount;i++)
 			{
 				Dictionary<string, object> holder = (Dictionary<string, object>) missionData[i];
 				Dictionary<string, object> outdata = (Dictionary<string, object>) holder["mission"];
@@ -551,9 +549,9 @@ public class DataBase : MonoBehaviour {
 			List<object> resourceData = (List<object>) MiniJSON.Json.Deserialize(sections[3]);
 			if(resourceData == null)
 				resourceData = new List<object>();
-			qqq = resourceData.Count;
+			entryCount = resourceData.Count;
 			strLiveResourceData = "";
-			for(int i=0;i<qqq;i++)
+			for(int i=0;i<entryCount;i++)
 			{
 				Dictionary<string, object> holder = (Dictionary<string, object>) resourceData[i];
 				Dictionary<string, object> outdata = (Dictionary<string, object>) holder["resource"];
@@ -589,9 +587,7 @@ public class DataBase : MonoBehaviour {
 				// Row 0 is a header. nrows is Length-1, so the last split element is skipped; that
 				// is the empty string after a trailing newline, and a final row without a trailing
 				// newline is not read.
-				string [] headerstuff = rows[0].Split(sectionSep, System.StringSplitOptions.None);
 				int nrows = rows.Length-1;
-				int ncols = headerstuff.Length;
 				
 				for (int row = 1; row < nrows; row++) {
 					// Server image rows use the literal "_TAB_" as column separator, unlike the
@@ -603,7 +599,7 @@ public class DataBase : MonoBehaviour {
 					List<string> oldList = new List<string>();
 					if(GlobalData.TutorialImageDict.ContainsKey(scene))
 					{
-						oldList = (List<string>) GlobalData.TutorialImageDict[scene];
+						oldList = GlobalData.TutorialImageDict[scene];
 						oldList.Add(url);
 						GlobalData.TutorialImageDict[scene] = oldList;
 					}
@@ -674,8 +670,8 @@ public class DataBase : MonoBehaviour {
 					case "first_to_play":
 						// Saved anonymous counters are expected as whole numbers, which MiniJSON
 						// returns as Int64; any other type makes the cast throw.
-						int bob3 =	GlobalData.convert64to32int((System.Int64) o.Value);
-						PIDic2.Add (keyname,bob3);
+						int counter =	GlobalData.convert64to32int((System.Int64) o.Value);
+						PIDic2.Add (keyname,counter);
 						break;
 						default:
 					PIDic2.Add (keyname,o.Value);
@@ -703,17 +699,15 @@ public class DataBase : MonoBehaviour {
 			// Anonymous players read the tutorial image table from the bundled "tutorialdata"
 			// resource, which is tab separated and has the same header and last-line rules as the
 			// server table.
-			string HHHH = ((TextAsset)Resources.Load("tutorialdata")).text;
+			string tutorialTable = ((TextAsset)Resources.Load("tutorialdata")).text;
 			string [] rowSep = new string[1];
 			rowSep[0] = "\n";
 			
 			string [] sectionSep = new string[1];
 			sectionSep[0] = "\t";
 			
-			string [] rows = HHHH.Split(rowSep, System.StringSplitOptions.None);
-			string [] headerstuff = rows[0].Split(sectionSep, System.StringSplitOptions.None);
+			string [] rows = tutorialTable.Split(rowSep, System.StringSplitOptions.None);
 			int nrows = rows.Length-1;
-			int ncols = headerstuff.Length;
 			
 			for (int row = 1; row < nrows; row++) {
 				string [] bits = rows[row].Split(sectionSep, System.StringSplitOptions.None);
@@ -722,7 +716,7 @@ public class DataBase : MonoBehaviour {
 				List<string> oldList = new List<string>();
 				if(GlobalData.TutorialImageDict.ContainsKey(scene))
 				{
-					oldList = (List<string>) GlobalData.TutorialImageDict[scene];
+					oldList = GlobalData.TutorialImageDict[scene];
 					oldList.Add(url);
 					GlobalData.TutorialImageDict[scene] = oldList;
 				}
@@ -951,10 +945,10 @@ public class DataBase : MonoBehaviour {
 					resource["player_id"] = (string)resObj["player_id"];
 					resource["mission_id"] = (string)resObj["mission_id"];
 					resource["resource_definition_id"] = (string)resObj["resource_definition_id"];
-					float holdy = (float)System.Convert.ToDecimal(resObj["quantity"]);
-					resource["quantity"] = holdy;
-					holdy = (float)System.Convert.ToDecimal(resObj["maxquantity"]);
-					resource["maxquantity"] = holdy;
+					float amount = (float)System.Convert.ToDecimal(resObj["quantity"]);
+					resource["quantity"] = amount;
+					amount = (float)System.Convert.ToDecimal(resObj["maxquantity"]);
+					resource["maxquantity"] = amount;
 					
 					ResourceData resData = new ResourceData(resource);
 					GlobalData.PlayerResources.Add(resData);
@@ -1019,11 +1013,11 @@ public class DataBase : MonoBehaviour {
 
 		if(GlobalData.MissionRequirementsLookup.ContainsKey(planet_id))
 		{
-			List<string> reqList = (List<string>) GlobalData.MissionRequirementsLookup[planet_id];
+			List<string> reqList = GlobalData.MissionRequirementsLookup[planet_id];
 			int nreqs = reqList.Count;
 			for(int j=0;j<nreqs;j++)
 			{
-				string reqid = (string)reqList[j];
+				string reqid = reqList[j];
 				Dictionary<string, object> mobj = (Dictionary<string, object>)GlobalData.MissionRequirements[reqid];
 				string resID = (string)mobj["resource_id"];
 				float resQty = (float)mobj["quantity"];
@@ -1119,14 +1113,14 @@ public class DataBase : MonoBehaviour {
 			
 			Dictionary<string, object> fobj = GlobalData.getFactoryDef (factory_def_id);
 			
-			int ttval = 0;
+			int tutorialFlag = 0;
 			// A factory whose definition's planet_id starts with "TUTORIAL" (any case) is sent as
 			// a tutorial, with its name using underscores for spaces.
 			if (fobj.ContainsKey ("planet_id") && ((string)fobj ["planet_id"]).ToUpper ().StartsWith ("TUTORIAL")) {
-				ttval = 1;
-				string ttwh = ((string)fobj ["name"]).Replace (" ", "_");
-				form.AddField ("tutorial", ttwh);
-				GlobalData.debugIt ("NEW TUTORIAL FACTORY: Name[" + ttwh + "] planet id[" + (string)fobj ["planet_id"] + "]");
+				tutorialFlag = 1;
+				string tutorialName = ((string)fobj ["name"]).Replace (" ", "_");
+				form.AddField ("tutorial", tutorialName);
+				GlobalData.debugIt ("NEW TUTORIAL FACTORY: Name[" + tutorialName + "] planet id[" + (string)fobj ["planet_id"] + "]");
 			}
 			
 			
@@ -1136,7 +1130,7 @@ public class DataBase : MonoBehaviour {
 			
 			// Tutorial factories never send reusefactory, so the server does not return a new game
 			// instance for them.
-			if(bNewFactoryNewGameInstance && ttval == 0)
+			if(bNewFactoryNewGameInstance && tutorialFlag == 0)
 			{
 				form.AddField("reusefactory",strFactoryIDForRetry);
 				GlobalData.debugIt ("[addNewFactoryAuto] strFactoryIDForRetry[" + strFactoryIDForRetry + "]");
@@ -1163,7 +1157,6 @@ public class DataBase : MonoBehaviour {
 		GlobalData.debugIt("NEW FACTORY DATA RETURNED AFTER " + elapsed);
 		bool gooddata = true;
 		string serverString = "";
-		string strError = " [NF ERROR: server error]";
 		
 		if (www.error == null) 
 		{
@@ -1199,7 +1192,6 @@ public class DataBase : MonoBehaviour {
 		else 
 		{
 			GlobalData.debugIt("wait_createNewPlayerFactory Error[" + www.error + "]");
-			strError = " [NF ERROR: [" + www.error + "]]";
 			gooddata = false;
 		}
 		
@@ -1216,16 +1208,14 @@ public class DataBase : MonoBehaviour {
 	public void finishNewPlayerFactory(bool gooddata, string serverString, string factory_def_id, string strServError = ""){
 		
 		waitingForServerResponse = false;
-		string xxx = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><arcs />";
+		string emptyArcsXml = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><arcs />";
 		string strError = " [NF ERROR: server error]";
 		if(strServError != "")strError = strServError;
 		
 		float elapsed = Time.realtimeSinceStartup - newFactoryStartTime;
 		GlobalData.debugIt("NEW FACTORY WAIT TIME WAS " + elapsed);
 		
-		Dictionary<string, object> newData = new Dictionary<string, object>();
-		
-		int noff = GlobalData.PlayerFactories.Count-1;
+		int factoryOffset = GlobalData.PlayerFactories.Count-1;
 		if(gooddata) 
 		{
 			GlobalData.debugIt ("wait_createNewPlayerFactory Ok!: " + serverString);
@@ -1246,7 +1236,7 @@ public class DataBase : MonoBehaviour {
 			// level data. "newgid" replaces its game instance; without it, as for tutorials, the
 			// instance id is kept.
 			if(bNewFactoryNewGameInstance) {
-				// 2.0 - Change the data in that factory
+				// Change the data in that factory
 				// server should have returned newgid if there wasn't a tutorial
 
 				FactoryData curFactory = GlobalData.getFactory(strFactoryIDForRetry);
@@ -1270,7 +1260,7 @@ public class DataBase : MonoBehaviour {
 					curFactory.setProp("game_dictionary", (string) data["game_dictionary"]);
 				// The points-to graph defaults to an empty <arcs/> XML document unless the server
 				// sends a non-null one.
-				curFactory.setProp("points_to_graph", xxx);
+				curFactory.setProp("points_to_graph", emptyArcsXml);
 				if(data.ContainsKey("points_to_graph"))
 				{
 					GlobalData.debugIt ("wait_createNewPlayerFactory - Points-to-graph sent in[" + (string) data["points_to_graph"]  + "]");
@@ -1280,7 +1270,7 @@ public class DataBase : MonoBehaviour {
 					}
 				}
 				
-				noff = GlobalData.getFactoryOffset(strFactoryIDForRetry);
+				factoryOffset = GlobalData.getFactoryOffset(strFactoryIDForRetry);
 
 				GlobalData.debugIt("wait_createNewPlayerFactory - bNewFactoryNewgameInstance section. factoryid[" + strFactoryIDForRetry + "] factoryGID[" + curFactory.getProp("game_instance") + "] Reseting g_instanceid with new[" + strLastGameInstanceId + "]");
 			}
@@ -1313,7 +1303,7 @@ public class DataBase : MonoBehaviour {
 				
 				// For a new factory the XML default goes to game_dictionary and points_to_graph
 				// defaults to "", the reverse of the retry path.
-				holder ["game_dictionary"] = xxx;
+				holder ["game_dictionary"] = emptyArcsXml;
 				if (data.ContainsKey ("game_dictionary"))
 					holder ["game_dictionary"] = (string)data ["game_dictionary"];
 				
@@ -1331,19 +1321,19 @@ public class DataBase : MonoBehaviour {
 				
 				FactoryData nFactory = new FactoryData (holder);
 				GlobalData.PlayerFactories.Add (nFactory);
-				noff = GlobalData.getFactoryOffset (holder ["factory_id"].ToString ());
+				factoryOffset = GlobalData.getFactoryOffset (holder ["factory_id"].ToString ());
 			}
 			
 			
 			
 			
-			Dictionary<string, object> newData2 = new Dictionary<string, object>();
-			newData2.Add ("status", "ok");
-			newData2.Add ("data", noff);
+			Dictionary<string, object> newData = new Dictionary<string, object>();
+			newData.Add ("status", "ok");
+			newData.Add ("data", factoryOffset);
 			savePlayerFactories ();
-			GlobalData.callBackData [strNewFactoryCallbackKey] = newData2;
+			GlobalData.callBackData [strNewFactoryCallbackKey] = newData;
 
-			GlobalData.debugIt ("Wait_createNewPlayerFactory - key used to write globalData[" + strNewFactoryCallbackKey + "] factory offset=" + noff);
+			GlobalData.debugIt ("Wait_createNewPlayerFactory - key used to write globalData[" + strNewFactoryCallbackKey + "] factory offset=" + factoryOffset);
 		} 
 		else if (GlobalData.player_id == "-1") 
 		{
@@ -1383,20 +1373,20 @@ public class DataBase : MonoBehaviour {
 			if (bNewFactoryNewGameInstance)
 			{
 				GlobalData.getFactory(strFactoryIDForRetry).setProp("game_instance_data", ta.text);
-				noff = GlobalData.getFactoryOffset(strFactoryIDForRetry);
+				factoryOffset = GlobalData.getFactoryOffset(strFactoryIDForRetry);
 			}
 			else
 			{
 				FactoryData nFactory = new FactoryData (holder);
 				GlobalData.PlayerFactories.Add (nFactory);
-				noff = GlobalData.getFactoryOffset (holder ["factory_id"].ToString ());
+				factoryOffset = GlobalData.getFactoryOffset (holder ["factory_id"].ToString ());
 			}
 
-			Dictionary<string, object> newData2 = new Dictionary<string, object>();
-			newData2.Add ("status", "ok");
-			newData2.Add ("data", noff);
+			Dictionary<string, object> newData = new Dictionary<string, object>();
+			newData.Add ("status", "ok");
+			newData.Add ("data", factoryOffset);
 			savePlayerFactories ();
-			GlobalData.callBackData [strNewFactoryCallbackKey] = newData2;
+			GlobalData.callBackData [strNewFactoryCallbackKey] = newData;
 		}
 		else
 		{
@@ -1580,7 +1570,6 @@ public class DataBase : MonoBehaviour {
 		}
 
 		if (ServerActive) {
-			int cnt = 0;
 			foreach (KeyValuePair<string, string> kvp in dctFactoryUpdateBuffer)
 			{
 				string strkvp = "";
@@ -1613,7 +1602,6 @@ public class DataBase : MonoBehaviour {
 				{
 					strBatchFactoryUpdate = strBatchFactoryUpdate + "_f_" + strkvp;
 				}
-				cnt++;
 			}
 			
 			// The id buffers are replaced once read; the batch strings are not cleared here but
@@ -1621,7 +1609,6 @@ public class DataBase : MonoBehaviour {
 			dctFactoryUpdateBuffer = new Dictionary<string, string>();
 			
 			
-			cnt = 0;
 			foreach(KeyValuePair<string, string> kvp in dctMissionUpdateBuffer)
 			{
 				string strkvp = "";
@@ -1636,9 +1623,9 @@ public class DataBase : MonoBehaviour {
 				strkvp = "mission_id" + ":::" + (string) objMission.getProp("mission_id");
 				strkvp = strkvp + "###" + "name" + ":::" + (string) objMission.getProp("name");
 				strkvp = strkvp + "###" + "completion" + ":::" + (string) objMission.getProp("completion");
-				strkvp = strkvp + "###" + "arrival" + ":::" + (string) objMission.getProp("arrival").ToString();
-				strkvp = strkvp + "###" + "is_complete" + ":::" + (string) objMission.getProp("is_complete").ToString();
-				strkvp = strkvp + "###" + "summary" + ":::" + (string) objMission.getSummary();
+				strkvp = strkvp + "###" + "arrival" + ":::" + objMission.getProp("arrival").ToString();
+				strkvp = strkvp + "###" + "is_complete" + ":::" + objMission.getProp("is_complete").ToString();
+				strkvp = strkvp + "###" + "summary" + ":::" + objMission.getSummary();
 				
 				// mission stuff
 				if(strBatchMissionUpdate == "")
@@ -1649,12 +1636,10 @@ public class DataBase : MonoBehaviour {
 				{
 					strBatchMissionUpdate = strBatchMissionUpdate + "_m_" + strkvp;
 				}
-				cnt++;
 			}
 			
 			dctMissionUpdateBuffer = new Dictionary<string, string>();
 			
-			cnt = 0;
 			foreach(KeyValuePair<string, string> kvp in dctResourceUpdateBuffer)
 			{
 				string strkvp = "";
@@ -1667,8 +1652,8 @@ public class DataBase : MonoBehaviour {
 				}
 				
 				strkvp = "resource_instance_id" + ":::" + (string) objRes.getProp("resource_instance_id");
-				strkvp = strkvp + "###" + "quantity" + ":::" + (string) objRes.getProp("quantity").ToString();
-				strkvp = strkvp + "###" + "maxquantity" + ":::" + (string) objRes.getProp("maxquantity").ToString();
+				strkvp = strkvp + "###" + "quantity" + ":::" + objRes.getProp("quantity").ToString();
+				strkvp = strkvp + "###" + "maxquantity" + ":::" + objRes.getProp("maxquantity").ToString();
 				
 				if(strBatchResourceUpdate == "")
 				{
@@ -1678,7 +1663,6 @@ public class DataBase : MonoBehaviour {
 				{
 					strBatchResourceUpdate = strBatchResourceUpdate + "_r_" + strkvp;
 				}
-				cnt++;
 			}
 			
 			dctResourceUpdateBuffer = new Dictionary<string, string>();
@@ -1854,7 +1838,6 @@ public class DataBase : MonoBehaviour {
 	IEnumerator wait_UpdatePlain(WWW www) {
 		GlobalData.debugIt("wait_UpdatePlain called");
 		yield return www;
-		string strError = " [UB ERROR: Server Problem]";
 		
 		// clear this out now, because the updates can still mingle - as long as the SQL statment is formed correctly:
 		//  prevent duplicate data.
@@ -1928,17 +1911,17 @@ public class DataBase : MonoBehaviour {
 			// performance, edges, score and autosolved are optional. edges and score must be
 			// integers in text form; any autosolved key, whatever its value, counts as
 			// auto-solved.
-			Dictionary<string, object> mm = (Dictionary<string, object>) MiniJSON.Json.Deserialize(pmetrics);
-			if(mm != null)
+			Dictionary<string, object> metrics = (Dictionary<string, object>) MiniJSON.Json.Deserialize(pmetrics);
+			if(metrics != null)
 			{
 				
-				if(mm.ContainsKey("performance"))
-					perf = mm["performance"].ToString();
-				if(mm.ContainsKey("edges"))
-					edges = (int) int.Parse(mm["edges"].ToString());
-				if(mm.ContainsKey("score"))
-					score_total = (int) int.Parse (mm["score"].ToString());
-				if(mm.ContainsKey("autosolved"))
+				if(metrics.ContainsKey("performance"))
+					perf = metrics["performance"].ToString();
+				if(metrics.ContainsKey("edges"))
+					edges = int.Parse(metrics["edges"].ToString());
+				if(metrics.ContainsKey("score"))
+					score_total = int.Parse (metrics["score"].ToString());
+				if(metrics.ContainsKey("autosolved"))
 					autoDone = true;
 			}
 		}
@@ -1953,10 +1936,10 @@ public class DataBase : MonoBehaviour {
 		// note - if already ended, WorldTimeRunning will be false, so this won't recalc,
 		// and the fLastCaptureTime will still just be removed down below. catch it while running
 
-		float t2 = Time.realtimeSinceStartup;
+		float captureTime = Time.realtimeSinceStartup;
 		// Play time is whole seconds since the last capture, cut down: 12.9 seconds counts as 12.
 		// The capture point is then moved to now so the same time is not counted twice.
-		float tdiff = t2 - GlobalData.fLastCaptureTime;
+		float tdiff = captureTime - GlobalData.fLastCaptureTime;
 		int tsecdiff = (int) tdiff;
 
 		if (GlobalData.PlayerInfo.ContainsKey ("accumulated_time")) {
@@ -1973,7 +1956,7 @@ public class DataBase : MonoBehaviour {
 			GlobalData.PlayerInfo ["total_points"] = score_total;
 		}
 		
-		GlobalData.fLastCaptureTime = t2;
+		GlobalData.fLastCaptureTime = captureTime;
 
 		if (ServerActive) {
 			string commandUrl = strServerBase + "comm_updategameinstance.php";
@@ -2126,7 +2109,7 @@ public class DataBase : MonoBehaviour {
 			if(!dctMissionUpdateBuffer.ContainsKey((string)mission.getProp("mission_id"))){
 				                dctMissionUpdateBuffer.Add((string)mission.getProp("mission_id"), "1");
 			}
-			// 1.5 checkBatchTime() now updates on its own:
+			// checkBatchTime() now updates on its own:
 			checkBatchTime();
 		}
 		return string.Empty;
@@ -2211,15 +2194,15 @@ public class DataBase : MonoBehaviour {
 				rr.setProp ("resource_instance_id", (string)data ["resource_instance_id"]);
 				GlobalData.PlayerResources [recordOffset] = rr;
 			} else {
-				data = (Dictionary<string, object>)nullfix (data);
+				data = nullfix (data);
 				resource ["resource_instance_id"] = (string)data ["resource_instance_id"];
 				resource ["player_id"] = (string)data ["player_id"];
 				resource ["mission_id"] = (string)data ["mission_id"];
 				resource ["resource_definition_id"] = (string)data ["resource_definition_id"];
-				float holdy = (float)System.Convert.ToDecimal (data ["quantity"]);
-				resource ["quantity"] = holdy;
-				holdy = (float)System.Convert.ToDecimal (data ["maxquantity"]);
-				resource ["maxquantity"] = holdy;
+				float amount = (float)System.Convert.ToDecimal (data ["quantity"]);
+				resource ["quantity"] = amount;
+				amount = (float)System.Convert.ToDecimal (data ["maxquantity"]);
+				resource ["maxquantity"] = amount;
 				
 				ResourceData res = new ResourceData (resource);
 				
@@ -2257,8 +2240,8 @@ public class DataBase : MonoBehaviour {
 		
 		Dictionary<string, object> newData = new Dictionary<string, object>();
 		newData.Add("status", "ok");
-		int noff = GlobalData.PlayerResources.Count-1;
-		newData.Add("data", noff);
+		int lastIndex = GlobalData.PlayerResources.Count-1;
+		newData.Add("data", lastIndex);
 		
 		savePlayerResources();
 		GlobalData.callBackData[strNewResourceCallbackKey] = newData;
