@@ -2620,43 +2620,43 @@ public class DataBase : MonoBehaviour {
 				
 		for (int row = 1; row < nrows2; row++) {
 						string [] bits = rows2[row].Split(sectionSep2, System.StringSplitOptions.None);
-						for (int colxxx = 0; colxxx < ncols2; colxxx++) {
-								string hky = cleanstring(headerstuff2[colxxx]);
-								switch(hky)
+						for (int col = 0; col < ncols2; col++) {
+								string headerKey = cleanstring(headerstuff2[col]);
+								switch(headerKey)
 								{
 									// A goal's quantity also starts as its maxquantity; exp must
 									// be an integer.
 									case "quantity":
-										float fff = float.Parse(cleanstring(bits[colxxx]));
-										holder.Add(hky,fff);
-										holder.Add("maxquantity",fff);
+										float goalQty = float.Parse(cleanstring(bits[col]));
+										holder.Add(headerKey,goalQty);
+										holder.Add("maxquantity",goalQty);
 										break;
 									case "exp":
-										int www = int.Parse(cleanstring(bits[colxxx]));
-									holder.Add(hky, www);
+										int expValue = int.Parse(cleanstring(bits[col]));
+									holder.Add(headerKey, expValue);
 									break;
 									default:
-										string vvv = cleanstring(bits[colxxx]);
-										holder.Add(hky, vvv);
+										string value = cleanstring(bits[col]);
+										holder.Add(headerKey, value);
 										break;
 								}
 						}
-			string gid2 = (string) holder["goal_id"];
-						GlobalData.Goals.Add(gid2, holder);
-			string pid3 = (string) holder["planet_id"];
-			GlobalData.debugIt("GOAL: planetid = " + pid3);
+			string goalId = (string) holder["goal_id"];
+						GlobalData.Goals.Add(goalId, holder);
+			string planetId = (string) holder["planet_id"];
+			GlobalData.debugIt("GOAL: planetid = " + planetId);
 			List<string> listPlanetGoals;
-			if(GlobalData.PlanetGoalsLookup.ContainsKey(pid3) == false)
+			if(GlobalData.PlanetGoalsLookup.ContainsKey(planetId) == false)
 			{
 				listPlanetGoals = new List<string>();
 			}
 			else
 			{
-				listPlanetGoals = (List<string>) GlobalData.PlanetGoalsLookup[pid3];
+				listPlanetGoals = GlobalData.PlanetGoalsLookup[planetId];
 			}
 			// Goal ids are grouped by planet_id in file order. The lookup is only added to, never
 			// cleared, so a second call lists them again.
-			listPlanetGoals.Add(gid2);
+			listPlanetGoals.Add(goalId);
 			GlobalData.PlanetGoalsLookup[(string)holder["planet_id"]] = listPlanetGoals;
 			
 			holder = new Dictionary<string, object>();
@@ -2669,13 +2669,12 @@ public class DataBase : MonoBehaviour {
 		string [] rowSep = new string[1];rowSep[0] = "\n";string [] sectionSep = new string[1];sectionSep[0] = "\t";string [] rows = sPlanets.Split(rowSep, System.StringSplitOptions.None);string [] headerstuff = rows[0].Split(sectionSep, System.StringSplitOptions.None);
 		int nrows = rows.Length-1;
 		int ncols = headerstuff.Length;
-		string mid;
 		for (int row = 1; row < nrows; row++) {
 						string [] bits = rows[row].Split(sectionSep, System.StringSplitOptions.None);
-						for (int colxxx = 0; colxxx < ncols; colxxx++) {
-								string hky = cleanstring(headerstuff[colxxx]);
-								string vvv = cleanstring(bits[colxxx]);
-								holder.Add(hky, vvv);
+						for (int col = 0; col < ncols; col++) {
+								string headerKey = cleanstring(headerstuff[col]);
+								string value = cleanstring(bits[col]);
+								holder.Add(headerKey, value);
 						}
 						string pid = (string) holder["planet_id"];
 						GlobalData.PlanetDefs.Add(pid, holder);
@@ -2696,49 +2695,49 @@ public class DataBase : MonoBehaviour {
 				for (int row = 1; row < nrows3; row++) {
 						string [] bits = rows3[row].Split(sectionSep3, System.StringSplitOptions.None);
 			float newQty = 0;
-						for (int colxxx = 0; colxxx < ncols3; colxxx++) {
-								string hky = cleanstring(headerstuff3[colxxx]);
-								if(hky=="quantity")
+						for (int col = 0; col < ncols3; col++) {
+								string headerKey = cleanstring(headerstuff3[col]);
+								if(headerKey=="quantity")
 								{
-									newQty= float.Parse(cleanstring(bits[colxxx]));
-									holder.Add(hky, newQty);
+									newQty= float.Parse(cleanstring(bits[col]));
+									holder.Add(headerKey, newQty);
 									holder.Add("maxquantity",newQty);
 								}
 								else
 								{
-									string vvv = cleanstring(bits[colxxx]);
-									holder.Add(hky, vvv);
+									string value = cleanstring(bits[col]);
+									holder.Add(headerKey, value);
 								}
 						}
 						string reqid = (string) holder["requirement_id"];
 						GlobalData.MissionRequirements.Add(reqid, holder);
-						string pid2 = (string) holder["planet_id"];
+						string planetId = (string) holder["planet_id"];
 						List<string> listPlanetReqs;
-						if(GlobalData.MissionRequirementsLookup.ContainsKey(pid2) == false)
+						if(GlobalData.MissionRequirementsLookup.ContainsKey(planetId) == false)
 						{
 							listPlanetReqs = new List<string>();
 						}
 						else
 						{
-							listPlanetReqs = (List<string>) GlobalData.MissionRequirementsLookup[pid2];
+							listPlanetReqs = GlobalData.MissionRequirementsLookup[planetId];
 						}
 						listPlanetReqs.Add((string)holder["requirement_id"]);
 						GlobalData.MissionRequirementsLookup[(string)holder["planet_id"]] = listPlanetReqs;
 			
 						// MarketMinimums keeps, for each resource, the largest amount any mission
 						// requirement asks for.
-						string xxxreqid = (string) holder["resource_id"];
-						if(GlobalData.MarketMinimums.ContainsKey(xxxreqid))
+						string resId = (string) holder["resource_id"];
+						if(GlobalData.MarketMinimums.ContainsKey(resId))
 						{
-							float xcv = (float) GlobalData.MarketMinimums[xxxreqid];
-							if(newQty > xcv)
+							float storedQty = GlobalData.MarketMinimums[resId];
+							if(newQty > storedQty)
 							{
-								GlobalData.MarketMinimums[xxxreqid] = newQty;
+								GlobalData.MarketMinimums[resId] = newQty;
 							}
 						}
 						else
 						{
-							GlobalData.MarketMinimums.Add(xxxreqid,newQty);
+							GlobalData.MarketMinimums.Add(resId,newQty);
 			}
 			
 						holder = new Dictionary<string, object>();
@@ -2754,23 +2753,23 @@ public class DataBase : MonoBehaviour {
 				int ncols5 = headerstuff5.Length;
 				for (int row5 = 1; row5 < nrows5; row5++) {
 						string [] bits = rows5[row5].Split(sectionSep5, System.StringSplitOptions.None);
-						for (int colxxx = 0; colxxx < ncols5; colxxx++) {
-								string hky = cleanstring(headerstuff5[colxxx]);
-								if(hky=="quantity")
+						for (int col = 0; col < ncols5; col++) {
+								string headerKey = cleanstring(headerstuff5[col]);
+								if(headerKey=="quantity")
 								{
-									float zzz = float.Parse(cleanstring(bits[colxxx]));
-									holder.Add(hky, zzz);
-									GlobalData.debugIt("LIMIT:[" + hky + "]=[" + zzz + "]");
+									float limitQty = float.Parse(cleanstring(bits[col]));
+									holder.Add(headerKey, limitQty);
+									GlobalData.debugIt("LIMIT:[" + headerKey + "]=[" + limitQty + "]");
 								}
 								else
 								{
-									string vvv = cleanstring(bits[colxxx]);
-									holder.Add(hky, vvv);
-									GlobalData.debugIt("LIMIT:[" + hky + "]=[" + vvv+ "]");
+									string value = cleanstring(bits[col]);
+									holder.Add(headerKey, value);
+									GlobalData.debugIt("LIMIT:[" + headerKey + "]=[" + value+ "]");
 								}
 						}
-						string hky5 = (string) holder["planet_id"] + "_" + (string) holder["resource_id"];
-						GlobalData.MissionLimits.Add(hky5,holder);
+						string limitKey = (string) holder["planet_id"] + "_" + (string) holder["resource_id"];
+						GlobalData.MissionLimits.Add(limitKey,holder);
 						
 						holder = new Dictionary<string, object>();
 				}
@@ -2786,62 +2785,62 @@ public class DataBase : MonoBehaviour {
 		Dictionary<string,object> eidBkt = new Dictionary<string, object>();
 		for (int row5 = 1; row5 < nrows5; row5++) {
 						string [] bits = rows5[row5].Split(sectionSep5, System.StringSplitOptions.None);
-						for (int colxxx = 0; colxxx < ncols5; colxxx++) {
-								string hky = cleanstring(headerstuff5[colxxx]);
-								string vvv = cleanstring(bits[colxxx]);
-								if(hky=="message")
+						for (int col = 0; col < ncols5; col++) {
+								string headerKey = cleanstring(headerstuff5[col]);
+								string value = cleanstring(bits[col]);
+								if(headerKey=="message")
 								{
 									// A message wrapped in double quotes loses the first and last
 									// character, and the literal two characters \n become a real
 									// newline.
-									if(vvv.IndexOf('\"')==0)
+									if(value.IndexOf('\"')==0)
 									{
-										vvv = vvv.Substring(1,vvv.Length-2);
+										value = value.Substring(1,value.Length-2);
 									}
-									vvv = vvv.Replace("\\n","\n");
+									value = value.Replace("\\n","\n");
 								}
-								holder.Add(hky,vvv);
+								holder.Add(headerKey,value);
 
-								if(hky=="prereq")
+								if(headerKey=="prereq")
 								{
 									// split it
-									if(vvv == "")
+									if(value == "")
 									{
-										string [] xzz = new string[0];
-										holder.Add("prereqlist",xzz);
+										string [] ids = new string[0];
+										holder.Add("prereqlist",ids);
 									}
 									else
 									{
 										// Help ids in prereq and unless are given the "H_" prefix:
 										// "3,7" becomes ["H_3","H_7"]. An empty cell gives an
 										// empty array.
-										string [] xzz = vvv.Split(new char[]{','});
-										int xzzi = xzz.Length;
-										for(int xzii = 0; xzii < xzzi;xzii++)
-											xzz[xzii] = "H_" + xzz[xzii];
-										holder.Add("prereqlist",xzz);
+										string [] ids = value.Split(new char[]{','});
+										int idCount = ids.Length;
+										for(int k = 0; k < idCount;k++)
+											ids[k] = "H_" + ids[k];
+										holder.Add("prereqlist",ids);
 									}
 								}
-								if(hky=="unless")
+								if(headerKey=="unless")
 								{
 									// split it
-									if(vvv == "")
+									if(value == "")
 									{
-										string [] xzz = new string[0];
-										holder.Add("unlesslist",xzz);
+										string [] ids = new string[0];
+										holder.Add("unlesslist",ids);
 									}
 									else
 									{
-										string [] xzz = vvv.Split(new char[]{','});
-										int xzzi = xzz.Length;
-										for(int xzii = 0; xzii < xzzi;xzii++)
-											xzz[xzii] = "H_" + xzz[xzii];
-										holder.Add("unlesslist",xzz);
+										string [] ids = value.Split(new char[]{','});
+										int idCount = ids.Length;
+										for(int k = 0; k < idCount;k++)
+											ids[k] = "H_" + ids[k];
+										holder.Add("unlesslist",ids);
 									}
 								}
 						}
-			string hid2 = (string) holder["help_id"];
-						GlobalData.GameHelp.Add(hid2,holder);
+			string helpId = (string) holder["help_id"];
+						GlobalData.GameHelp.Add(helpId,holder);
 			
 			// make a secondary lookup like the other one for game help. 
 			// take screen, look up the list
@@ -2849,65 +2848,65 @@ public class DataBase : MonoBehaviour {
 			// if not found, set a helpid list of our one
 			if(holder.ContainsKey("screen"))
 			{
-				string sss = (string) holder["screen"];
-				if(sss!="")
+				string screenKey = (string) holder["screen"];
+				if(screenKey!="")
 				{
 					// Help entries are indexed by screen and by trigger event, each list holding a
 					// help id only once.
-					if(sidBkt.ContainsKey(sss))
+					if(sidBkt.ContainsKey(screenKey))
 					{
-						List<string> stmp = (List<string>) sidBkt[sss];
-						int nstmp = stmp.Count;
+						List<string> helpIds = (List<string>) sidBkt[screenKey];
+						int helpIdCount = helpIds.Count;
 						bool foundit = false;
-						for(int qs = 0;qs < nstmp; qs++)
+						for(int k = 0;k < helpIdCount; k++)
 						{
-							if(stmp[qs]==hid2)
+							if(helpIds[k]==helpId)
 							{
 								foundit = true;
 							}
 						}
 						if(foundit == false)
 						{
-							stmp.Add(hid2);
-							sidBkt[sss] = stmp;
+							helpIds.Add(helpId);
+							sidBkt[screenKey] = helpIds;
 						}
 					}
 					else
 					{
-						List<string> stmp = new List<string>();
-						stmp.Add(hid2);
-						sidBkt[sss] = stmp;
+						List<string> helpIds = new List<string>();
+						helpIds.Add(helpId);
+						sidBkt[screenKey] = helpIds;
 					}
 				}
 			}
 			if(holder.ContainsKey("trigger_event"))
 			{
-				string sss = (string) holder["trigger_event"];
-				if(sss!="")
+				string eventKey = (string) holder["trigger_event"];
+				if(eventKey!="")
 				{
-					if(eidBkt.ContainsKey(sss))
+					if(eidBkt.ContainsKey(eventKey))
 					{
-						List<string> stmp = (List<string>) eidBkt[sss];
-						int nstmp = stmp.Count;
+						List<string> helpIds = (List<string>) eidBkt[eventKey];
+						int helpIdCount = helpIds.Count;
 						bool foundit = false;
-						for(int qs = 0;qs < nstmp; qs++)
+						for(int k = 0;k < helpIdCount; k++)
 						{
-							if(stmp[qs]==hid2)
+							if(helpIds[k]==helpId)
 							{
 								foundit = true;
 							}
 						}
 						if(foundit == false)
 						{
-							stmp.Add(hid2);
-							eidBkt[sss] = stmp;
+							helpIds.Add(helpId);
+							eidBkt[eventKey] = helpIds;
 						}
 					}
 					else
 					{
-						List<string> stmp = new List<string>();
-						stmp.Add(hid2);
-						eidBkt[sss] = stmp;
+						List<string> helpIds = new List<string>();
+						helpIds.Add(helpId);
+						eidBkt[eventKey] = helpIds;
 					}
 				}
 			}
@@ -2926,15 +2925,15 @@ public class DataBase : MonoBehaviour {
 		rowSep = new string[1];rowSep[0] = "\n";sectionSep = new string[1];sectionSep[0] = "\t";rows = sResourceDefs.Split(rowSep, System.StringSplitOptions.None);headerstuff = rows[0].Split(sectionSep, System.StringSplitOptions.None);
 		nrows = rows.Length-1;
 		ncols = headerstuff.Length;
-		for (int xx = 1; xx < nrows; xx++) {
-						string [] vals = rows[xx].Split(sectionSep, System.StringSplitOptions.None);
-						for (int cols = 0; cols < ncols; cols++) {
-								string hky = cleanstring(headerstuff[cols]);
-								string vvv = cleanstring(vals[cols]);
-								resObj.Add(hky, vvv);
+		for (int row = 1; row < nrows; row++) {
+						string [] vals = rows[row].Split(sectionSep, System.StringSplitOptions.None);
+						for (int col = 0; col < ncols; col++) {
+								string headerKey = cleanstring(headerstuff[col]);
+								string value = cleanstring(vals[col]);
+								resObj.Add(headerKey, value);
 						}
-						string locrid = (string) resObj["resource_def_id"];
-						GlobalData.ResourceDefs.Add(locrid, resObj);
+						string resDefId = (string) resObj["resource_def_id"];
+						GlobalData.ResourceDefs.Add(resDefId, resObj);
 						resObj = new Dictionary<string, object>();
 				}
 
@@ -2974,8 +2973,8 @@ public class DataBase : MonoBehaviour {
 								// Quantities become float and every other field must already be a
 								// string, or the cast throws.
 								if (o.Key == "quantity" || o.Key == "maxquantity") {
-										float yy = (float)System.Convert.ToDecimal (o.Value);
-										resPlayer.Add (o.Key, yy);
+										float amount = (float)System.Convert.ToDecimal (o.Value);
+										resPlayer.Add (o.Key, amount);
 								} else {
 										resPlayer.Add (o.Key, (string)o.Value);
 								}
@@ -3010,9 +3009,9 @@ public class DataBase : MonoBehaviour {
 		for (int row4 = 1; row4 < ntrows; row4++) {
 			string [] bits = trowseps[row4].Split(tsectionseps, System.StringSplitOptions.None);
 			for (int col4 = 0; col4 < ntcols; col4++) {
-				string hky = cleanstring(headerstuff4[col4]);
+				string headerKey = cleanstring(headerstuff4[col4]);
 
-				switch (hky)
+				switch (headerKey)
 				{
 				case "tech_id":
 				case "level":
@@ -3022,33 +3021,33 @@ public class DataBase : MonoBehaviour {
 				case "index":
 				case "x":
 				case "y":
-					string t1b = cleanstring(bits[col4]);
-					int ttxx;
+					string intText = cleanstring(bits[col4]);
+					int intValue;
 					// Empty cells in whole-number or decimal tech columns read as 0; empty header
 					// names are skipped.
-					if(t1b != "")
-						ttxx = int.Parse(t1b);
+					if(intText != "")
+						intValue = int.Parse(intText);
 					else
-						ttxx = 0;
-					holder.Add(hky, ttxx);
+						intValue = 0;
+					holder.Add(headerKey, intValue);
 					break;
 					case "production_quantity":
-					string t1a = cleanstring(bits[col4]);
-					float ytff = 0;
-					if(t1a != "")
-						ytff = float.Parse(t1a);
-					holder.Add(hky, ytff);
+					string floatText = cleanstring(bits[col4]);
+					float floatValue = 0;
+					if(floatText != "")
+						floatValue = float.Parse(floatText);
+					holder.Add(headerKey, floatValue);
 					break;
 				default:
-					string yy2 = cleanstring(bits[col4]);
-					if(hky != "")
+					string cellText = cleanstring(bits[col4]);
+					if(headerKey != "")
 					{
-						holder.Add(hky, yy2);
+						holder.Add(headerKey, cellText);
 					}
 					break;
 				}
 			}
-			string tid2 = "" + holder["tech_id"];
+			string techId = "" + holder["tech_id"];
 			// A tech counts as owned when Earth holds more than 0 of "TECH_<tech_id>", so
 			// resources must be loaded first.
 			if(GlobalData.getResourceQty("Earth","TECH_" + holder["tech_id"].ToString()) > 0)
@@ -3059,7 +3058,7 @@ public class DataBase : MonoBehaviour {
 			{
 				holder["owned"] = false;
 			}
-			GlobalData.MasterTechDefs.Add(tid2, holder);
+			GlobalData.MasterTechDefs.Add(techId, holder);
 			holder = new Dictionary<string, object>();
 			
 		} // loop til there are no more rows to parse.
@@ -3082,19 +3081,19 @@ public class DataBase : MonoBehaviour {
 		for (int row4 = 1; row4 < ntrows; row4++) {
 						string [] bits = trowseps[row4].Split(tsectionseps, System.StringSplitOptions.None);
 						for (int col4 = 0; col4 < ntcols; col4++) {
-								string hky = cleanstring(headerstuff4[col4]);
-				switch(hky)
+								string headerKey = cleanstring(headerstuff4[col4]);
+				switch(headerKey)
 				{
 					case "production_time":
 					case "build_time":
 					case "consume_credits":
-						string t1b = cleanstring(bits[col4]);
-						int ttxx3;
-						if(t1b != "")
-							ttxx3 = int.Parse(t1b);
+						string intText = cleanstring(bits[col4]);
+						int intValue;
+						if(intText != "")
+							intValue = int.Parse(intText);
 						else
-							ttxx3 = 0;
-							holder.Add(hky, ttxx3);
+							intValue = 0;
+							holder.Add(headerKey, intValue);
 						break;
 					case "production_quantity":
 					case "production_rquantity":
@@ -3106,27 +3105,27 @@ public class DataBase : MonoBehaviour {
 					case "build_req_qty":
 					case "build_r_require":
 					case "build_r_release":
-						string t1a = cleanstring(bits[col4]);
-						float ytff = 0;
-						if(t1a != "")
-							ytff = float.Parse(t1a);
-								holder.Add(hky, ytff);
+						string floatText = cleanstring(bits[col4]);
+						float floatValue = 0;
+						if(floatText != "")
+							floatValue = float.Parse(floatText);
+								holder.Add(headerKey, floatValue);
 						break;
 				default:
-					string yy2 = cleanstring(bits[col4]);
-					if(hky != "")
-						holder.Add(hky, yy2);
+					string cellText = cleanstring(bits[col4]);
+					if(headerKey != "")
+						holder.Add(headerKey, cellText);
 					break;
 				}
 			}
-						string fid2 = (string) holder["factory_def_id"];
-			GlobalData.MasterFactoryDefs.Add(fid2, holder);
+						string factDefId = (string) holder["factory_def_id"];
+			GlobalData.MasterFactoryDefs.Add(factDefId, holder);
 
-			string key5 = holder["planet_id"].ToString()  + "_" + holder["name"].ToString();
+			string planetNameKey = holder["planet_id"].ToString()  + "_" + holder["name"].ToString();
 			// Only the first factory definition for each planet and name pair is kept in this
 			// index.
-			if(!GlobalData.MasterFactoryDefsByPlanetFactoryName.ContainsKey(key5))
-				GlobalData.MasterFactoryDefsByPlanetFactoryName.Add(key5,fid2);
+			if(!GlobalData.MasterFactoryDefsByPlanetFactoryName.ContainsKey(planetNameKey))
+				GlobalData.MasterFactoryDefsByPlanetFactoryName.Add(planetNameKey,factDefId);
 						holder = new Dictionary<string, object>();
 				}
 
@@ -3145,7 +3144,7 @@ public class DataBase : MonoBehaviour {
 
 		GlobalData.PlayerMissions = new List<MissionData>();
 		Dictionary<string, object> missionholder = new Dictionary<string, object>();
-		Dictionary<string, object> ib = new Dictionary<string, object>();
+		Dictionary<string, object> missionObj = new Dictionary<string, object>();
 		if (ServerActive == true) {
 
 
@@ -3163,31 +3162,31 @@ public class DataBase : MonoBehaviour {
 		nr = oRealMissionData.Count;
 		for (int i = 0; i < nr; i++)
 		{
-			ib = (Dictionary <string, object>) oRealMissionData[i];
+			missionObj = (Dictionary <string, object>) oRealMissionData[i];
 			missionholder = new Dictionary<string, object>();
-			ib = (Dictionary<string,object>) nullfix (ib);
-			foreach(KeyValuePair<string,object> ibq in ib)
+			missionObj = nullfix (missionObj);
+			foreach(KeyValuePair<string,object> field in missionObj)
 			{
-				GlobalData.debugIt("[converting player mission data] [" + ibq.Key + "]=[" + ibq.Value.ToString() + "] type=" + ibq.Value.GetType());
-				switch(ibq.Key)
+				GlobalData.debugIt("[converting player mission data] [" + field.Key + "]=[" + field.Value.ToString() + "] type=" + field.Value.GetType());
+				switch(field.Key)
 				{
 				case "arrival":
 				case "is_complete":
-					GlobalData.debugIt(ibq.Value);
+					GlobalData.debugIt(field.Value);
 					// arrival and is_complete are parsed from their text, so both Int64 and string
 					// values are accepted.
-					int uu = GlobalData.convert64to32int((System.Int64) long.Parse(ibq.Value.ToString()));
-					missionholder.Add(ibq.Key,uu);
+					int intValue = GlobalData.convert64to32int(long.Parse(field.Value.ToString()));
+					missionholder.Add(field.Key,intValue);
 					break;
 				default:
 					// Every other mission field must already be a string.
-					missionholder.Add(ibq.Key,(string)ibq.Value);
+					missionholder.Add(field.Key,(string)field.Value);
 					break;
 				}
 
 			}
-			MissionData za = new MissionData(missionholder);
-			GlobalData.PlayerMissions.Add(za);
+			MissionData mission = new MissionData(missionholder);
+			GlobalData.PlayerMissions.Add(mission);
 
 		}
 
@@ -3217,52 +3216,52 @@ public class DataBase : MonoBehaviour {
 			resObj = (Dictionary <string, object>) oRealFactoryData[j];
 			holder = new Dictionary<string, object>();
 			resObj = nullfix (resObj);
-			foreach(KeyValuePair<string,object> oo in resObj)
+			foreach(KeyValuePair<string,object> pair in resObj)
 			{
-				string kky = oo.Key;
-				switch(kky)
+				string key = pair.Key;
+				switch(key)
 				{
 					case "creation_date":					
 					case "production_progress":
 					case "auto":
-						int qqq = GlobalData.convert64to32int((System.Int64) oo.Value);
-						holder.Add(kky,qqq);
+						int intValue = GlobalData.convert64to32int((System.Int64) pair.Value);
+						holder.Add(key,intValue);
 						break;
 					case "satisfied":
-					if(oo.Value.GetType() == typeof(bool))
+					if(pair.Value.GetType() == typeof(bool))
 					{
-						if((bool) oo.Value == true)
+						if((bool) pair.Value == true)
 						{
-							holder.Add(kky,1);
+							holder.Add(key,1);
 						}
 						else
 						{
-							holder.Add (kky,0);
+							holder.Add (key,0);
 						}
 					}
 					else
 					{
-						int qqq2 = GlobalData.convert64to32int((System.Int64) oo.Value);
-						holder.Add(kky,qqq2);
+						int satisfiedValue = GlobalData.convert64to32int((System.Int64) pair.Value);
+						holder.Add(key,satisfiedValue);
 					}
 						break;
 				case "efficiency":
 				case "quantity":
-						float yy = (float) System.Convert.ToDecimal(oo.Value);
-						holder.Add(kky,yy);
+						float amount = (float) System.Convert.ToDecimal(pair.Value);
+						holder.Add(key,amount);
 						break;
 					default:
-						if(oo.Value.GetType() == typeof(System.Int64))
+						if(pair.Value.GetType() == typeof(System.Int64))
 						{
-							holder.Add(kky,GlobalData.convert64to32int((System.Int64) oo.Value));
+							holder.Add(key,GlobalData.convert64to32int((System.Int64) pair.Value));
 						}
-						else if(oo.Value.GetType() == typeof(double))
+						else if(pair.Value.GetType() == typeof(double))
 						{
-							holder.Add(kky,(float)(double) oo.Value);
+							holder.Add(key,(float)(double) pair.Value);
 						}
 						else
 						{
-							holder.Add(kky,(string)oo.Value);
+							holder.Add(key,(string)pair.Value);
 						}
 						break;
 				}
@@ -3277,31 +3276,31 @@ public class DataBase : MonoBehaviour {
 			}
 
 			
-			string key5a = string.Empty;
-			key5a = (string) holder["mission_id"];
-			MissionData fm = GlobalData.getMissionData(key5a);
-			if(fm != null)
+			string missionId = string.Empty;
+			missionId = (string) holder["mission_id"];
+			MissionData factMission = GlobalData.getMissionData(missionId);
+			if(factMission != null)
 			{
 				if(holder.ContainsKey("status"))
 				{
-					string kkx = (string) holder["status"];
+					string status = (string) holder["status"];
 					// A factory with an empty status, or one whose mission is not loaded, is
 					// dropped and not saved back.
-					if (kkx == "") 
+					if (status == "") 
 					{
 						// if status is empty, there was an error server-side, so this factory is void or somehow screwed-up
 						// so don't load it - don't keep it.
 						continue;
 					}
 					// load then repair
-					GlobalData.setFactoryDefsForPlanet((string)fm.getProp("planet_id"));
+					GlobalData.setFactoryDefsForPlanet((string)factMission.getProp("planet_id"));
 					FactoryData tmpFact = new FactoryData(holder);
 					GlobalData.PlayerFactories.Add(tmpFact);
 				}
 			}
 			else
 			{
-				GlobalData.debugIt("!![RESTORE FACTORY] Factory mission id doesn't exist [" + key5a + "], dropping factory. Old data?");
+				GlobalData.debugIt("!![RESTORE FACTORY] Factory mission id doesn't exist [" + missionId + "], dropping factory. Old data?");
 			}
 		}
 
@@ -3457,15 +3456,14 @@ public class DataBase : MonoBehaviour {
 
 	public string getServerBase()
 	{
-		string xxxx = strdebuggy  + "+++" + strServerBase;
-		return xxxx;
+		return strdebuggy  + "+++" + strServerBase;
 	}
 
 	public void loadExternalImage(string surl, Texture2D targetTexture)
 	{
 		targetTexture.wrapMode = TextureWrapMode.Repeat;
-		WWW ex2 = new WWW(surl);
-		StartCoroutine(wait_loadExternalImage(ex2, targetTexture));
+		WWW request = new WWW(surl);
+		StartCoroutine(wait_loadExternalImage(request, targetTexture));
 	}
 
 	/// <summary>
@@ -3533,35 +3531,35 @@ public class DataBase : MonoBehaviour {
 			}
 			else if(www.text.StartsWith("{"))
 			{
-				Dictionary<string, object> mp = (Dictionary<string, object>) MiniJSON.Json.Deserialize(www.text);
+				Dictionary<string, object> reply = (Dictionary<string, object>) MiniJSON.Json.Deserialize(www.text);
 				
 				// move to a Dictionary called dctFactoryInstancesRead[GI_ID]
 				Dictionary<string, object> newdata = new Dictionary<string, object>();
-				newdata["game_instance_id"]		    = (string) mp["game_instance_id"];
+				newdata["game_instance_id"]		    = (string) reply["game_instance_id"];
 				string findit = (string) newdata["game_instance_id"];
 				
 				// bank_waiting is also cleared inside the search for each entry checked; the line
 				// after the if clears it in every case.
 				Dictionary<string, object> alreadyThere = GlobalData.levelBankDict.Find(delegate(Dictionary<string, object> oRes) {
-					bool zzz = ((string) oRes["game_instance_id"]) == findit;
+					bool matches = ((string) oRes["game_instance_id"]) == findit;
 					GlobalData.bank_waiting = false;
-					return zzz;
+					return matches;
 				});
 				
 				if (alreadyThere == null) {
-					newdata ["game_instance_data"] = (string)mp ["game_instance_data"];
-					newdata ["constraint_count"] = GlobalData.convert64to32int ((System.Int64)mp ["constraint_count"]);
-					newdata ["complexity"] = GlobalData.convert64to32int ((System.Int64)mp ["complexity"]);
-					newdata ["played_count"] = GlobalData.convert64to32int ((System.Int64)mp ["played_count"]);
+					newdata ["game_instance_data"] = (string)reply ["game_instance_data"];
+					newdata ["constraint_count"] = GlobalData.convert64to32int ((System.Int64)reply ["constraint_count"]);
+					newdata ["complexity"] = GlobalData.convert64to32int ((System.Int64)reply ["complexity"]);
+					newdata ["played_count"] = GlobalData.convert64to32int ((System.Int64)reply ["played_count"]);
 					newdata ["game_dictionary"] = "";
-					if (mp.ContainsKey ("game_dictionary"))
-						newdata ["game_dictionary"] = (string)mp ["game_dictionary"];
+					if (reply.ContainsKey ("game_dictionary"))
+						newdata ["game_dictionary"] = (string)reply ["game_dictionary"];
 					newdata ["points_to"] = "";
-					if (mp.ContainsKey ("points_to"))
-						newdata ["points_to"] = (string)mp ["points_to"];
+					if (reply.ContainsKey ("points_to"))
+						newdata ["points_to"] = (string)reply ["points_to"];
 					newdata ["points_to_graph"] = "";
-					if (mp.ContainsKey ("points_to_graph"))
-						newdata ["points_to_graph"] = (string)mp ["points_to_graph"];
+					if (reply.ContainsKey ("points_to_graph"))
+						newdata ["points_to_graph"] = (string)reply ["points_to_graph"];
 					GlobalData.levelBankDict.Add (newdata);
 				}
 			}
