@@ -188,7 +188,6 @@ public class DataBase : MonoBehaviour {
 
 				if(GlobalData.demoMode)
 				{
-					string result = "";
 					string commandUrl = strServerBase + "circuitbot_prefs_save.txt";
 					GlobalData.debugIt("[ReadData] demo mode, reading saved prefs file[" + commandUrl + "]");
 					WWW www = new WWW(commandUrl);
@@ -335,7 +334,6 @@ public class DataBase : MonoBehaviour {
 			sep[0] = "(__GAP__)";
 			string [] sections = rawtext.Split(sep, System.StringSplitOptions.None);
 			
-			int onOF = rawtext.IndexOf("_TAB_");
 			Dictionary<string, object> PIDic = new Dictionary<string, object>();
 			// Defaults used when the server sends no "player" object; otherwise the whole
 			// dictionary is replaced below.
@@ -368,13 +366,13 @@ public class DataBase : MonoBehaviour {
 					case "first_to_play":
 						if(o.Value==null)
 						{
-							int bob3 = 0;
-							PIDic.Add (keyname,bob3);
+							int counter = 0;
+							PIDic.Add (keyname,counter);
 						}
 						else
 						{
-							int bob3 =	GlobalData.convert64to32int((System.Int64) o.Value);
-							PIDic.Add (keyname,bob3);
+							int counter =	GlobalData.convert64to32int((System.Int64) o.Value);
+							PIDic.Add (keyname,counter);
 						}
 						break;
 					default:
@@ -395,8 +393,8 @@ public class DataBase : MonoBehaviour {
 				// it.
 				if(!PIDic.ContainsKey("total_points"))
 				{
-					int bobt = 0;
-					PIDic.Add ("total_points",bobt);
+					int totalPoints = 0;
+					PIDic.Add ("total_points",totalPoints);
 				}
 			}
 			
@@ -413,8 +411,8 @@ public class DataBase : MonoBehaviour {
 				// The stored anonymous prefs must hold a "preferences" JSON string with an "ehist"
 				// field; if either is missing this throws.
 				string stringHeader = (string) oldpreflocaldata["preferences"];
-				Dictionary<string,object> head2 =  (Dictionary<string,object>)MiniJSON.Json.Deserialize(stringHeader);
-				string localEh = (string) head2["ehist"];
+				Dictionary<string,object> headerData =  (Dictionary<string,object>)MiniJSON.Json.Deserialize(stringHeader);
+				string localEh = (string) headerData["ehist"];
 				
 				string [] tSeps = new string[] {"|"};
 				string [] localEhSep = localEh.Split(tSeps,System.StringSplitOptions.None);
@@ -525,9 +523,9 @@ public class DataBase : MonoBehaviour {
 			List<object> factoryData = (List<object>) MiniJSON.Json.Deserialize(sections[1]);
 			if(factoryData == null)
 				factoryData = new List<object>();
-			int qqq = factoryData.Count;
+			int entryCount = factoryData.Count;
 			strLiveFactoryData = "";
-			for(int i=0;i<qqq;i++)
+			for(int i=0;i<entryCount;i++)
 			{
 				Dictionary<string, object> holder = (Dictionary<string, object>) factoryData[i];
 				Dictionary<string, object> outdata = (Dictionary<string, object>) holder["factory"];
@@ -538,9 +536,9 @@ public class DataBase : MonoBehaviour {
 			List<object> missionData = (List<object>) MiniJSON.Json.Deserialize(sections[2]);
 			if(missionData == null)
 				missionData = new List<object>();
-			qqq = missionData.Count;
+			entryCount = missionData.Count;
 			strLiveMissionData = "";
-			for(int i=0;i<qqq;i++)
+			for(int i=0;i<entryCount;i++)
 			{
 				Dictionary<string, object> holder = (Dictionary<string, object>) missionData[i];
 				Dictionary<string, object> outdata = (Dictionary<string, object>) holder["mission"];
@@ -551,9 +549,9 @@ public class DataBase : MonoBehaviour {
 			List<object> resourceData = (List<object>) MiniJSON.Json.Deserialize(sections[3]);
 			if(resourceData == null)
 				resourceData = new List<object>();
-			qqq = resourceData.Count;
+			entryCount = resourceData.Count;
 			strLiveResourceData = "";
-			for(int i=0;i<qqq;i++)
+			for(int i=0;i<entryCount;i++)
 			{
 				Dictionary<string, object> holder = (Dictionary<string, object>) resourceData[i];
 				Dictionary<string, object> outdata = (Dictionary<string, object>) holder["resource"];
@@ -589,9 +587,7 @@ public class DataBase : MonoBehaviour {
 				// Row 0 is a header. nrows is Length-1, so the last split element is skipped; that
 				// is the empty string after a trailing newline, and a final row without a trailing
 				// newline is not read.
-				string [] headerstuff = rows[0].Split(sectionSep, System.StringSplitOptions.None);
 				int nrows = rows.Length-1;
-				int ncols = headerstuff.Length;
 				
 				for (int row = 1; row < nrows; row++) {
 					// Server image rows use the literal "_TAB_" as column separator, unlike the
@@ -603,7 +599,7 @@ public class DataBase : MonoBehaviour {
 					List<string> oldList = new List<string>();
 					if(GlobalData.TutorialImageDict.ContainsKey(scene))
 					{
-						oldList = (List<string>) GlobalData.TutorialImageDict[scene];
+						oldList = GlobalData.TutorialImageDict[scene];
 						oldList.Add(url);
 						GlobalData.TutorialImageDict[scene] = oldList;
 					}
@@ -674,8 +670,8 @@ public class DataBase : MonoBehaviour {
 					case "first_to_play":
 						// Saved anonymous counters are expected as whole numbers, which MiniJSON
 						// returns as Int64; any other type makes the cast throw.
-						int bob3 =	GlobalData.convert64to32int((System.Int64) o.Value);
-						PIDic2.Add (keyname,bob3);
+						int counter =	GlobalData.convert64to32int((System.Int64) o.Value);
+						PIDic2.Add (keyname,counter);
 						break;
 						default:
 					PIDic2.Add (keyname,o.Value);
@@ -703,17 +699,15 @@ public class DataBase : MonoBehaviour {
 			// Anonymous players read the tutorial image table from the bundled "tutorialdata"
 			// resource, which is tab separated and has the same header and last-line rules as the
 			// server table.
-			string HHHH = ((TextAsset)Resources.Load("tutorialdata")).text;
+			string tutorialTable = ((TextAsset)Resources.Load("tutorialdata")).text;
 			string [] rowSep = new string[1];
 			rowSep[0] = "\n";
 			
 			string [] sectionSep = new string[1];
 			sectionSep[0] = "\t";
 			
-			string [] rows = HHHH.Split(rowSep, System.StringSplitOptions.None);
-			string [] headerstuff = rows[0].Split(sectionSep, System.StringSplitOptions.None);
+			string [] rows = tutorialTable.Split(rowSep, System.StringSplitOptions.None);
 			int nrows = rows.Length-1;
-			int ncols = headerstuff.Length;
 			
 			for (int row = 1; row < nrows; row++) {
 				string [] bits = rows[row].Split(sectionSep, System.StringSplitOptions.None);
@@ -722,7 +716,7 @@ public class DataBase : MonoBehaviour {
 				List<string> oldList = new List<string>();
 				if(GlobalData.TutorialImageDict.ContainsKey(scene))
 				{
-					oldList = (List<string>) GlobalData.TutorialImageDict[scene];
+					oldList = GlobalData.TutorialImageDict[scene];
 					oldList.Add(url);
 					GlobalData.TutorialImageDict[scene] = oldList;
 				}
@@ -951,10 +945,10 @@ public class DataBase : MonoBehaviour {
 					resource["player_id"] = (string)resObj["player_id"];
 					resource["mission_id"] = (string)resObj["mission_id"];
 					resource["resource_definition_id"] = (string)resObj["resource_definition_id"];
-					float holdy = (float)System.Convert.ToDecimal(resObj["quantity"]);
-					resource["quantity"] = holdy;
-					holdy = (float)System.Convert.ToDecimal(resObj["maxquantity"]);
-					resource["maxquantity"] = holdy;
+					float amount = (float)System.Convert.ToDecimal(resObj["quantity"]);
+					resource["quantity"] = amount;
+					amount = (float)System.Convert.ToDecimal(resObj["maxquantity"]);
+					resource["maxquantity"] = amount;
 					
 					ResourceData resData = new ResourceData(resource);
 					GlobalData.PlayerResources.Add(resData);
@@ -1019,11 +1013,11 @@ public class DataBase : MonoBehaviour {
 
 		if(GlobalData.MissionRequirementsLookup.ContainsKey(planet_id))
 		{
-			List<string> reqList = (List<string>) GlobalData.MissionRequirementsLookup[planet_id];
+			List<string> reqList = GlobalData.MissionRequirementsLookup[planet_id];
 			int nreqs = reqList.Count;
 			for(int j=0;j<nreqs;j++)
 			{
-				string reqid = (string)reqList[j];
+				string reqid = reqList[j];
 				Dictionary<string, object> mobj = (Dictionary<string, object>)GlobalData.MissionRequirements[reqid];
 				string resID = (string)mobj["resource_id"];
 				float resQty = (float)mobj["quantity"];
@@ -1119,14 +1113,14 @@ public class DataBase : MonoBehaviour {
 			
 			Dictionary<string, object> fobj = GlobalData.getFactoryDef (factory_def_id);
 			
-			int ttval = 0;
+			int tutorialFlag = 0;
 			// A factory whose definition's planet_id starts with "TUTORIAL" (any case) is sent as
 			// a tutorial, with its name using underscores for spaces.
 			if (fobj.ContainsKey ("planet_id") && ((string)fobj ["planet_id"]).ToUpper ().StartsWith ("TUTORIAL")) {
-				ttval = 1;
-				string ttwh = ((string)fobj ["name"]).Replace (" ", "_");
-				form.AddField ("tutorial", ttwh);
-				GlobalData.debugIt ("NEW TUTORIAL FACTORY: Name[" + ttwh + "] planet id[" + (string)fobj ["planet_id"] + "]");
+				tutorialFlag = 1;
+				string tutorialName = ((string)fobj ["name"]).Replace (" ", "_");
+				form.AddField ("tutorial", tutorialName);
+				GlobalData.debugIt ("NEW TUTORIAL FACTORY: Name[" + tutorialName + "] planet id[" + (string)fobj ["planet_id"] + "]");
 			}
 			
 			
@@ -1136,7 +1130,7 @@ public class DataBase : MonoBehaviour {
 			
 			// Tutorial factories never send reusefactory, so the server does not return a new game
 			// instance for them.
-			if(bNewFactoryNewGameInstance && ttval == 0)
+			if(bNewFactoryNewGameInstance && tutorialFlag == 0)
 			{
 				form.AddField("reusefactory",strFactoryIDForRetry);
 				GlobalData.debugIt ("[addNewFactoryAuto] strFactoryIDForRetry[" + strFactoryIDForRetry + "]");
@@ -1163,7 +1157,6 @@ public class DataBase : MonoBehaviour {
 		GlobalData.debugIt("NEW FACTORY DATA RETURNED AFTER " + elapsed);
 		bool gooddata = true;
 		string serverString = "";
-		string strError = " [NF ERROR: server error]";
 		
 		if (www.error == null) 
 		{
@@ -1199,7 +1192,6 @@ public class DataBase : MonoBehaviour {
 		else 
 		{
 			GlobalData.debugIt("wait_createNewPlayerFactory Error[" + www.error + "]");
-			strError = " [NF ERROR: [" + www.error + "]]";
 			gooddata = false;
 		}
 		
@@ -1216,16 +1208,14 @@ public class DataBase : MonoBehaviour {
 	public void finishNewPlayerFactory(bool gooddata, string serverString, string factory_def_id, string strServError = ""){
 		
 		waitingForServerResponse = false;
-		string xxx = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><arcs />";
+		string emptyArcsXml = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><arcs />";
 		string strError = " [NF ERROR: server error]";
 		if(strServError != "")strError = strServError;
 		
 		float elapsed = Time.realtimeSinceStartup - newFactoryStartTime;
 		GlobalData.debugIt("NEW FACTORY WAIT TIME WAS " + elapsed);
 		
-		Dictionary<string, object> newData = new Dictionary<string, object>();
-		
-		int noff = GlobalData.PlayerFactories.Count-1;
+		int factoryOffset = GlobalData.PlayerFactories.Count-1;
 		if(gooddata) 
 		{
 			GlobalData.debugIt ("wait_createNewPlayerFactory Ok!: " + serverString);
@@ -1246,7 +1236,7 @@ public class DataBase : MonoBehaviour {
 			// level data. "newgid" replaces its game instance; without it, as for tutorials, the
 			// instance id is kept.
 			if(bNewFactoryNewGameInstance) {
-				// 2.0 - Change the data in that factory
+				// Change the data in that factory
 				// server should have returned newgid if there wasn't a tutorial
 
 				FactoryData curFactory = GlobalData.getFactory(strFactoryIDForRetry);
@@ -1270,7 +1260,7 @@ public class DataBase : MonoBehaviour {
 					curFactory.setProp("game_dictionary", (string) data["game_dictionary"]);
 				// The points-to graph defaults to an empty <arcs/> XML document unless the server
 				// sends a non-null one.
-				curFactory.setProp("points_to_graph", xxx);
+				curFactory.setProp("points_to_graph", emptyArcsXml);
 				if(data.ContainsKey("points_to_graph"))
 				{
 					GlobalData.debugIt ("wait_createNewPlayerFactory - Points-to-graph sent in[" + (string) data["points_to_graph"]  + "]");
@@ -1280,7 +1270,7 @@ public class DataBase : MonoBehaviour {
 					}
 				}
 				
-				noff = GlobalData.getFactoryOffset(strFactoryIDForRetry);
+				factoryOffset = GlobalData.getFactoryOffset(strFactoryIDForRetry);
 
 				GlobalData.debugIt("wait_createNewPlayerFactory - bNewFactoryNewgameInstance section. factoryid[" + strFactoryIDForRetry + "] factoryGID[" + curFactory.getProp("game_instance") + "] Reseting g_instanceid with new[" + strLastGameInstanceId + "]");
 			}
@@ -1313,7 +1303,7 @@ public class DataBase : MonoBehaviour {
 				
 				// For a new factory the XML default goes to game_dictionary and points_to_graph
 				// defaults to "", the reverse of the retry path.
-				holder ["game_dictionary"] = xxx;
+				holder ["game_dictionary"] = emptyArcsXml;
 				if (data.ContainsKey ("game_dictionary"))
 					holder ["game_dictionary"] = (string)data ["game_dictionary"];
 				
@@ -1331,19 +1321,19 @@ public class DataBase : MonoBehaviour {
 				
 				FactoryData nFactory = new FactoryData (holder);
 				GlobalData.PlayerFactories.Add (nFactory);
-				noff = GlobalData.getFactoryOffset (holder ["factory_id"].ToString ());
+				factoryOffset = GlobalData.getFactoryOffset (holder ["factory_id"].ToString ());
 			}
 			
 			
 			
 			
-			Dictionary<string, object> newData2 = new Dictionary<string, object>();
-			newData2.Add ("status", "ok");
-			newData2.Add ("data", noff);
+			Dictionary<string, object> newData = new Dictionary<string, object>();
+			newData.Add ("status", "ok");
+			newData.Add ("data", factoryOffset);
 			savePlayerFactories ();
-			GlobalData.callBackData [strNewFactoryCallbackKey] = newData2;
+			GlobalData.callBackData [strNewFactoryCallbackKey] = newData;
 
-			GlobalData.debugIt ("Wait_createNewPlayerFactory - key used to write globalData[" + strNewFactoryCallbackKey + "] factory offset=" + noff);
+			GlobalData.debugIt ("Wait_createNewPlayerFactory - key used to write globalData[" + strNewFactoryCallbackKey + "] factory offset=" + factoryOffset);
 		} 
 		else if (GlobalData.player_id == "-1") 
 		{
@@ -1383,20 +1373,20 @@ public class DataBase : MonoBehaviour {
 			if (bNewFactoryNewGameInstance)
 			{
 				GlobalData.getFactory(strFactoryIDForRetry).setProp("game_instance_data", ta.text);
-				noff = GlobalData.getFactoryOffset(strFactoryIDForRetry);
+				factoryOffset = GlobalData.getFactoryOffset(strFactoryIDForRetry);
 			}
 			else
 			{
 				FactoryData nFactory = new FactoryData (holder);
 				GlobalData.PlayerFactories.Add (nFactory);
-				noff = GlobalData.getFactoryOffset (holder ["factory_id"].ToString ());
+				factoryOffset = GlobalData.getFactoryOffset (holder ["factory_id"].ToString ());
 			}
 
-			Dictionary<string, object> newData2 = new Dictionary<string, object>();
-			newData2.Add ("status", "ok");
-			newData2.Add ("data", noff);
+			Dictionary<string, object> newData = new Dictionary<string, object>();
+			newData.Add ("status", "ok");
+			newData.Add ("data", factoryOffset);
 			savePlayerFactories ();
-			GlobalData.callBackData [strNewFactoryCallbackKey] = newData2;
+			GlobalData.callBackData [strNewFactoryCallbackKey] = newData;
 		}
 		else
 		{
@@ -1580,7 +1570,6 @@ public class DataBase : MonoBehaviour {
 		}
 
 		if (ServerActive) {
-			int cnt = 0;
 			foreach (KeyValuePair<string, string> kvp in dctFactoryUpdateBuffer)
 			{
 				string strkvp = "";
@@ -1613,7 +1602,6 @@ public class DataBase : MonoBehaviour {
 				{
 					strBatchFactoryUpdate = strBatchFactoryUpdate + "_f_" + strkvp;
 				}
-				cnt++;
 			}
 			
 			// The id buffers are replaced once read; the batch strings are not cleared here but
@@ -1621,7 +1609,6 @@ public class DataBase : MonoBehaviour {
 			dctFactoryUpdateBuffer = new Dictionary<string, string>();
 			
 			
-			cnt = 0;
 			foreach(KeyValuePair<string, string> kvp in dctMissionUpdateBuffer)
 			{
 				string strkvp = "";
@@ -1636,9 +1623,9 @@ public class DataBase : MonoBehaviour {
 				strkvp = "mission_id" + ":::" + (string) objMission.getProp("mission_id");
 				strkvp = strkvp + "###" + "name" + ":::" + (string) objMission.getProp("name");
 				strkvp = strkvp + "###" + "completion" + ":::" + (string) objMission.getProp("completion");
-				strkvp = strkvp + "###" + "arrival" + ":::" + (string) objMission.getProp("arrival").ToString();
-				strkvp = strkvp + "###" + "is_complete" + ":::" + (string) objMission.getProp("is_complete").ToString();
-				strkvp = strkvp + "###" + "summary" + ":::" + (string) objMission.getSummary();
+				strkvp = strkvp + "###" + "arrival" + ":::" + objMission.getProp("arrival").ToString();
+				strkvp = strkvp + "###" + "is_complete" + ":::" + objMission.getProp("is_complete").ToString();
+				strkvp = strkvp + "###" + "summary" + ":::" + objMission.getSummary();
 				
 				// mission stuff
 				if(strBatchMissionUpdate == "")
@@ -1649,12 +1636,10 @@ public class DataBase : MonoBehaviour {
 				{
 					strBatchMissionUpdate = strBatchMissionUpdate + "_m_" + strkvp;
 				}
-				cnt++;
 			}
 			
 			dctMissionUpdateBuffer = new Dictionary<string, string>();
 			
-			cnt = 0;
 			foreach(KeyValuePair<string, string> kvp in dctResourceUpdateBuffer)
 			{
 				string strkvp = "";
@@ -1667,8 +1652,8 @@ public class DataBase : MonoBehaviour {
 				}
 				
 				strkvp = "resource_instance_id" + ":::" + (string) objRes.getProp("resource_instance_id");
-				strkvp = strkvp + "###" + "quantity" + ":::" + (string) objRes.getProp("quantity").ToString();
-				strkvp = strkvp + "###" + "maxquantity" + ":::" + (string) objRes.getProp("maxquantity").ToString();
+				strkvp = strkvp + "###" + "quantity" + ":::" + objRes.getProp("quantity").ToString();
+				strkvp = strkvp + "###" + "maxquantity" + ":::" + objRes.getProp("maxquantity").ToString();
 				
 				if(strBatchResourceUpdate == "")
 				{
@@ -1678,7 +1663,6 @@ public class DataBase : MonoBehaviour {
 				{
 					strBatchResourceUpdate = strBatchResourceUpdate + "_r_" + strkvp;
 				}
-				cnt++;
 			}
 			
 			dctResourceUpdateBuffer = new Dictionary<string, string>();
@@ -1854,7 +1838,6 @@ public class DataBase : MonoBehaviour {
 	IEnumerator wait_UpdatePlain(WWW www) {
 		GlobalData.debugIt("wait_UpdatePlain called");
 		yield return www;
-		string strError = " [UB ERROR: Server Problem]";
 		
 		// clear this out now, because the updates can still mingle - as long as the SQL statment is formed correctly:
 		//  prevent duplicate data.
@@ -1928,17 +1911,17 @@ public class DataBase : MonoBehaviour {
 			// performance, edges, score and autosolved are optional. edges and score must be
 			// integers in text form; any autosolved key, whatever its value, counts as
 			// auto-solved.
-			Dictionary<string, object> mm = (Dictionary<string, object>) MiniJSON.Json.Deserialize(pmetrics);
-			if(mm != null)
+			Dictionary<string, object> metrics = (Dictionary<string, object>) MiniJSON.Json.Deserialize(pmetrics);
+			if(metrics != null)
 			{
 				
-				if(mm.ContainsKey("performance"))
-					perf = mm["performance"].ToString();
-				if(mm.ContainsKey("edges"))
-					edges = (int) int.Parse(mm["edges"].ToString());
-				if(mm.ContainsKey("score"))
-					score_total = (int) int.Parse (mm["score"].ToString());
-				if(mm.ContainsKey("autosolved"))
+				if(metrics.ContainsKey("performance"))
+					perf = metrics["performance"].ToString();
+				if(metrics.ContainsKey("edges"))
+					edges = int.Parse(metrics["edges"].ToString());
+				if(metrics.ContainsKey("score"))
+					score_total = int.Parse (metrics["score"].ToString());
+				if(metrics.ContainsKey("autosolved"))
 					autoDone = true;
 			}
 		}
@@ -1953,10 +1936,10 @@ public class DataBase : MonoBehaviour {
 		// note - if already ended, WorldTimeRunning will be false, so this won't recalc,
 		// and the fLastCaptureTime will still just be removed down below. catch it while running
 
-		float t2 = Time.realtimeSinceStartup;
+		float captureTime = Time.realtimeSinceStartup;
 		// Play time is whole seconds since the last capture, cut down: 12.9 seconds counts as 12.
 		// The capture point is then moved to now so the same time is not counted twice.
-		float tdiff = t2 - GlobalData.fLastCaptureTime;
+		float tdiff = captureTime - GlobalData.fLastCaptureTime;
 		int tsecdiff = (int) tdiff;
 
 		if (GlobalData.PlayerInfo.ContainsKey ("accumulated_time")) {
@@ -1973,7 +1956,7 @@ public class DataBase : MonoBehaviour {
 			GlobalData.PlayerInfo ["total_points"] = score_total;
 		}
 		
-		GlobalData.fLastCaptureTime = t2;
+		GlobalData.fLastCaptureTime = captureTime;
 
 		if (ServerActive) {
 			string commandUrl = strServerBase + "comm_updategameinstance.php";
@@ -2126,7 +2109,7 @@ public class DataBase : MonoBehaviour {
 			if(!dctMissionUpdateBuffer.ContainsKey((string)mission.getProp("mission_id"))){
 				                dctMissionUpdateBuffer.Add((string)mission.getProp("mission_id"), "1");
 			}
-			// 1.5 checkBatchTime() now updates on its own:
+			// checkBatchTime() now updates on its own:
 			checkBatchTime();
 		}
 		return string.Empty;
@@ -2211,15 +2194,15 @@ public class DataBase : MonoBehaviour {
 				rr.setProp ("resource_instance_id", (string)data ["resource_instance_id"]);
 				GlobalData.PlayerResources [recordOffset] = rr;
 			} else {
-				data = (Dictionary<string, object>)nullfix (data);
+				data = nullfix (data);
 				resource ["resource_instance_id"] = (string)data ["resource_instance_id"];
 				resource ["player_id"] = (string)data ["player_id"];
 				resource ["mission_id"] = (string)data ["mission_id"];
 				resource ["resource_definition_id"] = (string)data ["resource_definition_id"];
-				float holdy = (float)System.Convert.ToDecimal (data ["quantity"]);
-				resource ["quantity"] = holdy;
-				holdy = (float)System.Convert.ToDecimal (data ["maxquantity"]);
-				resource ["maxquantity"] = holdy;
+				float amount = (float)System.Convert.ToDecimal (data ["quantity"]);
+				resource ["quantity"] = amount;
+				amount = (float)System.Convert.ToDecimal (data ["maxquantity"]);
+				resource ["maxquantity"] = amount;
 				
 				ResourceData res = new ResourceData (resource);
 				
@@ -2257,8 +2240,8 @@ public class DataBase : MonoBehaviour {
 		
 		Dictionary<string, object> newData = new Dictionary<string, object>();
 		newData.Add("status", "ok");
-		int noff = GlobalData.PlayerResources.Count-1;
-		newData.Add("data", noff);
+		int lastIndex = GlobalData.PlayerResources.Count-1;
+		newData.Add("data", lastIndex);
 		
 		savePlayerResources();
 		GlobalData.callBackData[strNewResourceCallbackKey] = newData;
@@ -2637,43 +2620,43 @@ public class DataBase : MonoBehaviour {
 				
 		for (int row = 1; row < nrows2; row++) {
 						string [] bits = rows2[row].Split(sectionSep2, System.StringSplitOptions.None);
-						for (int colxxx = 0; colxxx < ncols2; colxxx++) {
-								string hky = cleanstring(headerstuff2[colxxx]);
-								switch(hky)
+						for (int col = 0; col < ncols2; col++) {
+								string headerKey = cleanstring(headerstuff2[col]);
+								switch(headerKey)
 								{
 									// A goal's quantity also starts as its maxquantity; exp must
 									// be an integer.
 									case "quantity":
-										float fff = float.Parse(cleanstring(bits[colxxx]));
-										holder.Add(hky,fff);
-										holder.Add("maxquantity",fff);
+										float goalQty = float.Parse(cleanstring(bits[col]));
+										holder.Add(headerKey,goalQty);
+										holder.Add("maxquantity",goalQty);
 										break;
 									case "exp":
-										int www = int.Parse(cleanstring(bits[colxxx]));
-									holder.Add(hky, www);
+										int expValue = int.Parse(cleanstring(bits[col]));
+									holder.Add(headerKey, expValue);
 									break;
 									default:
-										string vvv = cleanstring(bits[colxxx]);
-										holder.Add(hky, vvv);
+										string value = cleanstring(bits[col]);
+										holder.Add(headerKey, value);
 										break;
 								}
 						}
-			string gid2 = (string) holder["goal_id"];
-						GlobalData.Goals.Add(gid2, holder);
-			string pid3 = (string) holder["planet_id"];
-			GlobalData.debugIt("GOAL: planetid = " + pid3);
+			string goalId = (string) holder["goal_id"];
+						GlobalData.Goals.Add(goalId, holder);
+			string planetId = (string) holder["planet_id"];
+			GlobalData.debugIt("GOAL: planetid = " + planetId);
 			List<string> listPlanetGoals;
-			if(GlobalData.PlanetGoalsLookup.ContainsKey(pid3) == false)
+			if(GlobalData.PlanetGoalsLookup.ContainsKey(planetId) == false)
 			{
 				listPlanetGoals = new List<string>();
 			}
 			else
 			{
-				listPlanetGoals = (List<string>) GlobalData.PlanetGoalsLookup[pid3];
+				listPlanetGoals = GlobalData.PlanetGoalsLookup[planetId];
 			}
 			// Goal ids are grouped by planet_id in file order. The lookup is only added to, never
 			// cleared, so a second call lists them again.
-			listPlanetGoals.Add(gid2);
+			listPlanetGoals.Add(goalId);
 			GlobalData.PlanetGoalsLookup[(string)holder["planet_id"]] = listPlanetGoals;
 			
 			holder = new Dictionary<string, object>();
@@ -2686,13 +2669,12 @@ public class DataBase : MonoBehaviour {
 		string [] rowSep = new string[1];rowSep[0] = "\n";string [] sectionSep = new string[1];sectionSep[0] = "\t";string [] rows = sPlanets.Split(rowSep, System.StringSplitOptions.None);string [] headerstuff = rows[0].Split(sectionSep, System.StringSplitOptions.None);
 		int nrows = rows.Length-1;
 		int ncols = headerstuff.Length;
-		string mid;
 		for (int row = 1; row < nrows; row++) {
 						string [] bits = rows[row].Split(sectionSep, System.StringSplitOptions.None);
-						for (int colxxx = 0; colxxx < ncols; colxxx++) {
-								string hky = cleanstring(headerstuff[colxxx]);
-								string vvv = cleanstring(bits[colxxx]);
-								holder.Add(hky, vvv);
+						for (int col = 0; col < ncols; col++) {
+								string headerKey = cleanstring(headerstuff[col]);
+								string value = cleanstring(bits[col]);
+								holder.Add(headerKey, value);
 						}
 						string pid = (string) holder["planet_id"];
 						GlobalData.PlanetDefs.Add(pid, holder);
@@ -2713,49 +2695,49 @@ public class DataBase : MonoBehaviour {
 				for (int row = 1; row < nrows3; row++) {
 						string [] bits = rows3[row].Split(sectionSep3, System.StringSplitOptions.None);
 			float newQty = 0;
-						for (int colxxx = 0; colxxx < ncols3; colxxx++) {
-								string hky = cleanstring(headerstuff3[colxxx]);
-								if(hky=="quantity")
+						for (int col = 0; col < ncols3; col++) {
+								string headerKey = cleanstring(headerstuff3[col]);
+								if(headerKey=="quantity")
 								{
-									newQty= float.Parse(cleanstring(bits[colxxx]));
-									holder.Add(hky, newQty);
+									newQty= float.Parse(cleanstring(bits[col]));
+									holder.Add(headerKey, newQty);
 									holder.Add("maxquantity",newQty);
 								}
 								else
 								{
-									string vvv = cleanstring(bits[colxxx]);
-									holder.Add(hky, vvv);
+									string value = cleanstring(bits[col]);
+									holder.Add(headerKey, value);
 								}
 						}
 						string reqid = (string) holder["requirement_id"];
 						GlobalData.MissionRequirements.Add(reqid, holder);
-						string pid2 = (string) holder["planet_id"];
+						string planetId = (string) holder["planet_id"];
 						List<string> listPlanetReqs;
-						if(GlobalData.MissionRequirementsLookup.ContainsKey(pid2) == false)
+						if(GlobalData.MissionRequirementsLookup.ContainsKey(planetId) == false)
 						{
 							listPlanetReqs = new List<string>();
 						}
 						else
 						{
-							listPlanetReqs = (List<string>) GlobalData.MissionRequirementsLookup[pid2];
+							listPlanetReqs = GlobalData.MissionRequirementsLookup[planetId];
 						}
 						listPlanetReqs.Add((string)holder["requirement_id"]);
 						GlobalData.MissionRequirementsLookup[(string)holder["planet_id"]] = listPlanetReqs;
 			
 						// MarketMinimums keeps, for each resource, the largest amount any mission
 						// requirement asks for.
-						string xxxreqid = (string) holder["resource_id"];
-						if(GlobalData.MarketMinimums.ContainsKey(xxxreqid))
+						string resId = (string) holder["resource_id"];
+						if(GlobalData.MarketMinimums.ContainsKey(resId))
 						{
-							float xcv = (float) GlobalData.MarketMinimums[xxxreqid];
-							if(newQty > xcv)
+							float storedQty = GlobalData.MarketMinimums[resId];
+							if(newQty > storedQty)
 							{
-								GlobalData.MarketMinimums[xxxreqid] = newQty;
+								GlobalData.MarketMinimums[resId] = newQty;
 							}
 						}
 						else
 						{
-							GlobalData.MarketMinimums.Add(xxxreqid,newQty);
+							GlobalData.MarketMinimums.Add(resId,newQty);
 			}
 			
 						holder = new Dictionary<string, object>();
@@ -2771,23 +2753,23 @@ public class DataBase : MonoBehaviour {
 				int ncols5 = headerstuff5.Length;
 				for (int row5 = 1; row5 < nrows5; row5++) {
 						string [] bits = rows5[row5].Split(sectionSep5, System.StringSplitOptions.None);
-						for (int colxxx = 0; colxxx < ncols5; colxxx++) {
-								string hky = cleanstring(headerstuff5[colxxx]);
-								if(hky=="quantity")
+						for (int col = 0; col < ncols5; col++) {
+								string headerKey = cleanstring(headerstuff5[col]);
+								if(headerKey=="quantity")
 								{
-									float zzz = float.Parse(cleanstring(bits[colxxx]));
-									holder.Add(hky, zzz);
-									GlobalData.debugIt("LIMIT:[" + hky + "]=[" + zzz + "]");
+									float limitQty = float.Parse(cleanstring(bits[col]));
+									holder.Add(headerKey, limitQty);
+									GlobalData.debugIt("LIMIT:[" + headerKey + "]=[" + limitQty + "]");
 								}
 								else
 								{
-									string vvv = cleanstring(bits[colxxx]);
-									holder.Add(hky, vvv);
-									GlobalData.debugIt("LIMIT:[" + hky + "]=[" + vvv+ "]");
+									string value = cleanstring(bits[col]);
+									holder.Add(headerKey, value);
+									GlobalData.debugIt("LIMIT:[" + headerKey + "]=[" + value+ "]");
 								}
 						}
-						string hky5 = (string) holder["planet_id"] + "_" + (string) holder["resource_id"];
-						GlobalData.MissionLimits.Add(hky5,holder);
+						string limitKey = (string) holder["planet_id"] + "_" + (string) holder["resource_id"];
+						GlobalData.MissionLimits.Add(limitKey,holder);
 						
 						holder = new Dictionary<string, object>();
 				}
@@ -2803,62 +2785,62 @@ public class DataBase : MonoBehaviour {
 		Dictionary<string,object> eidBkt = new Dictionary<string, object>();
 		for (int row5 = 1; row5 < nrows5; row5++) {
 						string [] bits = rows5[row5].Split(sectionSep5, System.StringSplitOptions.None);
-						for (int colxxx = 0; colxxx < ncols5; colxxx++) {
-								string hky = cleanstring(headerstuff5[colxxx]);
-								string vvv = cleanstring(bits[colxxx]);
-								if(hky=="message")
+						for (int col = 0; col < ncols5; col++) {
+								string headerKey = cleanstring(headerstuff5[col]);
+								string value = cleanstring(bits[col]);
+								if(headerKey=="message")
 								{
 									// A message wrapped in double quotes loses the first and last
 									// character, and the literal two characters \n become a real
 									// newline.
-									if(vvv.IndexOf('\"')==0)
+									if(value.IndexOf('\"')==0)
 									{
-										vvv = vvv.Substring(1,vvv.Length-2);
+										value = value.Substring(1,value.Length-2);
 									}
-									vvv = vvv.Replace("\\n","\n");
+									value = value.Replace("\\n","\n");
 								}
-								holder.Add(hky,vvv);
+								holder.Add(headerKey,value);
 
-								if(hky=="prereq")
+								if(headerKey=="prereq")
 								{
 									// split it
-									if(vvv == "")
+									if(value == "")
 									{
-										string [] xzz = new string[0];
-										holder.Add("prereqlist",xzz);
+										string [] ids = new string[0];
+										holder.Add("prereqlist",ids);
 									}
 									else
 									{
 										// Help ids in prereq and unless are given the "H_" prefix:
 										// "3,7" becomes ["H_3","H_7"]. An empty cell gives an
 										// empty array.
-										string [] xzz = vvv.Split(new char[]{','});
-										int xzzi = xzz.Length;
-										for(int xzii = 0; xzii < xzzi;xzii++)
-											xzz[xzii] = "H_" + xzz[xzii];
-										holder.Add("prereqlist",xzz);
+										string [] ids = value.Split(new char[]{','});
+										int idCount = ids.Length;
+										for(int k = 0; k < idCount;k++)
+											ids[k] = "H_" + ids[k];
+										holder.Add("prereqlist",ids);
 									}
 								}
-								if(hky=="unless")
+								if(headerKey=="unless")
 								{
 									// split it
-									if(vvv == "")
+									if(value == "")
 									{
-										string [] xzz = new string[0];
-										holder.Add("unlesslist",xzz);
+										string [] ids = new string[0];
+										holder.Add("unlesslist",ids);
 									}
 									else
 									{
-										string [] xzz = vvv.Split(new char[]{','});
-										int xzzi = xzz.Length;
-										for(int xzii = 0; xzii < xzzi;xzii++)
-											xzz[xzii] = "H_" + xzz[xzii];
-										holder.Add("unlesslist",xzz);
+										string [] ids = value.Split(new char[]{','});
+										int idCount = ids.Length;
+										for(int k = 0; k < idCount;k++)
+											ids[k] = "H_" + ids[k];
+										holder.Add("unlesslist",ids);
 									}
 								}
 						}
-			string hid2 = (string) holder["help_id"];
-						GlobalData.GameHelp.Add(hid2,holder);
+			string helpId = (string) holder["help_id"];
+						GlobalData.GameHelp.Add(helpId,holder);
 			
 			// make a secondary lookup like the other one for game help. 
 			// take screen, look up the list
@@ -2866,65 +2848,65 @@ public class DataBase : MonoBehaviour {
 			// if not found, set a helpid list of our one
 			if(holder.ContainsKey("screen"))
 			{
-				string sss = (string) holder["screen"];
-				if(sss!="")
+				string screenKey = (string) holder["screen"];
+				if(screenKey!="")
 				{
 					// Help entries are indexed by screen and by trigger event, each list holding a
 					// help id only once.
-					if(sidBkt.ContainsKey(sss))
+					if(sidBkt.ContainsKey(screenKey))
 					{
-						List<string> stmp = (List<string>) sidBkt[sss];
-						int nstmp = stmp.Count;
+						List<string> helpIds = (List<string>) sidBkt[screenKey];
+						int helpIdCount = helpIds.Count;
 						bool foundit = false;
-						for(int qs = 0;qs < nstmp; qs++)
+						for(int k = 0;k < helpIdCount; k++)
 						{
-							if(stmp[qs]==hid2)
+							if(helpIds[k]==helpId)
 							{
 								foundit = true;
 							}
 						}
 						if(foundit == false)
 						{
-							stmp.Add(hid2);
-							sidBkt[sss] = stmp;
+							helpIds.Add(helpId);
+							sidBkt[screenKey] = helpIds;
 						}
 					}
 					else
 					{
-						List<string> stmp = new List<string>();
-						stmp.Add(hid2);
-						sidBkt[sss] = stmp;
+						List<string> helpIds = new List<string>();
+						helpIds.Add(helpId);
+						sidBkt[screenKey] = helpIds;
 					}
 				}
 			}
 			if(holder.ContainsKey("trigger_event"))
 			{
-				string sss = (string) holder["trigger_event"];
-				if(sss!="")
+				string eventKey = (string) holder["trigger_event"];
+				if(eventKey!="")
 				{
-					if(eidBkt.ContainsKey(sss))
+					if(eidBkt.ContainsKey(eventKey))
 					{
-						List<string> stmp = (List<string>) eidBkt[sss];
-						int nstmp = stmp.Count;
+						List<string> helpIds = (List<string>) eidBkt[eventKey];
+						int helpIdCount = helpIds.Count;
 						bool foundit = false;
-						for(int qs = 0;qs < nstmp; qs++)
+						for(int k = 0;k < helpIdCount; k++)
 						{
-							if(stmp[qs]==hid2)
+							if(helpIds[k]==helpId)
 							{
 								foundit = true;
 							}
 						}
 						if(foundit == false)
 						{
-							stmp.Add(hid2);
-							eidBkt[sss] = stmp;
+							helpIds.Add(helpId);
+							eidBkt[eventKey] = helpIds;
 						}
 					}
 					else
 					{
-						List<string> stmp = new List<string>();
-						stmp.Add(hid2);
-						eidBkt[sss] = stmp;
+						List<string> helpIds = new List<string>();
+						helpIds.Add(helpId);
+						eidBkt[eventKey] = helpIds;
 					}
 				}
 			}
@@ -2943,15 +2925,15 @@ public class DataBase : MonoBehaviour {
 		rowSep = new string[1];rowSep[0] = "\n";sectionSep = new string[1];sectionSep[0] = "\t";rows = sResourceDefs.Split(rowSep, System.StringSplitOptions.None);headerstuff = rows[0].Split(sectionSep, System.StringSplitOptions.None);
 		nrows = rows.Length-1;
 		ncols = headerstuff.Length;
-		for (int xx = 1; xx < nrows; xx++) {
-						string [] vals = rows[xx].Split(sectionSep, System.StringSplitOptions.None);
-						for (int cols = 0; cols < ncols; cols++) {
-								string hky = cleanstring(headerstuff[cols]);
-								string vvv = cleanstring(vals[cols]);
-								resObj.Add(hky, vvv);
+		for (int row = 1; row < nrows; row++) {
+						string [] vals = rows[row].Split(sectionSep, System.StringSplitOptions.None);
+						for (int col = 0; col < ncols; col++) {
+								string headerKey = cleanstring(headerstuff[col]);
+								string value = cleanstring(vals[col]);
+								resObj.Add(headerKey, value);
 						}
-						string locrid = (string) resObj["resource_def_id"];
-						GlobalData.ResourceDefs.Add(locrid, resObj);
+						string resDefId = (string) resObj["resource_def_id"];
+						GlobalData.ResourceDefs.Add(resDefId, resObj);
 						resObj = new Dictionary<string, object>();
 				}
 
@@ -2991,8 +2973,8 @@ public class DataBase : MonoBehaviour {
 								// Quantities become float and every other field must already be a
 								// string, or the cast throws.
 								if (o.Key == "quantity" || o.Key == "maxquantity") {
-										float yy = (float)System.Convert.ToDecimal (o.Value);
-										resPlayer.Add (o.Key, yy);
+										float amount = (float)System.Convert.ToDecimal (o.Value);
+										resPlayer.Add (o.Key, amount);
 								} else {
 										resPlayer.Add (o.Key, (string)o.Value);
 								}
@@ -3027,9 +3009,9 @@ public class DataBase : MonoBehaviour {
 		for (int row4 = 1; row4 < ntrows; row4++) {
 			string [] bits = trowseps[row4].Split(tsectionseps, System.StringSplitOptions.None);
 			for (int col4 = 0; col4 < ntcols; col4++) {
-				string hky = cleanstring(headerstuff4[col4]);
+				string headerKey = cleanstring(headerstuff4[col4]);
 
-				switch (hky)
+				switch (headerKey)
 				{
 				case "tech_id":
 				case "level":
@@ -3039,33 +3021,33 @@ public class DataBase : MonoBehaviour {
 				case "index":
 				case "x":
 				case "y":
-					string t1b = cleanstring(bits[col4]);
-					int ttxx;
+					string intText = cleanstring(bits[col4]);
+					int intValue;
 					// Empty cells in whole-number or decimal tech columns read as 0; empty header
 					// names are skipped.
-					if(t1b != "")
-						ttxx = int.Parse(t1b);
+					if(intText != "")
+						intValue = int.Parse(intText);
 					else
-						ttxx = 0;
-					holder.Add(hky, ttxx);
+						intValue = 0;
+					holder.Add(headerKey, intValue);
 					break;
 					case "production_quantity":
-					string t1a = cleanstring(bits[col4]);
-					float ytff = 0;
-					if(t1a != "")
-						ytff = float.Parse(t1a);
-					holder.Add(hky, ytff);
+					string floatText = cleanstring(bits[col4]);
+					float floatValue = 0;
+					if(floatText != "")
+						floatValue = float.Parse(floatText);
+					holder.Add(headerKey, floatValue);
 					break;
 				default:
-					string yy2 = cleanstring(bits[col4]);
-					if(hky != "")
+					string cellText = cleanstring(bits[col4]);
+					if(headerKey != "")
 					{
-						holder.Add(hky, yy2);
+						holder.Add(headerKey, cellText);
 					}
 					break;
 				}
 			}
-			string tid2 = "" + holder["tech_id"];
+			string techId = "" + holder["tech_id"];
 			// A tech counts as owned when Earth holds more than 0 of "TECH_<tech_id>", so
 			// resources must be loaded first.
 			if(GlobalData.getResourceQty("Earth","TECH_" + holder["tech_id"].ToString()) > 0)
@@ -3076,7 +3058,7 @@ public class DataBase : MonoBehaviour {
 			{
 				holder["owned"] = false;
 			}
-			GlobalData.MasterTechDefs.Add(tid2, holder);
+			GlobalData.MasterTechDefs.Add(techId, holder);
 			holder = new Dictionary<string, object>();
 			
 		} // loop til there are no more rows to parse.
@@ -3099,19 +3081,19 @@ public class DataBase : MonoBehaviour {
 		for (int row4 = 1; row4 < ntrows; row4++) {
 						string [] bits = trowseps[row4].Split(tsectionseps, System.StringSplitOptions.None);
 						for (int col4 = 0; col4 < ntcols; col4++) {
-								string hky = cleanstring(headerstuff4[col4]);
-				switch(hky)
+								string headerKey = cleanstring(headerstuff4[col4]);
+				switch(headerKey)
 				{
 					case "production_time":
 					case "build_time":
 					case "consume_credits":
-						string t1b = cleanstring(bits[col4]);
-						int ttxx3;
-						if(t1b != "")
-							ttxx3 = int.Parse(t1b);
+						string intText = cleanstring(bits[col4]);
+						int intValue;
+						if(intText != "")
+							intValue = int.Parse(intText);
 						else
-							ttxx3 = 0;
-							holder.Add(hky, ttxx3);
+							intValue = 0;
+							holder.Add(headerKey, intValue);
 						break;
 					case "production_quantity":
 					case "production_rquantity":
@@ -3123,27 +3105,27 @@ public class DataBase : MonoBehaviour {
 					case "build_req_qty":
 					case "build_r_require":
 					case "build_r_release":
-						string t1a = cleanstring(bits[col4]);
-						float ytff = 0;
-						if(t1a != "")
-							ytff = float.Parse(t1a);
-								holder.Add(hky, ytff);
+						string floatText = cleanstring(bits[col4]);
+						float floatValue = 0;
+						if(floatText != "")
+							floatValue = float.Parse(floatText);
+								holder.Add(headerKey, floatValue);
 						break;
 				default:
-					string yy2 = cleanstring(bits[col4]);
-					if(hky != "")
-						holder.Add(hky, yy2);
+					string cellText = cleanstring(bits[col4]);
+					if(headerKey != "")
+						holder.Add(headerKey, cellText);
 					break;
 				}
 			}
-						string fid2 = (string) holder["factory_def_id"];
-			GlobalData.MasterFactoryDefs.Add(fid2, holder);
+						string factDefId = (string) holder["factory_def_id"];
+			GlobalData.MasterFactoryDefs.Add(factDefId, holder);
 
-			string key5 = holder["planet_id"].ToString()  + "_" + holder["name"].ToString();
+			string planetNameKey = holder["planet_id"].ToString()  + "_" + holder["name"].ToString();
 			// Only the first factory definition for each planet and name pair is kept in this
 			// index.
-			if(!GlobalData.MasterFactoryDefsByPlanetFactoryName.ContainsKey(key5))
-				GlobalData.MasterFactoryDefsByPlanetFactoryName.Add(key5,fid2);
+			if(!GlobalData.MasterFactoryDefsByPlanetFactoryName.ContainsKey(planetNameKey))
+				GlobalData.MasterFactoryDefsByPlanetFactoryName.Add(planetNameKey,factDefId);
 						holder = new Dictionary<string, object>();
 				}
 
@@ -3162,7 +3144,7 @@ public class DataBase : MonoBehaviour {
 
 		GlobalData.PlayerMissions = new List<MissionData>();
 		Dictionary<string, object> missionholder = new Dictionary<string, object>();
-		Dictionary<string, object> ib = new Dictionary<string, object>();
+		Dictionary<string, object> missionObj = new Dictionary<string, object>();
 		if (ServerActive == true) {
 
 
@@ -3180,31 +3162,31 @@ public class DataBase : MonoBehaviour {
 		nr = oRealMissionData.Count;
 		for (int i = 0; i < nr; i++)
 		{
-			ib = (Dictionary <string, object>) oRealMissionData[i];
+			missionObj = (Dictionary <string, object>) oRealMissionData[i];
 			missionholder = new Dictionary<string, object>();
-			ib = (Dictionary<string,object>) nullfix (ib);
-			foreach(KeyValuePair<string,object> ibq in ib)
+			missionObj = nullfix (missionObj);
+			foreach(KeyValuePair<string,object> field in missionObj)
 			{
-				GlobalData.debugIt("[converting player mission data] [" + ibq.Key + "]=[" + ibq.Value.ToString() + "] type=" + ibq.Value.GetType());
-				switch(ibq.Key)
+				GlobalData.debugIt("[converting player mission data] [" + field.Key + "]=[" + field.Value.ToString() + "] type=" + field.Value.GetType());
+				switch(field.Key)
 				{
 				case "arrival":
 				case "is_complete":
-					GlobalData.debugIt(ibq.Value);
+					GlobalData.debugIt(field.Value);
 					// arrival and is_complete are parsed from their text, so both Int64 and string
 					// values are accepted.
-					int uu = GlobalData.convert64to32int((System.Int64) long.Parse(ibq.Value.ToString()));
-					missionholder.Add(ibq.Key,uu);
+					int intValue = GlobalData.convert64to32int(long.Parse(field.Value.ToString()));
+					missionholder.Add(field.Key,intValue);
 					break;
 				default:
 					// Every other mission field must already be a string.
-					missionholder.Add(ibq.Key,(string)ibq.Value);
+					missionholder.Add(field.Key,(string)field.Value);
 					break;
 				}
 
 			}
-			MissionData za = new MissionData(missionholder);
-			GlobalData.PlayerMissions.Add(za);
+			MissionData mission = new MissionData(missionholder);
+			GlobalData.PlayerMissions.Add(mission);
 
 		}
 
@@ -3234,52 +3216,52 @@ public class DataBase : MonoBehaviour {
 			resObj = (Dictionary <string, object>) oRealFactoryData[j];
 			holder = new Dictionary<string, object>();
 			resObj = nullfix (resObj);
-			foreach(KeyValuePair<string,object> oo in resObj)
+			foreach(KeyValuePair<string,object> pair in resObj)
 			{
-				string kky = oo.Key;
-				switch(kky)
+				string key = pair.Key;
+				switch(key)
 				{
 					case "creation_date":					
 					case "production_progress":
 					case "auto":
-						int qqq = GlobalData.convert64to32int((System.Int64) oo.Value);
-						holder.Add(kky,qqq);
+						int intValue = GlobalData.convert64to32int((System.Int64) pair.Value);
+						holder.Add(key,intValue);
 						break;
 					case "satisfied":
-					if(oo.Value.GetType() == typeof(bool))
+					if(pair.Value.GetType() == typeof(bool))
 					{
-						if((bool) oo.Value == true)
+						if((bool) pair.Value == true)
 						{
-							holder.Add(kky,1);
+							holder.Add(key,1);
 						}
 						else
 						{
-							holder.Add (kky,0);
+							holder.Add (key,0);
 						}
 					}
 					else
 					{
-						int qqq2 = GlobalData.convert64to32int((System.Int64) oo.Value);
-						holder.Add(kky,qqq2);
+						int satisfiedValue = GlobalData.convert64to32int((System.Int64) pair.Value);
+						holder.Add(key,satisfiedValue);
 					}
 						break;
 				case "efficiency":
 				case "quantity":
-						float yy = (float) System.Convert.ToDecimal(oo.Value);
-						holder.Add(kky,yy);
+						float amount = (float) System.Convert.ToDecimal(pair.Value);
+						holder.Add(key,amount);
 						break;
 					default:
-						if(oo.Value.GetType() == typeof(System.Int64))
+						if(pair.Value.GetType() == typeof(System.Int64))
 						{
-							holder.Add(kky,GlobalData.convert64to32int((System.Int64) oo.Value));
+							holder.Add(key,GlobalData.convert64to32int((System.Int64) pair.Value));
 						}
-						else if(oo.Value.GetType() == typeof(double))
+						else if(pair.Value.GetType() == typeof(double))
 						{
-							holder.Add(kky,(float)(double) oo.Value);
+							holder.Add(key,(float)(double) pair.Value);
 						}
 						else
 						{
-							holder.Add(kky,(string)oo.Value);
+							holder.Add(key,(string)pair.Value);
 						}
 						break;
 				}
@@ -3294,31 +3276,31 @@ public class DataBase : MonoBehaviour {
 			}
 
 			
-			string key5a = string.Empty;
-			key5a = (string) holder["mission_id"];
-			MissionData fm = GlobalData.getMissionData(key5a);
-			if(fm != null)
+			string missionId = string.Empty;
+			missionId = (string) holder["mission_id"];
+			MissionData factMission = GlobalData.getMissionData(missionId);
+			if(factMission != null)
 			{
 				if(holder.ContainsKey("status"))
 				{
-					string kkx = (string) holder["status"];
+					string status = (string) holder["status"];
 					// A factory with an empty status, or one whose mission is not loaded, is
 					// dropped and not saved back.
-					if (kkx == "") 
+					if (status == "") 
 					{
 						// if status is empty, there was an error server-side, so this factory is void or somehow screwed-up
 						// so don't load it - don't keep it.
 						continue;
 					}
 					// load then repair
-					GlobalData.setFactoryDefsForPlanet((string)fm.getProp("planet_id"));
+					GlobalData.setFactoryDefsForPlanet((string)factMission.getProp("planet_id"));
 					FactoryData tmpFact = new FactoryData(holder);
 					GlobalData.PlayerFactories.Add(tmpFact);
 				}
 			}
 			else
 			{
-				GlobalData.debugIt("!![RESTORE FACTORY] Factory mission id doesn't exist [" + key5a + "], dropping factory. Old data?");
+				GlobalData.debugIt("!![RESTORE FACTORY] Factory mission id doesn't exist [" + missionId + "], dropping factory. Old data?");
 			}
 		}
 
@@ -3474,15 +3456,14 @@ public class DataBase : MonoBehaviour {
 
 	public string getServerBase()
 	{
-		string xxxx = strdebuggy  + "+++" + strServerBase;
-		return xxxx;
+		return strdebuggy  + "+++" + strServerBase;
 	}
 
 	public void loadExternalImage(string surl, Texture2D targetTexture)
 	{
 		targetTexture.wrapMode = TextureWrapMode.Repeat;
-		WWW ex2 = new WWW(surl);
-		StartCoroutine(wait_loadExternalImage(ex2, targetTexture));
+		WWW request = new WWW(surl);
+		StartCoroutine(wait_loadExternalImage(request, targetTexture));
 	}
 
 	/// <summary>
@@ -3550,35 +3531,35 @@ public class DataBase : MonoBehaviour {
 			}
 			else if(www.text.StartsWith("{"))
 			{
-				Dictionary<string, object> mp = (Dictionary<string, object>) MiniJSON.Json.Deserialize(www.text);
+				Dictionary<string, object> reply = (Dictionary<string, object>) MiniJSON.Json.Deserialize(www.text);
 				
 				// move to a Dictionary called dctFactoryInstancesRead[GI_ID]
 				Dictionary<string, object> newdata = new Dictionary<string, object>();
-				newdata["game_instance_id"]		    = (string) mp["game_instance_id"];
+				newdata["game_instance_id"]		    = (string) reply["game_instance_id"];
 				string findit = (string) newdata["game_instance_id"];
 				
 				// bank_waiting is also cleared inside the search for each entry checked; the line
 				// after the if clears it in every case.
 				Dictionary<string, object> alreadyThere = GlobalData.levelBankDict.Find(delegate(Dictionary<string, object> oRes) {
-					bool zzz = ((string) oRes["game_instance_id"]) == findit;
+					bool matches = ((string) oRes["game_instance_id"]) == findit;
 					GlobalData.bank_waiting = false;
-					return zzz;
+					return matches;
 				});
 				
 				if (alreadyThere == null) {
-					newdata ["game_instance_data"] = (string)mp ["game_instance_data"];
-					newdata ["constraint_count"] = GlobalData.convert64to32int ((System.Int64)mp ["constraint_count"]);
-					newdata ["complexity"] = GlobalData.convert64to32int ((System.Int64)mp ["complexity"]);
-					newdata ["played_count"] = GlobalData.convert64to32int ((System.Int64)mp ["played_count"]);
+					newdata ["game_instance_data"] = (string)reply ["game_instance_data"];
+					newdata ["constraint_count"] = GlobalData.convert64to32int ((System.Int64)reply ["constraint_count"]);
+					newdata ["complexity"] = GlobalData.convert64to32int ((System.Int64)reply ["complexity"]);
+					newdata ["played_count"] = GlobalData.convert64to32int ((System.Int64)reply ["played_count"]);
 					newdata ["game_dictionary"] = "";
-					if (mp.ContainsKey ("game_dictionary"))
-						newdata ["game_dictionary"] = (string)mp ["game_dictionary"];
+					if (reply.ContainsKey ("game_dictionary"))
+						newdata ["game_dictionary"] = (string)reply ["game_dictionary"];
 					newdata ["points_to"] = "";
-					if (mp.ContainsKey ("points_to"))
-						newdata ["points_to"] = (string)mp ["points_to"];
+					if (reply.ContainsKey ("points_to"))
+						newdata ["points_to"] = (string)reply ["points_to"];
 					newdata ["points_to_graph"] = "";
-					if (mp.ContainsKey ("points_to_graph"))
-						newdata ["points_to_graph"] = (string)mp ["points_to_graph"];
+					if (reply.ContainsKey ("points_to_graph"))
+						newdata ["points_to_graph"] = (string)reply ["points_to_graph"];
 					GlobalData.levelBankDict.Add (newdata);
 				}
 			}
