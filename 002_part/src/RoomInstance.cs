@@ -516,9 +516,9 @@ public class RoomInstance : MonoBehaviour
 		Vector3 eulerAngles = camera.transform.rotation.eulerAngles;
 		viewang += UnityEngine.Random.Range(-0.2f, 0.2f);
 		eulerAngles.y = viewang * 57.29578f;
-		Quaternion quaternion = camera.transform.rotation;
-		quaternion.eulerAngles = eulerAngles;
-		camera.transform.rotation = quaternion;
+		Quaternion cameraRotation = camera.transform.rotation;
+		cameraRotation.eulerAngles = eulerAngles;
+		camera.transform.rotation = cameraRotation;
 		camera.transform.Translate(UnityEngine.Random.Range(-30f, 30f), 0f, UnityEngine.Random.Range(-30f, 30f));
 		sprinkleRes();
 		computeFutureMoves();
@@ -528,23 +528,23 @@ public class RoomInstance : MonoBehaviour
 			{
 				// Spreads the landing over about 5 s, at 0.15 to 2 s per bot. Example: 20 bots
 				// gives 0.25 s.
-				float num = 5f / (float)nBotCount;
-				if (num > 2f)
+				float dropInterval = 5f / (float)nBotCount;
+				if (dropInterval > 2f)
 				{
-					num = 2f;
+					dropInterval = 2f;
 				}
-				if (num < 0.15f)
+				if (dropInterval < 0.15f)
 				{
-					num = 0.15f;
+					dropInterval = 0.15f;
 				}
-				autoClickFreq = num;
+				autoClickFreq = dropInterval;
 			}
 			nextAutoDropTime = Time.time + autoClickFreq;
 			// The first bot drops at once, onto landing marker 0.
-			Transform transform = resList[iAutoClickOffset++];
-			Vector3 position = transform.position;
+			Transform landingMarker = resList[iAutoClickOffset++];
+			Vector3 position = landingMarker.position;
 			position.y += actualdDist;
-			makeBotAuto(transform, position);
+			makeBotAuto(landingMarker, position);
 		}
 		else
 		{
@@ -579,18 +579,18 @@ public class RoomInstance : MonoBehaviour
 			GameMaster.isTutorial = true;
 			print(":TUTORIAL:");
 		}
-		System.Collections.Generic.Dictionary<string, object> dictionary = new System.Collections.Generic.Dictionary<string, object>();
-		dictionary["w_time"] = GlobalData.WorldTime;
-		dictionary["type"] = "scr";
+		System.Collections.Generic.Dictionary<string, object> eventData = new System.Collections.Generic.Dictionary<string, object>();
+		eventData["w_time"] = GlobalData.WorldTime;
+		eventData["type"] = "scr";
 		if (isTutorial)
 		{
-			dictionary["name"] = "landingtutorial";
+			eventData["name"] = "landingtutorial";
 		}
 		else
 		{
-			dictionary["name"] = "landing";
+			eventData["name"] = "landing";
 		}
-		if (GlobalData.addEvent("FT", dictionary, true, string.Empty))
+		if (GlobalData.addEvent("FT", eventData, true, string.Empty))
 		{
 			GameMaster.isTutorial = true;
 			GameMaster.tutorialStep = 0;
@@ -601,21 +601,21 @@ public class RoomInstance : MonoBehaviour
 
 	private void generateNewBots(long[] botIDs)
 	{
-		Transform transform = findRes("R_Energy");
+		Transform energyRes = findRes("R_Energy");
 		pointGainedString = RuntimeServices.op_Addition(pointGainedString, RuntimeServices.op_Addition(RuntimeServices.op_Addition("\n", botIDs.Length), " New Bots"));
 		for (int i = 0; i < botIDs.Length; i++)
 		{
-			Vector3 vector = new Vector3(UnityEngine.Random.Range(-20, 20), 200f, UnityEngine.Random.Range(-30, 30));
+			Vector3 rayStart = new Vector3(UnityEngine.Random.Range(-20, 20), 200f, UnityEngine.Random.Range(-30, 30));
 			RaycastHit hitInfo = default(RaycastHit);
-			Physics.Raycast(vector, Vector3.down, out hitInfo, 1000f);
+			Physics.Raycast(rayStart, Vector3.down, out hitInfo, 1000f);
 			for (int j = 0; hitInfo.transform.name != "Plane" && j < 11; j++)
 			{
-				vector = new Vector3(UnityEngine.Random.Range(-20, 20), 200f, UnityEngine.Random.Range(-30, 30));
-				Physics.Raycast(vector, Vector3.down, out hitInfo, 1000f);
+				rayStart = new Vector3(UnityEngine.Random.Range(-20, 20), 200f, UnityEngine.Random.Range(-30, 30));
+				Physics.Raycast(rayStart, Vector3.down, out hitInfo, 1000f);
 			}
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(transform.gameObject, hitInfo.point + new Vector3(0f, 1f, 0f), Quaternion.identity);
-			GameObject gameObject2 = makeBot(hitInfo.point + new Vector3(0f, 15f, 0f), botIDs[i]);
-			((BotController)gameObject2.GetComponent(typeof(BotController))).autoFall(gameObject.transform, hitInfo.point + new Vector3(0f, 15f, 0f));
+			GameObject energyMarker = (GameObject)UnityEngine.Object.Instantiate(energyRes.gameObject, hitInfo.point + new Vector3(0f, 1f, 0f), Quaternion.identity);
+			GameObject newBot = makeBot(hitInfo.point + new Vector3(0f, 15f, 0f), botIDs[i]);
+			((BotController)newBot.GetComponent(typeof(BotController))).autoFall(energyMarker.transform, hitInfo.point + new Vector3(0f, 15f, 0f));
 		}
 	}
 
@@ -700,48 +700,47 @@ public class RoomInstance : MonoBehaviour
 	public static void makeNewBot(int tID)
 	{
 		RaycastHit hitInfo = default(RaycastHit);
-		Vector3 vector = _instance.standardviewOffset;
+		Vector3 landPt = _instance.standardviewOffset;
 		if (Physics.Raycast(Camera.main.ScreenPointToRay(new UnityEngine.Vector2((float)(Screen.width / 2), (float)(Screen.height / 2))), out hitInfo, 1000f))
 		{
-			vector = hitInfo.point + _instance.standardviewOffset;
-			vector.y = 0f;
+			landPt = hitInfo.point + _instance.standardviewOffset;
+			landPt.y = 0f;
 		}
-		_instance.makeBot(vector, Convert.ToInt64(tID));
+		_instance.makeBot(landPt, Convert.ToInt64(tID));
 	}
 
 	private GameObject makeBot(Vector3 landPt, long tID)
 	{
-		GameObject gameObject = null;
-		long num;
+		GameObject bot = null;
+		long botID;
 		if (tID == -1)
 		{
-			num = findRelated();
+			botID = findRelated();
 		}
 		else
 		{
-			num = tID;
+			botID = tID;
 		}
-		nextBotType = Solver._instance.newGameInstance.NodeType(num);
-		gameObject = ((Transform)UnityEngine.Object.Instantiate(node[nextBotType], landPt, Quaternion.identity)).gameObject;
-		gameObject.name = (Solver._instance.newGameInstance.isHotNode(num) ? RuntimeServices.op_Addition("Hot: ", num) : RuntimeServices.op_Addition("Node:", num));
-		((BotController)gameObject.GetComponent(typeof(BotController))).ID = (int)num;
-		((BotController)gameObject.GetComponent(typeof(BotController))).NodeText = Solver._instance.newGameInstance.FindNode(num).ToString();
-		((BotController)gameObject.GetComponent(typeof(BotController))).botType = nextBotType;
-		((BotController)gameObject.GetComponent(typeof(BotController))).Init();
+		nextBotType = Solver._instance.newGameInstance.NodeType(botID);
+		bot = ((Transform)UnityEngine.Object.Instantiate(node[nextBotType], landPt, Quaternion.identity)).gameObject;
+		bot.name = (Solver._instance.newGameInstance.isHotNode(botID) ? RuntimeServices.op_Addition("Hot: ", botID) : RuntimeServices.op_Addition("Node:", botID));
+		((BotController)bot.GetComponent(typeof(BotController))).ID = (int)botID;
+		((BotController)bot.GetComponent(typeof(BotController))).NodeText = Solver._instance.newGameInstance.FindNode(botID).ToString();
+		((BotController)bot.GetComponent(typeof(BotController))).botType = nextBotType;
+		((BotController)bot.GetComponent(typeof(BotController))).Init();
 		if (AutoFall && targetTransform != null)
 		{
-			Vector3 xzvec = landPt;
-			((BotController)gameObject.GetComponent(typeof(BotController))).autoFall(targetTransform, xzvec);
+			((BotController)bot.GetComponent(typeof(BotController))).autoFall(targetTransform, landPt);
 		}
-		nodeList.Add(num);
-		nodeObjectList.Add(gameObject.rigidbody);
+		nodeList.Add(botID);
+		nodeObjectList.Add(bot.rigidbody);
 		nodeCount = nodeList.Count;
-		addPointsto(num);
+		addPointsto(botID);
 		if (landingComplete)
 		{
-			((BotController)gameObject.GetComponent(typeof(BotController))).lastBot = true;
+			((BotController)bot.GetComponent(typeof(BotController))).lastBot = true;
 		}
-		return gameObject;
+		return bot;
 	}
 
 	public virtual void lastBotHasLanded()
@@ -803,14 +802,14 @@ public class RoomInstance : MonoBehaviour
 			finalElapsedTimeInt = Mathf.Max(finalElapsedTimeInt, 1);
 			if (!RuntimeServices.EqualityOperator(currFactory, null))
 			{
-				float num = computeEfficency();
+				float efficiency = computeEfficency();
 				// Efficiency never reports below 75%.
-				if (num < 0.75f)
+				if (efficiency < 0.75f)
 				{
-					num = 0.75f;
+					efficiency = 0.75f;
 					factoryEfficiency = 0.75f;
 				}
-				computedEfficiency = (int)Mathf.Floor(100f * num);
+				computedEfficiency = (int)Mathf.Floor(100f * efficiency);
 			}
 		}
 		else
@@ -868,10 +867,10 @@ public class RoomInstance : MonoBehaviour
 			if (AutoFall && !(Time.time < nextAutoDropTime) && botOnDeck.length > 0)
 			{
 				nextAutoDropTime = Time.time + autoClickFreq;
-				Transform transform = resList[iAutoClickOffset++];
-				Vector3 position = transform.position;
+				Transform landingMarker = resList[iAutoClickOffset++];
+				Vector3 position = landingMarker.position;
 				position.y += actualdDist;
-				makeBotAuto(transform, position);
+				makeBotAuto(landingMarker, position);
 			}
 			// Runs once after the deck is empty; increasing iAutoClickOffset past nBotCount stops
 			// this branch.
@@ -895,21 +894,21 @@ public class RoomInstance : MonoBehaviour
 		}
 		if (Input.GetMouseButton(0) && !(Input.mousePosition.x <= 230f) && !((float)Screen.height - Input.mousePosition.y <= 105f && Input.mousePosition.x <= 820f))
 		{
-			UnityEngine.Vector2 vector = (UnityEngine.Vector2)Input.mousePosition;
+			UnityEngine.Vector2 mousePoint = (UnityEngine.Vector2)Input.mousePosition;
 			if (panViewPoint == nullPoint)
 			{
-				panViewPoint = vector;
-				panStartPoint = vector;
+				panViewPoint = mousePoint;
+				panStartPoint = mousePoint;
 			}
 			else
 			{
 				// Converts the drag from pixels into world movement, rotated by the view angle.
 				// The actualdDist / calibratedDist factor keeps the pan speed scaled.
-				vector = (panViewPoint - vector) * actualdDist / calibratedDist;
-				Vector3 position2 = camera.transform.position;
-				position2.x += vector.x * 0.03f * Mathf.Cos(viewang) + vector.y * 0.03f * Mathf.Sin(viewang);
-				position2.z += (0f - vector.x) * 0.03f * Mathf.Sin(viewang) + vector.y * 0.03f * Mathf.Cos(viewang);
-				camera.transform.position = position2;
+				mousePoint = (panViewPoint - mousePoint) * actualdDist / calibratedDist;
+				Vector3 cameraPosition = camera.transform.position;
+				cameraPosition.x += mousePoint.x * 0.03f * Mathf.Cos(viewang) + mousePoint.y * 0.03f * Mathf.Sin(viewang);
+				cameraPosition.z += (0f - mousePoint.x) * 0.03f * Mathf.Sin(viewang) + mousePoint.y * 0.03f * Mathf.Cos(viewang);
+				camera.transform.position = cameraPosition;
 				panViewPoint = (UnityEngine.Vector2)Input.mousePosition;
 			}
 		}
@@ -923,18 +922,16 @@ public class RoomInstance : MonoBehaviour
 		// onTheSurface.
 		if (!allRobotsLanded && count > 0 && botOnDeck.length == 0)
 		{
-			bool flag = true;
+			bool allLanded = true;
 			for (int i = 0; i < count; i++)
 			{
-				BotController botController2 = nodeObjectList[i].GetComponent(typeof(BotController)) as BotController;
-				bool flag2 = flag;
-				if (flag)
+				BotController droppedBot = nodeObjectList[i].GetComponent(typeof(BotController)) as BotController;
+				if (allLanded)
 				{
-					flag2 = botController2.onTheSurface;
+					allLanded = droppedBot.onTheSurface;
 				}
-				flag = flag2;
 			}
-			if (flag)
+			if (allLanded)
 			{
 				allRobotsLanded = true;
 				lastBotHasLanded();
@@ -946,8 +943,8 @@ public class RoomInstance : MonoBehaviour
 	{
 		if (_instance.panStartPoint != _instance.nullPoint)
 		{
-			UnityEngine.Vector2 vector = (UnityEngine.Vector2)Input.mousePosition;
-			if (Vector2.Distance(vector, _instance.panStartPoint) < 10f)
+			UnityEngine.Vector2 mousePoint = (UnityEngine.Vector2)Input.mousePosition;
+			if (Vector2.Distance(mousePoint, _instance.panStartPoint) < 10f)
 			{
 				currentSelection = null;
 				_instance.clearRobotNumbers();
@@ -957,16 +954,16 @@ public class RoomInstance : MonoBehaviour
 
 	private long[] pushInt(long[] inList, long newInt)
 	{
-		UnityScript.Lang.Array array = new UnityScript.Lang.Array((System.Collections.IEnumerable)inList);
-		array.Add(newInt);
-		return array.ToBuiltin(typeof(long)) as long[];
+		UnityScript.Lang.Array items = new UnityScript.Lang.Array((System.Collections.IEnumerable)inList);
+		items.Add(newInt);
+		return items.ToBuiltin(typeof(long)) as long[];
 	}
 
 	private Rigidbody[] pushRigid(Rigidbody[] inList, Rigidbody newRigid)
 	{
-		UnityScript.Lang.Array array = new UnityScript.Lang.Array((System.Collections.IEnumerable)inList);
-		array.Add(newRigid);
-		return array.ToBuiltin(typeof(Rigidbody)) as Rigidbody[];
+		UnityScript.Lang.Array items = new UnityScript.Lang.Array((System.Collections.IEnumerable)inList);
+		items.Add(newRigid);
+		return items.ToBuiltin(typeof(Rigidbody)) as Rigidbody[];
 	}
 
 	private int getBotInfo(long nodeID)
@@ -1024,22 +1021,22 @@ public class RoomInstance : MonoBehaviour
 				}
 			}
 			System.Collections.Generic.List<Node> newNodes = Solver._instance.newGameInstance.GetNewNodes(i);
-			long[] array = Solver._instance.newGameInstance.GetNewLinks(i) as long[];
-			if (array.Length > 0)
+			long[] stepLinks = Solver._instance.newGameInstance.GetNewLinks(i);
+			if (stepLinks.Length > 0)
 			{
-				remaining += array.Length;
+				remaining += stepLinks.Length;
 			}
-			errNum[i] = array.Length;
-			int num = Solver._instance.newGameInstance.findMissingNodes(i);
-			newNodeNum[i] = newNodes.Count + num;
+			errNum[i] = stepLinks.Length;
+			int missingNodes = Solver._instance.newGameInstance.findMissingNodes(i);
+			newNodeNum[i] = newNodes.Count + missingNodes;
 			newNodeNum[i] = 0;
 		}
-		Rigidbody[] array2 = (Rigidbody[])UnityEngine.Object.FindObjectsOfType(typeof(Rigidbody));
-		for (int i = 0; i < array2.Length; i++)
+		Rigidbody[] bodies = (Rigidbody[])UnityEngine.Object.FindObjectsOfType(typeof(Rigidbody));
+		for (int i = 0; i < bodies.Length; i++)
 		{
-			if (array2[i].renderer)
+			if (bodies[i].renderer)
 			{
-				array2[i].renderer.material.color = colorList[6];
+				bodies[i].renderer.material.color = colorList[6];
 			}
 		}
 		return 0;
