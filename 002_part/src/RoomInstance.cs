@@ -1071,7 +1071,7 @@ public class RoomInstance : MonoBehaviour
 			return;
 		}
 		GUI_tools.toolTipStorage = string.Empty;
-		int num = 0;
+		int signRow = 0;
 		GUI.skin = mySkin;
 		if (!Input.GetMouseButton(0))
 		{
@@ -1079,7 +1079,7 @@ public class RoomInstance : MonoBehaviour
 		}
 		GUI_tools.GUILabelGlow(new Rect(0f, Screen.height - 40, Screen.width, 40f), factoryName, mySkin.customStyles[4]);
 		bool flag = false;
-		float num3 = 0f;
+		float listTop = 0f;
 		lastCalcMovePoints = calcMovePoints;
 		calcMovePoints = 0;
 		if (Solver._instance.newGameInstance.tutorialNumber > 1)
@@ -1088,8 +1088,8 @@ public class RoomInstance : MonoBehaviour
 			GUI.Button(new Rect(225f, 5f, 90f, 45f), new GUIContent(string.Empty, (!(Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift))) ? "Number of Links created so far" : currLevelId));
 			GUI.Label(new Rect(225f, 11f, 90f, 30f), "LINKS", mySkin.customStyles[15]);
 			// Counts only links added after the landing. PointsTo is a flat list of id pairs.
-			int num5 = (Solver._instance.newGameInstance.PointsTo().Length - startingLinkCount) / 2;
-			GUI.Label(new Rect(225f, 27f, 90f, 30f), num5.ToString(), mySkin.customStyles[15]);
+			int linksCreated = (Solver._instance.newGameInstance.PointsTo().Length - startingLinkCount) / 2;
+			GUI.Label(new Rect(225f, 27f, 90f, 30f), linksCreated.ToString(), mySkin.customStyles[15]);
 			GUI.Button(new Rect(320f, 5f, 90f, 45f), new GUIContent(string.Empty, "Number of moves vs estimated number of moves"));
 			GUI.Label(new Rect(320f, 11f, 90f, 30f), "INPUT", mySkin.customStyles[15]);
 			if (gameMode > 0)
@@ -1135,11 +1135,11 @@ public class RoomInstance : MonoBehaviour
 		{
 			if (Solver._instance.newGameInstance.tutorialNumber > 3 && !SynergyMode && GUI.Button(new Rect(506f, 56f, 90f, 45f), new GUIContent("<size=14>SUGGEST\nSYNERGY</size>", "Find a robot which is most similar to the largest number of other robots"), mySkin.customStyles[12]))
 			{
-				long num6 = FindBestSynergy();
-				Rigidbody body = getBody(num6);
+				long bestSynergyID = FindBestSynergy();
+				Rigidbody body = getBody(bestSynergyID);
 				currentSelection = body.transform;
 				BotController.focusedObject = body;
-				selectedID = num6;
+				selectedID = bestSynergyID;
 				clearLines();
 			}
 			if (Solver._instance.newGameInstance.tutorialNumber > 2)
@@ -1212,49 +1212,49 @@ public class RoomInstance : MonoBehaviour
 			{
 				// Fraction of the drop interval that has passed; deploying is reset to 0 once it
 				// reaches 1.
-				float num7 = (Time.time - deploying) / autoClickFreq;
-				if (num7 > 1f)
+				float dropProgress = (Time.time - deploying) / autoClickFreq;
+				if (dropProgress > 1f)
 				{
-					num7 = 1f;
+					dropProgress = 1f;
 					deploying = 0f;
 				}
-				num3 = (1f - num7) * 70f;
+				listTop = (1f - dropProgress) * 70f;
 			}
 			if (deploying > 0f)
 			{
-				GUI.DrawTexture(new Rect(1f, num * 70 - 70, 206f, 77f), signList[12]);
+				GUI.DrawTexture(new Rect(1f, signRow * 70 - 70, 206f, 77f), signList[12]);
 			}
 		}
 		if (pointGainedTime > -1f)
 		{
 			// The floating text rises 200 px and fades over 6 s. The four offset black copies draw
 			// its outline.
-			float num8 = (Time.time - pointGainedTime) / 6f;
-			if (num8 > 1f)
+			float riseProgress = (Time.time - pointGainedTime) / 6f;
+			if (riseProgress > 1f)
 			{
 				pointGainedTime = -1f;
-				num8 = 1f;
+				riseProgress = 1f;
 			}
-			string text = RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=40>", pointGainedString), "</size>");
+			string gainedText = RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=40>", pointGainedString), "</size>");
 			if (gameMode == 2)
 			{
-				text = RuntimeServices.op_Addition(text, "\n<size=50>TASK COMPLETE</size>");
+				gainedText = RuntimeServices.op_Addition(gainedText, "\n<size=50>TASK COMPLETE</size>");
 			}
 			Color color = Color.black;
-			color.a = 0.5f * (1f - num8);
+			color.a = 0.5f * (1f - riseProgress);
 			GUI.color = color;
-			GUI.Label(new Rect((float)(Screen.width / 2 - 150 - 2), Screen.height / 2 - 200f * num8 - 2f, 300f, 60f), text, GUI.skin.customStyles[14]);
-			GUI.Label(new Rect((float)(Screen.width / 2 - 150 - 2), Screen.height / 2 - 200f * num8 + 2f, 300f, 60f), text, GUI.skin.customStyles[14]);
-			GUI.Label(new Rect((float)(Screen.width / 2 - 150 + 2), Screen.height / 2 - 200f * num8 + 2f, 300f, 60f), text, GUI.skin.customStyles[14]);
-			GUI.Label(new Rect((float)(Screen.width / 2 - 150 + 2), Screen.height / 2 - 200f * num8 - 2f, 300f, 60f), text, GUI.skin.customStyles[14]);
+			GUI.Label(new Rect((float)(Screen.width / 2 - 150 - 2), Screen.height / 2 - 200f * riseProgress - 2f, 300f, 60f), gainedText, GUI.skin.customStyles[14]);
+			GUI.Label(new Rect((float)(Screen.width / 2 - 150 - 2), Screen.height / 2 - 200f * riseProgress + 2f, 300f, 60f), gainedText, GUI.skin.customStyles[14]);
+			GUI.Label(new Rect((float)(Screen.width / 2 - 150 + 2), Screen.height / 2 - 200f * riseProgress + 2f, 300f, 60f), gainedText, GUI.skin.customStyles[14]);
+			GUI.Label(new Rect((float)(Screen.width / 2 - 150 + 2), Screen.height / 2 - 200f * riseProgress - 2f, 300f, 60f), gainedText, GUI.skin.customStyles[14]);
 			color = Color.yellow;
-			color.a = 1f - num8;
+			color.a = 1f - riseProgress;
 			GUI.color = color;
-			GUI.Label(new Rect((float)(Screen.width / 2 - 150), Screen.height / 2 - 200f * num8, 300f, 60f), text, GUI.skin.customStyles[14]);
+			GUI.Label(new Rect((float)(Screen.width / 2 - 150), Screen.height / 2 - 200f * riseProgress, 300f, 60f), gainedText, GUI.skin.customStyles[14]);
 		}
 		GUI.color = Color.white;
 		BotController botController = null;
-		Rigidbody rigidbody = null;
+		Rigidbody robotBody = null;
 		if (gameMode == 1)
 		{
 			if (SynergyMode)
@@ -1269,10 +1269,10 @@ public class RoomInstance : MonoBehaviour
 							if (!SynergyList.Contains(keyValuePair.Key) && keyValuePair.Value >= similarity)
 							{
 								SynergyList.Add(keyValuePair.Key);
-								rigidbody = getBody(keyValuePair.Key);
-								if (rigidbody != null)
+								robotBody = getBody(keyValuePair.Key);
+								if (robotBody != null)
 								{
-									rigidbody.gameObject.SendMessage("setSynergy", true, SendMessageOptions.DontRequireReceiver);
+									robotBody.gameObject.SendMessage("setSynergy", true, SendMessageOptions.DontRequireReceiver);
 								}
 							}
 						}
@@ -1280,10 +1280,10 @@ public class RoomInstance : MonoBehaviour
 					flag = false;
 					GUI_tools.GUI_NiceRect(new Rect(700f, 56f, 120f, 45f), mySkin.button.normal.background);
 					GUI.Label(new Rect(700f, 58f, 120f, 25f), new GUIContent(RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=16>", similarity), "%</size>"), RuntimeServices.op_Addition(RuntimeServices.op_Addition("Robots which share ", similarity), "% of the same links with the robot to be synergized.  Use the Select button above to select them.")), mySkin.customStyles[15]);
-					int num9 = similarity;
+					int previousSimilarity = similarity;
 					// When the slider moves, the similar set is recomputed and highlighted in red.
 					similarity = (int)GUI.HorizontalSlider(new Rect(710f, 80f, 100f, 50f), (float)similarity, 0f, 100f);
-					flag = num9 != similarity;
+					flag = previousSimilarity != similarity;
 					if (flag)
 					{
 						for (int i = 0; i < nodeObjectList.Count; i++)
@@ -1295,15 +1295,15 @@ public class RoomInstance : MonoBehaviour
 						similarCount = 0;
 						if (sampleSynergies.Count > 0)
 						{
-							foreach (System.Collections.Generic.KeyValuePair<long, int> keyValuePair2 in sampleSynergies)
+							foreach (System.Collections.Generic.KeyValuePair<long, int> keyValuePair in sampleSynergies)
 							{
-								if (keyValuePair2.Value >= similarity)
+								if (keyValuePair.Value >= similarity)
 								{
 									similarCount++;
-									rigidbody = getBody(keyValuePair2.Key);
-									if (rigidbody != null)
+									robotBody = getBody(keyValuePair.Key);
+									if (robotBody != null)
 									{
-										colorChildren(rigidbody.transform, Color.red);
+										colorChildren(robotBody.transform, Color.red);
 									}
 								}
 							}
@@ -1319,23 +1319,23 @@ public class RoomInstance : MonoBehaviour
 						{
 							// The links removed are measured as the drop in PointsTo length,
 							// halved. synergyMinus therefore grows by a negative amount or zero.
-							int num10 = Solver._instance.newGameInstance.PointsTo().Length;
-							long num11 = Solver._instance.newGameInstance.SynergizeInt(SynergyList);
-							int num12 = Solver._instance.newGameInstance.PointsTo().Length - num10;
-							synergyMinus += num12 / 2;
+							int linksBefore = Solver._instance.newGameInstance.PointsTo().Length;
+							long synergyBotID = Solver._instance.newGameInstance.SynergizeInt(SynergyList);
+							int linkChange = Solver._instance.newGameInstance.PointsTo().Length - linksBefore;
+							synergyMinus += linkChange / 2;
 							pointGainedTime = Time.time;
-							pointGainedString = RuntimeServices.op_Addition("Links removed: ", num12 / 2);
+							pointGainedString = RuntimeServices.op_Addition("Links removed: ", linkChange / 2);
 							nextBotType = 2;
-							generateNewBots(new long[1] { num11 });
+							generateNewBots(new long[1] { synergyBotID });
 							for (int j = 0; j < SynergyList.Count; j++)
 							{
 								print(RuntimeServices.op_Addition("Removing :", SynergyList[j]));
-								rigidbody = getBody(SynergyList[j]);
-								if (rigidbody != null)
+								robotBody = getBody(SynergyList[j]);
+								if (robotBody != null)
 								{
-									rigidbody.gameObject.SendMessage("FlyAway");
+									robotBody.gameObject.SendMessage("FlyAway");
 									nodeList.Remove(SynergyList[j]);
-									nodeObjectList.Remove(rigidbody);
+									nodeObjectList.Remove(robotBody);
 								}
 							}
 							nodeCount = nodeList.Count;
@@ -1382,13 +1382,13 @@ public class RoomInstance : MonoBehaviour
 								{
 									finalElapsedTimeInt = Mathf.RoundToInt(Time.time - startTime);
 									finalElapsedTimeInt = Mathf.Max(finalElapsedTimeInt, 1);
-									float num13 = computeEfficency();
-									if (num13 < 0.75f)
+									float efficiency = computeEfficency();
+									if (efficiency < 0.75f)
 									{
-										num13 = 0.75f;
+										efficiency = 0.75f;
 										factoryEfficiency = 0.75f;
 									}
-									computedEfficiency = (int)Mathf.Floor(100f * num13);
+									computedEfficiency = (int)Mathf.Floor(100f * efficiency);
 								}
 							}
 						}
@@ -1437,15 +1437,15 @@ public class RoomInstance : MonoBehaviour
 						if (sampleSynergies.Count > 0)
 						{
 							similarCount = 0;
-							foreach (System.Collections.Generic.KeyValuePair<long, int> keyValuePair3 in sampleSynergies)
+							foreach (System.Collections.Generic.KeyValuePair<long, int> keyValuePair in sampleSynergies)
 							{
-								if (keyValuePair3.Value >= similarity)
+								if (keyValuePair.Value >= similarity)
 								{
 									similarCount++;
-									rigidbody = getBody(keyValuePair3.Key);
-									if (rigidbody != null)
+									robotBody = getBody(keyValuePair.Key);
+									if (robotBody != null)
 									{
-										colorChildren(rigidbody.transform, Color.cyan);
+										colorChildren(robotBody.transform, Color.cyan);
 									}
 								}
 							}
@@ -1487,11 +1487,11 @@ public class RoomInstance : MonoBehaviour
 				arrange();
 			}
 		}
-		UnityEngine.Vector2 vector = new UnityEngine.Vector2(506f, 56f);
+		UnityEngine.Vector2 plusLabelPos = new UnityEngine.Vector2(506f, 56f);
 		GUI.DrawTexture(new Rect(0f, 0f, 206f, 77f), signList[13]);
 		if (gameMode == 1 || (gameMode == 2 && constRevealTime >= 0f))
 		{
-			num3 = 0f;
+			listTop = 0f;
 			Color textColor = mySkin.customStyles[13].normal.textColor;
 			if (Solver._instance.newGameInstance.wasAutoSolved)
 			{
@@ -1520,29 +1520,29 @@ public class RoomInstance : MonoBehaviour
 				makeConnections();
 			}
 			GUI.DrawTexture(new Rect(160f, 8f, 34f, 34f), (!showAllConstraints) ? CommandButton[0] : CommandButton[1]);
-			int num14 = 0;
+			int visibleRows = 0;
 			for (int j = 0; j < maxSteps; j++)
 			{
 				if (futureMoves[j] != 0 || errNum[j] != 0 || newNodeNum[j] != 0 || showAllConstraints)
 				{
-					num14++;
+					visibleRows++;
 				}
 			}
-			listBottom = num14 * 70;
+			listBottom = visibleRows * 70;
 			// The scroll view opens only when the rows of 70 px exceed the screen height minus 50;
 			// otherwise the list moves 51 px down.
-			if (num14 * 70 > Screen.height - 50)
+			if (visibleRows * 70 > Screen.height - 50)
 			{
 				flag = true;
-				constraintScrollPos = GUI.BeginScrollView(new Rect(0f, 50f, 220f, Screen.height - 50), constraintScrollPos, new Rect(0f, 0f, 200f, num14 * 70));
+				constraintScrollPos = GUI.BeginScrollView(new Rect(0f, 50f, 220f, Screen.height - 50), constraintScrollPos, new Rect(0f, 0f, 200f, visibleRows * 70));
 			}
 			else
 			{
 				flag = false;
-				num3 += 51f;
+				listTop += 51f;
 				listBottom += 51f;
 			}
-			int num15 = 0;
+			int row = 0;
 			for (int j = 0; j < maxSteps; j++)
 			{
 				if (futureMoves[j] == 0 && errNum[j] == 0 && newNodeNum[j] == 0 && !showAllConstraints)
@@ -1562,9 +1562,9 @@ public class RoomInstance : MonoBehaviour
 					// Scrolls 17 px per GUI call until the selected row is visible.
 					if (scrollingToSelection && flag)
 					{
-						if (!((float)(num15 * 70) < constraintScrollPos.y + 10f))
+						if (!((float)(row * 70) < constraintScrollPos.y + 10f))
 						{
-							if (!((float)(num15 * 70) > constraintScrollPos.y + (float)Screen.height - 120f))
+							if (!((float)(row * 70) > constraintScrollPos.y + (float)Screen.height - 120f))
 							{
 								scrollingToSelection = false;
 							}
@@ -1594,25 +1594,25 @@ public class RoomInstance : MonoBehaviour
 				{
 					GUI.color = new Color(1f, 0.7f, 0.7f);
 				}
-				string text2 = Solver._instance.newGameInstance.ConstType(j);
-				string text3 = RuntimeServices.op_Addition(RuntimeServices.op_Addition(Solver._instance.newGameInstance.ConstraintList[j].ToString(), "\n"), Solver._instance.newGameInstance.ConstraintList[j].GetType());
+				string constType = Solver._instance.newGameInstance.ConstType(j);
+				string constraintTip = RuntimeServices.op_Addition(RuntimeServices.op_Addition(Solver._instance.newGameInstance.ConstraintList[j].ToString(), "\n"), Solver._instance.newGameInstance.ConstraintList[j].GetType());
 				if (Solver._instance.newGameInstance.isHotConstraint(j))
 				{
 					Color color = GUI.color;
 					color.g = 0.75f + Mathf.Sin(Time.time * 8f) * 0.25f;
 					color.r = 0.75f + Mathf.Cos(Time.time * 8f) * 0.25f;
 					GUI.color = color;
-					GUI.DrawTexture(new Rect(1f, num3 + (float)(num15 * 70), 206f, 77f), constList[constraintLookup(text2) + ((newNodeNum[j] + errNum[j] > 0) ? 4 : 0)]);
-					GUI.Label(new Rect(1f, (float)(1 + 70 * num15) + num3, 206f, 21f), RuntimeServices.op_Addition("Unstable ", ConstraintNames[text2]), GUI.skin.customStyles[11]);
+					GUI.DrawTexture(new Rect(1f, listTop + (float)(row * 70), 206f, 77f), constList[constraintLookup(constType) + ((newNodeNum[j] + errNum[j] > 0) ? 4 : 0)]);
+					GUI.Label(new Rect(1f, (float)(1 + 70 * row) + listTop, 206f, 21f), RuntimeServices.op_Addition("Unstable ", ConstraintNames[constType]), GUI.skin.customStyles[11]);
 					color = Color.yellow;
 					color.a = 0.75f + Mathf.Cos(Time.time * 4f) * 0.25f;
 					GUI.color = color;
-					GUI.DrawTexture(new Rect(0f, (float)(70 * num15 - 1) + num3, 208f, 78f), signList[11]);
+					GUI.DrawTexture(new Rect(0f, (float)(70 * row - 1) + listTop, 208f, 78f), signList[11]);
 					// At newArcLimit or more it shows "Synergize!". Activation is allowed only
 					// while errNum is below the limit.
 					if (newNodeNum[j] + errNum[j] >= newArcLimit)
 					{
-						GUI.Label(new Rect(101f, 45f + (float)(num15 * 70) + num3, 98f, 24f), "Synergize!", GUI.skin.customStyles[11]);
+						GUI.Label(new Rect(101f, 45f + (float)(row * 70) + listTop, 98f, 24f), "Synergize!", GUI.skin.customStyles[11]);
 					}
 				}
 				else
@@ -1621,110 +1621,110 @@ public class RoomInstance : MonoBehaviour
 					{
 						GUI.color = Color.grey;
 					}
-					GUI.DrawTexture(new Rect(1f, (float)(70 * num15) + num3, 206f, 77f), constList[constraintLookup(text2) + ((newNodeNum[j] + errNum[j] > 0) ? 4 : 0)]);
-					GUI.Label(new Rect(1f, (float)(1 + 70 * num15) + num3, 206f, 21f), ConstraintNames[text2], GUI.skin.customStyles[11]);
+					GUI.DrawTexture(new Rect(1f, (float)(70 * row) + listTop, 206f, 77f), constList[constraintLookup(constType) + ((newNodeNum[j] + errNum[j] > 0) ? 4 : 0)]);
+					GUI.Label(new Rect(1f, (float)(1 + 70 * row) + listTop, 206f, 21f), ConstraintNames[constType], GUI.skin.customStyles[11]);
 					GUI.color = Color.yellow;
 					if (newNodeNum[j] + errNum[j] >= newArcLimit)
 					{
-						GUI.Label(new Rect(101f, 45f + (float)(num15 * 70) + num3, 98f, 24f), "Synergize!", GUI.skin.customStyles[11]);
+						GUI.Label(new Rect(101f, 45f + (float)(row * 70) + listTop, 98f, 24f), "Synergize!", GUI.skin.customStyles[11]);
 					}
 					else if (newNodeNum[j] + errNum[j] != 0)
 					{
-						GUI.Label(new Rect(101f, 45f + (float)(num15 * 70) + num3, 98f, 24f), (!Input.GetKey(KeyCode.LeftShift)) ? new GUIContent("Activate") : new GUIContent("Activate", text3), GUI.skin.customStyles[11]);
+						GUI.Label(new Rect(101f, 45f + (float)(row * 70) + listTop, 98f, 24f), (!Input.GetKey(KeyCode.LeftShift)) ? new GUIContent("Activate") : new GUIContent("Activate", constraintTip), GUI.skin.customStyles[11]);
 					}
 				}
 				if (Solver._instance.newGameInstance.ConAlpha0(j))
 				{
-					GUI.DrawTexture(new Rect(1f, (float)(70 * num15) + num3, 206f, 77f), FinalMessage);
+					GUI.DrawTexture(new Rect(1f, (float)(70 * row) + listTop, 206f, 77f), FinalMessage);
 				}
 				if (GUICursor.rollID > -1)
 				{
-					float num17 = 2f * Mathf.Sin(Time.time * 16f);
+					float pulse = 2f * Mathf.Sin(Time.time * 16f);
 					if (Solver._instance.newGameInstance.NonAlphaConstraints[j].getNodesOfLeft(Solver._instance.newGameInstance.NodeList).Count > 0 && Solver._instance.newGameInstance.NonAlphaConstraints[j].getNodesOfLeft(Solver._instance.newGameInstance.NodeList)[0].getID() == GUICursor.rollID)
 					{
 						GUI.color = colorList[2];
-						GUI.DrawTexture(new Rect(5f - num17, (float)(num15 * 70) + 35f + num3 - num17, 21f + 2f * num17, 21f + 2f * num17), signList[10]);
+						GUI.DrawTexture(new Rect(5f - pulse, (float)(row * 70) + 35f + listTop - pulse, 21f + 2f * pulse, 21f + 2f * pulse), signList[10]);
 					}
 					if (Solver._instance.newGameInstance.NonAlphaConstraints[j].getNodesOfRight(Solver._instance.newGameInstance.NodeList).Count > 0 && Solver._instance.newGameInstance.NonAlphaConstraints[j].getNodesOfRight(Solver._instance.newGameInstance.NodeList)[0].getID() == GUICursor.rollID)
 					{
 						GUI.color = colorList[0];
-						GUI.DrawTexture(new Rect(76f - num17, (float)(num15 * 70) + 35f + num3 - num17, 21f + 2f * num17, 21f + 2f * num17), signList[10]);
+						GUI.DrawTexture(new Rect(76f - pulse, (float)(row * 70) + 35f + listTop - pulse, 21f + 2f * pulse, 21f + 2f * pulse), signList[10]);
 					}
 				}
 				GUI.color = Color.white;
 				if (j == stepNum)
 				{
-					GUI.Label(new Rect(95f, 18 + num15 * 70 + num3, 100f, 30f), RuntimeServices.op_Addition(string.Empty, newNodeNum[j] + errNum[j] / 2), mySkin.customStyles[14]);
+					GUI.Label(new Rect(95f, 18 + row * 70 + listTop, 100f, 30f), RuntimeServices.op_Addition(string.Empty, newNodeNum[j] + errNum[j] / 2), mySkin.customStyles[14]);
 				}
 				else if (newNodeNum[j] + errNum[j] > 0)
 				{
 					if (futureMoves[j] < 0)
 					{
-						GUI.Label(new Rect(95f, 16 + num15 * 70 + num3, 100f, 46f), RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(string.Empty, newNodeNum[j] + errNum[j] / 2), " "), futureMoves[j]), mySkin.customStyles[14]);
+						GUI.Label(new Rect(95f, 16 + row * 70 + listTop, 100f, 46f), RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(string.Empty, newNodeNum[j] + errNum[j] / 2), " "), futureMoves[j]), mySkin.customStyles[14]);
 					}
 					else if (futureMoves[j] > 0)
 					{
-						GUI.Label(new Rect(95f, 16 + num15 * 70 + num3, 100f, 46f), RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(string.Empty, newNodeNum[j] + errNum[j] / 2), " +"), futureMoves[j]), mySkin.customStyles[14]);
+						GUI.Label(new Rect(95f, 16 + row * 70 + listTop, 100f, 46f), RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(string.Empty, newNodeNum[j] + errNum[j] / 2), " +"), futureMoves[j]), mySkin.customStyles[14]);
 					}
 					else
 					{
-						GUI.Label(new Rect(95f, 16 + num15 * 70 + num3, 100f, 46f), RuntimeServices.op_Addition(string.Empty, newNodeNum[j] + errNum[j] / 2), mySkin.customStyles[14]);
+						GUI.Label(new Rect(95f, 16 + row * 70 + listTop, 100f, 46f), RuntimeServices.op_Addition(string.Empty, newNodeNum[j] + errNum[j] / 2), mySkin.customStyles[14]);
 					}
 				}
 				else if (futureMoves[j] < 0)
 				{
-					GUI.Label(new Rect(95f, 16 + num15 * 70 + num3, 100f, 46f), RuntimeServices.op_Addition(string.Empty, futureMoves[j]), mySkin.customStyles[14]);
+					GUI.Label(new Rect(95f, 16 + row * 70 + listTop, 100f, 46f), RuntimeServices.op_Addition(string.Empty, futureMoves[j]), mySkin.customStyles[14]);
 				}
 				else if (futureMoves[j] > 0)
 				{
-					GUI.Label(new Rect(95f, 16 + num15 * 70 + num3, 100f, 46f), RuntimeServices.op_Addition("+", futureMoves[j]), mySkin.customStyles[14]);
+					GUI.Label(new Rect(95f, 16 + row * 70 + listTop, 100f, 46f), RuntimeServices.op_Addition("+", futureMoves[j]), mySkin.customStyles[14]);
 				}
 				GUI.color = Color.white;
-				bool flag3 = false;
+				bool isSelectedRow = false;
 				if (j == stepNum)
 				{
-					flag3 = true;
-					GUI.DrawTexture(new Rect(1f, (float)(70 * num15) + num3, 206f, 77f), signList[11]);
-					vector = new UnityEngine.Vector2(160f, (float)(50 + num15 * 70) + num3);
+					isSelectedRow = true;
+					GUI.DrawTexture(new Rect(1f, (float)(70 * row) + listTop, 206f, 77f), signList[11]);
+					plusLabelPos = new UnityEngine.Vector2(160f, (float)(50 + row * 70) + listTop);
 					if (newNodeNum[j] + errNum[j] > 0 && errNum[j] < newArcLimit)
 					{
 						if (!SynergyMode)
 						{
-							GUI.DrawTexture(new Rect(101f, 45f + (float)(num15 * 70) + num3, 98f, 24f), signList[6]);
-							UnityEngine.Vector2 vector2 = (UnityEngine.Vector2)Input.mousePosition;
-							vector2.y = (float)Screen.height - vector2.y;
-							if (new Rect(101f, 45f + (float)(num15 * 70) + num3, 98f, 24f).Contains(vector2))
+							GUI.DrawTexture(new Rect(101f, 45f + (float)(row * 70) + listTop, 98f, 24f), signList[6]);
+							UnityEngine.Vector2 guiMouse = (UnityEngine.Vector2)Input.mousePosition;
+							guiMouse.y = (float)Screen.height - guiMouse.y;
+							if (new Rect(101f, 45f + (float)(row * 70) + listTop, 98f, 24f).Contains(guiMouse))
 							{
-								flag3 = true;
+								isSelectedRow = true;
 							}
 							if (GameMaster.isTutorial && (GameMaster.tutorialStep == 1 || GameMaster.tutorialStep == 3))
 							{
 								if (flag)
 								{
-									GameMaster.tutorialTarget = new Rect(101f, 45f + (float)(num15 * 70) + num3 + 50f - constraintScrollPos.y, 98f, 24f);
+									GameMaster.tutorialTarget = new Rect(101f, 45f + (float)(row * 70) + listTop + 50f - constraintScrollPos.y, 98f, 24f);
 								}
 								else
 								{
-									GameMaster.tutorialTarget = new Rect(101f, 45f + (float)(num15 * 70) + num3, 98f, 24f);
+									GameMaster.tutorialTarget = new Rect(101f, 45f + (float)(row * 70) + listTop, 98f, 24f);
 								}
 								GameMaster.tutorialText = "Press this button to activate this command.";
 							}
-							if (GUI.Button(new Rect(101f, 45f + (float)(num15 * 70) + num3, 98f, 24f), new GUIContent(string.Empty, (!(Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift))) ? "Create all of the links this command requires.\n  Points are awarded for links created plus new links added to other commands" : text3), blankStyle))
+							if (GUI.Button(new Rect(101f, 45f + (float)(row * 70) + listTop, 98f, 24f), new GUIContent(string.Empty, (!(Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift))) ? "Create all of the links this command requires.\n  Points are awarded for links created plus new links added to other commands" : constraintTip), blankStyle))
 							{
 								GameMaster.playSound("Pickup");
 								// Counts the step's own links plus the previewed change for every
 								// step. Only the positive previews add to linkBonus.
-								int num18 = newNodeNum[j] + errNum[j];
-								for (int num19 = 0; num19 < maxSteps; num19++)
+								int newLinkCount = newNodeNum[j] + errNum[j];
+								for (int stepIndex = 0; stepIndex < maxSteps; stepIndex++)
 								{
-									num18 += futureMoves[num19];
-									if (futureMoves[num19] > 0)
+									newLinkCount += futureMoves[stepIndex];
+									if (futureMoves[stepIndex] > 0)
 									{
-										linkBonus += futureMoves[num19];
+										linkBonus += futureMoves[stepIndex];
 									}
 								}
 								pointGainedTime = Time.time;
-								pointGainedString = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("+", lastCalcMovePoints), "\nNew Links: "), num18);
+								pointGainedString = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("+", lastCalcMovePoints), "\nNew Links: "), newLinkCount);
 								sampleSynergies = new System.Collections.Generic.Dictionary<long, int>();
 								currentSelection = null;
 								currentSelectionID = -1L;
@@ -1734,18 +1734,18 @@ public class RoomInstance : MonoBehaviour
 								userClicks++;
 								// maxSteps before activation. If activation adds constraints, the
 								// click goal is raised to 120% of the new count.
-								long num20 = maxSteps;
-								long[] array = Solver._instance.newGameInstance.ActivateStep(stepNum);
+								long stepsBefore = maxSteps;
+								long[] newBotIDs = Solver._instance.newGameInstance.ActivateStep(stepNum);
 								nextBotType = 2;
-								if (array.Length > 0)
+								if (newBotIDs.Length > 0)
 								{
-									generateNewBots(array);
-									unstableMinus -= array.Length;
+									generateNewBots(newBotIDs);
+									unstableMinus -= newBotIDs.Length;
 								}
 								resetMissingLinkCount();
 								getCount();
-								int num22 = stepNum;
-								bool flag4 = false;
+								int previousStep = stepNum;
+								bool foundLater = false;
 								// Moves to the next later step with work; if there is none,
 								// searches back from the end. Once everything is done, the
 								// selection stays put.
@@ -1755,13 +1755,13 @@ public class RoomInstance : MonoBehaviour
 									{
 										if (newNodeNum[k] + errNum[k] > 0)
 										{
-											flag4 = true;
+											foundLater = true;
 											stepNum = k;
 											break;
 										}
 									}
 								}
-								if (!flag4)
+								if (!foundLater)
 								{
 									if (stepNum > Solver._instance.newGameInstance.TotalConstraints() - 1)
 									{
@@ -1780,7 +1780,7 @@ public class RoomInstance : MonoBehaviour
 								}
 								if (remaining == 0)
 								{
-									stepNum = num22;
+									stepNum = previousStep;
 								}
 								scrollingToSelection = flag;
 								// Counted again after stepNum moves, because getCount recalculates
@@ -1798,15 +1798,15 @@ public class RoomInstance : MonoBehaviour
 								makeConnections();
 								computeFutureMoves();
 								changeGuard();
-								if (maxSteps > num20)
+								if (maxSteps > stepsBefore)
 								{
 									userClickGoal = (int)((float)maxSteps * 1.2f);
 								}
-								System.Collections.Generic.Dictionary<string, object> dictionary = new System.Collections.Generic.Dictionary<string, object>();
-								dictionary["w_time"] = GlobalData.WorldTime;
-								dictionary["type"] = "evt";
-								dictionary["name"] = "applyconstraint";
-								if (GlobalData.addEvent("FT", dictionary, true, string.Empty) && isTutorial && Solver.tutorialNumber == 1)
+								System.Collections.Generic.Dictionary<string, object> eventData = new System.Collections.Generic.Dictionary<string, object>();
+								eventData["w_time"] = GlobalData.WorldTime;
+								eventData["type"] = "evt";
+								eventData["name"] = "applyconstraint";
+								if (GlobalData.addEvent("FT", eventData, true, string.Empty) && isTutorial && Solver.tutorialNumber == 1)
 								{
 									GameMaster.tutorialStep = 2;
 								}
@@ -1825,29 +1825,29 @@ public class RoomInstance : MonoBehaviour
 									{
 										finalElapsedTimeInt = Mathf.RoundToInt(Time.time - startTime);
 										finalElapsedTimeInt = Mathf.Max(finalElapsedTimeInt, 1);
-										float num24 = computeEfficency();
-										if (num24 < 0.75f)
+										float efficiency = computeEfficency();
+										if (efficiency < 0.75f)
 										{
-											num24 = 0.75f;
+											efficiency = 0.75f;
 											factoryEfficiency = 0.75f;
 										}
-										computedEfficiency = (int)Mathf.Floor(100f * num24);
+										computedEfficiency = (int)Mathf.Floor(100f * efficiency);
 									}
 								}
 							}
 						}
 					}
-					else if (newNodeNum[j] + errNum[j] > 0 && !SynergyMode && GUI.Button(new Rect(101f, 45f + (float)(num15 * 70) + num3, 98f, 24f), new GUIContent(string.Empty, "This command cannot be activated because it will create too many links.  Use synergy or activate other commands which might reduce the number of links required"), blankStyle))
+					else if (newNodeNum[j] + errNum[j] > 0 && !SynergyMode && GUI.Button(new Rect(101f, 45f + (float)(row * 70) + listTop, 98f, 24f), new GUIContent(string.Empty, "This command cannot be activated because it will create too many links.  Use synergy or activate other commands which might reduce the number of links required"), blankStyle))
 					{
-						long num26 = FindBestSynergy();
-						Rigidbody body2 = getBody(num26);
-						currentSelection = body2.transform;
-						BotController.focusedObject = body2;
-						selectedID = num26;
+						long bestSynergyID = FindBestSynergy();
+						Rigidbody body = getBody(bestSynergyID);
+						currentSelection = body.transform;
+						BotController.focusedObject = body;
+						selectedID = bestSynergyID;
 						clearLines();
 					}
 				}
-				if (GUI.Button(new Rect(1f, (float)(70 * num15) + num3, 206f, 77f), (!flag3) ? new GUIContent(string.Empty, (!(Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift))) ? "Select this Command\nRobots will reorganize to illustrate the connections to be created" : text3) : new GUIContent(string.Empty), blankStyle))
+				if (GUI.Button(new Rect(1f, (float)(70 * row) + listTop, 206f, 77f), (!isSelectedRow) ? new GUIContent(string.Empty, (!(Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift))) ? "Select this Command\nRobots will reorganize to illustrate the connections to be created" : constraintTip) : new GUIContent(string.Empty), blankStyle))
 				{
 					if (SynergyList.Count > 0)
 					{
@@ -1881,11 +1881,11 @@ public class RoomInstance : MonoBehaviour
 					arrange();
 					changeGuard();
 				}
-				num15++;
+				row++;
 			}
 			if (gameMode == 1 && calcMovePoints != 0 && newNodeNum[stepNum] + errNum[stepNum] < newArcLimit)
 			{
-				GUI.Label(new Rect(vector.x, vector.y, 38f, 20f), RuntimeServices.op_Addition("+", calcMovePoints), mySkin.customStyles[15]);
+				GUI.Label(new Rect(plusLabelPos.x, plusLabelPos.y, 38f, 20f), RuntimeServices.op_Addition("+", calcMovePoints), mySkin.customStyles[15]);
 			}
 			if (flag)
 			{
@@ -1908,14 +1908,14 @@ public class RoomInstance : MonoBehaviour
 		{
 			// ConstNodes(stepNum)[0] gets the V marker and [1] gets the W marker. The markers park
 			// at y -20000 while their robot is airborne (y of 2 or more).
-			long target = Solver._instance.newGameInstance.ConstNodes(stepNum)[0];
-			long target2 = Solver._instance.newGameInstance.ConstNodes(stepNum)[1];
+			long vNodeID = Solver._instance.newGameInstance.ConstNodes(stepNum)[0];
+			long wNodeID = Solver._instance.newGameInstance.ConstNodes(stepNum)[1];
 			if (W_indicatorObject != null)
 			{
-				rigidbody = getBody(target2);
-				if (rigidbody != null && rigidbody.transform.position.y < 2f)
+				robotBody = getBody(wNodeID);
+				if (robotBody != null && robotBody.transform.position.y < 2f)
 				{
-					W_indicatorObject.transform.position = rigidbody.transform.position + Vector3.up * 0.2f;
+					W_indicatorObject.transform.position = robotBody.transform.position + Vector3.up * 0.2f;
 					W_indicatorObject.renderer.material.SetColor("_TintColor", new Color(1f, 1f, 0.25f, 0.8f));
 				}
 				else
@@ -1927,17 +1927,17 @@ public class RoomInstance : MonoBehaviour
 			}
 			if (V_indicatorObject != null)
 			{
-				rigidbody = getBody(target);
-				if (rigidbody != null && rigidbody.transform.position.y < 2f)
+				robotBody = getBody(vNodeID);
+				if (robotBody != null && robotBody.transform.position.y < 2f)
 				{
-					V_indicatorObject.transform.position = rigidbody.transform.position + Vector3.up * 0.2f;
+					V_indicatorObject.transform.position = robotBody.transform.position + Vector3.up * 0.2f;
 					V_indicatorObject.renderer.material.SetColor("_TintColor", new Color(0.3f, 0.5f, 1f, 0.8f));
 				}
 				else
 				{
-					Vector3 position2 = V_indicatorObject.transform.position;
-					position2.y = -20000f;
-					V_indicatorObject.transform.position = position2;
+					Vector3 position = V_indicatorObject.transform.position;
+					position.y = -20000f;
+					V_indicatorObject.transform.position = position;
 				}
 			}
 		}
@@ -1962,19 +1962,19 @@ public class RoomInstance : MonoBehaviour
 				break;
 			}
 			listBottom = 0f;
-			UnityEngine.Vector2 vector4 = new UnityEngine.Vector2((float)((Screen.width - 900) / 2 + 262), (float)((Screen.height - 610) / 2 + 113));
-			GUI_tools.GUI_NiceRect(new Rect(vector4.x, vector4.y, 373f, 378f), (Texture2D)sliderZone[0]);
+			UnityEngine.Vector2 reportPos = new UnityEngine.Vector2((float)((Screen.width - 900) / 2 + 262), (float)((Screen.height - 610) / 2 + 113));
+			GUI_tools.GUI_NiceRect(new Rect(reportPos.x, reportPos.y, 373f, 378f), (Texture2D)sliderZone[0]);
 			GUI.color = new Color(1f, 0.89f, 0f);
-			GUI.Label(new Rect(vector4.x + 9f, vector4.y + 9f, 356f, 32f), "MISSION TASK REPORT", mySkin.customStyles[4]);
+			GUI.Label(new Rect(reportPos.x + 9f, reportPos.y + 9f, 356f, 32f), "MISSION TASK REPORT", mySkin.customStyles[4]);
 			GUI.color = Color.white;
-			GUI.Label(new Rect(vector4.x + 13f, vector4.y + 47f, 345f, 97f), RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=20>The Circuitbot team has been configured for automated operation. The Robots will now complete the task ", factoryName), ".</size>"), mySkin.customStyles[5]);
-			float num20 = 146f;
-			GUI.Label(new Rect(vector4.x + 8f, vector4.y + num20, 198f, 29f), "<size=20>Links Created</size>", mySkin.customStyles[6]);
-			GUI.Label(new Rect(vector4.x + 224f, vector4.y + num20 - 8f, 138f, 29f), RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=28>", (float)Solver._instance.newGameInstance.PointsTo().Length / 2f), "</size> <size=20>links</size>"), mySkin.customStyles[5]);
-			num20 += 30f;
-			GUI.Label(new Rect(vector4.x + 8f, vector4.y + num20, 198f, 29f), "<size=20>Command Bonus</size>", mySkin.customStyles[6]);
-			GUI.Label(new Rect(vector4.x + 224f, vector4.y + num20 - 8f, 138f, 29f), RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=28>", linkBonus), "</size> <size=20>links</size>"), mySkin.customStyles[5]);
-			num20 += 30f;
+			GUI.Label(new Rect(reportPos.x + 13f, reportPos.y + 47f, 345f, 97f), RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=20>The Circuitbot team has been configured for automated operation. The Robots will now complete the task ", factoryName), ".</size>"), mySkin.customStyles[5]);
+			float rowY = 146f;
+			GUI.Label(new Rect(reportPos.x + 8f, reportPos.y + rowY, 198f, 29f), "<size=20>Links Created</size>", mySkin.customStyles[6]);
+			GUI.Label(new Rect(reportPos.x + 224f, reportPos.y + rowY - 8f, 138f, 29f), RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=28>", (float)Solver._instance.newGameInstance.PointsTo().Length / 2f), "</size> <size=20>links</size>"), mySkin.customStyles[5]);
+			rowY += 30f;
+			GUI.Label(new Rect(reportPos.x + 8f, reportPos.y + rowY, 198f, 29f), "<size=20>Command Bonus</size>", mySkin.customStyles[6]);
+			GUI.Label(new Rect(reportPos.x + 224f, reportPos.y + rowY - 8f, 138f, 29f), RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=28>", linkBonus), "</size> <size=20>links</size>"), mySkin.customStyles[5]);
+			rowY += 30f;
 			Color faded;
 			if (synergyMinus == 0)
 			{
@@ -1982,34 +1982,34 @@ public class RoomInstance : MonoBehaviour
 				faded.a = 0.25f;
 				GUI.color = faded;
 			}
-			GUI.Label(new Rect(vector4.x + 8f, vector4.y + num20, 198f, 29f), "<size=20>Synergy Effect</size>", mySkin.customStyles[6]);
-			GUI.Label(new Rect(vector4.x + 224f, vector4.y + num20 - 8f, 138f, 29f), RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=28>", synergyMinus), "</size> <size=20>links</size>"), mySkin.customStyles[5]);
-			num20 += 30f;
+			GUI.Label(new Rect(reportPos.x + 8f, reportPos.y + rowY, 198f, 29f), "<size=20>Synergy Effect</size>", mySkin.customStyles[6]);
+			GUI.Label(new Rect(reportPos.x + 224f, reportPos.y + rowY - 8f, 138f, 29f), RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=28>", synergyMinus), "</size> <size=20>links</size>"), mySkin.customStyles[5]);
+			rowY += 30f;
 			faded = GUI.color;
 			faded.a = (unstableMinus == 0) ? 0.25f : 1f;
 			GUI.color = faded;
-			GUI.Label(new Rect(vector4.x + 8f, vector4.y + num20, 198f, 29f), "<size=20>Unstable Robots</size>", mySkin.customStyles[6]);
-			GUI.Label(new Rect(vector4.x + 224f, vector4.y + num20 - 8f, 138f, 29f), RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=28>", unstableMinus), "</size> <size=20>Robots</size>"), mySkin.customStyles[5]);
-			num20 += 30f;
+			GUI.Label(new Rect(reportPos.x + 8f, reportPos.y + rowY, 198f, 29f), "<size=20>Unstable Robots</size>", mySkin.customStyles[6]);
+			GUI.Label(new Rect(reportPos.x + 224f, reportPos.y + rowY - 8f, 138f, 29f), RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=28>", unstableMinus), "</size> <size=20>Robots</size>"), mySkin.customStyles[5]);
+			rowY += 30f;
 			faded = GUI.color;
 			faded.a = 1f;
 			GUI.color = faded;
-			GUI.Label(new Rect(vector4.x + 8f, vector4.y + num20, 198f, 29f), "<size=20>Total Score</size>", mySkin.customStyles[6]);
+			GUI.Label(new Rect(reportPos.x + 8f, reportPos.y + rowY, 198f, 29f), "<size=20>Total Score</size>", mySkin.customStyles[6]);
 			// Total score is links plus the signed synergy and unstable terms plus the bonus,
 			// never below 0.
-			GUI.Label(new Rect(vector4.x + 224f, vector4.y + num20 - 8f, 138f, 29f), RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=28>", Mathf.Max((float)Solver._instance.newGameInstance.PointsTo().Length / 2f + (float)synergyMinus + (float)unstableMinus + (float)linkBonus, 0f)), "</size>"), mySkin.customStyles[5]);
-			num20 += 35f;
-			GUI.Label(new Rect(vector4.x + 8f, vector4.y + num20, 198f, 29f), "<size=20>Operation Efficiency</size>", mySkin.customStyles[6]);
-			GUI.Label(new Rect(vector4.x + 224f, vector4.y + num20 - 8f, 138f, 29f), RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=28>", computedEfficiency), "</size> <size=20>%</size>"), mySkin.customStyles[5]);
-			num20 += 30f;
+			GUI.Label(new Rect(reportPos.x + 224f, reportPos.y + rowY - 8f, 138f, 29f), RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=28>", Mathf.Max((float)Solver._instance.newGameInstance.PointsTo().Length / 2f + (float)synergyMinus + (float)unstableMinus + (float)linkBonus, 0f)), "</size>"), mySkin.customStyles[5]);
+			rowY += 35f;
+			GUI.Label(new Rect(reportPos.x + 8f, reportPos.y + rowY, 198f, 29f), "<size=20>Operation Efficiency</size>", mySkin.customStyles[6]);
+			GUI.Label(new Rect(reportPos.x + 224f, reportPos.y + rowY - 8f, 138f, 29f), RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=28>", computedEfficiency), "</size> <size=20>%</size>"), mySkin.customStyles[5]);
+			rowY += 30f;
 			if (!roomIsClosing)
 			{
 				if (GameMaster.isTutorial && GameMaster.tutorialStep < 5 && GameMaster.tutorialStep != 2 && Solver._instance.newGameInstance.tutorialNumber == 1)
 				{
-					GameMaster.tutorialTarget = new Rect(vector4.x + 212f, vector4.y + 328f, 146f, 37f);
+					GameMaster.tutorialTarget = new Rect(reportPos.x + 212f, reportPos.y + 328f, 146f, 37f);
 					GameMaster.tutorialText = "Click this button to Complete the robot's programming.";
 				}
-				if (GUI.Button(new Rect(vector4.x + 212f, vector4.y + 328f, 146f, 37f), new GUIContent("<size=18>Complete</size>", "The robots will take over the building process from here"), mySkin.customStyles[12]))
+				if (GUI.Button(new Rect(reportPos.x + 212f, reportPos.y + 328f, 146f, 37f), new GUIContent("<size=18>Complete</size>", "The robots will take over the building process from here"), mySkin.customStyles[12]))
 				{
 					if (GameMaster.isTutorial)
 					{
@@ -2022,7 +2022,7 @@ public class RoomInstance : MonoBehaviour
 					GlobalData.planetLandingComplete();
 					StartCoroutine(GameMaster.fadeSoundsAndGo("Planetary"));
 				}
-				if (GUI.Button(new Rect(vector4.x + 23f, vector4.y + 328f, 146f, 37f), new GUIContent("<size=18>Retry</size>", "If you think you could get a higher score, try again"), mySkin.customStyles[12]))
+				if (GUI.Button(new Rect(reportPos.x + 23f, reportPos.y + 328f, 146f, 37f), new GUIContent("<size=18>Retry</size>", "If you think you could get a higher score, try again"), mySkin.customStyles[12]))
 				{
 					if (GameMaster.isTutorial)
 					{
@@ -2042,8 +2042,8 @@ public class RoomInstance : MonoBehaviour
 				Color backgroundColor = GUI.backgroundColor;
 				GUI.contentColor = dimcolor;
 				GUI.backgroundColor = dimcolor;
-				GUI.Button(new Rect(vector4.x + 212f, vector4.y + 328f, 146f, 37f), new GUIContent("<size=18>Complete</size>", "The robots will take over the building process from here"), mySkin.customStyles[12]);
-				GUI.Button(new Rect(vector4.x + 23f, vector4.y + 328f, 146f, 37f), new GUIContent("<size=18>Retry</size>", "If you think you could get a higher score, try again"), mySkin.customStyles[12]);
+				GUI.Button(new Rect(reportPos.x + 212f, reportPos.y + 328f, 146f, 37f), new GUIContent("<size=18>Complete</size>", "The robots will take over the building process from here"), mySkin.customStyles[12]);
+				GUI.Button(new Rect(reportPos.x + 23f, reportPos.y + 328f, 146f, 37f), new GUIContent("<size=18>Retry</size>", "If you think you could get a higher score, try again"), mySkin.customStyles[12]);
 				GUI.contentColor = contentColor;
 				GUI.backgroundColor = backgroundColor;
 			}
