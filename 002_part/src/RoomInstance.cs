@@ -2074,21 +2074,21 @@ public class RoomInstance : MonoBehaviour
 		}
 		else
 		{
-			int num = t % 60;
-			int num2 = t / 60;
-			result = ((num >= 10) ? RuntimeServices.op_Addition(RuntimeServices.op_Addition(num2, ":"), num) : RuntimeServices.op_Addition(RuntimeServices.op_Addition(num2, ":0"), num));
+			int seconds = t % 60;
+			int minutes = t / 60;
+			result = ((seconds >= 10) ? RuntimeServices.op_Addition(RuntimeServices.op_Addition(minutes, ":"), seconds) : RuntimeServices.op_Addition(RuntimeServices.op_Addition(minutes, ":0"), seconds));
 		}
 		return result;
 	}
 
 	private void makeTimings()
 	{
-		string text = Solver._instance.newGameInstance.ConstType(stepNum);
-		if (text == "alpha0")
+		string constType = Solver._instance.newGameInstance.ConstType(stepNum);
+		if (constType == "alpha0")
 		{
 			stepTiming = new float[5];
 		}
-		else if (text == "alpha")
+		else if (constType == "alpha")
 		{
 			stepTiming = new float[5]
 			{
@@ -2099,7 +2099,7 @@ public class RoomInstance : MonoBehaviour
 				2f
 			};
 		}
-		else if (text == "beta")
+		else if (constType == "beta")
 		{
 			stepTiming = new float[5]
 			{
@@ -2110,7 +2110,7 @@ public class RoomInstance : MonoBehaviour
 				2f
 			};
 		}
-		else if (text == "gamma")
+		else if (constType == "gamma")
 		{
 			stepTiming = new float[5]
 			{
@@ -2121,7 +2121,7 @@ public class RoomInstance : MonoBehaviour
 				2f
 			};
 		}
-		else if (text == "delta")
+		else if (constType == "delta")
 		{
 			stepTiming = new float[5]
 			{
@@ -2151,15 +2151,15 @@ public class RoomInstance : MonoBehaviour
 	{
 		// Snapshots the graph and node list because activateSilent changes them; both are put back
 		// further down.
-		System.Collections.Generic.List<Arc> list = new System.Collections.Generic.List<Arc>();
-		list.AddRange(Solver._instance.newGameInstance.PointsToGraph);
-		System.Collections.Generic.List<Node> list2 = new System.Collections.Generic.List<Node>();
-		list2.AddRange(Solver._instance.newGameInstance.NodeList);
-		System.Collections.Hashtable hashtable = new System.Collections.Hashtable();
+		System.Collections.Generic.List<Arc> savedGraph = new System.Collections.Generic.List<Arc>();
+		savedGraph.AddRange(Solver._instance.newGameInstance.PointsToGraph);
+		System.Collections.Generic.List<Node> savedNodes = new System.Collections.Generic.List<Node>();
+		savedNodes.AddRange(Solver._instance.newGameInstance.NodeList);
+		System.Collections.Hashtable linksBefore = new System.Collections.Hashtable();
 		for (int i = 0; i < maxSteps; i++)
 		{
 			Solver._instance.newGameInstance.CalculateStep(i);
-			hashtable[i] = Solver._instance.newGameInstance.GetNewLinks(i) as long[];
+			linksBefore[i] = Solver._instance.newGameInstance.GetNewLinks(i);
 		}
 		// A trial activation used only for the preview; the real activation is ActivateStep on
 		// click.
@@ -2175,47 +2175,46 @@ public class RoomInstance : MonoBehaviour
 		{
 			futureMoves[j] = 0;
 		}
-		for (int num = 0; num < maxSteps; num++)
+		for (int step = 0; step < maxSteps; step++)
 		{
-			Solver._instance.newGameInstance.CalculateStep(num);
-			int num2 = 0;
-			int num3 = 0;
-			if (!RuntimeServices.EqualityOperator(Solver._instance.newGameInstance.GetNewLinks(num), null))
+			Solver._instance.newGameInstance.CalculateStep(step);
+			int afterLength = 0;
+			int beforeLength = 0;
+			if (!RuntimeServices.EqualityOperator(Solver._instance.newGameInstance.GetNewLinks(step), null))
 			{
-				num2 = (Solver._instance.newGameInstance.GetNewLinks(num) as long[]).Length;
+				afterLength = Solver._instance.newGameInstance.GetNewLinks(step).Length;
 			}
-			if (!RuntimeServices.EqualityOperator(hashtable[num], null))
+			if (!RuntimeServices.EqualityOperator(linksBefore[step], null))
 			{
-				num3 = (hashtable[num] as long[]).Length;
+				beforeLength = (linksBefore[step] as long[]).Length;
 			}
 			// Difference of link-pair counts after and before silently activating the current
 			// step, halved to give links. Example: 10 ids after and 4 before gives +3.
-			int num4 = (num2 - num3) / 2;
-			futureMoves[num] = num4;
+			futureMoves[step] = (afterLength - beforeLength) / 2;
 		}
-		Solver._instance.newGameInstance.PointsToGraph = list;
-		Solver._instance.newGameInstance.NodeList = list2;
+		Solver._instance.newGameInstance.PointsToGraph = savedGraph;
+		Solver._instance.newGameInstance.NodeList = savedNodes;
 		resetMissingLinkCount();
 		getCount();
 		Solver._instance.newGameInstance.CalculateStep(stepNum);
-		long[] array2 = (stepNum < maxSteps) ? Solver._instance.newGameInstance.FindActiveNodes(stepNum) : new long[0];
-		System.Collections.Generic.List<long> list3 = new System.Collections.Generic.List<long>();
+		long[] activeNodes = (stepNum < maxSteps) ? Solver._instance.newGameInstance.FindActiveNodes(stepNum) : new long[0];
+		System.Collections.Generic.List<long> excluded = new System.Collections.Generic.List<long>();
 		// Robots that the step needs but that are absent are queued here. findRelated takes them
 		// first, and changeGuard swaps robots in for them.
 		robotsNotPresent = new System.Collections.Generic.List<long>();
 		System.Collections.Generic.List<long> immediateNodes = Solver._instance.newGameInstance.ImmediateNodes;
 		for (int l = 0; l < immediateNodes.Count; l++)
 		{
-			if (!list3.Contains(immediateNodes[l]) && !robotsNotPresent.Contains(immediateNodes[l]))
+			if (!excluded.Contains(immediateNodes[l]) && !robotsNotPresent.Contains(immediateNodes[l]))
 			{
 				robotsNotPresent.Add(immediateNodes[l]);
 			}
 		}
-		for (int m = 0; m < array2.Length; m++)
+		for (int m = 0; m < activeNodes.Length; m++)
 		{
-			if (!list3.Contains(array2[m]) && !robotsNotPresent.Contains(array2[m]))
+			if (!excluded.Contains(activeNodes[m]) && !robotsNotPresent.Contains(activeNodes[m]))
 			{
-				robotsNotPresent.Add(array2[m]);
+				robotsNotPresent.Add(activeNodes[m]);
 			}
 		}
 	}
@@ -2224,33 +2223,33 @@ public class RoomInstance : MonoBehaviour
 	{
 		if (robotsNotPresent.Count > 0)
 		{
-			System.Collections.Generic.List<long> list = new System.Collections.Generic.List<long>();
-			list.AddRange(nodeList);
-			System.Collections.Generic.List<long> list2 = new System.Collections.Generic.List<long>();
-			System.Collections.Generic.List<long> list3 = new System.Collections.Generic.List<long>();
-			Rigidbody rigidbody = null;
+			System.Collections.Generic.List<long> idleNodes = new System.Collections.Generic.List<long>();
+			idleNodes.AddRange(nodeList);
+			System.Collections.Generic.List<long> missingNodes = new System.Collections.Generic.List<long>();
+			System.Collections.Generic.List<long> activeNodes = new System.Collections.Generic.List<long>();
+			Rigidbody body = null;
 			BotController botController = null;
 			for (int i = 0; i < Solver._instance.newGameInstance.ImmediateNodes.Count; i++)
 			{
 				if (!nodeList.Contains(Solver._instance.newGameInstance.ImmediateNodes[i]))
 				{
-					list2.Add(Solver._instance.newGameInstance.ImmediateNodes[i]);
+					missingNodes.Add(Solver._instance.newGameInstance.ImmediateNodes[i]);
 				}
 				else
 				{
-					list.Remove(Solver._instance.newGameInstance.ImmediateNodes[i]);
+					idleNodes.Remove(Solver._instance.newGameInstance.ImmediateNodes[i]);
 				}
 			}
 			for (int i = 0; i < nodeList.Count; i++)
 			{
-				rigidbody = getBody(nodeList[i]);
-				if (rigidbody != null)
+				body = getBody(nodeList[i]);
+				if (body != null)
 				{
-					botController = rigidbody.gameObject.GetComponent(typeof(BotController)) as BotController;
-					if (botController.proxyID > -1L && list2.Contains(botController.proxyID))
+					botController = body.gameObject.GetComponent(typeof(BotController)) as BotController;
+					if (botController.proxyID > -1L && missingNodes.Contains(botController.proxyID))
 					{
-						list.Remove(nodeList[i]);
-						list2.Remove(botController.proxyID);
+						idleNodes.Remove(nodeList[i]);
+						missingNodes.Remove(botController.proxyID);
 					}
 				}
 			}
@@ -2258,26 +2257,26 @@ public class RoomInstance : MonoBehaviour
 			{
 				if (Solver._instance.newGameInstance.ActiveNodes.Contains(nodeList[i]))
 				{
-					list.Remove(nodeList[i]);
-					list3.Add(nodeList[i]);
+					idleNodes.Remove(nodeList[i]);
+					activeNodes.Add(nodeList[i]);
 				}
 			}
 			// Borrows active robots only when there are too few idle ones for the missing nodes.
-			while (list.Count < list2.Count && list3.Count > 0)
+			while (idleNodes.Count < missingNodes.Count && activeNodes.Count > 0)
 			{
-				list.Add(list3[0]);
-				list3.RemoveAt(0);
+				idleNodes.Add(activeNodes[0]);
+				activeNodes.RemoveAt(0);
 			}
-			int num2 = Mathf.Min(list2.Count, list.Count);
-			for (int i = 0; i < num2; i++)
+			int swapCount = Mathf.Min(missingNodes.Count, idleNodes.Count);
+			for (int i = 0; i < swapCount; i++)
 			{
-				rigidbody = getBody(list[i]);
-				if (rigidbody == null)
+				body = getBody(idleNodes[i]);
+				if (body == null)
 				{
 					continue;
 				}
-				botController = rigidbody.gameObject.GetComponent(typeof(BotController)) as BotController;
-				botController.proxyID = list2[i];
+				botController = body.gameObject.GetComponent(typeof(BotController)) as BotController;
+				botController.proxyID = missingNodes[i];
 				// Bots still falling or leaving are replaced at once at their current spot rather
 				// than sent off again.
 				if (botController.isFalling || botController.flyingAway)
@@ -2286,31 +2285,31 @@ public class RoomInstance : MonoBehaviour
 					{
 						botController.stopDrop();
 					}
-					Vector3 position = rigidbody.transform.position;
+					Vector3 position = body.transform.position;
 					botController.removeColliders(transform);
-					flewAway(rigidbody.gameObject, list[i], position, list2[i]);
+					flewAway(body.gameObject, idleNodes[i], position, missingNodes[i]);
 					continue;
 				}
-				rigidbody.gameObject.SendMessage("FlyAway");
-				robotsNotPresent.Remove(list2[i]);
+				body.gameObject.SendMessage("FlyAway");
+				robotsNotPresent.Remove(missingNodes[i]);
 				// Moves the id to the front so the next findRelated drops it first.
-				robotsNotPresent.Insert(0, list2[i]);
+				robotsNotPresent.Insert(0, missingNodes[i]);
 			}
 		}
 	}
 
 	private string outList(System.Collections.Generic.List<long> aList)
 	{
-		string text = "[";
+		string result = "[";
 		for (int i = 0; i < aList.Count; i++)
 		{
 			if (i > 0)
 			{
-				text = RuntimeServices.op_Addition(text, ",");
+				result = RuntimeServices.op_Addition(result, ",");
 			}
-			text = RuntimeServices.op_Addition(text, aList[i]);
+			result = RuntimeServices.op_Addition(result, aList[i]);
 		}
-		return RuntimeServices.op_Addition(text, "]");
+		return RuntimeServices.op_Addition(result, "]");
 	}
 
 	public static void flewAway(GameObject go, long tID, Vector3 pos, long proxyID)
@@ -2322,15 +2321,14 @@ public class RoomInstance : MonoBehaviour
 		// simply removed.
 		if (_instance.robotsNotPresent.Count > 0)
 		{
-			long num = proxyID;
 			_instance.robotsNotPresent.Remove(proxyID);
-			Transform transform = _instance.findRes("R_Energy");
+			Transform energyRes = _instance.findRes("R_Energy");
 			RaycastHit hitInfo = default(RaycastHit);
 			// terrainLayer is the value 256, so the ray hits only that layer.
 			Physics.Raycast(pos, Vector3.down, out hitInfo, 1000f, terrainLayer);
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(transform.gameObject, hitInfo.point + new Vector3(0f, 1f, 0f), Quaternion.identity);
-			_instance.makeBot(hitInfo.point + new Vector3(0f, 15f, 0f), num);
-			((BotController)_instance.getBody(num).gameObject.GetComponent(typeof(BotController))).autoFall(gameObject.transform, hitInfo.point + new Vector3(0f, 15f, 0f));
+			GameObject energyMarker = (GameObject)UnityEngine.Object.Instantiate(energyRes.gameObject, hitInfo.point + new Vector3(0f, 1f, 0f), Quaternion.identity);
+			_instance.makeBot(hitInfo.point + new Vector3(0f, 15f, 0f), proxyID);
+			((BotController)_instance.getBody(proxyID).gameObject.GetComponent(typeof(BotController))).autoFall(energyMarker.transform, hitInfo.point + new Vector3(0f, 15f, 0f));
 		}
 	}
 
@@ -2357,37 +2355,37 @@ public class RoomInstance : MonoBehaviour
 
 	private float computeEfficency()
 	{
-		float num = 0f;
+		float efficiency = 0f;
 		if (userClicks > 0)
 		{
-			num = 1f * (float)maxSteps / (1f * (float)userClicks);
+			efficiency = 1f * (float)maxSteps / (1f * (float)userClicks);
 		}
 		// Score ratio: links plus bonuses and penalties, divided by the link count. Integer
 		// division halves the PointsTo length first, and an empty link list makes the divisor
 		// zero.
-		float num3 = (0f + (float)(Solver._instance.newGameInstance.PointsTo().Length / 2) + (float)synergyMinus + (float)unstableMinus + (float)linkBonus) / (float)(Solver._instance.newGameInstance.PointsTo().Length / 2) * 1f;
+		float scoreRatio = (0f + (float)(Solver._instance.newGameInstance.PointsTo().Length / 2) + (float)synergyMinus + (float)unstableMinus + (float)linkBonus) / (float)(Solver._instance.newGameInstance.PointsTo().Length / 2) * 1f;
 		// Averages the click ratio and the score ratio equally.
-		num = Mathf.Lerp(num, num3, 0.5f);
+		efficiency = Mathf.Lerp(efficiency, scoreRatio, 0.5f);
 		// Only a quarter of the distance from 1 counts. Example: a blended 1.4 becomes 1 + 0.4 *
 		// 0.25 = 1.1.
-		num = 1f + (num - 1f) * 0.25f;
+		efficiency = 1f + (efficiency - 1f) * 0.25f;
 		// Anything under 0.8 drops to 0.75, so the range 0.75 to 0.8 can never occur.
-		if (num < 0.8f)
+		if (efficiency < 0.8f)
 		{
-			num = 0.75f;
+			efficiency = 0.75f;
 		}
-		if (num > 1.25f)
+		if (efficiency > 1.25f)
 		{
-			num = 1.25f;
+			efficiency = 1.25f;
 		}
 		// A level solved before any input always rates at exactly 1.
 		if (bSolvedAtStart)
 		{
-			num = 1f;
+			efficiency = 1f;
 		}
 		// Stores a percentage and then overwrites it with the fraction, so factoryEfficiency ends
 		// up as a fraction between 0.75 and 1.25.
-		_instance.factoryEfficiency = 100f * num;
+		_instance.factoryEfficiency = 100f * efficiency;
 		factoryEfficiency = _instance.factoryEfficiency / 100f;
 		return factoryEfficiency;
 	}
@@ -2420,10 +2418,10 @@ public class RoomInstance : MonoBehaviour
 	{
 		if (tTran)
 		{
-			Transform transform = tTran.FindChild("Point light");
-			transform.active = true;
-			transform.light.color = tColor;
-			transform.light.intensity = 4f;
+			Transform pointLight = tTran.FindChild("Point light");
+			pointLight.active = true;
+			pointLight.light.color = tColor;
+			pointLight.light.intensity = 4f;
 		}
 	}
 
@@ -2440,8 +2438,8 @@ public class RoomInstance : MonoBehaviour
 	{
 		if (tTran)
 		{
-			Transform transform = tTran.FindChild("Point light");
-			transform.active = false;
+			Transform pointLight = tTran.FindChild("Point light");
+			pointLight.active = false;
 		}
 	}
 
@@ -2480,13 +2478,13 @@ public class RoomInstance : MonoBehaviour
 
 	private static UnityScript.Lang.Array getChildren(Transform rootNode)
 	{
-		UnityScript.Lang.Array array = new UnityScript.Lang.Array();
+		UnityScript.Lang.Array rendered = new UnityScript.Lang.Array();
 		for (int i = 0; i < rootNode.GetChildCount(); i++)
 		{
 			Transform child = rootNode.GetChild(i);
 			if ((bool)child.renderer)
 			{
-				array.Add(child);
+				rendered.Add(child);
 			}
 			if (child.GetChildCount() > 0)
 			{
@@ -2495,29 +2493,29 @@ public class RoomInstance : MonoBehaviour
 				{
 					if ((bool)(children[j] as Transform).renderer)
 					{
-						array.Add(children[j]);
+						rendered.Add(children[j]);
 					}
 				}
 			}
 		}
-		return array;
+		return rendered;
 	}
 
 	private long[] findLinks(long[] srcLink)
 	{
-		long[] array = new long[0];
-		long[] array2 = Solver._instance.newGameInstance.PointsTo();
+		long[] found = new long[0];
+		long[] allLinks = Solver._instance.newGameInstance.PointsTo();
 		for (int i = 0; i < srcLink.Length; i += 2)
 		{
-			for (int j = 0; j < array2.Length; j += 2)
+			for (int j = 0; j < allLinks.Length; j += 2)
 			{
-				if (srcLink[i + 1] == array2[j])
+				if (srcLink[i + 1] == allLinks[j])
 				{
-					array = addif(new long[2] { srcLink[i + 1], array2[j + 1] }, array);
+					found = addif(new long[2] { srcLink[i + 1], allLinks[j + 1] }, found);
 				}
 			}
 		}
-		return array;
+		return found;
 	}
 
 	public virtual long[] addif(long[] pair, long[] list)
@@ -2534,28 +2532,28 @@ public class RoomInstance : MonoBehaviour
 				return list;
 			}
 		}
-		UnityScript.Lang.Array array = new UnityScript.Lang.Array((System.Collections.IEnumerable)list);
-		UnityScript.Lang.Array array2 = new UnityScript.Lang.Array((System.Collections.IEnumerable)pair);
-		return array.Concat(array2).ToBuiltin(typeof(long)) as long[];
+		UnityScript.Lang.Array listItems = new UnityScript.Lang.Array((System.Collections.IEnumerable)list);
+		UnityScript.Lang.Array pairItems = new UnityScript.Lang.Array((System.Collections.IEnumerable)pair);
+		return listItems.Concat(pairItems).ToBuiltin(typeof(long)) as long[];
 	}
 
 	public virtual Rigidbody getBody(long ind)
 	{
 		// nodeList and nodeObjectList run in parallel; any add or remove must change both at the
 		// same index.
-		long num = nodeList.IndexOf(ind);
-		return (num < 0) ? null : nodeObjectList[(int)num];
+		long index = nodeList.IndexOf(ind);
+		return (index < 0) ? null : nodeObjectList[(int)index];
 	}
 
 	private void addLine(Transform fromMachine, Transform toMachine, float lineSize, Color lineColor, float timing)
 	{
-		UnityScript.Lang.Array array = new UnityScript.Lang.Array();
-		array.Add(fromMachine);
-		array.Add(toMachine);
-		array.Add(lineSize);
-		array.Add(lineColor);
-		array.Add(timing);
-		_arLinestoDraw.Add(array);
+		UnityScript.Lang.Array line = new UnityScript.Lang.Array();
+		line.Add(fromMachine);
+		line.Add(toMachine);
+		line.Add(lineSize);
+		line.Add(lineColor);
+		line.Add(timing);
+		_arLinestoDraw.Add(line);
 	}
 
 	private void addArc(Transform fromMachine, Transform toMachine, float lineSize, Color lineColor, float timing)
