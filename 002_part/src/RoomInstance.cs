@@ -2558,44 +2558,44 @@ public class RoomInstance : MonoBehaviour
 
 	private void addArc(Transform fromMachine, Transform toMachine, float lineSize, Color lineColor, float timing)
 	{
-		UnityScript.Lang.Array array = new UnityScript.Lang.Array();
-		array.Add(fromMachine);
-		array.Add(toMachine);
-		array.Add(lineSize);
-		array.Add(lineColor);
-		array.Add(timing);
-		_arArcstoDraw.Add(array);
+		UnityScript.Lang.Array arc = new UnityScript.Lang.Array();
+		arc.Add(fromMachine);
+		arc.Add(toMachine);
+		arc.Add(lineSize);
+		arc.Add(lineColor);
+		arc.Add(timing);
+		_arArcstoDraw.Add(arc);
 	}
 
 	private void drawSegments()
 	{
 		_arDrawnObjects = new UnityScript.Lang.Array();
-		int num = _arArcstoDraw.Count;
+		int count = _arArcstoDraw.Count;
 		Color col = default(Color);
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < count; i++)
 		{
-			UnityScript.Lang.Array array = _arArcstoDraw[i] as UnityScript.Lang.Array;
-			col = (Color)array[3];
-			createArc(array[0] as Transform, array[1] as Transform, UnityScript.Lang.UnityBuiltins.parseFloat(array[2].ToString()), col, RuntimeServices.UnboxSingle(array[4]));
+			UnityScript.Lang.Array entry = _arArcstoDraw[i] as UnityScript.Lang.Array;
+			col = (Color)entry[3];
+			createArc(entry[0] as Transform, entry[1] as Transform, UnityScript.Lang.UnityBuiltins.parseFloat(entry[2].ToString()), col, RuntimeServices.UnboxSingle(entry[4]));
 		}
-		num = _arLinestoDraw.Count;
-		for (int i = 0; i < num; i++)
+		count = _arLinestoDraw.Count;
+		for (int i = 0; i < count; i++)
 		{
-			UnityScript.Lang.Array array = _arLinestoDraw[i] as UnityScript.Lang.Array;
-			col = (Color)array[3];
-			createLine(array[0] as Transform, array[1] as Transform, UnityScript.Lang.UnityBuiltins.parseFloat(array[2].ToString()), col, RuntimeServices.UnboxSingle(array[4]));
+			UnityScript.Lang.Array entry = _arLinestoDraw[i] as UnityScript.Lang.Array;
+			col = (Color)entry[3];
+			createLine(entry[0] as Transform, entry[1] as Transform, UnityScript.Lang.UnityBuiltins.parseFloat(entry[2].ToString()), col, RuntimeServices.UnboxSingle(entry[4]));
 		}
 	}
 
 	public virtual void clearLines()
 	{
-		foreach (GameObject value in drawCanvas.Values)
+		foreach (GameObject arcObject in drawCanvas.Values)
 		{
-			UnityEngine.Object.Destroy(value);
+			UnityEngine.Object.Destroy(arcObject);
 		}
-		foreach (GameObject value2 in arrowCanvas.Values)
+		foreach (GameObject arrowObject in arrowCanvas.Values)
 		{
-			UnityEngine.Object.Destroy(value2);
+			UnityEngine.Object.Destroy(arrowObject);
 		}
 		_arLinestoDraw = new UnityScript.Lang.Array();
 		drawCanvas = new System.Collections.Generic.Dictionary<string, GameObject>();
@@ -2606,20 +2606,20 @@ public class RoomInstance : MonoBehaviour
 	{
 		// Lines are keyed by both ends and the colour. Unlike arcs they are never added to
 		// drawCanvas, so a new line object is made on every call.
-		string text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("line_", start.name), "_"), end.name), "_"), c.ToString());
-		GameObject gameObject = null;
+		string lineKey = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("line_", start.name), "_"), end.name), "_"), c.ToString());
+		GameObject lineObject = null;
 		LineRenderer lineRenderer = null;
-		GameObject gameObject2 = null;
-		if (drawCanvas.ContainsKey(text))
+		GameObject arrowObject = null;
+		if (drawCanvas.ContainsKey(lineKey))
 		{
-			gameObject = drawCanvas[text];
+			lineObject = drawCanvas[lineKey];
 		}
-		if (gameObject == null)
+		if (lineObject == null)
 		{
-			gameObject = new GameObject(text);
-			gameObject.transform.parent = transform;
-			gameObject.transform.rotation = transform.rotation;
-			lineRenderer = gameObject.AddComponent(typeof(LineRenderer)) as LineRenderer;
+			lineObject = new GameObject(lineKey);
+			lineObject.transform.parent = transform;
+			lineObject.transform.rotation = transform.rotation;
+			lineRenderer = lineObject.AddComponent(typeof(LineRenderer)) as LineRenderer;
 			lineRenderer.material = new Material(BlackLineShader);
 			lineRenderer.material.color = c;
 			lineRenderer.castShadows = false;
@@ -2633,68 +2633,68 @@ public class RoomInstance : MonoBehaviour
 			{
 				lineRenderer.SetVertexCount(2);
 			}
-			gameObject2 = ((Transform)UnityEngine.Object.Instantiate(arrow, Vector3.Lerp(start.position, end.position, 0.9f), Quaternion.identity)).gameObject;
-			gameObject2.transform.name = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("arrow_", start.name), "_"), end.name);
-			gameObject2.transform.localScale = new Vector3(2f, 2f, 2f);
-			gameObject2.renderer.material.color = c;
-			arrowCanvas.Add(gameObject2.transform.name, gameObject2);
+			arrowObject = ((Transform)UnityEngine.Object.Instantiate(arrow, Vector3.Lerp(start.position, end.position, 0.9f), Quaternion.identity)).gameObject;
+			arrowObject.transform.name = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("arrow_", start.name), "_"), end.name);
+			arrowObject.transform.localScale = new Vector3(2f, 2f, 2f);
+			arrowObject.renderer.material.color = c;
+			arrowCanvas.Add(arrowObject.transform.name, arrowObject);
 		}
 		else
 		{
-			lineRenderer = (LineRenderer)gameObject.GetComponent(typeof(LineRenderer));
+			lineRenderer = (LineRenderer)lineObject.GetComponent(typeof(LineRenderer));
 			lineRenderer.material.color = c;
 			lineRenderer.SetWidth(lineSize, lineSize);
-			gameObject2 = arrowCanvas[RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("arrow_", start.name), "_"), end.name)];
-			if (gameObject2 != null)
+			arrowObject = arrowCanvas[RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("arrow_", start.name), "_"), end.name)];
+			if (arrowObject != null)
 			{
-				gameObject2.renderer.material.color = c;
+				arrowObject.renderer.material.color = c;
 			}
 		}
-		Vector3 vector = default(Vector3);
+		Vector3 point = default(Vector3);
 		if (start != end)
 		{
-			vector = start.position;
-			vector.y += 0.5f;
-			vector.x += 0.5f;
-			lineRenderer.SetPosition(0, vector);
-			vector = Vector3.Lerp(start.position, end.position, timing * 0.95f);
-			vector.y += 0.5f;
-			vector.x += 0.5f;
-			lineRenderer.SetPosition(1, vector);
+			point = start.position;
+			point.y += 0.5f;
+			point.x += 0.5f;
+			lineRenderer.SetPosition(0, point);
+			point = Vector3.Lerp(start.position, end.position, timing * 0.95f);
+			point.y += 0.5f;
+			point.x += 0.5f;
+			lineRenderer.SetPosition(1, point);
 		}
 		else
 		{
 			for (int i = 0; i < numArcSteps * 3; i++)
 			{
-				float f = 0.95f * timing * 3.1415927f * 2f * (float)i / (float)(numArcSteps * 3 - 1);
-				vector = start.position;
-				vector.y += 0.5f + loopRadius - Mathf.Cos(f) * loopRadius;
-				vector.z += Mathf.Sin(f) * loopRadius;
-				lineRenderer.SetPosition(i, vector);
+				float f = 0.95f * timing * Mathf.PI * 2f * (float)i / (float)(numArcSteps * 3 - 1);
+				point = start.position;
+				point.y += 0.5f + loopRadius - Mathf.Cos(f) * loopRadius;
+				point.z += Mathf.Sin(f) * loopRadius;
+				lineRenderer.SetPosition(i, point);
 			}
 		}
-		gameObject2.transform.position = vector;
-		gameObject2.transform.LookAt(end.position);
+		arrowObject.transform.position = point;
+		arrowObject.transform.LookAt(end.position);
 		_canvasIndex++;
-		_arDrawnObjects.Add(gameObject);
+		_arDrawnObjects.Add(lineObject);
 	}
 
 	private void createArc(Transform start, Transform end, float lineSize, Color c, float timing)
 	{
-		string text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("arc_", start.name), "_"), end.name);
-		GameObject gameObject = null;
+		string arcKey = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("arc_", start.name), "_"), end.name);
+		GameObject arcObject = null;
 		LineRenderer lineRenderer = null;
-		GameObject gameObject2 = null;
-		if (drawCanvas.ContainsKey(text))
+		GameObject arrowObject = null;
+		if (drawCanvas.ContainsKey(arcKey))
 		{
-			gameObject = drawCanvas[text];
+			arcObject = drawCanvas[arcKey];
 		}
-		if (gameObject == null)
+		if (arcObject == null)
 		{
-			gameObject = new GameObject(text);
-			gameObject.transform.parent = transform;
-			gameObject.transform.rotation = transform.rotation;
-			lineRenderer = gameObject.AddComponent(typeof(LineRenderer)) as LineRenderer;
+			arcObject = new GameObject(arcKey);
+			arcObject.transform.parent = transform;
+			arcObject.transform.rotation = transform.rotation;
+			lineRenderer = arcObject.AddComponent(typeof(LineRenderer)) as LineRenderer;
 			lineRenderer.material = new Material(BlackLineShader);
 			lineRenderer.material.color = c;
 			lineRenderer.castShadows = false;
@@ -2708,59 +2708,59 @@ public class RoomInstance : MonoBehaviour
 			{
 				lineRenderer.SetVertexCount(numArcSteps);
 			}
-			drawCanvas.Add(text, gameObject);
+			drawCanvas.Add(arcKey, arcObject);
 		}
 		else
 		{
-			lineRenderer = (LineRenderer)gameObject.GetComponent(typeof(LineRenderer));
+			lineRenderer = (LineRenderer)arcObject.GetComponent(typeof(LineRenderer));
 			lineRenderer.material.color = c;
 			lineRenderer.SetWidth(lineSize, lineSize);
 		}
-		string text2 = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("arrow_", start.name), "_"), end.name);
-		if (arrowCanvas.ContainsKey(text2))
+		string arrowKey = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("arrow_", start.name), "_"), end.name);
+		if (arrowCanvas.ContainsKey(arrowKey))
 		{
-			gameObject2 = arrowCanvas[text2];
+			arrowObject = arrowCanvas[arrowKey];
 		}
-		if (gameObject2 == null)
+		if (arrowObject == null)
 		{
-			gameObject2 = ((Transform)UnityEngine.Object.Instantiate(arrow, Vector3.Lerp(start.position, end.position, 0.9f), Quaternion.identity)).gameObject;
-			gameObject2.transform.name = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("arrow_", start.name), "_"), end.name);
-			gameObject2.transform.localScale = new Vector3(2f, 2f, 2f);
-			arrowCanvas.Add(text2, gameObject2);
+			arrowObject = ((Transform)UnityEngine.Object.Instantiate(arrow, Vector3.Lerp(start.position, end.position, 0.9f), Quaternion.identity)).gameObject;
+			arrowObject.transform.name = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("arrow_", start.name), "_"), end.name);
+			arrowObject.transform.localScale = new Vector3(2f, 2f, 2f);
+			arrowCanvas.Add(arrowKey, arrowObject);
 		}
-		gameObject2.renderer.material.color = c;
+		arrowObject.renderer.material.color = c;
 		// The arc height is a third of the distance, at most 24. Example: ends 30 apart give a
 		// peak of 10.
-		float num = Mathf.Min(24f, Vector3.Distance(start.position, end.position) / 3f);
-		Vector3 vector = default(Vector3);
+		float arcHeight = Mathf.Min(24f, Vector3.Distance(start.position, end.position) / 3f);
+		Vector3 point = default(Vector3);
 		if (start != end)
 		{
 			for (int i = 0; i < numArcSteps; i++)
 			{
 				// timing from 0 to 1 grows the arc along its length; 0.95 keeps the arrow short of
 				// the target.
-				vector = Vector3.Lerp(start.position, end.position, timing * 0.95f * (0f + (float)i) / (float)(numArcSteps - 1));
-				vector.y += Mathf.Sin(timing * 0.95f * (0f + (float)i) / (float)(numArcSteps - 1) * 3.1415927f) * num;
-				lineRenderer.SetPosition(i, vector);
+				point = Vector3.Lerp(start.position, end.position, timing * 0.95f * (0f + (float)i) / (float)(numArcSteps - 1));
+				point.y += Mathf.Sin(timing * 0.95f * (0f + (float)i) / (float)(numArcSteps - 1) * Mathf.PI) * arcHeight;
+				lineRenderer.SetPosition(i, point);
 			}
-			gameObject2.transform.position = vector;
-			gameObject2.transform.LookAt(end.position);
+			arrowObject.transform.position = point;
+			arrowObject.transform.LookAt(end.position);
 		}
 		else
 		{
 			for (int i = 0; i < numArcSteps * 3; i++)
 			{
-				float f = timing * 0.95f * 3.1415927f * 2f * (float)i / (float)(numArcSteps * 3 - 1);
-				vector = start.position;
-				vector.y += 0.5f + loopRadius - Mathf.Cos(f) * loopRadius;
-				vector.z += Mathf.Sin(f) * loopRadius;
-				lineRenderer.SetPosition(i, vector);
+				float f = timing * 0.95f * Mathf.PI * 2f * (float)i / (float)(numArcSteps * 3 - 1);
+				point = start.position;
+				point.y += 0.5f + loopRadius - Mathf.Cos(f) * loopRadius;
+				point.z += Mathf.Sin(f) * loopRadius;
+				lineRenderer.SetPosition(i, point);
 			}
-			gameObject2.transform.position = vector;
-			gameObject2.transform.LookAt(end.position);
+			arrowObject.transform.position = point;
+			arrowObject.transform.LookAt(end.position);
 		}
 		_canvasIndex++;
-		_arDrawnObjects.Add(gameObject);
+		_arDrawnObjects.Add(arcObject);
 	}
 
 	public static void makeConnectionsStatic()
@@ -2776,23 +2776,23 @@ public class RoomInstance : MonoBehaviour
 		}
 		_arLinestoDraw = new UnityScript.Lang.Array();
 		_arArcstoDraw = new UnityScript.Lang.Array();
-		float num;
+		float revealElapsed;
 		if (constRevealTime >= 0f)
 		{
-			num = Time.time - constRevealTime;
+			revealElapsed = Time.time - constRevealTime;
 		}
 		else
 		{
-			num = 10f;
+			revealElapsed = 10f;
 		}
-		bool flag = false;
-		Rigidbody rigidbody = null;
-		Rigidbody rigidbody2 = null;
-		Rigidbody rigidbody3 = null;
-		int num2 = 0;
+		bool recolor = false;
+		Rigidbody colorBody = null;
+		Rigidbody fromBody = null;
+		Rigidbody toBody = null;
+		int arcCount = 0;
 		Color col = default(Color);
-		float num3 = 0.5f;
-		System.Collections.Generic.Dictionary<string, long[]> dictionary = null;
+		float arcWidth = 0.5f;
+		System.Collections.Generic.Dictionary<string, long[]> reasons = null;
 		if (currentSelectionID > -1)
 		{
 			if (ArrowConnectionsOn)
@@ -2803,60 +2803,60 @@ public class RoomInstance : MonoBehaviour
 					col = Color.blue;
 					// Caps at 16 blue arcs and 32 in total. Pairs more than 7 units apart in
 					// height, such as airborne bots, are skipped.
-					for (int i = 0; i < sourceSelectedArcs.Length && num2 < 16; i += 2)
+					for (int i = 0; i < sourceSelectedArcs.Length && arcCount < 16; i += 2)
 					{
-						rigidbody2 = getBody(sourceSelectedArcs[i]);
-						rigidbody3 = getBody(sourceSelectedArcs[i + 1]);
-						if (rigidbody3 == null || rigidbody2 == null)
+						fromBody = getBody(sourceSelectedArcs[i]);
+						toBody = getBody(sourceSelectedArcs[i + 1]);
+						if (toBody == null || fromBody == null)
 						{
 							continue;
 						}
-						if (!(Mathf.Abs(rigidbody3.transform.position.y - rigidbody2.transform.position.y) <= 7f))
+						if (!(Mathf.Abs(toBody.transform.position.y - fromBody.transform.position.y) <= 7f))
 						{
 							continue;
 						}
-						num2++;
-						addArc(rigidbody2.transform, rigidbody3.transform, num3, col, 0.9f);
+						arcCount++;
+						addArc(fromBody.transform, toBody.transform, arcWidth, col, 0.9f);
 					}
 				}
 				long[] destSelectedArcs = Solver._instance.newGameInstance.destSelectedArcs;
 				if (destSelectedArcs.Length > 0)
 				{
 					col = Color.yellow;
-					for (int i = 0; i < destSelectedArcs.Length && num2 < 32; i += 2)
+					for (int i = 0; i < destSelectedArcs.Length && arcCount < 32; i += 2)
 					{
-						rigidbody2 = getBody(destSelectedArcs[i]);
-						rigidbody3 = getBody(destSelectedArcs[i + 1]);
-						if (rigidbody3 == null || rigidbody2 == null)
+						fromBody = getBody(destSelectedArcs[i]);
+						toBody = getBody(destSelectedArcs[i + 1]);
+						if (toBody == null || fromBody == null)
 						{
 							continue;
 						}
-						if (!(Mathf.Abs(rigidbody3.transform.position.y - rigidbody2.transform.position.y) <= 7f))
+						if (!(Mathf.Abs(toBody.transform.position.y - fromBody.transform.position.y) <= 7f))
 						{
 							continue;
 						}
-						num2++;
-						addArc(rigidbody2.transform, rigidbody3.transform, num3, col, 0.9f);
+						arcCount++;
+						addArc(fromBody.transform, toBody.transform, arcWidth, col, 0.9f);
 					}
 				}
 				long[] destSelectedIndArcs = Solver._instance.newGameInstance.destSelectedIndArcs;
 				if (destSelectedIndArcs.Length > 0)
 				{
 					col = new Color(1f, 0.6f, 0f);
-					for (int i = 0; i < destSelectedIndArcs.Length && num2 < 32; i += 2)
+					for (int i = 0; i < destSelectedIndArcs.Length && arcCount < 32; i += 2)
 					{
-						rigidbody2 = getBody(destSelectedIndArcs[i]);
-						rigidbody3 = getBody(destSelectedIndArcs[i + 1]);
-						if (rigidbody3 == null || rigidbody2 == null)
+						fromBody = getBody(destSelectedIndArcs[i]);
+						toBody = getBody(destSelectedIndArcs[i + 1]);
+						if (toBody == null || fromBody == null)
 						{
 							continue;
 						}
-						if (!(Mathf.Abs(rigidbody3.transform.position.y - rigidbody2.transform.position.y) <= 7f))
+						if (!(Mathf.Abs(toBody.transform.position.y - fromBody.transform.position.y) <= 7f))
 						{
 							continue;
 						}
-						num2++;
-						addArc(rigidbody2.transform, rigidbody3.transform, num3, col, 0.9f);
+						arcCount++;
+						addArc(fromBody.transform, toBody.transform, arcWidth, col, 0.9f);
 					}
 				}
 			}
@@ -2866,125 +2866,125 @@ public class RoomInstance : MonoBehaviour
 			// Robots are recoloured only on the first draw after the selected step changes.
 			if (lastConnectStepNum != stepNum)
 			{
-				flag = true;
+				recolor = true;
 			}
 			if (stepNum < Solver._instance.newGameInstance.TotalConstraints())
 			{
-				dictionary = Solver._instance.newGameInstance.GetNewReasons(stepNum);
+				reasons = Solver._instance.newGameInstance.GetNewReasons(stepNum);
 			}
-			if (!RuntimeServices.EqualityOperator(dictionary, null) && ArrowConnectionsOn)
+			if (!RuntimeServices.EqualityOperator(reasons, null) && ArrowConnectionsOn)
 			{
 				for (int j = 0; j < linkHiliteList.Length; j++)
 				{
-					num2 = 0;
-					string text = linkHiliteList[j];
+					arcCount = 0;
+					string hiliteKey = linkHiliteList[j];
 					// Skips wstep2 when there are more than 5 new links, to limit clutter.
-					if (dictionary.ContainsKey("newLinks") && text == "wstep2" && dictionary["newLinks"].Length > 10)
+					if (reasons.ContainsKey("newLinks") && hiliteKey == "wstep2" && reasons["newLinks"].Length > 10)
 					{
 						continue;
 					}
-					if (!dictionary.ContainsKey(text))
+					if (!reasons.ContainsKey(hiliteKey))
 					{
 						continue;
 					}
-					long[] array = dictionary[text];
-					for (int i = 0; i < array.Length && num2 < 12; i += 2)
+					long[] reasonLinks = reasons[hiliteKey];
+					for (int i = 0; i < reasonLinks.Length && arcCount < 12; i += 2)
 					{
-						num3 = 0.5f;
+						arcWidth = 0.5f;
 						float timing = 0f;
-						switch (text)
+						switch (hiliteKey)
 						{
 						case "vstep1":
-							if (flag)
+							if (recolor)
 							{
-								rigidbody = getBody(array[i]);
-								if (rigidbody != null)
+								colorBody = getBody(reasonLinks[i]);
+								if (colorBody != null)
 								{
-									colorChildren(rigidbody.transform, colorList[0]);
+									colorChildren(colorBody.transform, colorList[0]);
 								}
-								rigidbody = getBody(array[i + 1]);
-								if (rigidbody != null)
+								colorBody = getBody(reasonLinks[i + 1]);
+								if (colorBody != null)
 								{
-									colorChildren(rigidbody.transform, colorList[1]);
+									colorChildren(colorBody.transform, colorList[1]);
 								}
 							}
 							col = colorList[0];
-							timing = Mathf.Max(0f, Mathf.Min(1f, num));
+							timing = Mathf.Max(0f, Mathf.Min(1f, revealElapsed));
 							break;
 						case "vstep2":
-							if (flag)
+							if (recolor)
 							{
-								rigidbody = getBody(array[i]);
-								if (rigidbody != null)
+								colorBody = getBody(reasonLinks[i]);
+								if (colorBody != null)
 								{
-									colorChildren(rigidbody.transform, colorList[1]);
+									colorChildren(colorBody.transform, colorList[1]);
 								}
-								rigidbody = getBody(array[i + 1]);
-								if (rigidbody != null)
+								colorBody = getBody(reasonLinks[i + 1]);
+								if (colorBody != null)
 								{
-									colorChildren(rigidbody.transform, colorList[7]);
+									colorChildren(colorBody.transform, colorList[7]);
 								}
 							}
 							col = colorList[1];
-							timing = Mathf.Max(0f, Mathf.Min(1f, num - stepTiming[1]));
+							timing = Mathf.Max(0f, Mathf.Min(1f, revealElapsed - stepTiming[1]));
 							break;
 						case "wstep1":
-							if (flag)
+							if (recolor)
 							{
-								rigidbody = getBody(array[i]);
-								if (rigidbody != null)
+								colorBody = getBody(reasonLinks[i]);
+								if (colorBody != null)
 								{
-									colorChildren(rigidbody.transform, colorList[3]);
+									colorChildren(colorBody.transform, colorList[3]);
 								}
-								rigidbody = getBody(array[i + 1]);
-								if (rigidbody != null)
+								colorBody = getBody(reasonLinks[i + 1]);
+								if (colorBody != null)
 								{
-									colorChildren(rigidbody.transform, colorList[7]);
+									colorChildren(colorBody.transform, colorList[7]);
 								}
 							}
 							col = colorList[3];
-							timing = Mathf.Max(0f, Mathf.Min(1f, num - stepTiming[3]));
+							timing = Mathf.Max(0f, Mathf.Min(1f, revealElapsed - stepTiming[3]));
 							break;
 						case "wstep2":
-							if (flag)
+							if (recolor)
 							{
-								rigidbody = getBody(array[i]);
-								if (rigidbody != null)
+								colorBody = getBody(reasonLinks[i]);
+								if (colorBody != null)
 								{
-									colorChildren(rigidbody.transform, colorList[2]);
+									colorChildren(colorBody.transform, colorList[2]);
 								}
-								rigidbody = getBody(array[i + 1]);
-								if (rigidbody != null)
+								colorBody = getBody(reasonLinks[i + 1]);
+								if (colorBody != null)
 								{
-									colorChildren(rigidbody.transform, colorList[7]);
+									colorChildren(colorBody.transform, colorList[7]);
 								}
 							}
 							col = colorList[5];
-							timing = Mathf.Max(0f, Mathf.Min(1f, num - stepTiming[2]));
+							timing = Mathf.Max(0f, Mathf.Min(1f, revealElapsed - stepTiming[2]));
 							break;
 						default:
 							col = colorList[6];
-							num3 = 0.25f;
-							timing = ((array[i] == selectedID || array[i + 1] == selectedID) ? Mathf.Max(0f, Mathf.Min(1f, num - stepTiming[4])) : 0f);
+							arcWidth = 0.25f;
+							timing = ((reasonLinks[i] == selectedID || reasonLinks[i + 1] == selectedID) ? Mathf.Max(0f, Mathf.Min(1f, revealElapsed - stepTiming[4])) : 0f);
 							break;
 						}
 						if (timing <= 0f)
 						{
 							continue;
 						}
-						rigidbody2 = getBody(array[i]);
-						rigidbody3 = getBody(array[i + 1]);
-						if (rigidbody3 == null || rigidbody2 == null)
+						fromBody = getBody(reasonLinks[i]);
+						toBody = getBody(reasonLinks[i + 1]);
+						if (toBody == null || fromBody == null)
 						{
 							continue;
 						}
-						if (!(Mathf.Abs(rigidbody3.transform.position.y - rigidbody2.transform.position.y) <= 7f))
+						if (!(Mathf.Abs(toBody.transform.position.y - fromBody.transform.position.y) <= 7f))
 						{
 							continue;
 						}
-						num2++;
-						addArc(rigidbody2.transform, rigidbody3.transform, num3, col, timing);
-						if (num2 > 8)
+						arcCount++;
+						addArc(fromBody.transform, toBody.transform, arcWidth, col, timing);
+						if (arcCount > 8)
 						{
 							break;
 						}
@@ -2997,45 +2997,45 @@ public class RoomInstance : MonoBehaviour
 			Rigidbody body = getBody(GUICursor.rollID);
 			if (body != null)
 			{
-				long[] array2 = Solver._instance.newGameInstance.PointsTo();
-				num2 = 0;
-				for (int i = 0; i < array2.Length; i += 2)
+				long[] allLinks = Solver._instance.newGameInstance.PointsTo();
+				arcCount = 0;
+				for (int i = 0; i < allLinks.Length; i += 2)
 				{
-					bool flag3 = false;
-					if (array2[i] == GUICursor.rollID)
+					bool touchesHovered = false;
+					if (allLinks[i] == GUICursor.rollID)
 					{
-						flag3 = true;
-						rigidbody2 = body;
-						rigidbody3 = getBody(array2[i + 1]);
+						touchesHovered = true;
+						fromBody = body;
+						toBody = getBody(allLinks[i + 1]);
 					}
-					if (array2[i + 1] == GUICursor.rollID)
+					if (allLinks[i + 1] == GUICursor.rollID)
 					{
-						flag3 = true;
-						rigidbody2 = getBody(array2[i]);
-						rigidbody3 = body;
+						touchesHovered = true;
+						fromBody = getBody(allLinks[i]);
+						toBody = body;
 					}
-					if (!flag3 || rigidbody2 == null || rigidbody3 == null)
+					if (!touchesHovered || fromBody == null || toBody == null)
 					{
 						continue;
 					}
-					if (!(Mathf.Abs(rigidbody3.transform.position.y - rigidbody2.transform.position.y) <= 7f))
+					if (!(Mathf.Abs(toBody.transform.position.y - fromBody.transform.position.y) <= 7f))
 					{
 						continue;
 					}
 					col = colorList[6];
-					num3 = 0.25f;
+					arcWidth = 0.25f;
 					// Hovered link ends are made lighter, presumably so the arrange movement
 					// shifts them more easily; this is never undone here.
-					rigidbody2.mass = 0.25f;
-					rigidbody3.mass = 0.25f;
-					num2++;
-					float num4 = Mathf.Min(1f, Time.time - rollNodeIDTime);
-					if (!(num4 >= 0f))
+					fromBody.mass = 0.25f;
+					toBody.mass = 0.25f;
+					arcCount++;
+					float hoverTiming = Mathf.Min(1f, Time.time - rollNodeIDTime);
+					if (!(hoverTiming >= 0f))
 					{
-						num4 = 1f;
+						hoverTiming = 1f;
 					}
-					addArc(rigidbody2.transform, rigidbody3.transform, num3, col, num4);
-					if (num2 > 8)
+					addArc(fromBody.transform, toBody.transform, arcWidth, col, hoverTiming);
+					if (arcCount > 8)
 					{
 						break;
 					}
@@ -3043,27 +3043,27 @@ public class RoomInstance : MonoBehaviour
 			}
 		}
 		// New links appear last, after the stepTiming[4] reveal delay.
-		float timing2 = Mathf.Max(0f, Mathf.Min(1f, num - stepTiming[4]));
-		if (!RuntimeServices.EqualityOperator(dictionary, null) && dictionary.ContainsKey("newLinks"))
+		float newLinkTiming = Mathf.Max(0f, Mathf.Min(1f, revealElapsed - stepTiming[4]));
+		if (!RuntimeServices.EqualityOperator(reasons, null) && reasons.ContainsKey("newLinks"))
 		{
-			long[] array3 = dictionary["newLinks"];
-			if (array3.Length > 0 && !(timing2 <= 0f))
+			long[] newLinkPairs = reasons["newLinks"];
+			if (newLinkPairs.Length > 0 && !(newLinkTiming <= 0f))
 			{
 				col = colorList[7];
-				num2 = 0;
-				for (int i = 0; num2 < 32 && i < array3.Length; i += 2)
+				arcCount = 0;
+				for (int i = 0; arcCount < 32 && i < newLinkPairs.Length; i += 2)
 				{
-					rigidbody2 = getBody(array3[i]);
-					rigidbody3 = getBody(array3[i + 1]);
-					num3 = 1f;
-					if (rigidbody2 != null && rigidbody3 != null)
+					fromBody = getBody(newLinkPairs[i]);
+					toBody = getBody(newLinkPairs[i + 1]);
+					arcWidth = 1f;
+					if (fromBody != null && toBody != null)
 					{
-						if (!(Mathf.Abs(rigidbody3.transform.position.y - rigidbody2.transform.position.y) <= 7f))
+						if (!(Mathf.Abs(toBody.transform.position.y - fromBody.transform.position.y) <= 7f))
 						{
 							continue;
 						}
-						addArc(rigidbody2.transform, rigidbody3.transform, num3, col, timing2);
-						num2++;
+						addArc(fromBody.transform, toBody.transform, arcWidth, col, newLinkTiming);
+						arcCount++;
 					}
 				}
 			}
@@ -3073,42 +3073,42 @@ public class RoomInstance : MonoBehaviour
 
 	private void sprinkleRes()
 	{
-		Transform transform = findRes("R_Energy");
-		GameObject gameObject = null;
+		Transform energyRes = findRes("R_Energy");
+		GameObject marker = null;
 		RaycastHit hitInfo = default(RaycastHit);
-		Vector3 vector = default(Vector3);
-		Vector3 vector2 = standardviewOffset;
+		Vector3 rayStart = default(Vector3);
+		Vector3 center = standardviewOffset;
 		if (Physics.Raycast(Camera.main.ScreenPointToRay(new UnityEngine.Vector2((float)(Screen.width / 2), (float)(Screen.height / 2))), out hitInfo, 1000f))
 		{
-			vector2 = hitInfo.point + standardviewOffset;
-			vector2.y = 0f;
+			center = hitInfo.point + standardviewOffset;
+			center.y = 0f;
 		}
-		int num3 = 0;
+		int angle = 0;
 		for (int i = 0; i < Mathf.Min(maxRobotCount, Solver._instance.newGameInstance.UnallocatedVariables()); i++)
 		{
-			bool flag = false;
-			int num4 = 150;
+			bool placed = false;
+			int triesLeft = 150;
 			// Markers are placed on a spiral whose radius grows with sqrt(i*36). Each try also
 			// turns 1 radian and widens by 0.25; there are 150 tries per marker.
-			float num5 = Mathf.Sqrt(i * 36);
-			while (!flag && num4-- > 0)
+			float radius = Mathf.Sqrt(i * 36);
+			while (!placed && triesLeft-- > 0)
 			{
-				vector = new Vector3(num5 * Mathf.Cos(num3), 200f, num5 * Mathf.Sin(num3)) + vector2;
-				num3++;
-				num5 += 0.25f;
-				Physics.Raycast(vector, Vector3.down, out hitInfo, 1000f);
+				rayStart = new Vector3(radius * Mathf.Cos(angle), 200f, radius * Mathf.Sin(angle)) + center;
+				angle++;
+				radius += 0.25f;
+				Physics.Raycast(rayStart, Vector3.down, out hitInfo, 1000f);
 				if (hitInfo.transform.name == "Plane")
 				{
-					flag = true;
+					placed = true;
 				}
 			}
-			if (!flag)
+			if (!placed)
 			{
 				print("Can't place the landing marker");
 			}
-			gameObject = (GameObject)UnityEngine.Object.Instantiate(transform.gameObject, hitInfo.point + Vector3.up * 0.25f, Quaternion.identity);
-			gameObject.transform.localScale = new Vector3(2f, 2f, 2f);
-			resList.Add(gameObject.transform);
+			marker = (GameObject)UnityEngine.Object.Instantiate(energyRes.gameObject, hitInfo.point + Vector3.up * 0.25f, Quaternion.identity);
+			marker.transform.localScale = new Vector3(2f, 2f, 2f);
+			resList.Add(marker.transform);
 		}
 		// The zoom stop is 15 + 2 per robot, kept between 40 and 120. Example: 20 robots gives 55.
 		zoomStop = Mathf.Min(Mathf.Max(40, 15 + 2 * Mathf.Min(Solver._instance.newGameInstance.UnallocatedVariables(), maxRobotCount)), 120f);
@@ -3129,38 +3129,38 @@ public class RoomInstance : MonoBehaviour
 
 	public virtual Transform findNear(Transform aTrans)
 	{
-		Transform transform = null;
+		Transform nearest = null;
 		// A name from GUICursor longer than 10 characters is tried first as a scene object.
 		if (GUICursor.rolling.Length > 10)
 		{
-			GameObject gameObject = GameObject.Find(GUICursor.rolling);
-			if (gameObject != null)
+			GameObject rolledObject = GameObject.Find(GUICursor.rolling);
+			if (rolledObject != null)
 			{
-				transform = gameObject.transform;
+				nearest = rolledObject.transform;
 			}
-			if (transform != null)
+			if (nearest != null)
 			{
-				return transform;
+				return nearest;
 			}
 		}
-		float num = 10000f;
+		float nearestDistance = 10000f;
 		for (int i = 0; i < resList.Count; i++)
 		{
 			if (resList[i] != null)
 			{
 				float magnitude = (aTrans.position - resList[i].position).magnitude;
-				if (!(magnitude >= num))
+				if (!(magnitude >= nearestDistance))
 				{
-					num = magnitude;
-					transform = resList[i];
+					nearestDistance = magnitude;
+					nearest = resList[i];
 				}
 			}
 		}
-		if (transform != null)
+		if (nearest != null)
 		{
-			killRes(transform);
+			killRes(nearest);
 		}
-		return transform;
+		return nearest;
 	}
 
 	public static bool FindRes(Transform inObj)
@@ -3177,15 +3177,15 @@ public class RoomInstance : MonoBehaviour
 
 	public virtual Transform findChild(long anID)
 	{
-		System.Collections.Generic.List<long> list = new System.Collections.Generic.List<long>();
+		System.Collections.Generic.List<long> childIDs = new System.Collections.Generic.List<long>();
 		for (int i = 0; i < pointsToGraph.Length; i += 2)
 		{
 			if (pointsToGraph[i] == anID)
 			{
-				list.Add(pointsToGraph[i + 1]);
+				childIDs.Add(pointsToGraph[i + 1]);
 			}
 		}
-		return (list.Count <= 0) ? null : getBody(list[UnityEngine.Random.Range(0, list.Count)]).transform;
+		return (childIDs.Count <= 0) ? null : getBody(childIDs[UnityEngine.Random.Range(0, childIDs.Count)]).transform;
 	}
 
 	public virtual void killRes(Transform tTran)
@@ -3202,13 +3202,13 @@ public class RoomInstance : MonoBehaviour
 
 	public virtual string arrayToString(long[] alist)
 	{
-		int num = alist.Length;
-		string text = string.Empty;
-		for (int i = 0; i < num; i++)
+		int count = alist.Length;
+		string result = string.Empty;
+		for (int i = 0; i < count; i++)
 		{
-			text = RuntimeServices.op_Addition(text, RuntimeServices.op_Addition(alist[i].ToString(), " "));
+			result = RuntimeServices.op_Addition(result, RuntimeServices.op_Addition(alist[i].ToString(), " "));
 		}
-		return text;
+		return result;
 	}
 
 	public static void addEfficiency(int tInt)
@@ -3239,16 +3239,16 @@ public class RoomInstance : MonoBehaviour
 
 	private string deName(System.Collections.Generic.List<Rigidbody> aList)
 	{
-		string text = null;
+		string result = null;
 		for (int i = 0; i < aList.Count; i++)
 		{
 			if (i > 0)
 			{
-				text = RuntimeServices.op_Addition(text, ",");
+				result = RuntimeServices.op_Addition(result, ",");
 			}
-			text = RuntimeServices.op_Addition(text, aList[i].transform.name);
+			result = RuntimeServices.op_Addition(result, aList[i].transform.name);
 		}
-		return text;
+		return result;
 	}
 
 	private long[] synergyUpdate(long[] futureConnections)
@@ -3257,131 +3257,131 @@ public class RoomInstance : MonoBehaviour
 		// incoming and outgoing links. Pairs already in the graph are dropped.
 		long[] pointsTo = joinlists(pointsToGraph, futureConnections);
 		int count = Solver._instance.Synergy.Count;
-		UnityScript.Lang.Array array = new UnityScript.Lang.Array();
+		UnityScript.Lang.Array futureLinks = new UnityScript.Lang.Array();
 		for (int i = 0; i < count; i++)
 		{
-			System.Collections.Generic.Dictionary<string, object> dictionary = Solver._instance.Synergy[i] as System.Collections.Generic.Dictionary<string, object>;
-			System.Collections.Generic.List<object> list = dictionary["Nodes"] as System.Collections.Generic.List<object>;
-			int count2 = list.Count;
-			for (int j = 0; j < count2; j++)
+			System.Collections.Generic.Dictionary<string, object> synergyGroup = Solver._instance.Synergy[i] as System.Collections.Generic.Dictionary<string, object>;
+			System.Collections.Generic.List<object> members = synergyGroup["Nodes"] as System.Collections.Generic.List<object>;
+			int memberCount = members.Count;
+			for (int j = 0; j < memberCount; j++)
 			{
-				long num = Convert.ToInt64(list[j] as string);
-				long[] array2 = findFromOtherNodes(num, pointsTo);
-				int num2 = array2.Length;
-				long[] array3 = findToOtherNodes(num, pointsTo);
-				int num3 = array3.Length;
-				for (int k = 0; k < count2; k++)
+				long memberID = Convert.ToInt64(members[j] as string);
+				long[] fromNodes = findFromOtherNodes(memberID, pointsTo);
+				int fromCount = fromNodes.Length;
+				long[] toNodes = findToOtherNodes(memberID, pointsTo);
+				int toCount = toNodes.Length;
+				for (int k = 0; k < memberCount; k++)
 				{
-					long num4 = Convert.ToInt64(list[k] as string);
-					for (int l = 0; l < num2; l++)
+					long otherID = Convert.ToInt64(members[k] as string);
+					for (int l = 0; l < fromCount; l++)
 					{
-						if (array2[l] != num4)
+						if (fromNodes[l] != otherID)
 						{
-							array.Add(array2[l]);
-							array.Add(num4);
+							futureLinks.Add(fromNodes[l]);
+							futureLinks.Add(otherID);
 						}
 					}
-					for (int m = 0; m < num3; m++)
+					for (int m = 0; m < toCount; m++)
 					{
-						if (array3[m] != num4)
+						if (toNodes[m] != otherID)
 						{
-							array.Add(num4);
-							array.Add(array3[m]);
+							futureLinks.Add(otherID);
+							futureLinks.Add(toNodes[m]);
 						}
 					}
 				}
 			}
 		}
-		int num5 = pointsTo.Length;
-		UnityScript.Lang.Array array4 = new UnityScript.Lang.Array();
-		for (int n = 0; n < array.length; n += 2)
+		int pointsToLength = pointsTo.Length;
+		UnityScript.Lang.Array added = new UnityScript.Lang.Array();
+		for (int n = 0; n < futureLinks.length; n += 2)
 		{
-			long num6 = RuntimeServices.UnboxInt64(array[n]);
-			long num7 = RuntimeServices.UnboxInt64(array[n + 1]);
-			bool flag = false;
-			for (int num8 = 0; num8 < num5; num8 += 2)
+			long fromID = RuntimeServices.UnboxInt64(futureLinks[n]);
+			long toID = RuntimeServices.UnboxInt64(futureLinks[n + 1]);
+			bool exists = false;
+			for (int pairIndex = 0; pairIndex < pointsToLength; pairIndex += 2)
 			{
-				if (pointsTo[num8] == num6 && pointsTo[num8 + 1] == num7)
+				if (pointsTo[pairIndex] == fromID && pointsTo[pairIndex + 1] == toID)
 				{
-					flag = true;
+					exists = true;
 					break;
 				}
 			}
-			if (!flag)
+			if (!exists)
 			{
-				array4.Add(num6, num7);
+				added.Add(fromID, toID);
 			}
 		}
-		return (long[])array4.ToBuiltin(typeof(long));
+		return (long[])added.ToBuiltin(typeof(long));
 	}
 
 	private long[] findFromOtherNodes(long srcNode, long[] connectionList)
 	{
-		UnityScript.Lang.Array array = new UnityScript.Lang.Array();
+		UnityScript.Lang.Array found = new UnityScript.Lang.Array();
 		for (int i = 0; i < connectionList.Length; i += 2)
 		{
 			if (srcNode == connectionList[i + 1])
 			{
-				bool flag = false;
-				int length = array.length;
+				bool seen = false;
+				int length = found.length;
 				for (int j = 0; j < length; j++)
 				{
-					if (RuntimeServices.EqualityOperator(array[j], connectionList[i]))
+					if (RuntimeServices.EqualityOperator(found[j], connectionList[i]))
 					{
-						flag = true;
+						seen = true;
 						break;
 					}
 				}
-				if (!flag)
+				if (!seen)
 				{
-					array.Add(connectionList[i]);
+					found.Add(connectionList[i]);
 				}
 			}
 		}
-		return array.ToBuiltin(typeof(long)) as long[];
+		return found.ToBuiltin(typeof(long)) as long[];
 	}
 
 	private long[] findToOtherNodes(long srcNode, long[] connectionList)
 	{
-		UnityScript.Lang.Array array = new UnityScript.Lang.Array();
+		UnityScript.Lang.Array found = new UnityScript.Lang.Array();
 		for (int i = 0; i < connectionList.Length; i += 2)
 		{
 			if (srcNode == connectionList[i])
 			{
-				bool flag = false;
-				int length = array.length;
+				bool seen = false;
+				int length = found.length;
 				for (int j = 0; j < length; j++)
 				{
-					if (RuntimeServices.EqualityOperator(array[j], connectionList[i + 1]))
+					if (RuntimeServices.EqualityOperator(found[j], connectionList[i + 1]))
 					{
-						flag = true;
+						seen = true;
 						break;
 					}
 				}
-				if (!flag)
+				if (!seen)
 				{
-					array.Add(connectionList[i + 1]);
+					found.Add(connectionList[i + 1]);
 				}
 			}
 		}
-		return array.ToBuiltin(typeof(long)) as long[];
+		return found.ToBuiltin(typeof(long)) as long[];
 	}
 
 	private long[] joinlists(long[] leftside, long[] rightside)
 	{
-		UnityScript.Lang.Array array = new UnityScript.Lang.Array();
-		int num = leftside.Length;
+		UnityScript.Lang.Array joined = new UnityScript.Lang.Array();
+		int leftLength = leftside.Length;
 		int i;
-		for (i = 0; i < num; i++)
+		for (i = 0; i < leftLength; i++)
 		{
-			array.Add(leftside[i]);
+			joined.Add(leftside[i]);
 		}
-		int num2 = rightside.Length;
-		for (i = 0; i < num2; i++)
+		int rightLength = rightside.Length;
+		for (i = 0; i < rightLength; i++)
 		{
-			array.Add(rightside[i]);
+			joined.Add(rightside[i]);
 		}
-		return array.ToBuiltin(typeof(long)) as long[];
+		return joined.ToBuiltin(typeof(long)) as long[];
 	}
 
 	private void ArrangeForSynergy()
