@@ -3386,26 +3386,26 @@ public class RoomInstance : MonoBehaviour
 
 	private void ArrangeForSynergy()
 	{
-		UnityEngine.Vector2 vector = default(UnityEngine.Vector2);
-		Rigidbody rigidbody = null;
-		Vector3 zero = default(Vector3);
-		System.Collections.Generic.Dictionary<long, int> dictionary = null;
+		UnityEngine.Vector2 coord = default(UnityEngine.Vector2);
+		Rigidbody body = null;
+		Vector3 rayStart = default(Vector3);
+		System.Collections.Generic.Dictionary<long, int> similar = null;
 		// Without auto sort, this only labels similarity percentages and moves no robots.
 		if (!arrangeOn)
 		{
 			BroadcastMessage("ClearPointValue", string.Empty, SendMessageOptions.DontRequireReceiver);
-			dictionary = Solver._instance.newGameInstance.findSimilarNodes(currentSelectionID, similarity);
+			similar = Solver._instance.newGameInstance.findSimilarNodes(currentSelectionID, similarity);
 			similarCount = 0;
-			foreach (System.Collections.Generic.KeyValuePair<long, int> keyValuePair in dictionary)
+			foreach (System.Collections.Generic.KeyValuePair<long, int> keyValuePair in similar)
 			{
-				rigidbody = getBody(keyValuePair.Key);
-				if (rigidbody != null)
+				body = getBody(keyValuePair.Key);
+				if (body != null)
 				{
-					rigidbody.transform.SendMessage("ShowPointValue", RuntimeServices.op_Addition(RuntimeServices.op_Addition(string.Empty, keyValuePair.Value), "%"));
+					body.transform.SendMessage("ShowPointValue", RuntimeServices.op_Addition(RuntimeServices.op_Addition(string.Empty, keyValuePair.Value), "%"));
 					if (keyValuePair.Value >= similarity)
 					{
 						similarCount++;
-						colorChildren(rigidbody.transform, colorList[7]);
+						colorChildren(body.transform, colorList[7]);
 					}
 				}
 			}
@@ -3416,119 +3416,119 @@ public class RoomInstance : MonoBehaviour
 			return;
 		}
 		constRevealTime = -1f;
-		long num = currentSelectionID;
+		long centreID = currentSelectionID;
 		getBody(currentSelectionID).transform.SendMessage("ShowPointValue", string.Empty);
 		grid = new System.Collections.Generic.Dictionary<int, long>();
 		openNodes = new System.Collections.Generic.List<long>(nodeList);
 		usedNodes = new System.Collections.Generic.List<long>();
-		long[] array = Solver._instance.newGameInstance.DirectTargetingArcs(num);
-		long[] array2 = Solver._instance.newGameInstance.DirectTargetingToArcs(num);
-		long[] array3 = Solver._instance.newGameInstance.IndirectTargetingToArcs(num);
+		long[] sourceArcs = Solver._instance.newGameInstance.DirectTargetingArcs(centreID);
+		long[] targetArcs = Solver._instance.newGameInstance.DirectTargetingToArcs(centreID);
+		long[] indirectArcs = Solver._instance.newGameInstance.IndirectTargetingToArcs(centreID);
 		// The selected robot sits at cell (25, 20). Sources go in column 27, targets in 23 and
 		// indirect targets in 21, up to 8 each before spilling into free cells.
-		swapIntoGrid(CoordToInt(25, 20), num);
-		GetAndRemove(num);
-		int num2 = array.Length;
-		if (num2 != 0)
+		swapIntoGrid(CoordToInt(25, 20), centreID);
+		GetAndRemove(centreID);
+		int idCount = sourceArcs.Length;
+		if (idCount != 0)
 		{
-			int num3 = 0;
-			for (int i = 0; i < num2; i += 2)
+			int placed = 0;
+			for (int i = 0; i < idCount; i += 2)
 			{
-				rigidbody = getBody(array[i]);
-				if (rigidbody != null)
+				body = getBody(sourceArcs[i]);
+				if (body != null)
 				{
-					rigidbody.transform.SendMessage("ShowPointValue", string.Empty);
-					colorChildren(rigidbody.transform, colorList[3]);
-					if (num3 < 8)
+					body.transform.SendMessage("ShowPointValue", string.Empty);
+					colorChildren(body.transform, colorList[3]);
+					if (placed < 8)
 					{
-						if (GetAndRemove(array[i]))
+						if (GetAndRemove(sourceArcs[i]))
 						{
-							swapIntoGrid(CoordToInt(27, 21 - (num3 * 2 - num2 / 4) / 3), array[i]);
-							num3++;
+							swapIntoGrid(CoordToInt(27, 21 - (placed * 2 - idCount / 4) / 3), sourceArcs[i]);
+							placed++;
 						}
 					}
-					else if (GetAndRemove(array[i]))
+					else if (GetAndRemove(sourceArcs[i]))
 					{
-						swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(27f, 21f), num3 % 2 == 0)), array[i]);
-						num3++;
+						swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(27f, 21f), placed % 2 == 0)), sourceArcs[i]);
+						placed++;
 					}
 				}
 			}
 		}
-		num2 = array2.Length;
-		if (num2 != 0)
+		idCount = targetArcs.Length;
+		if (idCount != 0)
 		{
-			int num3 = 0;
-			for (int i = 0; i < num2; i += 2)
+			int placed = 0;
+			for (int i = 0; i < idCount; i += 2)
 			{
-				rigidbody = getBody(array2[i + 1]);
-				if (rigidbody != null)
+				body = getBody(targetArcs[i + 1]);
+				if (body != null)
 				{
-					rigidbody.transform.SendMessage("ShowPointValue", string.Empty);
-					colorChildren(rigidbody.transform, colorList[0]);
-					if (num3 < 8)
+					body.transform.SendMessage("ShowPointValue", string.Empty);
+					colorChildren(body.transform, colorList[0]);
+					if (placed < 8)
 					{
-						if (GetAndRemove(array2[i + 1]))
+						if (GetAndRemove(targetArcs[i + 1]))
 						{
-							swapIntoGrid(CoordToInt(23, 21 - (num3 * 2 - num2 / 4) / 3), array2[i + 1]);
-							num3++;
+							swapIntoGrid(CoordToInt(23, 21 - (placed * 2 - idCount / 4) / 3), targetArcs[i + 1]);
+							placed++;
 						}
 					}
-					else if (GetAndRemove(array2[i + 1]))
+					else if (GetAndRemove(targetArcs[i + 1]))
 					{
-						swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(23f, 21f), num3 % 2 == 0)), array2[i + 1]);
-						num3++;
+						swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(23f, 21f), placed % 2 == 0)), targetArcs[i + 1]);
+						placed++;
 					}
 				}
 			}
 		}
-		num2 = array3.Length;
-		if (num2 != 0)
+		idCount = indirectArcs.Length;
+		if (idCount != 0)
 		{
-			int num3 = 0;
-			for (int i = 0; i < num2; i += 2)
+			int placed = 0;
+			for (int i = 0; i < idCount; i += 2)
 			{
-				rigidbody = getBody(array3[i + 1]);
-				if (rigidbody != null)
+				body = getBody(indirectArcs[i + 1]);
+				if (body != null)
 				{
-					rigidbody.transform.SendMessage("ShowPointValue", string.Empty);
-					colorChildren(rigidbody.transform, colorList[1]);
-					if (num3 < 8)
+					body.transform.SendMessage("ShowPointValue", string.Empty);
+					colorChildren(body.transform, colorList[1]);
+					if (placed < 8)
 					{
-						if (GetAndRemove(array3[i + 1]))
+						if (GetAndRemove(indirectArcs[i + 1]))
 						{
-							swapIntoGrid(CoordToInt(21, 21 - (num3 * 2 - num2 / 4) / 3), array3[i + 1]);
-							num3++;
+							swapIntoGrid(CoordToInt(21, 21 - (placed * 2 - idCount / 4) / 3), indirectArcs[i + 1]);
+							placed++;
 						}
 					}
-					else if (GetAndRemove(array3[i + 1]))
+					else if (GetAndRemove(indirectArcs[i + 1]))
 					{
-						swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(21f, 21f), num3 % 2 == 0)), array3[i + 1]);
-						num3++;
+						swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(21f, 21f), placed % 2 == 0)), indirectArcs[i + 1]);
+						placed++;
 					}
 				}
 			}
 		}
 		BroadcastMessage("ClearPointValue", string.Empty, SendMessageOptions.DontRequireReceiver);
-		dictionary = Solver._instance.newGameInstance.findSimilarNodes(currentSelectionID, similarity);
-		int num4 = 1;
+		similar = Solver._instance.newGameInstance.findSimilarNodes(currentSelectionID, similarity);
+		int similarPlaced = 1;
 		similarCount = 0;
-		foreach (System.Collections.Generic.KeyValuePair<long, int> keyValuePair in dictionary)
+		foreach (System.Collections.Generic.KeyValuePair<long, int> keyValuePair in similar)
 		{
-			rigidbody = getBody(keyValuePair.Key);
-			if (rigidbody != null)
+			body = getBody(keyValuePair.Key);
+			if (body != null)
 			{
-				rigidbody.transform.SendMessage("ShowPointValue", RuntimeServices.op_Addition(RuntimeServices.op_Addition(string.Empty, keyValuePair.Value), "%"));
+				body.transform.SendMessage("ShowPointValue", RuntimeServices.op_Addition(RuntimeServices.op_Addition(string.Empty, keyValuePair.Value), "%"));
 				if (keyValuePair.Value >= similarity)
 				{
 					similarCount++;
-					colorChildren(rigidbody.transform, colorList[7]);
+					colorChildren(body.transform, colorList[7]);
 				}
 			}
-			if (GetAndRemove(keyValuePair.Key) && rigidbody != null)
+			if (GetAndRemove(keyValuePair.Key) && body != null)
 			{
-				swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(25f, 19f), num4 % 2 == 0)), keyValuePair.Key);
-				num4++;
+				swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(25f, 19f), similarPlaced % 2 == 0)), keyValuePair.Key);
+				similarPlaced++;
 			}
 		}
 		RaycastHit hitInfo = default(RaycastHit);
@@ -3536,42 +3536,42 @@ public class RoomInstance : MonoBehaviour
 		{
 			viewOffset = hitInfo.point + standardviewOffset;
 		}
-		int num5 = (int)Mathf.Floor(Mathf.Sqrt(openNodes.Count));
-		int num6 = 21 - num5;
-		int num7 = 21 - num5 / 2;
+		int blockWidth = (int)Mathf.Floor(Mathf.Sqrt(openNodes.Count));
+		int column = 21 - blockWidth;
+		int row = 21 - blockWidth / 2;
 		for (int j = 0; j < openNodes.Count; j++)
 		{
-			rigidbody = getBody(openNodes[j]);
-			if (rigidbody != null)
+			body = getBody(openNodes[j]);
+			if (body != null)
 			{
-				rigidbody.transform.SendMessage("ShowPointValue", string.Empty);
-				uncolorChildren(rigidbody.transform);
-				vector = ((!(rigidbody.transform.position.z > viewOffset.z)) ? new UnityEngine.Vector2(num6, num7) : new UnityEngine.Vector2(49 - num6, num7));
-				swapIntoGrid(CoordToInt(vector), openNodes[j]);
-				num6++;
-				if (num6 > 21)
+				body.transform.SendMessage("ShowPointValue", string.Empty);
+				uncolorChildren(body.transform);
+				coord = ((!(body.transform.position.z > viewOffset.z)) ? new UnityEngine.Vector2(column, row) : new UnityEngine.Vector2(49 - column, row));
+				swapIntoGrid(CoordToInt(coord), openNodes[j]);
+				column++;
+				if (column > 21)
 				{
-					num6 = 21 - num5 / 2;
-					num7++;
+					column = 21 - blockWidth / 2;
+					row++;
 				}
 			}
 		}
-		foreach (System.Collections.Generic.KeyValuePair<int, long> keyValuePair2 in grid)
+		foreach (System.Collections.Generic.KeyValuePair<int, long> gridEntry in grid)
 		{
-			if (keyValuePair2.Value <= -1)
+			if (gridEntry.Value <= -1)
 			{
 				continue;
 			}
-			vector = IntToCoord(keyValuePair2.Key);
-			vector.x = 6f * (vector.x - 24f) + 0.35f * (vector.x - 24f) + tweakViewPosition.x;
-			vector.y = 6f * (vector.y - 19f) + tweakViewPosition.y;
-			rigidbody = getBody(keyValuePair2.Value);
-			if (rigidbody != null)
+			coord = IntToCoord(gridEntry.Key);
+			coord.x = 6f * (coord.x - 24f) + 0.35f * (coord.x - 24f) + tweakViewPosition.x;
+			coord.y = 6f * (coord.y - 19f) + tweakViewPosition.y;
+			body = getBody(gridEntry.Value);
+			if (body != null)
 			{
 				// Same mapping as arrange but with 6-unit spacing and no centring by column count.
-				zero = new Vector3(viewOffset.x + vector.y, 400f, viewOffset.z + vector.x);
-				Physics.Raycast(zero, Vector3.down, out hitInfo, 1000f);
-				rigidbody.gameObject.SendMessage("setDestination", hitInfo.point + Vector3.up);
+				rayStart = new Vector3(viewOffset.x + coord.y, 400f, viewOffset.z + coord.x);
+				Physics.Raycast(rayStart, Vector3.down, out hitInfo, 1000f);
+				body.gameObject.SendMessage("setDestination", hitInfo.point + Vector3.up);
 			}
 		}
 	}
@@ -3593,126 +3593,126 @@ public class RoomInstance : MonoBehaviour
 		grid = new System.Collections.Generic.Dictionary<int, long>();
 		openNodes = new System.Collections.Generic.List<long>(nodeList);
 		usedNodes = new System.Collections.Generic.List<long>();
-		float num = 2f;
-		long[] array = newReasons["vstep1"];
-		long[] array2 = newReasons["wstep1"];
-		Rigidbody rigidbody = null;
+		float revealTime = 2f;
+		long[] vstep1Links = newReasons["vstep1"];
+		long[] wstep1Links = newReasons["wstep1"];
+		Rigidbody body = null;
 		// ConstNodes must return at least two ids. Index 1 goes to the left anchor column and
 		// index 0 to the right end.
-		long target = Solver._instance.newGameInstance.ConstNodes(stepNum)[0];
-		long target2 = Solver._instance.newGameInstance.ConstNodes(stepNum)[1];
-		int num2 = 23;
-		int num3 = 0;
-		swapIntoGrid(CoordToInt(num2, 20), target2);
-		GetAndRemove(target);
-		GetAndRemove(target2);
+		long vNodeID = Solver._instance.newGameInstance.ConstNodes(stepNum)[0];
+		long wNodeID = Solver._instance.newGameInstance.ConstNodes(stepNum)[1];
+		int groupColumn = 23;
+		int placed = 0;
+		swapIntoGrid(CoordToInt(groupColumn, 20), wNodeID);
+		GetAndRemove(vNodeID);
+		GetAndRemove(wNodeID);
 		// Each group that is present pushes the next reveal 1.5 s later. makeConnections reads
 		// stepTiming to stagger the arc animations in this same order.
-		stepTiming[0] = num;
-		num2++;
-		int num4 = array.Length;
-		if (num4 > 0)
+		stepTiming[0] = revealTime;
+		groupColumn++;
+		int idCount = vstep1Links.Length;
+		if (idCount > 0)
 		{
-			num += 1.5f;
+			revealTime += 1.5f;
 		}
-		num3 = 0;
-		for (int i = 0; i < num4; i += 2)
+		placed = 0;
+		for (int i = 0; i < idCount; i += 2)
 		{
-			if (num3 < 4)
+			if (placed < 4)
 			{
-				if (GetAndRemove(array[i + 1]) && getBody(array[i + 1]) != null)
+				if (GetAndRemove(vstep1Links[i + 1]) && getBody(vstep1Links[i + 1]) != null)
 				{
 					// Spreads up to four members down the column around row 21. Further members
 					// spill into free cells near that column and alternate between up and down.
-					swapIntoGrid(CoordToInt(num2, 21 - (num3 * 2 - num4 / 4) / 3), array[i + 1]);
-					num3++;
+					swapIntoGrid(CoordToInt(groupColumn, 21 - (placed * 2 - idCount / 4) / 3), vstep1Links[i + 1]);
+					placed++;
 				}
 			}
-			else if (GetAndRemove(array[i + 1]) && getBody(array[i + 1]) != null)
+			else if (GetAndRemove(vstep1Links[i + 1]) && getBody(vstep1Links[i + 1]) != null)
 			{
-				swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(num2, 21f), num3 % 2 == 0)), array[i + 1]);
-				num3++;
+				swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(groupColumn, 21f), placed % 2 == 0)), vstep1Links[i + 1]);
+				placed++;
 			}
 		}
-		long[] array3 = newReasons["vstep2"];
-		num4 = array3.Length;
-		stepTiming[1] = num;
-		if (num4 > 0)
+		long[] vstep2Links = newReasons["vstep2"];
+		idCount = vstep2Links.Length;
+		stepTiming[1] = revealTime;
+		if (idCount > 0)
 		{
-			num += 1.5f;
-			num2++;
-			num3 = 0;
-			for (int i = 0; i < num4; i += 2)
+			revealTime += 1.5f;
+			groupColumn++;
+			placed = 0;
+			for (int i = 0; i < idCount; i += 2)
 			{
-				if (num3 < 4)
+				if (placed < 4)
 				{
-					if (GetAndRemove(array3[i + 1]) && getBody(array3[i + 1]) != null)
+					if (GetAndRemove(vstep2Links[i + 1]) && getBody(vstep2Links[i + 1]) != null)
 					{
-						swapIntoGrid(CoordToInt(num2, 21 - (num3 * 2 - num4 / 4) / 3), array3[i + 1]);
-						num3++;
+						swapIntoGrid(CoordToInt(groupColumn, 21 - (placed * 2 - idCount / 4) / 3), vstep2Links[i + 1]);
+						placed++;
 					}
 				}
-				else if (GetAndRemove(array3[i + 1]) && getBody(array3[i + 1]) != null)
+				else if (GetAndRemove(vstep2Links[i + 1]) && getBody(vstep2Links[i + 1]) != null)
 				{
-					swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(num2, 21f), num3 % 2 == 0)), array3[i + 1]);
-					num3++;
+					swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(groupColumn, 21f), placed % 2 == 0)), vstep2Links[i + 1]);
+					placed++;
 				}
 			}
 		}
-		stepTiming[2] = num;
-		long[] array8 = newReasons["wstep2"];
-		num4 = array8.Length;
-		if (num4 > 0)
+		stepTiming[2] = revealTime;
+		long[] wstep2Links = newReasons["wstep2"];
+		idCount = wstep2Links.Length;
+		if (idCount > 0)
 		{
-			num += 1.5f;
-			num2++;
-			num3 = 0;
-			for (int i = 0; i < num4; i += 2)
+			revealTime += 1.5f;
+			groupColumn++;
+			placed = 0;
+			for (int i = 0; i < idCount; i += 2)
 			{
-				if (num3 < 4)
+				if (placed < 4)
 				{
-					if (GetAndRemove(array8[i + 1]) && getBody(array8[i + 1]) != null)
+					if (GetAndRemove(wstep2Links[i + 1]) && getBody(wstep2Links[i + 1]) != null)
 					{
-						swapIntoGrid(CoordToInt(num2, 21 - (num3 * 2 - num4 / 4) / 3), array8[i + 1]);
-						num3++;
+						swapIntoGrid(CoordToInt(groupColumn, 21 - (placed * 2 - idCount / 4) / 3), wstep2Links[i + 1]);
+						placed++;
 					}
 				}
-				else if (GetAndRemove(array8[i + 1]) && getBody(array8[i + 1]) != null)
+				else if (GetAndRemove(wstep2Links[i + 1]) && getBody(wstep2Links[i + 1]) != null)
 				{
-					swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(num2, 21f), num3 % 2 == 0)), array8[i + 1]);
-					num3++;
+					swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(groupColumn, 21f), placed % 2 == 0)), wstep2Links[i + 1]);
+					placed++;
 				}
 			}
 		}
-		stepTiming[3] = num;
-		num4 = array2.Length;
-		if (num4 > 0)
+		stepTiming[3] = revealTime;
+		idCount = wstep1Links.Length;
+		if (idCount > 0)
 		{
-			num += 1.5f;
-			num2++;
-			num3 = 0;
-			for (int i = 0; i < num4; i += 2)
+			revealTime += 1.5f;
+			groupColumn++;
+			placed = 0;
+			for (int i = 0; i < idCount; i += 2)
 			{
-				if (num3 < 4)
+				if (placed < 4)
 				{
-					if (GetAndRemove(array2[i + 1]) && getBody(array2[i + 1]) != null)
+					if (GetAndRemove(wstep1Links[i + 1]) && getBody(wstep1Links[i + 1]) != null)
 					{
-						swapIntoGrid(CoordToInt(num2, 21 - (num3 * 2 - num4 / 4) / 3), array2[i + 1]);
-						num3++;
+						swapIntoGrid(CoordToInt(groupColumn, 21 - (placed * 2 - idCount / 4) / 3), wstep1Links[i + 1]);
+						placed++;
 					}
 				}
-				else if (GetAndRemove(array2[i + 1]) && getBody(array2[i + 1]) != null)
+				else if (GetAndRemove(wstep1Links[i + 1]) && getBody(wstep1Links[i + 1]) != null)
 				{
-					swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(num2, 21f), num3 % 2 == 0)), array2[i + 1]);
-					num3++;
+					swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(groupColumn, 21f), placed % 2 == 0)), wstep1Links[i + 1]);
+					placed++;
 				}
 			}
 		}
-		stepTiming[4] = num;
-		num2++;
-		swapIntoGrid(CoordToInt(num2, 20), target);
-		UnityEngine.Vector2 vector = default(UnityEngine.Vector2);
-		Vector3 zero = default(Vector3);
+		stepTiming[4] = revealTime;
+		groupColumn++;
+		swapIntoGrid(CoordToInt(groupColumn, 20), vNodeID);
+		UnityEngine.Vector2 coord = default(UnityEngine.Vector2);
+		Vector3 rayStart = default(Vector3);
 		RaycastHit hitInfo = default(RaycastHit);
 		if (viewOffset == new Vector3(0f, 0f, 0f) && Physics.Raycast(Camera.main.ScreenPointToRay(new UnityEngine.Vector2((float)(Screen.width / 2), (float)(Screen.height / 2))), out hitInfo, 1000f))
 		{
@@ -3720,20 +3720,20 @@ public class RoomInstance : MonoBehaviour
 		}
 		// Leftover robots fill a square-ish block whose width comes from sqrt(count). Robots
 		// beyond viewOffset.z go to the mirrored side, at column 49 - x.
-		int num7 = (int)Mathf.Floor(Mathf.Sqrt(openNodes.Count));
-		int num8 = 21 - num7;
-		int num9 = 21 - num7 / 2;
+		int blockWidth = (int)Mathf.Floor(Mathf.Sqrt(openNodes.Count));
+		int blockColumn = 21 - blockWidth;
+		int blockRow = 21 - blockWidth / 2;
 		for (int i = 0; i < openNodes.Count; i++)
 		{
-			rigidbody = getBody(openNodes[i]);
+			body = getBody(openNodes[i]);
 			// getBody is not null-checked here; every open node must have a rigidbody.
-			vector = ((!(rigidbody.transform.position.z > viewOffset.z)) ? new UnityEngine.Vector2(num8, num9) : new UnityEngine.Vector2(49 - num8, num9));
-			swapIntoGrid(CoordToInt(vector), openNodes[i]);
-			num8++;
-			if (num8 > 21)
+			coord = ((!(body.transform.position.z > viewOffset.z)) ? new UnityEngine.Vector2(blockColumn, blockRow) : new UnityEngine.Vector2(49 - blockColumn, blockRow));
+			swapIntoGrid(CoordToInt(coord), openNodes[i]);
+			blockColumn++;
+			if (blockColumn > 21)
 			{
-				num8 = 21 - num7 / 2;
-				num9++;
+				blockColumn = 21 - blockWidth / 2;
+				blockRow++;
 			}
 		}
 		foreach (System.Collections.Generic.KeyValuePair<int, long> keyValuePair in grid)
@@ -3742,81 +3742,80 @@ public class RoomInstance : MonoBehaviour
 			{
 				continue;
 			}
-			vector = IntToCoord(keyValuePair.Key);
+			coord = IntToCoord(keyValuePair.Key);
 			// Grid columns are 8 units apart with an extra 0.35 stretch, and shifted by the number
-			// of columns used so the layout stays centred. Example: column 25 with num2 = 25 gives
+			// of columns used so the layout stays centred. Example: column 25 with groupColumn = 25 gives
 			// 8.35 plus the tweak.
-			vector.x = 8f * (vector.x - 24f) + 0.35f * (vector.x - 24f) - 0.6f * ((float)num2 - 25f) + tweakViewPosition.x;
-			vector.y = 8f * (vector.y - 19f) + tweakViewPosition.y;
-			rigidbody = getBody(keyValuePair.Value);
-			if (rigidbody != null)
+			coord.x = 8f * (coord.x - 24f) + 0.35f * (coord.x - 24f) - 0.6f * ((float)groupColumn - 25f) + tweakViewPosition.x;
+			coord.y = 8f * (coord.y - 19f) + tweakViewPosition.y;
+			body = getBody(keyValuePair.Value);
+			if (body != null)
 			{
 				// Grid x is mapped to world z and grid y to world x, then dropped onto the terrain
 				// with a ray from height 400.
-				zero = new Vector3(viewOffset.x + vector.y, 400f, viewOffset.z + vector.x);
-				Physics.Raycast(zero, Vector3.down, out hitInfo, 1000f);
-				rigidbody.gameObject.SendMessage("setDestination", hitInfo.point + Vector3.up);
+				rayStart = new Vector3(viewOffset.x + coord.y, 400f, viewOffset.z + coord.x);
+				Physics.Raycast(rayStart, Vector3.down, out hitInfo, 1000f);
+				body.gameObject.SendMessage("setDestination", hitInfo.point + Vector3.up);
 			}
 		}
 	}
 
 	private string getPlayerMetrics(int elapsedTime, int inEdgeCount, int inScore)
 	{
-		string text = string.Empty;
-		int num = inScore;
-		int num2 = inEdgeCount;
+		string metrics = string.Empty;
+		int edgeCount = inEdgeCount;
 		if (isRandomLevel)
 		{
-			num2 = HiddenLeveledgeCount;
+			edgeCount = HiddenLeveledgeCount;
 		}
-		float num3 = 0f;
+		float clickRatio = 0f;
 		if (userClicks > 0)
 		{
-			num3 = 1f * (float)userClickGoal / (1f * (float)userClicks);
+			clickRatio = 1f * (float)userClickGoal / (1f * (float)userClicks);
 		}
-		int num4 = 0;
+		int performance = 0;
 		// Performance is 100 for zero or one click. Otherwise it falls linearly to 0 at the goal,
 		// then goes negative and is capped at -100 once the clicks reach twice the goal. Example:
 		// goal 10 and 13 clicks gives -100 * 3 / 10 = -30.
-		num4 = ((userClicks == 1 || userClicks == 0) ? 100 : ((userClicks <= userClickGoal) ? ((int)(100f * ((float)(userClickGoal - userClicks) * 1f) / ((float)userClickGoal * 1f))) : ((int)(-100f * ((float)Mathf.Min(userClicks - userClickGoal, userClickGoal) * 1f) / ((float)userClickGoal * 1f)))));
-		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(" \nPlayer performanc=", num4), "\n"));
-		text = "{";
-		text = RuntimeServices.op_Addition(text, RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("\"userclicks\":", userClicks), ", \"clickGoal\":"), userClickGoal), ", \"clickPer\":"), num3), ", \"time\":"), elapsedTime), ", \"edges\":"), num2), ", \"score\":"), num));
-		text = RuntimeServices.op_Addition(text, RuntimeServices.op_Addition(", \"performance\":", num4));
+		performance = ((userClicks == 1 || userClicks == 0) ? 100 : ((userClicks <= userClickGoal) ? ((int)(100f * ((float)(userClickGoal - userClicks) * 1f) / ((float)userClickGoal * 1f))) : ((int)(-100f * ((float)Mathf.Min(userClicks - userClickGoal, userClickGoal) * 1f) / ((float)userClickGoal * 1f)))));
+		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(" \nPlayer performanc=", performance), "\n"));
+		metrics = "{";
+		metrics = RuntimeServices.op_Addition(metrics, RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("\"userclicks\":", userClicks), ", \"clickGoal\":"), userClickGoal), ", \"clickPer\":"), clickRatio), ", \"time\":"), elapsedTime), ", \"edges\":"), edgeCount), ", \"score\":"), inScore));
+		metrics = RuntimeServices.op_Addition(metrics, RuntimeServices.op_Addition(", \"performance\":", performance));
 		// Levels that count as random and whose game_instance does not start with FAKE_ are
 		// reported as autosolved, with synergy 0.
 		if (isRandomLevel && currFactory.getProp("game_instance").ToString().IndexOf("FAKE_") != 0)
 		{
-			text = RuntimeServices.op_Addition(text, ", \"autosolved\":\"1\",\"synergy\":0");
+			metrics = RuntimeServices.op_Addition(metrics, ", \"autosolved\":\"1\",\"synergy\":0");
 			Debug.Log("ROOMINSTANCE - ALREADY SOLVED LEVEL");
 		}
 		else
 		{
-			text = RuntimeServices.op_Addition(text, RuntimeServices.op_Addition(",\"synergy\":", synergyMinus));
+			metrics = RuntimeServices.op_Addition(metrics, RuntimeServices.op_Addition(",\"synergy\":", synergyMinus));
 		}
-		text = RuntimeServices.op_Addition(text, "}");
-		return text;
+		metrics = RuntimeServices.op_Addition(metrics, "}");
+		return metrics;
 	}
 
 	private void saveScore()
 	{
 		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(Solver._instance.newGameInstance.xmlStringSolution(), "\n"), Solver._instance.newGameInstance.pointsToGraphAddedXml()), "\n"), Solver._instance.newGameInstance.pointsToGraphDeletedXml()));
 		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[saveScore] factory[game_instance] = [", currFactory.getProp("game_instance")), "] factoryid["), currFactory.getProp("factory_id")), "]"));
-		float num = computeEfficency();
-		if (num < 0.75f)
+		float efficiency = computeEfficency();
+		if (efficiency < 0.75f)
 		{
-			num = 0.75f;
+			efficiency = 0.75f;
 			factoryEfficiency = 0.75f;
 		}
-		currFactory.setProp("efficiency", num);
-		computedEfficiency = (int)Mathf.Floor(100f * num);
+		currFactory.setProp("efficiency", efficiency);
+		computedEfficiency = (int)Mathf.Floor(100f * efficiency);
 		GlobalData.PlayerFactories[GlobalData.nSelectedFactory] = currFactory;
 		// Edge count is the number of links added since startingLinkCount. PointsTo holds two ids
 		// per link, hence the division by 2.
 		int inEdgeCount = (Solver._instance.newGameInstance.PointsTo().Length - startingLinkCount) / 2;
 		// The same total as the report screen, floored at zero before it is truncated to an int.
-		float num2 = Mathf.Max(0f, (float)Solver._instance.newGameInstance.PointsTo().Length / 2f + (float)synergyMinus + (float)unstableMinus + (float)linkBonus);
-		string playerMetrics = getPlayerMetrics(finalElapsedTimeInt, inEdgeCount, (int)num2);
+		float score = Mathf.Max(0f, (float)Solver._instance.newGameInstance.PointsTo().Length / 2f + (float)synergyMinus + (float)unstableMinus + (float)linkBonus);
+		string playerMetrics = getPlayerMetrics(finalElapsedTimeInt, inEdgeCount, (int)score);
 		GameMaster.playSound("detect3");
 		Debug.Log(RuntimeServices.op_Addition("strMetrics :", playerMetrics));
 		if (Solver._instance.newGameInstance.wasAutoSolved)
@@ -3835,27 +3834,27 @@ public class RoomInstance : MonoBehaviour
 
 	private void swapIntoGrid(int gridPos, long src)
 	{
-		UnityEngine.Vector2 vector = FindCoordByNode(src);
-		int num = 0;
+		UnityEngine.Vector2 coord = FindCoordByNode(src);
+		int passes = 0;
 		// Clears every earlier cell that holds this node, with at most 10 passes. A node at
 		// coordinate (0,0) looks the same as "not found" and is skipped.
-		while (vector != UnityEngine.Vector2.zero && num++ < 10)
+		while (coord != UnityEngine.Vector2.zero && passes++ < 10)
 		{
-			grid[CoordToInt(vector)] = -1L;
-			vector = FindCoordByNode(src);
+			grid[CoordToInt(coord)] = -1L;
+			coord = FindCoordByNode(src);
 		}
-		if (num > 9)
+		if (passes > 9)
 		{
 			print(RuntimeServices.op_Addition("Endless Loop finding grid ", src));
 		}
-		vector = IntToCoord(gridPos);
-		int num2 = FindNodeAtCoord(vector);
+		coord = IntToCoord(gridPos);
+		int occupant = FindNodeAtCoord(coord);
 		// A displaced occupant moves to the nearest free cell searching upward, before the target
 		// cell is overwritten.
-		if (num2 > -1)
+		if (occupant > -1)
 		{
-			vector = FindEmptyGrid(vector, true);
-			grid[CoordToInt(vector)] = num2;
+			coord = FindEmptyGrid(coord, true);
+			grid[CoordToInt(coord)] = occupant;
 		}
 		grid[gridPos] = src;
 	}
@@ -3874,7 +3873,7 @@ public class RoomInstance : MonoBehaviour
 
 	private UnityEngine.Vector2 FindEmptyGrid(UnityEngine.Vector2 aPos, bool searchUp)
 	{
-		UnityEngine.Vector2 vector = default(UnityEngine.Vector2);
+		UnityEngine.Vector2 candidate = default(UnityEngine.Vector2);
 		// Searches rings up to 9 rows away, trying the column itself and then the left or right
 		// offsets. It returns zero when nothing is free, which swapIntoGrid treats as a real cell.
 		for (int i = 1; i < 10; i++)
@@ -3883,19 +3882,19 @@ public class RoomInstance : MonoBehaviour
 			{
 				if (j == 0)
 				{
-					vector = new UnityEngine.Vector2(aPos.x, aPos.y + (float)i * ((!searchUp) ? 1 : (-1)));
+					candidate = new UnityEngine.Vector2(aPos.x, aPos.y + (float)i * ((!searchUp) ? 1 : (-1)));
 				}
 				else
 				{
-					vector = new UnityEngine.Vector2(aPos.x - (float)j, aPos.y + (float)i * ((!searchUp) ? 1 : (-1)));
-					if (FindNodeAtCoord(vector) != -1)
+					candidate = new UnityEngine.Vector2(aPos.x - (float)j, aPos.y + (float)i * ((!searchUp) ? 1 : (-1)));
+					if (FindNodeAtCoord(candidate) != -1)
 					{
-						vector = new UnityEngine.Vector2(aPos.x + (float)j, aPos.y + (float)i * ((!searchUp) ? 1 : (-1)));
+						candidate = new UnityEngine.Vector2(aPos.x + (float)j, aPos.y + (float)i * ((!searchUp) ? 1 : (-1)));
 					}
 				}
-				if (FindNodeAtCoord(vector) == -1)
+				if (FindNodeAtCoord(candidate) == -1)
 				{
-					return vector;
+					return candidate;
 				}
 			}
 		}
@@ -3954,27 +3953,27 @@ public class RoomInstance : MonoBehaviour
 		// Starts from the first robot so the result is a valid id even when no robot has any
 		// similar neighbour; this needs nodeList to be non-empty.
 		long result = nodeList[0];
-		float num = 0f;
+		float bestScore = 0f;
 		for (int i = 0; i < nodeList.Count; i++)
 		{
-			System.Collections.Generic.Dictionary<long, int> dictionary = Solver._instance.newGameInstance.findSimilarNodes(nodeList[i], 50);
-			if (dictionary.Count == 0)
+			System.Collections.Generic.Dictionary<long, int> similar = Solver._instance.newGameInstance.findSimilarNodes(nodeList[i], 50);
+			if (similar.Count == 0)
 			{
 				continue;
 			}
-			float num3 = 0f;
-			foreach (System.Collections.Generic.KeyValuePair<long, int> keyValuePair in dictionary)
+			float score = 0f;
+			foreach (System.Collections.Generic.KeyValuePair<long, int> keyValuePair in similar)
 			{
 				// Each score is squared and averaged over the matches, so a few near-identical
 				// robots outrank many weak ones. Example: scores 90 and 50 give (8100 + 2500) / 2
 				// = 5300.
-				num3 += 1f * (float)keyValuePair.Value * (float)keyValuePair.Value / (float)dictionary.Count;
+				score += 1f * (float)keyValuePair.Value * (float)keyValuePair.Value / (float)similar.Count;
 			}
 			// A strict comparison keeps the earliest robot when two totals tie.
-			if (!(num3 <= num))
+			if (!(score <= bestScore))
 			{
 				result = nodeList[i];
-				num = num3;
+				bestScore = score;
 			}
 		}
 		return result;
