@@ -516,9 +516,9 @@ public class RoomInstance : MonoBehaviour
 		Vector3 eulerAngles = camera.transform.rotation.eulerAngles;
 		viewang += UnityEngine.Random.Range(-0.2f, 0.2f);
 		eulerAngles.y = viewang * 57.29578f;
-		Quaternion quaternion = camera.transform.rotation;
-		quaternion.eulerAngles = eulerAngles;
-		camera.transform.rotation = quaternion;
+		Quaternion cameraRotation = camera.transform.rotation;
+		cameraRotation.eulerAngles = eulerAngles;
+		camera.transform.rotation = cameraRotation;
 		camera.transform.Translate(UnityEngine.Random.Range(-30f, 30f), 0f, UnityEngine.Random.Range(-30f, 30f));
 		sprinkleRes();
 		computeFutureMoves();
@@ -528,23 +528,23 @@ public class RoomInstance : MonoBehaviour
 			{
 				// Spreads the landing over about 5 s, at 0.15 to 2 s per bot. Example: 20 bots
 				// gives 0.25 s.
-				float num = 5f / (float)nBotCount;
-				if (num > 2f)
+				float dropInterval = 5f / (float)nBotCount;
+				if (dropInterval > 2f)
 				{
-					num = 2f;
+					dropInterval = 2f;
 				}
-				if (num < 0.15f)
+				if (dropInterval < 0.15f)
 				{
-					num = 0.15f;
+					dropInterval = 0.15f;
 				}
-				autoClickFreq = num;
+				autoClickFreq = dropInterval;
 			}
 			nextAutoDropTime = Time.time + autoClickFreq;
 			// The first bot drops at once, onto landing marker 0.
-			Transform transform = resList[iAutoClickOffset++];
-			Vector3 position = transform.position;
+			Transform landingMarker = resList[iAutoClickOffset++];
+			Vector3 position = landingMarker.position;
 			position.y += actualdDist;
-			makeBotAuto(transform, position);
+			makeBotAuto(landingMarker, position);
 		}
 		else
 		{
@@ -579,18 +579,18 @@ public class RoomInstance : MonoBehaviour
 			GameMaster.isTutorial = true;
 			print(":TUTORIAL:");
 		}
-		System.Collections.Generic.Dictionary<string, object> dictionary = new System.Collections.Generic.Dictionary<string, object>();
-		dictionary["w_time"] = GlobalData.WorldTime;
-		dictionary["type"] = "scr";
+		System.Collections.Generic.Dictionary<string, object> eventData = new System.Collections.Generic.Dictionary<string, object>();
+		eventData["w_time"] = GlobalData.WorldTime;
+		eventData["type"] = "scr";
 		if (isTutorial)
 		{
-			dictionary["name"] = "landingtutorial";
+			eventData["name"] = "landingtutorial";
 		}
 		else
 		{
-			dictionary["name"] = "landing";
+			eventData["name"] = "landing";
 		}
-		if (GlobalData.addEvent("FT", dictionary, true, string.Empty))
+		if (GlobalData.addEvent("FT", eventData, true, string.Empty))
 		{
 			GameMaster.isTutorial = true;
 			GameMaster.tutorialStep = 0;
@@ -601,21 +601,21 @@ public class RoomInstance : MonoBehaviour
 
 	private void generateNewBots(long[] botIDs)
 	{
-		Transform transform = findRes("R_Energy");
+		Transform energyRes = findRes("R_Energy");
 		pointGainedString = RuntimeServices.op_Addition(pointGainedString, RuntimeServices.op_Addition(RuntimeServices.op_Addition("\n", botIDs.Length), " New Bots"));
 		for (int i = 0; i < botIDs.Length; i++)
 		{
-			Vector3 vector = new Vector3(UnityEngine.Random.Range(-20, 20), 200f, UnityEngine.Random.Range(-30, 30));
+			Vector3 rayStart = new Vector3(UnityEngine.Random.Range(-20, 20), 200f, UnityEngine.Random.Range(-30, 30));
 			RaycastHit hitInfo = default(RaycastHit);
-			Physics.Raycast(vector, Vector3.down, out hitInfo, 1000f);
+			Physics.Raycast(rayStart, Vector3.down, out hitInfo, 1000f);
 			for (int j = 0; hitInfo.transform.name != "Plane" && j < 11; j++)
 			{
-				vector = new Vector3(UnityEngine.Random.Range(-20, 20), 200f, UnityEngine.Random.Range(-30, 30));
-				Physics.Raycast(vector, Vector3.down, out hitInfo, 1000f);
+				rayStart = new Vector3(UnityEngine.Random.Range(-20, 20), 200f, UnityEngine.Random.Range(-30, 30));
+				Physics.Raycast(rayStart, Vector3.down, out hitInfo, 1000f);
 			}
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(transform.gameObject, hitInfo.point + new Vector3(0f, 1f, 0f), Quaternion.identity);
-			GameObject gameObject2 = makeBot(hitInfo.point + new Vector3(0f, 15f, 0f), botIDs[i]);
-			((BotController)gameObject2.GetComponent(typeof(BotController))).autoFall(gameObject.transform, hitInfo.point + new Vector3(0f, 15f, 0f));
+			GameObject energyMarker = (GameObject)UnityEngine.Object.Instantiate(energyRes.gameObject, hitInfo.point + new Vector3(0f, 1f, 0f), Quaternion.identity);
+			GameObject newBot = makeBot(hitInfo.point + new Vector3(0f, 15f, 0f), botIDs[i]);
+			((BotController)newBot.GetComponent(typeof(BotController))).autoFall(energyMarker.transform, hitInfo.point + new Vector3(0f, 15f, 0f));
 		}
 	}
 
@@ -700,48 +700,47 @@ public class RoomInstance : MonoBehaviour
 	public static void makeNewBot(int tID)
 	{
 		RaycastHit hitInfo = default(RaycastHit);
-		Vector3 vector = _instance.standardviewOffset;
+		Vector3 landPt = _instance.standardviewOffset;
 		if (Physics.Raycast(Camera.main.ScreenPointToRay(new UnityEngine.Vector2((float)(Screen.width / 2), (float)(Screen.height / 2))), out hitInfo, 1000f))
 		{
-			vector = hitInfo.point + _instance.standardviewOffset;
-			vector.y = 0f;
+			landPt = hitInfo.point + _instance.standardviewOffset;
+			landPt.y = 0f;
 		}
-		_instance.makeBot(vector, Convert.ToInt64(tID));
+		_instance.makeBot(landPt, Convert.ToInt64(tID));
 	}
 
 	private GameObject makeBot(Vector3 landPt, long tID)
 	{
-		GameObject gameObject = null;
-		long num;
+		GameObject bot = null;
+		long botID;
 		if (tID == -1)
 		{
-			num = findRelated();
+			botID = findRelated();
 		}
 		else
 		{
-			num = tID;
+			botID = tID;
 		}
-		nextBotType = Solver._instance.newGameInstance.NodeType(num);
-		gameObject = ((Transform)UnityEngine.Object.Instantiate(node[nextBotType], landPt, Quaternion.identity)).gameObject;
-		gameObject.name = (Solver._instance.newGameInstance.isHotNode(num) ? RuntimeServices.op_Addition("Hot: ", num) : RuntimeServices.op_Addition("Node:", num));
-		((BotController)gameObject.GetComponent(typeof(BotController))).ID = (int)num;
-		((BotController)gameObject.GetComponent(typeof(BotController))).NodeText = Solver._instance.newGameInstance.FindNode(num).ToString();
-		((BotController)gameObject.GetComponent(typeof(BotController))).botType = nextBotType;
-		((BotController)gameObject.GetComponent(typeof(BotController))).Init();
+		nextBotType = Solver._instance.newGameInstance.NodeType(botID);
+		bot = ((Transform)UnityEngine.Object.Instantiate(node[nextBotType], landPt, Quaternion.identity)).gameObject;
+		bot.name = (Solver._instance.newGameInstance.isHotNode(botID) ? RuntimeServices.op_Addition("Hot: ", botID) : RuntimeServices.op_Addition("Node:", botID));
+		((BotController)bot.GetComponent(typeof(BotController))).ID = (int)botID;
+		((BotController)bot.GetComponent(typeof(BotController))).NodeText = Solver._instance.newGameInstance.FindNode(botID).ToString();
+		((BotController)bot.GetComponent(typeof(BotController))).botType = nextBotType;
+		((BotController)bot.GetComponent(typeof(BotController))).Init();
 		if (AutoFall && targetTransform != null)
 		{
-			Vector3 xzvec = landPt;
-			((BotController)gameObject.GetComponent(typeof(BotController))).autoFall(targetTransform, xzvec);
+			((BotController)bot.GetComponent(typeof(BotController))).autoFall(targetTransform, landPt);
 		}
-		nodeList.Add(num);
-		nodeObjectList.Add(gameObject.rigidbody);
+		nodeList.Add(botID);
+		nodeObjectList.Add(bot.rigidbody);
 		nodeCount = nodeList.Count;
-		addPointsto(num);
+		addPointsto(botID);
 		if (landingComplete)
 		{
-			((BotController)gameObject.GetComponent(typeof(BotController))).lastBot = true;
+			((BotController)bot.GetComponent(typeof(BotController))).lastBot = true;
 		}
-		return gameObject;
+		return bot;
 	}
 
 	public virtual void lastBotHasLanded()
@@ -803,14 +802,14 @@ public class RoomInstance : MonoBehaviour
 			finalElapsedTimeInt = Mathf.Max(finalElapsedTimeInt, 1);
 			if (!RuntimeServices.EqualityOperator(currFactory, null))
 			{
-				float num = computeEfficency();
+				float efficiency = computeEfficency();
 				// Efficiency never reports below 75%.
-				if (num < 0.75f)
+				if (efficiency < 0.75f)
 				{
-					num = 0.75f;
+					efficiency = 0.75f;
 					factoryEfficiency = 0.75f;
 				}
-				computedEfficiency = (int)Mathf.Floor(100f * num);
+				computedEfficiency = (int)Mathf.Floor(100f * efficiency);
 			}
 		}
 		else
@@ -868,10 +867,10 @@ public class RoomInstance : MonoBehaviour
 			if (AutoFall && !(Time.time < nextAutoDropTime) && botOnDeck.length > 0)
 			{
 				nextAutoDropTime = Time.time + autoClickFreq;
-				Transform transform = resList[iAutoClickOffset++];
-				Vector3 position = transform.position;
+				Transform landingMarker = resList[iAutoClickOffset++];
+				Vector3 position = landingMarker.position;
 				position.y += actualdDist;
-				makeBotAuto(transform, position);
+				makeBotAuto(landingMarker, position);
 			}
 			// Runs once after the deck is empty; increasing iAutoClickOffset past nBotCount stops
 			// this branch.
@@ -895,21 +894,21 @@ public class RoomInstance : MonoBehaviour
 		}
 		if (Input.GetMouseButton(0) && !(Input.mousePosition.x <= 230f) && !((float)Screen.height - Input.mousePosition.y <= 105f && Input.mousePosition.x <= 820f))
 		{
-			UnityEngine.Vector2 vector = (UnityEngine.Vector2)Input.mousePosition;
+			UnityEngine.Vector2 mousePoint = (UnityEngine.Vector2)Input.mousePosition;
 			if (panViewPoint == nullPoint)
 			{
-				panViewPoint = vector;
-				panStartPoint = vector;
+				panViewPoint = mousePoint;
+				panStartPoint = mousePoint;
 			}
 			else
 			{
 				// Converts the drag from pixels into world movement, rotated by the view angle.
 				// The actualdDist / calibratedDist factor keeps the pan speed scaled.
-				vector = (panViewPoint - vector) * actualdDist / calibratedDist;
-				Vector3 position2 = camera.transform.position;
-				position2.x += vector.x * 0.03f * Mathf.Cos(viewang) + vector.y * 0.03f * Mathf.Sin(viewang);
-				position2.z += (0f - vector.x) * 0.03f * Mathf.Sin(viewang) + vector.y * 0.03f * Mathf.Cos(viewang);
-				camera.transform.position = position2;
+				mousePoint = (panViewPoint - mousePoint) * actualdDist / calibratedDist;
+				Vector3 cameraPosition = camera.transform.position;
+				cameraPosition.x += mousePoint.x * 0.03f * Mathf.Cos(viewang) + mousePoint.y * 0.03f * Mathf.Sin(viewang);
+				cameraPosition.z += (0f - mousePoint.x) * 0.03f * Mathf.Sin(viewang) + mousePoint.y * 0.03f * Mathf.Cos(viewang);
+				camera.transform.position = cameraPosition;
 				panViewPoint = (UnityEngine.Vector2)Input.mousePosition;
 			}
 		}
@@ -923,18 +922,16 @@ public class RoomInstance : MonoBehaviour
 		// onTheSurface.
 		if (!allRobotsLanded && count > 0 && botOnDeck.length == 0)
 		{
-			bool flag = true;
+			bool allLanded = true;
 			for (int i = 0; i < count; i++)
 			{
-				BotController botController2 = nodeObjectList[i].GetComponent(typeof(BotController)) as BotController;
-				bool flag2 = flag;
-				if (flag)
+				BotController droppedBot = nodeObjectList[i].GetComponent(typeof(BotController)) as BotController;
+				if (allLanded)
 				{
-					flag2 = botController2.onTheSurface;
+					allLanded = droppedBot.onTheSurface;
 				}
-				flag = flag2;
 			}
-			if (flag)
+			if (allLanded)
 			{
 				allRobotsLanded = true;
 				lastBotHasLanded();
@@ -946,8 +943,8 @@ public class RoomInstance : MonoBehaviour
 	{
 		if (_instance.panStartPoint != _instance.nullPoint)
 		{
-			UnityEngine.Vector2 vector = (UnityEngine.Vector2)Input.mousePosition;
-			if (Vector2.Distance(vector, _instance.panStartPoint) < 10f)
+			UnityEngine.Vector2 mousePoint = (UnityEngine.Vector2)Input.mousePosition;
+			if (Vector2.Distance(mousePoint, _instance.panStartPoint) < 10f)
 			{
 				currentSelection = null;
 				_instance.clearRobotNumbers();
@@ -957,16 +954,16 @@ public class RoomInstance : MonoBehaviour
 
 	private long[] pushInt(long[] inList, long newInt)
 	{
-		UnityScript.Lang.Array array = new UnityScript.Lang.Array((System.Collections.IEnumerable)inList);
-		array.Add(newInt);
-		return array.ToBuiltin(typeof(long)) as long[];
+		UnityScript.Lang.Array items = new UnityScript.Lang.Array((System.Collections.IEnumerable)inList);
+		items.Add(newInt);
+		return items.ToBuiltin(typeof(long)) as long[];
 	}
 
 	private Rigidbody[] pushRigid(Rigidbody[] inList, Rigidbody newRigid)
 	{
-		UnityScript.Lang.Array array = new UnityScript.Lang.Array((System.Collections.IEnumerable)inList);
-		array.Add(newRigid);
-		return array.ToBuiltin(typeof(Rigidbody)) as Rigidbody[];
+		UnityScript.Lang.Array items = new UnityScript.Lang.Array((System.Collections.IEnumerable)inList);
+		items.Add(newRigid);
+		return items.ToBuiltin(typeof(Rigidbody)) as Rigidbody[];
 	}
 
 	private int getBotInfo(long nodeID)
@@ -1024,22 +1021,22 @@ public class RoomInstance : MonoBehaviour
 				}
 			}
 			System.Collections.Generic.List<Node> newNodes = Solver._instance.newGameInstance.GetNewNodes(i);
-			long[] array = Solver._instance.newGameInstance.GetNewLinks(i) as long[];
-			if (array.Length > 0)
+			long[] stepLinks = Solver._instance.newGameInstance.GetNewLinks(i);
+			if (stepLinks.Length > 0)
 			{
-				remaining += array.Length;
+				remaining += stepLinks.Length;
 			}
-			errNum[i] = array.Length;
-			int num = Solver._instance.newGameInstance.findMissingNodes(i);
-			newNodeNum[i] = newNodes.Count + num;
+			errNum[i] = stepLinks.Length;
+			int missingNodes = Solver._instance.newGameInstance.findMissingNodes(i);
+			newNodeNum[i] = newNodes.Count + missingNodes;
 			newNodeNum[i] = 0;
 		}
-		Rigidbody[] array2 = (Rigidbody[])UnityEngine.Object.FindObjectsOfType(typeof(Rigidbody));
-		for (int i = 0; i < array2.Length; i++)
+		Rigidbody[] bodies = (Rigidbody[])UnityEngine.Object.FindObjectsOfType(typeof(Rigidbody));
+		for (int i = 0; i < bodies.Length; i++)
 		{
-			if (array2[i].renderer)
+			if (bodies[i].renderer)
 			{
-				array2[i].renderer.material.color = colorList[6];
+				bodies[i].renderer.material.color = colorList[6];
 			}
 		}
 		return 0;
@@ -1074,7 +1071,7 @@ public class RoomInstance : MonoBehaviour
 			return;
 		}
 		GUI_tools.toolTipStorage = string.Empty;
-		int num = 0;
+		int signRow = 0;
 		GUI.skin = mySkin;
 		if (!Input.GetMouseButton(0))
 		{
@@ -1082,7 +1079,7 @@ public class RoomInstance : MonoBehaviour
 		}
 		GUI_tools.GUILabelGlow(new Rect(0f, Screen.height - 40, Screen.width, 40f), factoryName, mySkin.customStyles[4]);
 		bool flag = false;
-		float num3 = 0f;
+		float listTop = 0f;
 		lastCalcMovePoints = calcMovePoints;
 		calcMovePoints = 0;
 		if (Solver._instance.newGameInstance.tutorialNumber > 1)
@@ -1091,8 +1088,8 @@ public class RoomInstance : MonoBehaviour
 			GUI.Button(new Rect(225f, 5f, 90f, 45f), new GUIContent(string.Empty, (!(Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift))) ? "Number of Links created so far" : currLevelId));
 			GUI.Label(new Rect(225f, 11f, 90f, 30f), "LINKS", mySkin.customStyles[15]);
 			// Counts only links added after the landing. PointsTo is a flat list of id pairs.
-			int num5 = (Solver._instance.newGameInstance.PointsTo().Length - startingLinkCount) / 2;
-			GUI.Label(new Rect(225f, 27f, 90f, 30f), num5.ToString(), mySkin.customStyles[15]);
+			int linksCreated = (Solver._instance.newGameInstance.PointsTo().Length - startingLinkCount) / 2;
+			GUI.Label(new Rect(225f, 27f, 90f, 30f), linksCreated.ToString(), mySkin.customStyles[15]);
 			GUI.Button(new Rect(320f, 5f, 90f, 45f), new GUIContent(string.Empty, "Number of moves vs estimated number of moves"));
 			GUI.Label(new Rect(320f, 11f, 90f, 30f), "INPUT", mySkin.customStyles[15]);
 			if (gameMode > 0)
@@ -1138,11 +1135,11 @@ public class RoomInstance : MonoBehaviour
 		{
 			if (Solver._instance.newGameInstance.tutorialNumber > 3 && !SynergyMode && GUI.Button(new Rect(506f, 56f, 90f, 45f), new GUIContent("<size=14>SUGGEST\nSYNERGY</size>", "Find a robot which is most similar to the largest number of other robots"), mySkin.customStyles[12]))
 			{
-				long num6 = FindBestSynergy();
-				Rigidbody body = getBody(num6);
+				long bestSynergyID = FindBestSynergy();
+				Rigidbody body = getBody(bestSynergyID);
 				currentSelection = body.transform;
 				BotController.focusedObject = body;
-				selectedID = num6;
+				selectedID = bestSynergyID;
 				clearLines();
 			}
 			if (Solver._instance.newGameInstance.tutorialNumber > 2)
@@ -1215,49 +1212,49 @@ public class RoomInstance : MonoBehaviour
 			{
 				// Fraction of the drop interval that has passed; deploying is reset to 0 once it
 				// reaches 1.
-				float num7 = (Time.time - deploying) / autoClickFreq;
-				if (num7 > 1f)
+				float dropProgress = (Time.time - deploying) / autoClickFreq;
+				if (dropProgress > 1f)
 				{
-					num7 = 1f;
+					dropProgress = 1f;
 					deploying = 0f;
 				}
-				num3 = (1f - num7) * 70f;
+				listTop = (1f - dropProgress) * 70f;
 			}
 			if (deploying > 0f)
 			{
-				GUI.DrawTexture(new Rect(1f, num * 70 - 70, 206f, 77f), signList[12]);
+				GUI.DrawTexture(new Rect(1f, signRow * 70 - 70, 206f, 77f), signList[12]);
 			}
 		}
 		if (pointGainedTime > -1f)
 		{
 			// The floating text rises 200 px and fades over 6 s. The four offset black copies draw
 			// its outline.
-			float num8 = (Time.time - pointGainedTime) / 6f;
-			if (num8 > 1f)
+			float riseProgress = (Time.time - pointGainedTime) / 6f;
+			if (riseProgress > 1f)
 			{
 				pointGainedTime = -1f;
-				num8 = 1f;
+				riseProgress = 1f;
 			}
-			string text = RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=40>", pointGainedString), "</size>");
+			string gainedText = RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=40>", pointGainedString), "</size>");
 			if (gameMode == 2)
 			{
-				text = RuntimeServices.op_Addition(text, "\n<size=50>TASK COMPLETE</size>");
+				gainedText = RuntimeServices.op_Addition(gainedText, "\n<size=50>TASK COMPLETE</size>");
 			}
 			Color color = Color.black;
-			color.a = 0.5f * (1f - num8);
+			color.a = 0.5f * (1f - riseProgress);
 			GUI.color = color;
-			GUI.Label(new Rect((float)(Screen.width / 2 - 150 - 2), Screen.height / 2 - 200f * num8 - 2f, 300f, 60f), text, GUI.skin.customStyles[14]);
-			GUI.Label(new Rect((float)(Screen.width / 2 - 150 - 2), Screen.height / 2 - 200f * num8 + 2f, 300f, 60f), text, GUI.skin.customStyles[14]);
-			GUI.Label(new Rect((float)(Screen.width / 2 - 150 + 2), Screen.height / 2 - 200f * num8 + 2f, 300f, 60f), text, GUI.skin.customStyles[14]);
-			GUI.Label(new Rect((float)(Screen.width / 2 - 150 + 2), Screen.height / 2 - 200f * num8 - 2f, 300f, 60f), text, GUI.skin.customStyles[14]);
+			GUI.Label(new Rect((float)(Screen.width / 2 - 150 - 2), Screen.height / 2 - 200f * riseProgress - 2f, 300f, 60f), gainedText, GUI.skin.customStyles[14]);
+			GUI.Label(new Rect((float)(Screen.width / 2 - 150 - 2), Screen.height / 2 - 200f * riseProgress + 2f, 300f, 60f), gainedText, GUI.skin.customStyles[14]);
+			GUI.Label(new Rect((float)(Screen.width / 2 - 150 + 2), Screen.height / 2 - 200f * riseProgress + 2f, 300f, 60f), gainedText, GUI.skin.customStyles[14]);
+			GUI.Label(new Rect((float)(Screen.width / 2 - 150 + 2), Screen.height / 2 - 200f * riseProgress - 2f, 300f, 60f), gainedText, GUI.skin.customStyles[14]);
 			color = Color.yellow;
-			color.a = 1f - num8;
+			color.a = 1f - riseProgress;
 			GUI.color = color;
-			GUI.Label(new Rect((float)(Screen.width / 2 - 150), Screen.height / 2 - 200f * num8, 300f, 60f), text, GUI.skin.customStyles[14]);
+			GUI.Label(new Rect((float)(Screen.width / 2 - 150), Screen.height / 2 - 200f * riseProgress, 300f, 60f), gainedText, GUI.skin.customStyles[14]);
 		}
 		GUI.color = Color.white;
 		BotController botController = null;
-		Rigidbody rigidbody = null;
+		Rigidbody robotBody = null;
 		if (gameMode == 1)
 		{
 			if (SynergyMode)
@@ -1272,10 +1269,10 @@ public class RoomInstance : MonoBehaviour
 							if (!SynergyList.Contains(keyValuePair.Key) && keyValuePair.Value >= similarity)
 							{
 								SynergyList.Add(keyValuePair.Key);
-								rigidbody = getBody(keyValuePair.Key);
-								if (rigidbody != null)
+								robotBody = getBody(keyValuePair.Key);
+								if (robotBody != null)
 								{
-									rigidbody.gameObject.SendMessage("setSynergy", true, SendMessageOptions.DontRequireReceiver);
+									robotBody.gameObject.SendMessage("setSynergy", true, SendMessageOptions.DontRequireReceiver);
 								}
 							}
 						}
@@ -1283,10 +1280,10 @@ public class RoomInstance : MonoBehaviour
 					flag = false;
 					GUI_tools.GUI_NiceRect(new Rect(700f, 56f, 120f, 45f), mySkin.button.normal.background);
 					GUI.Label(new Rect(700f, 58f, 120f, 25f), new GUIContent(RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=16>", similarity), "%</size>"), RuntimeServices.op_Addition(RuntimeServices.op_Addition("Robots which share ", similarity), "% of the same links with the robot to be synergized.  Use the Select button above to select them.")), mySkin.customStyles[15]);
-					int num9 = similarity;
+					int previousSimilarity = similarity;
 					// When the slider moves, the similar set is recomputed and highlighted in red.
 					similarity = (int)GUI.HorizontalSlider(new Rect(710f, 80f, 100f, 50f), (float)similarity, 0f, 100f);
-					flag = num9 != similarity;
+					flag = previousSimilarity != similarity;
 					if (flag)
 					{
 						for (int i = 0; i < nodeObjectList.Count; i++)
@@ -1298,15 +1295,15 @@ public class RoomInstance : MonoBehaviour
 						similarCount = 0;
 						if (sampleSynergies.Count > 0)
 						{
-							foreach (System.Collections.Generic.KeyValuePair<long, int> keyValuePair2 in sampleSynergies)
+							foreach (System.Collections.Generic.KeyValuePair<long, int> keyValuePair in sampleSynergies)
 							{
-								if (keyValuePair2.Value >= similarity)
+								if (keyValuePair.Value >= similarity)
 								{
 									similarCount++;
-									rigidbody = getBody(keyValuePair2.Key);
-									if (rigidbody != null)
+									robotBody = getBody(keyValuePair.Key);
+									if (robotBody != null)
 									{
-										colorChildren(rigidbody.transform, Color.red);
+										colorChildren(robotBody.transform, Color.red);
 									}
 								}
 							}
@@ -1322,23 +1319,23 @@ public class RoomInstance : MonoBehaviour
 						{
 							// The links removed are measured as the drop in PointsTo length,
 							// halved. synergyMinus therefore grows by a negative amount or zero.
-							int num10 = Solver._instance.newGameInstance.PointsTo().Length;
-							long num11 = Solver._instance.newGameInstance.SynergizeInt(SynergyList);
-							int num12 = Solver._instance.newGameInstance.PointsTo().Length - num10;
-							synergyMinus += num12 / 2;
+							int linksBefore = Solver._instance.newGameInstance.PointsTo().Length;
+							long synergyBotID = Solver._instance.newGameInstance.SynergizeInt(SynergyList);
+							int linkChange = Solver._instance.newGameInstance.PointsTo().Length - linksBefore;
+							synergyMinus += linkChange / 2;
 							pointGainedTime = Time.time;
-							pointGainedString = RuntimeServices.op_Addition("Links removed: ", num12 / 2);
+							pointGainedString = RuntimeServices.op_Addition("Links removed: ", linkChange / 2);
 							nextBotType = 2;
-							generateNewBots(new long[1] { num11 });
+							generateNewBots(new long[1] { synergyBotID });
 							for (int j = 0; j < SynergyList.Count; j++)
 							{
 								print(RuntimeServices.op_Addition("Removing :", SynergyList[j]));
-								rigidbody = getBody(SynergyList[j]);
-								if (rigidbody != null)
+								robotBody = getBody(SynergyList[j]);
+								if (robotBody != null)
 								{
-									rigidbody.gameObject.SendMessage("FlyAway");
+									robotBody.gameObject.SendMessage("FlyAway");
 									nodeList.Remove(SynergyList[j]);
-									nodeObjectList.Remove(rigidbody);
+									nodeObjectList.Remove(robotBody);
 								}
 							}
 							nodeCount = nodeList.Count;
@@ -1385,13 +1382,13 @@ public class RoomInstance : MonoBehaviour
 								{
 									finalElapsedTimeInt = Mathf.RoundToInt(Time.time - startTime);
 									finalElapsedTimeInt = Mathf.Max(finalElapsedTimeInt, 1);
-									float num13 = computeEfficency();
-									if (num13 < 0.75f)
+									float efficiency = computeEfficency();
+									if (efficiency < 0.75f)
 									{
-										num13 = 0.75f;
+										efficiency = 0.75f;
 										factoryEfficiency = 0.75f;
 									}
-									computedEfficiency = (int)Mathf.Floor(100f * num13);
+									computedEfficiency = (int)Mathf.Floor(100f * efficiency);
 								}
 							}
 						}
@@ -1440,15 +1437,15 @@ public class RoomInstance : MonoBehaviour
 						if (sampleSynergies.Count > 0)
 						{
 							similarCount = 0;
-							foreach (System.Collections.Generic.KeyValuePair<long, int> keyValuePair3 in sampleSynergies)
+							foreach (System.Collections.Generic.KeyValuePair<long, int> keyValuePair in sampleSynergies)
 							{
-								if (keyValuePair3.Value >= similarity)
+								if (keyValuePair.Value >= similarity)
 								{
 									similarCount++;
-									rigidbody = getBody(keyValuePair3.Key);
-									if (rigidbody != null)
+									robotBody = getBody(keyValuePair.Key);
+									if (robotBody != null)
 									{
-										colorChildren(rigidbody.transform, Color.cyan);
+										colorChildren(robotBody.transform, Color.cyan);
 									}
 								}
 							}
@@ -1490,11 +1487,11 @@ public class RoomInstance : MonoBehaviour
 				arrange();
 			}
 		}
-		UnityEngine.Vector2 vector = new UnityEngine.Vector2(506f, 56f);
+		UnityEngine.Vector2 plusLabelPos = new UnityEngine.Vector2(506f, 56f);
 		GUI.DrawTexture(new Rect(0f, 0f, 206f, 77f), signList[13]);
 		if (gameMode == 1 || (gameMode == 2 && constRevealTime >= 0f))
 		{
-			num3 = 0f;
+			listTop = 0f;
 			Color textColor = mySkin.customStyles[13].normal.textColor;
 			if (Solver._instance.newGameInstance.wasAutoSolved)
 			{
@@ -1523,29 +1520,29 @@ public class RoomInstance : MonoBehaviour
 				makeConnections();
 			}
 			GUI.DrawTexture(new Rect(160f, 8f, 34f, 34f), (!showAllConstraints) ? CommandButton[0] : CommandButton[1]);
-			int num14 = 0;
+			int visibleRows = 0;
 			for (int j = 0; j < maxSteps; j++)
 			{
 				if (futureMoves[j] != 0 || errNum[j] != 0 || newNodeNum[j] != 0 || showAllConstraints)
 				{
-					num14++;
+					visibleRows++;
 				}
 			}
-			listBottom = num14 * 70;
+			listBottom = visibleRows * 70;
 			// The scroll view opens only when the rows of 70 px exceed the screen height minus 50;
 			// otherwise the list moves 51 px down.
-			if (num14 * 70 > Screen.height - 50)
+			if (visibleRows * 70 > Screen.height - 50)
 			{
 				flag = true;
-				constraintScrollPos = GUI.BeginScrollView(new Rect(0f, 50f, 220f, Screen.height - 50), constraintScrollPos, new Rect(0f, 0f, 200f, num14 * 70));
+				constraintScrollPos = GUI.BeginScrollView(new Rect(0f, 50f, 220f, Screen.height - 50), constraintScrollPos, new Rect(0f, 0f, 200f, visibleRows * 70));
 			}
 			else
 			{
 				flag = false;
-				num3 += 51f;
+				listTop += 51f;
 				listBottom += 51f;
 			}
-			int num15 = 0;
+			int row = 0;
 			for (int j = 0; j < maxSteps; j++)
 			{
 				if (futureMoves[j] == 0 && errNum[j] == 0 && newNodeNum[j] == 0 && !showAllConstraints)
@@ -1565,9 +1562,9 @@ public class RoomInstance : MonoBehaviour
 					// Scrolls 17 px per GUI call until the selected row is visible.
 					if (scrollingToSelection && flag)
 					{
-						if (!((float)(num15 * 70) < constraintScrollPos.y + 10f))
+						if (!((float)(row * 70) < constraintScrollPos.y + 10f))
 						{
-							if (!((float)(num15 * 70) > constraintScrollPos.y + (float)Screen.height - 120f))
+							if (!((float)(row * 70) > constraintScrollPos.y + (float)Screen.height - 120f))
 							{
 								scrollingToSelection = false;
 							}
@@ -1597,25 +1594,25 @@ public class RoomInstance : MonoBehaviour
 				{
 					GUI.color = new Color(1f, 0.7f, 0.7f);
 				}
-				string text2 = Solver._instance.newGameInstance.ConstType(j);
-				string text3 = RuntimeServices.op_Addition(RuntimeServices.op_Addition(Solver._instance.newGameInstance.ConstraintList[j].ToString(), "\n"), Solver._instance.newGameInstance.ConstraintList[j].GetType());
+				string constType = Solver._instance.newGameInstance.ConstType(j);
+				string constraintTip = RuntimeServices.op_Addition(RuntimeServices.op_Addition(Solver._instance.newGameInstance.ConstraintList[j].ToString(), "\n"), Solver._instance.newGameInstance.ConstraintList[j].GetType());
 				if (Solver._instance.newGameInstance.isHotConstraint(j))
 				{
 					Color color = GUI.color;
 					color.g = 0.75f + Mathf.Sin(Time.time * 8f) * 0.25f;
 					color.r = 0.75f + Mathf.Cos(Time.time * 8f) * 0.25f;
 					GUI.color = color;
-					GUI.DrawTexture(new Rect(1f, num3 + (float)(num15 * 70), 206f, 77f), constList[constraintLookup(text2) + ((newNodeNum[j] + errNum[j] > 0) ? 4 : 0)]);
-					GUI.Label(new Rect(1f, (float)(1 + 70 * num15) + num3, 206f, 21f), RuntimeServices.op_Addition("Unstable ", ConstraintNames[text2]), GUI.skin.customStyles[11]);
+					GUI.DrawTexture(new Rect(1f, listTop + (float)(row * 70), 206f, 77f), constList[constraintLookup(constType) + ((newNodeNum[j] + errNum[j] > 0) ? 4 : 0)]);
+					GUI.Label(new Rect(1f, (float)(1 + 70 * row) + listTop, 206f, 21f), RuntimeServices.op_Addition("Unstable ", ConstraintNames[constType]), GUI.skin.customStyles[11]);
 					color = Color.yellow;
 					color.a = 0.75f + Mathf.Cos(Time.time * 4f) * 0.25f;
 					GUI.color = color;
-					GUI.DrawTexture(new Rect(0f, (float)(70 * num15 - 1) + num3, 208f, 78f), signList[11]);
+					GUI.DrawTexture(new Rect(0f, (float)(70 * row - 1) + listTop, 208f, 78f), signList[11]);
 					// At newArcLimit or more it shows "Synergize!". Activation is allowed only
 					// while errNum is below the limit.
 					if (newNodeNum[j] + errNum[j] >= newArcLimit)
 					{
-						GUI.Label(new Rect(101f, 45f + (float)(num15 * 70) + num3, 98f, 24f), "Synergize!", GUI.skin.customStyles[11]);
+						GUI.Label(new Rect(101f, 45f + (float)(row * 70) + listTop, 98f, 24f), "Synergize!", GUI.skin.customStyles[11]);
 					}
 				}
 				else
@@ -1624,110 +1621,110 @@ public class RoomInstance : MonoBehaviour
 					{
 						GUI.color = Color.grey;
 					}
-					GUI.DrawTexture(new Rect(1f, (float)(70 * num15) + num3, 206f, 77f), constList[constraintLookup(text2) + ((newNodeNum[j] + errNum[j] > 0) ? 4 : 0)]);
-					GUI.Label(new Rect(1f, (float)(1 + 70 * num15) + num3, 206f, 21f), ConstraintNames[text2], GUI.skin.customStyles[11]);
+					GUI.DrawTexture(new Rect(1f, (float)(70 * row) + listTop, 206f, 77f), constList[constraintLookup(constType) + ((newNodeNum[j] + errNum[j] > 0) ? 4 : 0)]);
+					GUI.Label(new Rect(1f, (float)(1 + 70 * row) + listTop, 206f, 21f), ConstraintNames[constType], GUI.skin.customStyles[11]);
 					GUI.color = Color.yellow;
 					if (newNodeNum[j] + errNum[j] >= newArcLimit)
 					{
-						GUI.Label(new Rect(101f, 45f + (float)(num15 * 70) + num3, 98f, 24f), "Synergize!", GUI.skin.customStyles[11]);
+						GUI.Label(new Rect(101f, 45f + (float)(row * 70) + listTop, 98f, 24f), "Synergize!", GUI.skin.customStyles[11]);
 					}
 					else if (newNodeNum[j] + errNum[j] != 0)
 					{
-						GUI.Label(new Rect(101f, 45f + (float)(num15 * 70) + num3, 98f, 24f), (!Input.GetKey(KeyCode.LeftShift)) ? new GUIContent("Activate") : new GUIContent("Activate", text3), GUI.skin.customStyles[11]);
+						GUI.Label(new Rect(101f, 45f + (float)(row * 70) + listTop, 98f, 24f), (!Input.GetKey(KeyCode.LeftShift)) ? new GUIContent("Activate") : new GUIContent("Activate", constraintTip), GUI.skin.customStyles[11]);
 					}
 				}
 				if (Solver._instance.newGameInstance.ConAlpha0(j))
 				{
-					GUI.DrawTexture(new Rect(1f, (float)(70 * num15) + num3, 206f, 77f), FinalMessage);
+					GUI.DrawTexture(new Rect(1f, (float)(70 * row) + listTop, 206f, 77f), FinalMessage);
 				}
 				if (GUICursor.rollID > -1)
 				{
-					float num17 = 2f * Mathf.Sin(Time.time * 16f);
+					float pulse = 2f * Mathf.Sin(Time.time * 16f);
 					if (Solver._instance.newGameInstance.NonAlphaConstraints[j].getNodesOfLeft(Solver._instance.newGameInstance.NodeList).Count > 0 && Solver._instance.newGameInstance.NonAlphaConstraints[j].getNodesOfLeft(Solver._instance.newGameInstance.NodeList)[0].getID() == GUICursor.rollID)
 					{
 						GUI.color = colorList[2];
-						GUI.DrawTexture(new Rect(5f - num17, (float)(num15 * 70) + 35f + num3 - num17, 21f + 2f * num17, 21f + 2f * num17), signList[10]);
+						GUI.DrawTexture(new Rect(5f - pulse, (float)(row * 70) + 35f + listTop - pulse, 21f + 2f * pulse, 21f + 2f * pulse), signList[10]);
 					}
 					if (Solver._instance.newGameInstance.NonAlphaConstraints[j].getNodesOfRight(Solver._instance.newGameInstance.NodeList).Count > 0 && Solver._instance.newGameInstance.NonAlphaConstraints[j].getNodesOfRight(Solver._instance.newGameInstance.NodeList)[0].getID() == GUICursor.rollID)
 					{
 						GUI.color = colorList[0];
-						GUI.DrawTexture(new Rect(76f - num17, (float)(num15 * 70) + 35f + num3 - num17, 21f + 2f * num17, 21f + 2f * num17), signList[10]);
+						GUI.DrawTexture(new Rect(76f - pulse, (float)(row * 70) + 35f + listTop - pulse, 21f + 2f * pulse, 21f + 2f * pulse), signList[10]);
 					}
 				}
 				GUI.color = Color.white;
 				if (j == stepNum)
 				{
-					GUI.Label(new Rect(95f, 18 + num15 * 70 + num3, 100f, 30f), RuntimeServices.op_Addition(string.Empty, newNodeNum[j] + errNum[j] / 2), mySkin.customStyles[14]);
+					GUI.Label(new Rect(95f, 18 + row * 70 + listTop, 100f, 30f), RuntimeServices.op_Addition(string.Empty, newNodeNum[j] + errNum[j] / 2), mySkin.customStyles[14]);
 				}
 				else if (newNodeNum[j] + errNum[j] > 0)
 				{
 					if (futureMoves[j] < 0)
 					{
-						GUI.Label(new Rect(95f, 16 + num15 * 70 + num3, 100f, 46f), RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(string.Empty, newNodeNum[j] + errNum[j] / 2), " "), futureMoves[j]), mySkin.customStyles[14]);
+						GUI.Label(new Rect(95f, 16 + row * 70 + listTop, 100f, 46f), RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(string.Empty, newNodeNum[j] + errNum[j] / 2), " "), futureMoves[j]), mySkin.customStyles[14]);
 					}
 					else if (futureMoves[j] > 0)
 					{
-						GUI.Label(new Rect(95f, 16 + num15 * 70 + num3, 100f, 46f), RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(string.Empty, newNodeNum[j] + errNum[j] / 2), " +"), futureMoves[j]), mySkin.customStyles[14]);
+						GUI.Label(new Rect(95f, 16 + row * 70 + listTop, 100f, 46f), RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(string.Empty, newNodeNum[j] + errNum[j] / 2), " +"), futureMoves[j]), mySkin.customStyles[14]);
 					}
 					else
 					{
-						GUI.Label(new Rect(95f, 16 + num15 * 70 + num3, 100f, 46f), RuntimeServices.op_Addition(string.Empty, newNodeNum[j] + errNum[j] / 2), mySkin.customStyles[14]);
+						GUI.Label(new Rect(95f, 16 + row * 70 + listTop, 100f, 46f), RuntimeServices.op_Addition(string.Empty, newNodeNum[j] + errNum[j] / 2), mySkin.customStyles[14]);
 					}
 				}
 				else if (futureMoves[j] < 0)
 				{
-					GUI.Label(new Rect(95f, 16 + num15 * 70 + num3, 100f, 46f), RuntimeServices.op_Addition(string.Empty, futureMoves[j]), mySkin.customStyles[14]);
+					GUI.Label(new Rect(95f, 16 + row * 70 + listTop, 100f, 46f), RuntimeServices.op_Addition(string.Empty, futureMoves[j]), mySkin.customStyles[14]);
 				}
 				else if (futureMoves[j] > 0)
 				{
-					GUI.Label(new Rect(95f, 16 + num15 * 70 + num3, 100f, 46f), RuntimeServices.op_Addition("+", futureMoves[j]), mySkin.customStyles[14]);
+					GUI.Label(new Rect(95f, 16 + row * 70 + listTop, 100f, 46f), RuntimeServices.op_Addition("+", futureMoves[j]), mySkin.customStyles[14]);
 				}
 				GUI.color = Color.white;
-				bool flag3 = false;
+				bool isSelectedRow = false;
 				if (j == stepNum)
 				{
-					flag3 = true;
-					GUI.DrawTexture(new Rect(1f, (float)(70 * num15) + num3, 206f, 77f), signList[11]);
-					vector = new UnityEngine.Vector2(160f, (float)(50 + num15 * 70) + num3);
+					isSelectedRow = true;
+					GUI.DrawTexture(new Rect(1f, (float)(70 * row) + listTop, 206f, 77f), signList[11]);
+					plusLabelPos = new UnityEngine.Vector2(160f, (float)(50 + row * 70) + listTop);
 					if (newNodeNum[j] + errNum[j] > 0 && errNum[j] < newArcLimit)
 					{
 						if (!SynergyMode)
 						{
-							GUI.DrawTexture(new Rect(101f, 45f + (float)(num15 * 70) + num3, 98f, 24f), signList[6]);
-							UnityEngine.Vector2 vector2 = (UnityEngine.Vector2)Input.mousePosition;
-							vector2.y = (float)Screen.height - vector2.y;
-							if (new Rect(101f, 45f + (float)(num15 * 70) + num3, 98f, 24f).Contains(vector2))
+							GUI.DrawTexture(new Rect(101f, 45f + (float)(row * 70) + listTop, 98f, 24f), signList[6]);
+							UnityEngine.Vector2 guiMouse = (UnityEngine.Vector2)Input.mousePosition;
+							guiMouse.y = (float)Screen.height - guiMouse.y;
+							if (new Rect(101f, 45f + (float)(row * 70) + listTop, 98f, 24f).Contains(guiMouse))
 							{
-								flag3 = true;
+								isSelectedRow = true;
 							}
 							if (GameMaster.isTutorial && (GameMaster.tutorialStep == 1 || GameMaster.tutorialStep == 3))
 							{
 								if (flag)
 								{
-									GameMaster.tutorialTarget = new Rect(101f, 45f + (float)(num15 * 70) + num3 + 50f - constraintScrollPos.y, 98f, 24f);
+									GameMaster.tutorialTarget = new Rect(101f, 45f + (float)(row * 70) + listTop + 50f - constraintScrollPos.y, 98f, 24f);
 								}
 								else
 								{
-									GameMaster.tutorialTarget = new Rect(101f, 45f + (float)(num15 * 70) + num3, 98f, 24f);
+									GameMaster.tutorialTarget = new Rect(101f, 45f + (float)(row * 70) + listTop, 98f, 24f);
 								}
 								GameMaster.tutorialText = "Press this button to activate this command.";
 							}
-							if (GUI.Button(new Rect(101f, 45f + (float)(num15 * 70) + num3, 98f, 24f), new GUIContent(string.Empty, (!(Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift))) ? "Create all of the links this command requires.\n  Points are awarded for links created plus new links added to other commands" : text3), blankStyle))
+							if (GUI.Button(new Rect(101f, 45f + (float)(row * 70) + listTop, 98f, 24f), new GUIContent(string.Empty, (!(Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift))) ? "Create all of the links this command requires.\n  Points are awarded for links created plus new links added to other commands" : constraintTip), blankStyle))
 							{
 								GameMaster.playSound("Pickup");
 								// Counts the step's own links plus the previewed change for every
 								// step. Only the positive previews add to linkBonus.
-								int num18 = newNodeNum[j] + errNum[j];
-								for (int num19 = 0; num19 < maxSteps; num19++)
+								int newLinkCount = newNodeNum[j] + errNum[j];
+								for (int stepIndex = 0; stepIndex < maxSteps; stepIndex++)
 								{
-									num18 += futureMoves[num19];
-									if (futureMoves[num19] > 0)
+									newLinkCount += futureMoves[stepIndex];
+									if (futureMoves[stepIndex] > 0)
 									{
-										linkBonus += futureMoves[num19];
+										linkBonus += futureMoves[stepIndex];
 									}
 								}
 								pointGainedTime = Time.time;
-								pointGainedString = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("+", lastCalcMovePoints), "\nNew Links: "), num18);
+								pointGainedString = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("+", lastCalcMovePoints), "\nNew Links: "), newLinkCount);
 								sampleSynergies = new System.Collections.Generic.Dictionary<long, int>();
 								currentSelection = null;
 								currentSelectionID = -1L;
@@ -1737,18 +1734,18 @@ public class RoomInstance : MonoBehaviour
 								userClicks++;
 								// maxSteps before activation. If activation adds constraints, the
 								// click goal is raised to 120% of the new count.
-								long num20 = maxSteps;
-								long[] array = Solver._instance.newGameInstance.ActivateStep(stepNum);
+								long stepsBefore = maxSteps;
+								long[] newBotIDs = Solver._instance.newGameInstance.ActivateStep(stepNum);
 								nextBotType = 2;
-								if (array.Length > 0)
+								if (newBotIDs.Length > 0)
 								{
-									generateNewBots(array);
-									unstableMinus -= array.Length;
+									generateNewBots(newBotIDs);
+									unstableMinus -= newBotIDs.Length;
 								}
 								resetMissingLinkCount();
 								getCount();
-								int num22 = stepNum;
-								bool flag4 = false;
+								int previousStep = stepNum;
+								bool foundLater = false;
 								// Moves to the next later step with work; if there is none,
 								// searches back from the end. Once everything is done, the
 								// selection stays put.
@@ -1758,13 +1755,13 @@ public class RoomInstance : MonoBehaviour
 									{
 										if (newNodeNum[k] + errNum[k] > 0)
 										{
-											flag4 = true;
+											foundLater = true;
 											stepNum = k;
 											break;
 										}
 									}
 								}
-								if (!flag4)
+								if (!foundLater)
 								{
 									if (stepNum > Solver._instance.newGameInstance.TotalConstraints() - 1)
 									{
@@ -1783,7 +1780,7 @@ public class RoomInstance : MonoBehaviour
 								}
 								if (remaining == 0)
 								{
-									stepNum = num22;
+									stepNum = previousStep;
 								}
 								scrollingToSelection = flag;
 								// Counted again after stepNum moves, because getCount recalculates
@@ -1801,15 +1798,15 @@ public class RoomInstance : MonoBehaviour
 								makeConnections();
 								computeFutureMoves();
 								changeGuard();
-								if (maxSteps > num20)
+								if (maxSteps > stepsBefore)
 								{
 									userClickGoal = (int)((float)maxSteps * 1.2f);
 								}
-								System.Collections.Generic.Dictionary<string, object> dictionary = new System.Collections.Generic.Dictionary<string, object>();
-								dictionary["w_time"] = GlobalData.WorldTime;
-								dictionary["type"] = "evt";
-								dictionary["name"] = "applyconstraint";
-								if (GlobalData.addEvent("FT", dictionary, true, string.Empty) && isTutorial && Solver.tutorialNumber == 1)
+								System.Collections.Generic.Dictionary<string, object> eventData = new System.Collections.Generic.Dictionary<string, object>();
+								eventData["w_time"] = GlobalData.WorldTime;
+								eventData["type"] = "evt";
+								eventData["name"] = "applyconstraint";
+								if (GlobalData.addEvent("FT", eventData, true, string.Empty) && isTutorial && Solver.tutorialNumber == 1)
 								{
 									GameMaster.tutorialStep = 2;
 								}
@@ -1828,29 +1825,29 @@ public class RoomInstance : MonoBehaviour
 									{
 										finalElapsedTimeInt = Mathf.RoundToInt(Time.time - startTime);
 										finalElapsedTimeInt = Mathf.Max(finalElapsedTimeInt, 1);
-										float num24 = computeEfficency();
-										if (num24 < 0.75f)
+										float efficiency = computeEfficency();
+										if (efficiency < 0.75f)
 										{
-											num24 = 0.75f;
+											efficiency = 0.75f;
 											factoryEfficiency = 0.75f;
 										}
-										computedEfficiency = (int)Mathf.Floor(100f * num24);
+										computedEfficiency = (int)Mathf.Floor(100f * efficiency);
 									}
 								}
 							}
 						}
 					}
-					else if (newNodeNum[j] + errNum[j] > 0 && !SynergyMode && GUI.Button(new Rect(101f, 45f + (float)(num15 * 70) + num3, 98f, 24f), new GUIContent(string.Empty, "This command cannot be activated because it will create too many links.  Use synergy or activate other commands which might reduce the number of links required"), blankStyle))
+					else if (newNodeNum[j] + errNum[j] > 0 && !SynergyMode && GUI.Button(new Rect(101f, 45f + (float)(row * 70) + listTop, 98f, 24f), new GUIContent(string.Empty, "This command cannot be activated because it will create too many links.  Use synergy or activate other commands which might reduce the number of links required"), blankStyle))
 					{
-						long num26 = FindBestSynergy();
-						Rigidbody body2 = getBody(num26);
-						currentSelection = body2.transform;
-						BotController.focusedObject = body2;
-						selectedID = num26;
+						long bestSynergyID = FindBestSynergy();
+						Rigidbody body = getBody(bestSynergyID);
+						currentSelection = body.transform;
+						BotController.focusedObject = body;
+						selectedID = bestSynergyID;
 						clearLines();
 					}
 				}
-				if (GUI.Button(new Rect(1f, (float)(70 * num15) + num3, 206f, 77f), (!flag3) ? new GUIContent(string.Empty, (!(Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift))) ? "Select this Command\nRobots will reorganize to illustrate the connections to be created" : text3) : new GUIContent(string.Empty), blankStyle))
+				if (GUI.Button(new Rect(1f, (float)(70 * row) + listTop, 206f, 77f), (!isSelectedRow) ? new GUIContent(string.Empty, (!(Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift))) ? "Select this Command\nRobots will reorganize to illustrate the connections to be created" : constraintTip) : new GUIContent(string.Empty), blankStyle))
 				{
 					if (SynergyList.Count > 0)
 					{
@@ -1884,11 +1881,11 @@ public class RoomInstance : MonoBehaviour
 					arrange();
 					changeGuard();
 				}
-				num15++;
+				row++;
 			}
 			if (gameMode == 1 && calcMovePoints != 0 && newNodeNum[stepNum] + errNum[stepNum] < newArcLimit)
 			{
-				GUI.Label(new Rect(vector.x, vector.y, 38f, 20f), RuntimeServices.op_Addition("+", calcMovePoints), mySkin.customStyles[15]);
+				GUI.Label(new Rect(plusLabelPos.x, plusLabelPos.y, 38f, 20f), RuntimeServices.op_Addition("+", calcMovePoints), mySkin.customStyles[15]);
 			}
 			if (flag)
 			{
@@ -1911,14 +1908,14 @@ public class RoomInstance : MonoBehaviour
 		{
 			// ConstNodes(stepNum)[0] gets the V marker and [1] gets the W marker. The markers park
 			// at y -20000 while their robot is airborne (y of 2 or more).
-			long target = Solver._instance.newGameInstance.ConstNodes(stepNum)[0];
-			long target2 = Solver._instance.newGameInstance.ConstNodes(stepNum)[1];
+			long vNodeID = Solver._instance.newGameInstance.ConstNodes(stepNum)[0];
+			long wNodeID = Solver._instance.newGameInstance.ConstNodes(stepNum)[1];
 			if (W_indicatorObject != null)
 			{
-				rigidbody = getBody(target2);
-				if (rigidbody != null && rigidbody.transform.position.y < 2f)
+				robotBody = getBody(wNodeID);
+				if (robotBody != null && robotBody.transform.position.y < 2f)
 				{
-					W_indicatorObject.transform.position = rigidbody.transform.position + Vector3.up * 0.2f;
+					W_indicatorObject.transform.position = robotBody.transform.position + Vector3.up * 0.2f;
 					W_indicatorObject.renderer.material.SetColor("_TintColor", new Color(1f, 1f, 0.25f, 0.8f));
 				}
 				else
@@ -1930,17 +1927,17 @@ public class RoomInstance : MonoBehaviour
 			}
 			if (V_indicatorObject != null)
 			{
-				rigidbody = getBody(target);
-				if (rigidbody != null && rigidbody.transform.position.y < 2f)
+				robotBody = getBody(vNodeID);
+				if (robotBody != null && robotBody.transform.position.y < 2f)
 				{
-					V_indicatorObject.transform.position = rigidbody.transform.position + Vector3.up * 0.2f;
+					V_indicatorObject.transform.position = robotBody.transform.position + Vector3.up * 0.2f;
 					V_indicatorObject.renderer.material.SetColor("_TintColor", new Color(0.3f, 0.5f, 1f, 0.8f));
 				}
 				else
 				{
-					Vector3 position2 = V_indicatorObject.transform.position;
-					position2.y = -20000f;
-					V_indicatorObject.transform.position = position2;
+					Vector3 position = V_indicatorObject.transform.position;
+					position.y = -20000f;
+					V_indicatorObject.transform.position = position;
 				}
 			}
 		}
@@ -1965,19 +1962,19 @@ public class RoomInstance : MonoBehaviour
 				break;
 			}
 			listBottom = 0f;
-			UnityEngine.Vector2 vector4 = new UnityEngine.Vector2((float)((Screen.width - 900) / 2 + 262), (float)((Screen.height - 610) / 2 + 113));
-			GUI_tools.GUI_NiceRect(new Rect(vector4.x, vector4.y, 373f, 378f), (Texture2D)sliderZone[0]);
+			UnityEngine.Vector2 reportPos = new UnityEngine.Vector2((float)((Screen.width - 900) / 2 + 262), (float)((Screen.height - 610) / 2 + 113));
+			GUI_tools.GUI_NiceRect(new Rect(reportPos.x, reportPos.y, 373f, 378f), (Texture2D)sliderZone[0]);
 			GUI.color = new Color(1f, 0.89f, 0f);
-			GUI.Label(new Rect(vector4.x + 9f, vector4.y + 9f, 356f, 32f), "MISSION TASK REPORT", mySkin.customStyles[4]);
+			GUI.Label(new Rect(reportPos.x + 9f, reportPos.y + 9f, 356f, 32f), "MISSION TASK REPORT", mySkin.customStyles[4]);
 			GUI.color = Color.white;
-			GUI.Label(new Rect(vector4.x + 13f, vector4.y + 47f, 345f, 97f), RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=20>The Circuitbot team has been configured for automated operation. The Robots will now complete the task ", factoryName), ".</size>"), mySkin.customStyles[5]);
-			float num20 = 146f;
-			GUI.Label(new Rect(vector4.x + 8f, vector4.y + num20, 198f, 29f), "<size=20>Links Created</size>", mySkin.customStyles[6]);
-			GUI.Label(new Rect(vector4.x + 224f, vector4.y + num20 - 8f, 138f, 29f), RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=28>", (float)Solver._instance.newGameInstance.PointsTo().Length / 2f), "</size> <size=20>links</size>"), mySkin.customStyles[5]);
-			num20 += 30f;
-			GUI.Label(new Rect(vector4.x + 8f, vector4.y + num20, 198f, 29f), "<size=20>Command Bonus</size>", mySkin.customStyles[6]);
-			GUI.Label(new Rect(vector4.x + 224f, vector4.y + num20 - 8f, 138f, 29f), RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=28>", linkBonus), "</size> <size=20>links</size>"), mySkin.customStyles[5]);
-			num20 += 30f;
+			GUI.Label(new Rect(reportPos.x + 13f, reportPos.y + 47f, 345f, 97f), RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=20>The Circuitbot team has been configured for automated operation. The Robots will now complete the task ", factoryName), ".</size>"), mySkin.customStyles[5]);
+			float rowY = 146f;
+			GUI.Label(new Rect(reportPos.x + 8f, reportPos.y + rowY, 198f, 29f), "<size=20>Links Created</size>", mySkin.customStyles[6]);
+			GUI.Label(new Rect(reportPos.x + 224f, reportPos.y + rowY - 8f, 138f, 29f), RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=28>", (float)Solver._instance.newGameInstance.PointsTo().Length / 2f), "</size> <size=20>links</size>"), mySkin.customStyles[5]);
+			rowY += 30f;
+			GUI.Label(new Rect(reportPos.x + 8f, reportPos.y + rowY, 198f, 29f), "<size=20>Command Bonus</size>", mySkin.customStyles[6]);
+			GUI.Label(new Rect(reportPos.x + 224f, reportPos.y + rowY - 8f, 138f, 29f), RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=28>", linkBonus), "</size> <size=20>links</size>"), mySkin.customStyles[5]);
+			rowY += 30f;
 			Color faded;
 			if (synergyMinus == 0)
 			{
@@ -1985,34 +1982,34 @@ public class RoomInstance : MonoBehaviour
 				faded.a = 0.25f;
 				GUI.color = faded;
 			}
-			GUI.Label(new Rect(vector4.x + 8f, vector4.y + num20, 198f, 29f), "<size=20>Synergy Effect</size>", mySkin.customStyles[6]);
-			GUI.Label(new Rect(vector4.x + 224f, vector4.y + num20 - 8f, 138f, 29f), RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=28>", synergyMinus), "</size> <size=20>links</size>"), mySkin.customStyles[5]);
-			num20 += 30f;
+			GUI.Label(new Rect(reportPos.x + 8f, reportPos.y + rowY, 198f, 29f), "<size=20>Synergy Effect</size>", mySkin.customStyles[6]);
+			GUI.Label(new Rect(reportPos.x + 224f, reportPos.y + rowY - 8f, 138f, 29f), RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=28>", synergyMinus), "</size> <size=20>links</size>"), mySkin.customStyles[5]);
+			rowY += 30f;
 			faded = GUI.color;
 			faded.a = (unstableMinus == 0) ? 0.25f : 1f;
 			GUI.color = faded;
-			GUI.Label(new Rect(vector4.x + 8f, vector4.y + num20, 198f, 29f), "<size=20>Unstable Robots</size>", mySkin.customStyles[6]);
-			GUI.Label(new Rect(vector4.x + 224f, vector4.y + num20 - 8f, 138f, 29f), RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=28>", unstableMinus), "</size> <size=20>Robots</size>"), mySkin.customStyles[5]);
-			num20 += 30f;
+			GUI.Label(new Rect(reportPos.x + 8f, reportPos.y + rowY, 198f, 29f), "<size=20>Unstable Robots</size>", mySkin.customStyles[6]);
+			GUI.Label(new Rect(reportPos.x + 224f, reportPos.y + rowY - 8f, 138f, 29f), RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=28>", unstableMinus), "</size> <size=20>Robots</size>"), mySkin.customStyles[5]);
+			rowY += 30f;
 			faded = GUI.color;
 			faded.a = 1f;
 			GUI.color = faded;
-			GUI.Label(new Rect(vector4.x + 8f, vector4.y + num20, 198f, 29f), "<size=20>Total Score</size>", mySkin.customStyles[6]);
+			GUI.Label(new Rect(reportPos.x + 8f, reportPos.y + rowY, 198f, 29f), "<size=20>Total Score</size>", mySkin.customStyles[6]);
 			// Total score is links plus the signed synergy and unstable terms plus the bonus,
 			// never below 0.
-			GUI.Label(new Rect(vector4.x + 224f, vector4.y + num20 - 8f, 138f, 29f), RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=28>", Mathf.Max((float)Solver._instance.newGameInstance.PointsTo().Length / 2f + (float)synergyMinus + (float)unstableMinus + (float)linkBonus, 0f)), "</size>"), mySkin.customStyles[5]);
-			num20 += 35f;
-			GUI.Label(new Rect(vector4.x + 8f, vector4.y + num20, 198f, 29f), "<size=20>Operation Efficiency</size>", mySkin.customStyles[6]);
-			GUI.Label(new Rect(vector4.x + 224f, vector4.y + num20 - 8f, 138f, 29f), RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=28>", computedEfficiency), "</size> <size=20>%</size>"), mySkin.customStyles[5]);
-			num20 += 30f;
+			GUI.Label(new Rect(reportPos.x + 224f, reportPos.y + rowY - 8f, 138f, 29f), RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=28>", Mathf.Max((float)Solver._instance.newGameInstance.PointsTo().Length / 2f + (float)synergyMinus + (float)unstableMinus + (float)linkBonus, 0f)), "</size>"), mySkin.customStyles[5]);
+			rowY += 35f;
+			GUI.Label(new Rect(reportPos.x + 8f, reportPos.y + rowY, 198f, 29f), "<size=20>Operation Efficiency</size>", mySkin.customStyles[6]);
+			GUI.Label(new Rect(reportPos.x + 224f, reportPos.y + rowY - 8f, 138f, 29f), RuntimeServices.op_Addition(RuntimeServices.op_Addition("<size=28>", computedEfficiency), "</size> <size=20>%</size>"), mySkin.customStyles[5]);
+			rowY += 30f;
 			if (!roomIsClosing)
 			{
 				if (GameMaster.isTutorial && GameMaster.tutorialStep < 5 && GameMaster.tutorialStep != 2 && Solver._instance.newGameInstance.tutorialNumber == 1)
 				{
-					GameMaster.tutorialTarget = new Rect(vector4.x + 212f, vector4.y + 328f, 146f, 37f);
+					GameMaster.tutorialTarget = new Rect(reportPos.x + 212f, reportPos.y + 328f, 146f, 37f);
 					GameMaster.tutorialText = "Click this button to Complete the robot's programming.";
 				}
-				if (GUI.Button(new Rect(vector4.x + 212f, vector4.y + 328f, 146f, 37f), new GUIContent("<size=18>Complete</size>", "The robots will take over the building process from here"), mySkin.customStyles[12]))
+				if (GUI.Button(new Rect(reportPos.x + 212f, reportPos.y + 328f, 146f, 37f), new GUIContent("<size=18>Complete</size>", "The robots will take over the building process from here"), mySkin.customStyles[12]))
 				{
 					if (GameMaster.isTutorial)
 					{
@@ -2025,7 +2022,7 @@ public class RoomInstance : MonoBehaviour
 					GlobalData.planetLandingComplete();
 					StartCoroutine(GameMaster.fadeSoundsAndGo("Planetary"));
 				}
-				if (GUI.Button(new Rect(vector4.x + 23f, vector4.y + 328f, 146f, 37f), new GUIContent("<size=18>Retry</size>", "If you think you could get a higher score, try again"), mySkin.customStyles[12]))
+				if (GUI.Button(new Rect(reportPos.x + 23f, reportPos.y + 328f, 146f, 37f), new GUIContent("<size=18>Retry</size>", "If you think you could get a higher score, try again"), mySkin.customStyles[12]))
 				{
 					if (GameMaster.isTutorial)
 					{
@@ -2045,8 +2042,8 @@ public class RoomInstance : MonoBehaviour
 				Color backgroundColor = GUI.backgroundColor;
 				GUI.contentColor = dimcolor;
 				GUI.backgroundColor = dimcolor;
-				GUI.Button(new Rect(vector4.x + 212f, vector4.y + 328f, 146f, 37f), new GUIContent("<size=18>Complete</size>", "The robots will take over the building process from here"), mySkin.customStyles[12]);
-				GUI.Button(new Rect(vector4.x + 23f, vector4.y + 328f, 146f, 37f), new GUIContent("<size=18>Retry</size>", "If you think you could get a higher score, try again"), mySkin.customStyles[12]);
+				GUI.Button(new Rect(reportPos.x + 212f, reportPos.y + 328f, 146f, 37f), new GUIContent("<size=18>Complete</size>", "The robots will take over the building process from here"), mySkin.customStyles[12]);
+				GUI.Button(new Rect(reportPos.x + 23f, reportPos.y + 328f, 146f, 37f), new GUIContent("<size=18>Retry</size>", "If you think you could get a higher score, try again"), mySkin.customStyles[12]);
 				GUI.contentColor = contentColor;
 				GUI.backgroundColor = backgroundColor;
 			}
@@ -2077,21 +2074,21 @@ public class RoomInstance : MonoBehaviour
 		}
 		else
 		{
-			int num = t % 60;
-			int num2 = t / 60;
-			result = ((num >= 10) ? RuntimeServices.op_Addition(RuntimeServices.op_Addition(num2, ":"), num) : RuntimeServices.op_Addition(RuntimeServices.op_Addition(num2, ":0"), num));
+			int seconds = t % 60;
+			int minutes = t / 60;
+			result = ((seconds >= 10) ? RuntimeServices.op_Addition(RuntimeServices.op_Addition(minutes, ":"), seconds) : RuntimeServices.op_Addition(RuntimeServices.op_Addition(minutes, ":0"), seconds));
 		}
 		return result;
 	}
 
 	private void makeTimings()
 	{
-		string text = Solver._instance.newGameInstance.ConstType(stepNum);
-		if (text == "alpha0")
+		string constType = Solver._instance.newGameInstance.ConstType(stepNum);
+		if (constType == "alpha0")
 		{
 			stepTiming = new float[5];
 		}
-		else if (text == "alpha")
+		else if (constType == "alpha")
 		{
 			stepTiming = new float[5]
 			{
@@ -2102,7 +2099,7 @@ public class RoomInstance : MonoBehaviour
 				2f
 			};
 		}
-		else if (text == "beta")
+		else if (constType == "beta")
 		{
 			stepTiming = new float[5]
 			{
@@ -2113,7 +2110,7 @@ public class RoomInstance : MonoBehaviour
 				2f
 			};
 		}
-		else if (text == "gamma")
+		else if (constType == "gamma")
 		{
 			stepTiming = new float[5]
 			{
@@ -2124,7 +2121,7 @@ public class RoomInstance : MonoBehaviour
 				2f
 			};
 		}
-		else if (text == "delta")
+		else if (constType == "delta")
 		{
 			stepTiming = new float[5]
 			{
@@ -2154,15 +2151,15 @@ public class RoomInstance : MonoBehaviour
 	{
 		// Snapshots the graph and node list because activateSilent changes them; both are put back
 		// further down.
-		System.Collections.Generic.List<Arc> list = new System.Collections.Generic.List<Arc>();
-		list.AddRange(Solver._instance.newGameInstance.PointsToGraph);
-		System.Collections.Generic.List<Node> list2 = new System.Collections.Generic.List<Node>();
-		list2.AddRange(Solver._instance.newGameInstance.NodeList);
-		System.Collections.Hashtable hashtable = new System.Collections.Hashtable();
+		System.Collections.Generic.List<Arc> savedGraph = new System.Collections.Generic.List<Arc>();
+		savedGraph.AddRange(Solver._instance.newGameInstance.PointsToGraph);
+		System.Collections.Generic.List<Node> savedNodes = new System.Collections.Generic.List<Node>();
+		savedNodes.AddRange(Solver._instance.newGameInstance.NodeList);
+		System.Collections.Hashtable linksBefore = new System.Collections.Hashtable();
 		for (int i = 0; i < maxSteps; i++)
 		{
 			Solver._instance.newGameInstance.CalculateStep(i);
-			hashtable[i] = Solver._instance.newGameInstance.GetNewLinks(i) as long[];
+			linksBefore[i] = Solver._instance.newGameInstance.GetNewLinks(i);
 		}
 		// A trial activation used only for the preview; the real activation is ActivateStep on
 		// click.
@@ -2178,47 +2175,46 @@ public class RoomInstance : MonoBehaviour
 		{
 			futureMoves[j] = 0;
 		}
-		for (int num = 0; num < maxSteps; num++)
+		for (int step = 0; step < maxSteps; step++)
 		{
-			Solver._instance.newGameInstance.CalculateStep(num);
-			int num2 = 0;
-			int num3 = 0;
-			if (!RuntimeServices.EqualityOperator(Solver._instance.newGameInstance.GetNewLinks(num), null))
+			Solver._instance.newGameInstance.CalculateStep(step);
+			int afterLength = 0;
+			int beforeLength = 0;
+			if (!RuntimeServices.EqualityOperator(Solver._instance.newGameInstance.GetNewLinks(step), null))
 			{
-				num2 = (Solver._instance.newGameInstance.GetNewLinks(num) as long[]).Length;
+				afterLength = Solver._instance.newGameInstance.GetNewLinks(step).Length;
 			}
-			if (!RuntimeServices.EqualityOperator(hashtable[num], null))
+			if (!RuntimeServices.EqualityOperator(linksBefore[step], null))
 			{
-				num3 = (hashtable[num] as long[]).Length;
+				beforeLength = (linksBefore[step] as long[]).Length;
 			}
 			// Difference of link-pair counts after and before silently activating the current
 			// step, halved to give links. Example: 10 ids after and 4 before gives +3.
-			int num4 = (num2 - num3) / 2;
-			futureMoves[num] = num4;
+			futureMoves[step] = (afterLength - beforeLength) / 2;
 		}
-		Solver._instance.newGameInstance.PointsToGraph = list;
-		Solver._instance.newGameInstance.NodeList = list2;
+		Solver._instance.newGameInstance.PointsToGraph = savedGraph;
+		Solver._instance.newGameInstance.NodeList = savedNodes;
 		resetMissingLinkCount();
 		getCount();
 		Solver._instance.newGameInstance.CalculateStep(stepNum);
-		long[] array2 = (stepNum < maxSteps) ? Solver._instance.newGameInstance.FindActiveNodes(stepNum) : new long[0];
-		System.Collections.Generic.List<long> list3 = new System.Collections.Generic.List<long>();
+		long[] activeNodes = (stepNum < maxSteps) ? Solver._instance.newGameInstance.FindActiveNodes(stepNum) : new long[0];
+		System.Collections.Generic.List<long> excluded = new System.Collections.Generic.List<long>();
 		// Robots that the step needs but that are absent are queued here. findRelated takes them
 		// first, and changeGuard swaps robots in for them.
 		robotsNotPresent = new System.Collections.Generic.List<long>();
 		System.Collections.Generic.List<long> immediateNodes = Solver._instance.newGameInstance.ImmediateNodes;
 		for (int l = 0; l < immediateNodes.Count; l++)
 		{
-			if (!list3.Contains(immediateNodes[l]) && !robotsNotPresent.Contains(immediateNodes[l]))
+			if (!excluded.Contains(immediateNodes[l]) && !robotsNotPresent.Contains(immediateNodes[l]))
 			{
 				robotsNotPresent.Add(immediateNodes[l]);
 			}
 		}
-		for (int m = 0; m < array2.Length; m++)
+		for (int m = 0; m < activeNodes.Length; m++)
 		{
-			if (!list3.Contains(array2[m]) && !robotsNotPresent.Contains(array2[m]))
+			if (!excluded.Contains(activeNodes[m]) && !robotsNotPresent.Contains(activeNodes[m]))
 			{
-				robotsNotPresent.Add(array2[m]);
+				robotsNotPresent.Add(activeNodes[m]);
 			}
 		}
 	}
@@ -2227,33 +2223,33 @@ public class RoomInstance : MonoBehaviour
 	{
 		if (robotsNotPresent.Count > 0)
 		{
-			System.Collections.Generic.List<long> list = new System.Collections.Generic.List<long>();
-			list.AddRange(nodeList);
-			System.Collections.Generic.List<long> list2 = new System.Collections.Generic.List<long>();
-			System.Collections.Generic.List<long> list3 = new System.Collections.Generic.List<long>();
-			Rigidbody rigidbody = null;
+			System.Collections.Generic.List<long> idleNodes = new System.Collections.Generic.List<long>();
+			idleNodes.AddRange(nodeList);
+			System.Collections.Generic.List<long> missingNodes = new System.Collections.Generic.List<long>();
+			System.Collections.Generic.List<long> activeNodes = new System.Collections.Generic.List<long>();
+			Rigidbody body = null;
 			BotController botController = null;
 			for (int i = 0; i < Solver._instance.newGameInstance.ImmediateNodes.Count; i++)
 			{
 				if (!nodeList.Contains(Solver._instance.newGameInstance.ImmediateNodes[i]))
 				{
-					list2.Add(Solver._instance.newGameInstance.ImmediateNodes[i]);
+					missingNodes.Add(Solver._instance.newGameInstance.ImmediateNodes[i]);
 				}
 				else
 				{
-					list.Remove(Solver._instance.newGameInstance.ImmediateNodes[i]);
+					idleNodes.Remove(Solver._instance.newGameInstance.ImmediateNodes[i]);
 				}
 			}
 			for (int i = 0; i < nodeList.Count; i++)
 			{
-				rigidbody = getBody(nodeList[i]);
-				if (rigidbody != null)
+				body = getBody(nodeList[i]);
+				if (body != null)
 				{
-					botController = rigidbody.gameObject.GetComponent(typeof(BotController)) as BotController;
-					if (botController.proxyID > -1L && list2.Contains(botController.proxyID))
+					botController = body.gameObject.GetComponent(typeof(BotController)) as BotController;
+					if (botController.proxyID > -1L && missingNodes.Contains(botController.proxyID))
 					{
-						list.Remove(nodeList[i]);
-						list2.Remove(botController.proxyID);
+						idleNodes.Remove(nodeList[i]);
+						missingNodes.Remove(botController.proxyID);
 					}
 				}
 			}
@@ -2261,26 +2257,26 @@ public class RoomInstance : MonoBehaviour
 			{
 				if (Solver._instance.newGameInstance.ActiveNodes.Contains(nodeList[i]))
 				{
-					list.Remove(nodeList[i]);
-					list3.Add(nodeList[i]);
+					idleNodes.Remove(nodeList[i]);
+					activeNodes.Add(nodeList[i]);
 				}
 			}
 			// Borrows active robots only when there are too few idle ones for the missing nodes.
-			while (list.Count < list2.Count && list3.Count > 0)
+			while (idleNodes.Count < missingNodes.Count && activeNodes.Count > 0)
 			{
-				list.Add(list3[0]);
-				list3.RemoveAt(0);
+				idleNodes.Add(activeNodes[0]);
+				activeNodes.RemoveAt(0);
 			}
-			int num2 = Mathf.Min(list2.Count, list.Count);
-			for (int i = 0; i < num2; i++)
+			int swapCount = Mathf.Min(missingNodes.Count, idleNodes.Count);
+			for (int i = 0; i < swapCount; i++)
 			{
-				rigidbody = getBody(list[i]);
-				if (rigidbody == null)
+				body = getBody(idleNodes[i]);
+				if (body == null)
 				{
 					continue;
 				}
-				botController = rigidbody.gameObject.GetComponent(typeof(BotController)) as BotController;
-				botController.proxyID = list2[i];
+				botController = body.gameObject.GetComponent(typeof(BotController)) as BotController;
+				botController.proxyID = missingNodes[i];
 				// Bots still falling or leaving are replaced at once at their current spot rather
 				// than sent off again.
 				if (botController.isFalling || botController.flyingAway)
@@ -2289,31 +2285,31 @@ public class RoomInstance : MonoBehaviour
 					{
 						botController.stopDrop();
 					}
-					Vector3 position = rigidbody.transform.position;
+					Vector3 position = body.transform.position;
 					botController.removeColliders(transform);
-					flewAway(rigidbody.gameObject, list[i], position, list2[i]);
+					flewAway(body.gameObject, idleNodes[i], position, missingNodes[i]);
 					continue;
 				}
-				rigidbody.gameObject.SendMessage("FlyAway");
-				robotsNotPresent.Remove(list2[i]);
+				body.gameObject.SendMessage("FlyAway");
+				robotsNotPresent.Remove(missingNodes[i]);
 				// Moves the id to the front so the next findRelated drops it first.
-				robotsNotPresent.Insert(0, list2[i]);
+				robotsNotPresent.Insert(0, missingNodes[i]);
 			}
 		}
 	}
 
 	private string outList(System.Collections.Generic.List<long> aList)
 	{
-		string text = "[";
+		string result = "[";
 		for (int i = 0; i < aList.Count; i++)
 		{
 			if (i > 0)
 			{
-				text = RuntimeServices.op_Addition(text, ",");
+				result = RuntimeServices.op_Addition(result, ",");
 			}
-			text = RuntimeServices.op_Addition(text, aList[i]);
+			result = RuntimeServices.op_Addition(result, aList[i]);
 		}
-		return RuntimeServices.op_Addition(text, "]");
+		return RuntimeServices.op_Addition(result, "]");
 	}
 
 	public static void flewAway(GameObject go, long tID, Vector3 pos, long proxyID)
@@ -2325,15 +2321,14 @@ public class RoomInstance : MonoBehaviour
 		// simply removed.
 		if (_instance.robotsNotPresent.Count > 0)
 		{
-			long num = proxyID;
 			_instance.robotsNotPresent.Remove(proxyID);
-			Transform transform = _instance.findRes("R_Energy");
+			Transform energyRes = _instance.findRes("R_Energy");
 			RaycastHit hitInfo = default(RaycastHit);
 			// terrainLayer is the value 256, so the ray hits only that layer.
 			Physics.Raycast(pos, Vector3.down, out hitInfo, 1000f, terrainLayer);
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(transform.gameObject, hitInfo.point + new Vector3(0f, 1f, 0f), Quaternion.identity);
-			_instance.makeBot(hitInfo.point + new Vector3(0f, 15f, 0f), num);
-			((BotController)_instance.getBody(num).gameObject.GetComponent(typeof(BotController))).autoFall(gameObject.transform, hitInfo.point + new Vector3(0f, 15f, 0f));
+			GameObject energyMarker = (GameObject)UnityEngine.Object.Instantiate(energyRes.gameObject, hitInfo.point + new Vector3(0f, 1f, 0f), Quaternion.identity);
+			_instance.makeBot(hitInfo.point + new Vector3(0f, 15f, 0f), proxyID);
+			((BotController)_instance.getBody(proxyID).gameObject.GetComponent(typeof(BotController))).autoFall(energyMarker.transform, hitInfo.point + new Vector3(0f, 15f, 0f));
 		}
 	}
 
@@ -2360,37 +2355,37 @@ public class RoomInstance : MonoBehaviour
 
 	private float computeEfficency()
 	{
-		float num = 0f;
+		float efficiency = 0f;
 		if (userClicks > 0)
 		{
-			num = 1f * (float)maxSteps / (1f * (float)userClicks);
+			efficiency = 1f * (float)maxSteps / (1f * (float)userClicks);
 		}
 		// Score ratio: links plus bonuses and penalties, divided by the link count. Integer
 		// division halves the PointsTo length first, and an empty link list makes the divisor
 		// zero.
-		float num3 = (0f + (float)(Solver._instance.newGameInstance.PointsTo().Length / 2) + (float)synergyMinus + (float)unstableMinus + (float)linkBonus) / (float)(Solver._instance.newGameInstance.PointsTo().Length / 2) * 1f;
+		float scoreRatio = (0f + (float)(Solver._instance.newGameInstance.PointsTo().Length / 2) + (float)synergyMinus + (float)unstableMinus + (float)linkBonus) / (float)(Solver._instance.newGameInstance.PointsTo().Length / 2) * 1f;
 		// Averages the click ratio and the score ratio equally.
-		num = Mathf.Lerp(num, num3, 0.5f);
+		efficiency = Mathf.Lerp(efficiency, scoreRatio, 0.5f);
 		// Only a quarter of the distance from 1 counts. Example: a blended 1.4 becomes 1 + 0.4 *
 		// 0.25 = 1.1.
-		num = 1f + (num - 1f) * 0.25f;
+		efficiency = 1f + (efficiency - 1f) * 0.25f;
 		// Anything under 0.8 drops to 0.75, so the range 0.75 to 0.8 can never occur.
-		if (num < 0.8f)
+		if (efficiency < 0.8f)
 		{
-			num = 0.75f;
+			efficiency = 0.75f;
 		}
-		if (num > 1.25f)
+		if (efficiency > 1.25f)
 		{
-			num = 1.25f;
+			efficiency = 1.25f;
 		}
 		// A level solved before any input always rates at exactly 1.
 		if (bSolvedAtStart)
 		{
-			num = 1f;
+			efficiency = 1f;
 		}
 		// Stores a percentage and then overwrites it with the fraction, so factoryEfficiency ends
 		// up as a fraction between 0.75 and 1.25.
-		_instance.factoryEfficiency = 100f * num;
+		_instance.factoryEfficiency = 100f * efficiency;
 		factoryEfficiency = _instance.factoryEfficiency / 100f;
 		return factoryEfficiency;
 	}
@@ -2423,10 +2418,10 @@ public class RoomInstance : MonoBehaviour
 	{
 		if (tTran)
 		{
-			Transform transform = tTran.FindChild("Point light");
-			transform.active = true;
-			transform.light.color = tColor;
-			transform.light.intensity = 4f;
+			Transform pointLight = tTran.FindChild("Point light");
+			pointLight.active = true;
+			pointLight.light.color = tColor;
+			pointLight.light.intensity = 4f;
 		}
 	}
 
@@ -2443,8 +2438,8 @@ public class RoomInstance : MonoBehaviour
 	{
 		if (tTran)
 		{
-			Transform transform = tTran.FindChild("Point light");
-			transform.active = false;
+			Transform pointLight = tTran.FindChild("Point light");
+			pointLight.active = false;
 		}
 	}
 
@@ -2483,13 +2478,13 @@ public class RoomInstance : MonoBehaviour
 
 	private static UnityScript.Lang.Array getChildren(Transform rootNode)
 	{
-		UnityScript.Lang.Array array = new UnityScript.Lang.Array();
+		UnityScript.Lang.Array rendered = new UnityScript.Lang.Array();
 		for (int i = 0; i < rootNode.GetChildCount(); i++)
 		{
 			Transform child = rootNode.GetChild(i);
 			if ((bool)child.renderer)
 			{
-				array.Add(child);
+				rendered.Add(child);
 			}
 			if (child.GetChildCount() > 0)
 			{
@@ -2498,29 +2493,29 @@ public class RoomInstance : MonoBehaviour
 				{
 					if ((bool)(children[j] as Transform).renderer)
 					{
-						array.Add(children[j]);
+						rendered.Add(children[j]);
 					}
 				}
 			}
 		}
-		return array;
+		return rendered;
 	}
 
 	private long[] findLinks(long[] srcLink)
 	{
-		long[] array = new long[0];
-		long[] array2 = Solver._instance.newGameInstance.PointsTo();
+		long[] found = new long[0];
+		long[] allLinks = Solver._instance.newGameInstance.PointsTo();
 		for (int i = 0; i < srcLink.Length; i += 2)
 		{
-			for (int j = 0; j < array2.Length; j += 2)
+			for (int j = 0; j < allLinks.Length; j += 2)
 			{
-				if (srcLink[i + 1] == array2[j])
+				if (srcLink[i + 1] == allLinks[j])
 				{
-					array = addif(new long[2] { srcLink[i + 1], array2[j + 1] }, array);
+					found = addif(new long[2] { srcLink[i + 1], allLinks[j + 1] }, found);
 				}
 			}
 		}
-		return array;
+		return found;
 	}
 
 	public virtual long[] addif(long[] pair, long[] list)
@@ -2537,70 +2532,70 @@ public class RoomInstance : MonoBehaviour
 				return list;
 			}
 		}
-		UnityScript.Lang.Array array = new UnityScript.Lang.Array((System.Collections.IEnumerable)list);
-		UnityScript.Lang.Array array2 = new UnityScript.Lang.Array((System.Collections.IEnumerable)pair);
-		return array.Concat(array2).ToBuiltin(typeof(long)) as long[];
+		UnityScript.Lang.Array listItems = new UnityScript.Lang.Array((System.Collections.IEnumerable)list);
+		UnityScript.Lang.Array pairItems = new UnityScript.Lang.Array((System.Collections.IEnumerable)pair);
+		return listItems.Concat(pairItems).ToBuiltin(typeof(long)) as long[];
 	}
 
 	public virtual Rigidbody getBody(long ind)
 	{
 		// nodeList and nodeObjectList run in parallel; any add or remove must change both at the
 		// same index.
-		long num = nodeList.IndexOf(ind);
-		return (num < 0) ? null : nodeObjectList[(int)num];
+		long index = nodeList.IndexOf(ind);
+		return (index < 0) ? null : nodeObjectList[(int)index];
 	}
 
 	private void addLine(Transform fromMachine, Transform toMachine, float lineSize, Color lineColor, float timing)
 	{
-		UnityScript.Lang.Array array = new UnityScript.Lang.Array();
-		array.Add(fromMachine);
-		array.Add(toMachine);
-		array.Add(lineSize);
-		array.Add(lineColor);
-		array.Add(timing);
-		_arLinestoDraw.Add(array);
+		UnityScript.Lang.Array line = new UnityScript.Lang.Array();
+		line.Add(fromMachine);
+		line.Add(toMachine);
+		line.Add(lineSize);
+		line.Add(lineColor);
+		line.Add(timing);
+		_arLinestoDraw.Add(line);
 	}
 
 	private void addArc(Transform fromMachine, Transform toMachine, float lineSize, Color lineColor, float timing)
 	{
-		UnityScript.Lang.Array array = new UnityScript.Lang.Array();
-		array.Add(fromMachine);
-		array.Add(toMachine);
-		array.Add(lineSize);
-		array.Add(lineColor);
-		array.Add(timing);
-		_arArcstoDraw.Add(array);
+		UnityScript.Lang.Array arc = new UnityScript.Lang.Array();
+		arc.Add(fromMachine);
+		arc.Add(toMachine);
+		arc.Add(lineSize);
+		arc.Add(lineColor);
+		arc.Add(timing);
+		_arArcstoDraw.Add(arc);
 	}
 
 	private void drawSegments()
 	{
 		_arDrawnObjects = new UnityScript.Lang.Array();
-		int num = _arArcstoDraw.Count;
+		int count = _arArcstoDraw.Count;
 		Color col = default(Color);
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < count; i++)
 		{
-			UnityScript.Lang.Array array = _arArcstoDraw[i] as UnityScript.Lang.Array;
-			col = (Color)array[3];
-			createArc(array[0] as Transform, array[1] as Transform, UnityScript.Lang.UnityBuiltins.parseFloat(array[2].ToString()), col, RuntimeServices.UnboxSingle(array[4]));
+			UnityScript.Lang.Array entry = _arArcstoDraw[i] as UnityScript.Lang.Array;
+			col = (Color)entry[3];
+			createArc(entry[0] as Transform, entry[1] as Transform, UnityScript.Lang.UnityBuiltins.parseFloat(entry[2].ToString()), col, RuntimeServices.UnboxSingle(entry[4]));
 		}
-		num = _arLinestoDraw.Count;
-		for (int i = 0; i < num; i++)
+		count = _arLinestoDraw.Count;
+		for (int i = 0; i < count; i++)
 		{
-			UnityScript.Lang.Array array = _arLinestoDraw[i] as UnityScript.Lang.Array;
-			col = (Color)array[3];
-			createLine(array[0] as Transform, array[1] as Transform, UnityScript.Lang.UnityBuiltins.parseFloat(array[2].ToString()), col, RuntimeServices.UnboxSingle(array[4]));
+			UnityScript.Lang.Array entry = _arLinestoDraw[i] as UnityScript.Lang.Array;
+			col = (Color)entry[3];
+			createLine(entry[0] as Transform, entry[1] as Transform, UnityScript.Lang.UnityBuiltins.parseFloat(entry[2].ToString()), col, RuntimeServices.UnboxSingle(entry[4]));
 		}
 	}
 
 	public virtual void clearLines()
 	{
-		foreach (GameObject value in drawCanvas.Values)
+		foreach (GameObject arcObject in drawCanvas.Values)
 		{
-			UnityEngine.Object.Destroy(value);
+			UnityEngine.Object.Destroy(arcObject);
 		}
-		foreach (GameObject value2 in arrowCanvas.Values)
+		foreach (GameObject arrowObject in arrowCanvas.Values)
 		{
-			UnityEngine.Object.Destroy(value2);
+			UnityEngine.Object.Destroy(arrowObject);
 		}
 		_arLinestoDraw = new UnityScript.Lang.Array();
 		drawCanvas = new System.Collections.Generic.Dictionary<string, GameObject>();
@@ -2611,20 +2606,20 @@ public class RoomInstance : MonoBehaviour
 	{
 		// Lines are keyed by both ends and the colour. Unlike arcs they are never added to
 		// drawCanvas, so a new line object is made on every call.
-		string text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("line_", start.name), "_"), end.name), "_"), c.ToString());
-		GameObject gameObject = null;
+		string lineKey = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("line_", start.name), "_"), end.name), "_"), c.ToString());
+		GameObject lineObject = null;
 		LineRenderer lineRenderer = null;
-		GameObject gameObject2 = null;
-		if (drawCanvas.ContainsKey(text))
+		GameObject arrowObject = null;
+		if (drawCanvas.ContainsKey(lineKey))
 		{
-			gameObject = drawCanvas[text];
+			lineObject = drawCanvas[lineKey];
 		}
-		if (gameObject == null)
+		if (lineObject == null)
 		{
-			gameObject = new GameObject(text);
-			gameObject.transform.parent = transform;
-			gameObject.transform.rotation = transform.rotation;
-			lineRenderer = gameObject.AddComponent(typeof(LineRenderer)) as LineRenderer;
+			lineObject = new GameObject(lineKey);
+			lineObject.transform.parent = transform;
+			lineObject.transform.rotation = transform.rotation;
+			lineRenderer = lineObject.AddComponent(typeof(LineRenderer)) as LineRenderer;
 			lineRenderer.material = new Material(BlackLineShader);
 			lineRenderer.material.color = c;
 			lineRenderer.castShadows = false;
@@ -2638,68 +2633,68 @@ public class RoomInstance : MonoBehaviour
 			{
 				lineRenderer.SetVertexCount(2);
 			}
-			gameObject2 = ((Transform)UnityEngine.Object.Instantiate(arrow, Vector3.Lerp(start.position, end.position, 0.9f), Quaternion.identity)).gameObject;
-			gameObject2.transform.name = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("arrow_", start.name), "_"), end.name);
-			gameObject2.transform.localScale = new Vector3(2f, 2f, 2f);
-			gameObject2.renderer.material.color = c;
-			arrowCanvas.Add(gameObject2.transform.name, gameObject2);
+			arrowObject = ((Transform)UnityEngine.Object.Instantiate(arrow, Vector3.Lerp(start.position, end.position, 0.9f), Quaternion.identity)).gameObject;
+			arrowObject.transform.name = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("arrow_", start.name), "_"), end.name);
+			arrowObject.transform.localScale = new Vector3(2f, 2f, 2f);
+			arrowObject.renderer.material.color = c;
+			arrowCanvas.Add(arrowObject.transform.name, arrowObject);
 		}
 		else
 		{
-			lineRenderer = (LineRenderer)gameObject.GetComponent(typeof(LineRenderer));
+			lineRenderer = (LineRenderer)lineObject.GetComponent(typeof(LineRenderer));
 			lineRenderer.material.color = c;
 			lineRenderer.SetWidth(lineSize, lineSize);
-			gameObject2 = arrowCanvas[RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("arrow_", start.name), "_"), end.name)];
-			if (gameObject2 != null)
+			arrowObject = arrowCanvas[RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("arrow_", start.name), "_"), end.name)];
+			if (arrowObject != null)
 			{
-				gameObject2.renderer.material.color = c;
+				arrowObject.renderer.material.color = c;
 			}
 		}
-		Vector3 vector = default(Vector3);
+		Vector3 point = default(Vector3);
 		if (start != end)
 		{
-			vector = start.position;
-			vector.y += 0.5f;
-			vector.x += 0.5f;
-			lineRenderer.SetPosition(0, vector);
-			vector = Vector3.Lerp(start.position, end.position, timing * 0.95f);
-			vector.y += 0.5f;
-			vector.x += 0.5f;
-			lineRenderer.SetPosition(1, vector);
+			point = start.position;
+			point.y += 0.5f;
+			point.x += 0.5f;
+			lineRenderer.SetPosition(0, point);
+			point = Vector3.Lerp(start.position, end.position, timing * 0.95f);
+			point.y += 0.5f;
+			point.x += 0.5f;
+			lineRenderer.SetPosition(1, point);
 		}
 		else
 		{
 			for (int i = 0; i < numArcSteps * 3; i++)
 			{
-				float f = 0.95f * timing * 3.1415927f * 2f * (float)i / (float)(numArcSteps * 3 - 1);
-				vector = start.position;
-				vector.y += 0.5f + loopRadius - Mathf.Cos(f) * loopRadius;
-				vector.z += Mathf.Sin(f) * loopRadius;
-				lineRenderer.SetPosition(i, vector);
+				float f = 0.95f * timing * Mathf.PI * 2f * (float)i / (float)(numArcSteps * 3 - 1);
+				point = start.position;
+				point.y += 0.5f + loopRadius - Mathf.Cos(f) * loopRadius;
+				point.z += Mathf.Sin(f) * loopRadius;
+				lineRenderer.SetPosition(i, point);
 			}
 		}
-		gameObject2.transform.position = vector;
-		gameObject2.transform.LookAt(end.position);
+		arrowObject.transform.position = point;
+		arrowObject.transform.LookAt(end.position);
 		_canvasIndex++;
-		_arDrawnObjects.Add(gameObject);
+		_arDrawnObjects.Add(lineObject);
 	}
 
 	private void createArc(Transform start, Transform end, float lineSize, Color c, float timing)
 	{
-		string text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("arc_", start.name), "_"), end.name);
-		GameObject gameObject = null;
+		string arcKey = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("arc_", start.name), "_"), end.name);
+		GameObject arcObject = null;
 		LineRenderer lineRenderer = null;
-		GameObject gameObject2 = null;
-		if (drawCanvas.ContainsKey(text))
+		GameObject arrowObject = null;
+		if (drawCanvas.ContainsKey(arcKey))
 		{
-			gameObject = drawCanvas[text];
+			arcObject = drawCanvas[arcKey];
 		}
-		if (gameObject == null)
+		if (arcObject == null)
 		{
-			gameObject = new GameObject(text);
-			gameObject.transform.parent = transform;
-			gameObject.transform.rotation = transform.rotation;
-			lineRenderer = gameObject.AddComponent(typeof(LineRenderer)) as LineRenderer;
+			arcObject = new GameObject(arcKey);
+			arcObject.transform.parent = transform;
+			arcObject.transform.rotation = transform.rotation;
+			lineRenderer = arcObject.AddComponent(typeof(LineRenderer)) as LineRenderer;
 			lineRenderer.material = new Material(BlackLineShader);
 			lineRenderer.material.color = c;
 			lineRenderer.castShadows = false;
@@ -2713,59 +2708,59 @@ public class RoomInstance : MonoBehaviour
 			{
 				lineRenderer.SetVertexCount(numArcSteps);
 			}
-			drawCanvas.Add(text, gameObject);
+			drawCanvas.Add(arcKey, arcObject);
 		}
 		else
 		{
-			lineRenderer = (LineRenderer)gameObject.GetComponent(typeof(LineRenderer));
+			lineRenderer = (LineRenderer)arcObject.GetComponent(typeof(LineRenderer));
 			lineRenderer.material.color = c;
 			lineRenderer.SetWidth(lineSize, lineSize);
 		}
-		string text2 = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("arrow_", start.name), "_"), end.name);
-		if (arrowCanvas.ContainsKey(text2))
+		string arrowKey = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("arrow_", start.name), "_"), end.name);
+		if (arrowCanvas.ContainsKey(arrowKey))
 		{
-			gameObject2 = arrowCanvas[text2];
+			arrowObject = arrowCanvas[arrowKey];
 		}
-		if (gameObject2 == null)
+		if (arrowObject == null)
 		{
-			gameObject2 = ((Transform)UnityEngine.Object.Instantiate(arrow, Vector3.Lerp(start.position, end.position, 0.9f), Quaternion.identity)).gameObject;
-			gameObject2.transform.name = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("arrow_", start.name), "_"), end.name);
-			gameObject2.transform.localScale = new Vector3(2f, 2f, 2f);
-			arrowCanvas.Add(text2, gameObject2);
+			arrowObject = ((Transform)UnityEngine.Object.Instantiate(arrow, Vector3.Lerp(start.position, end.position, 0.9f), Quaternion.identity)).gameObject;
+			arrowObject.transform.name = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("arrow_", start.name), "_"), end.name);
+			arrowObject.transform.localScale = new Vector3(2f, 2f, 2f);
+			arrowCanvas.Add(arrowKey, arrowObject);
 		}
-		gameObject2.renderer.material.color = c;
+		arrowObject.renderer.material.color = c;
 		// The arc height is a third of the distance, at most 24. Example: ends 30 apart give a
 		// peak of 10.
-		float num = Mathf.Min(24f, Vector3.Distance(start.position, end.position) / 3f);
-		Vector3 vector = default(Vector3);
+		float arcHeight = Mathf.Min(24f, Vector3.Distance(start.position, end.position) / 3f);
+		Vector3 point = default(Vector3);
 		if (start != end)
 		{
 			for (int i = 0; i < numArcSteps; i++)
 			{
 				// timing from 0 to 1 grows the arc along its length; 0.95 keeps the arrow short of
 				// the target.
-				vector = Vector3.Lerp(start.position, end.position, timing * 0.95f * (0f + (float)i) / (float)(numArcSteps - 1));
-				vector.y += Mathf.Sin(timing * 0.95f * (0f + (float)i) / (float)(numArcSteps - 1) * 3.1415927f) * num;
-				lineRenderer.SetPosition(i, vector);
+				point = Vector3.Lerp(start.position, end.position, timing * 0.95f * (0f + (float)i) / (float)(numArcSteps - 1));
+				point.y += Mathf.Sin(timing * 0.95f * (0f + (float)i) / (float)(numArcSteps - 1) * Mathf.PI) * arcHeight;
+				lineRenderer.SetPosition(i, point);
 			}
-			gameObject2.transform.position = vector;
-			gameObject2.transform.LookAt(end.position);
+			arrowObject.transform.position = point;
+			arrowObject.transform.LookAt(end.position);
 		}
 		else
 		{
 			for (int i = 0; i < numArcSteps * 3; i++)
 			{
-				float f = timing * 0.95f * 3.1415927f * 2f * (float)i / (float)(numArcSteps * 3 - 1);
-				vector = start.position;
-				vector.y += 0.5f + loopRadius - Mathf.Cos(f) * loopRadius;
-				vector.z += Mathf.Sin(f) * loopRadius;
-				lineRenderer.SetPosition(i, vector);
+				float f = timing * 0.95f * Mathf.PI * 2f * (float)i / (float)(numArcSteps * 3 - 1);
+				point = start.position;
+				point.y += 0.5f + loopRadius - Mathf.Cos(f) * loopRadius;
+				point.z += Mathf.Sin(f) * loopRadius;
+				lineRenderer.SetPosition(i, point);
 			}
-			gameObject2.transform.position = vector;
-			gameObject2.transform.LookAt(end.position);
+			arrowObject.transform.position = point;
+			arrowObject.transform.LookAt(end.position);
 		}
 		_canvasIndex++;
-		_arDrawnObjects.Add(gameObject);
+		_arDrawnObjects.Add(arcObject);
 	}
 
 	public static void makeConnectionsStatic()
@@ -2781,23 +2776,23 @@ public class RoomInstance : MonoBehaviour
 		}
 		_arLinestoDraw = new UnityScript.Lang.Array();
 		_arArcstoDraw = new UnityScript.Lang.Array();
-		float num;
+		float revealElapsed;
 		if (constRevealTime >= 0f)
 		{
-			num = Time.time - constRevealTime;
+			revealElapsed = Time.time - constRevealTime;
 		}
 		else
 		{
-			num = 10f;
+			revealElapsed = 10f;
 		}
-		bool flag = false;
-		Rigidbody rigidbody = null;
-		Rigidbody rigidbody2 = null;
-		Rigidbody rigidbody3 = null;
-		int num2 = 0;
+		bool recolor = false;
+		Rigidbody colorBody = null;
+		Rigidbody fromBody = null;
+		Rigidbody toBody = null;
+		int arcCount = 0;
 		Color col = default(Color);
-		float num3 = 0.5f;
-		System.Collections.Generic.Dictionary<string, long[]> dictionary = null;
+		float arcWidth = 0.5f;
+		System.Collections.Generic.Dictionary<string, long[]> reasons = null;
 		if (currentSelectionID > -1)
 		{
 			if (ArrowConnectionsOn)
@@ -2808,60 +2803,60 @@ public class RoomInstance : MonoBehaviour
 					col = Color.blue;
 					// Caps at 16 blue arcs and 32 in total. Pairs more than 7 units apart in
 					// height, such as airborne bots, are skipped.
-					for (int i = 0; i < sourceSelectedArcs.Length && num2 < 16; i += 2)
+					for (int i = 0; i < sourceSelectedArcs.Length && arcCount < 16; i += 2)
 					{
-						rigidbody2 = getBody(sourceSelectedArcs[i]);
-						rigidbody3 = getBody(sourceSelectedArcs[i + 1]);
-						if (rigidbody3 == null || rigidbody2 == null)
+						fromBody = getBody(sourceSelectedArcs[i]);
+						toBody = getBody(sourceSelectedArcs[i + 1]);
+						if (toBody == null || fromBody == null)
 						{
 							continue;
 						}
-						if (!(Mathf.Abs(rigidbody3.transform.position.y - rigidbody2.transform.position.y) <= 7f))
+						if (!(Mathf.Abs(toBody.transform.position.y - fromBody.transform.position.y) <= 7f))
 						{
 							continue;
 						}
-						num2++;
-						addArc(rigidbody2.transform, rigidbody3.transform, num3, col, 0.9f);
+						arcCount++;
+						addArc(fromBody.transform, toBody.transform, arcWidth, col, 0.9f);
 					}
 				}
 				long[] destSelectedArcs = Solver._instance.newGameInstance.destSelectedArcs;
 				if (destSelectedArcs.Length > 0)
 				{
 					col = Color.yellow;
-					for (int i = 0; i < destSelectedArcs.Length && num2 < 32; i += 2)
+					for (int i = 0; i < destSelectedArcs.Length && arcCount < 32; i += 2)
 					{
-						rigidbody2 = getBody(destSelectedArcs[i]);
-						rigidbody3 = getBody(destSelectedArcs[i + 1]);
-						if (rigidbody3 == null || rigidbody2 == null)
+						fromBody = getBody(destSelectedArcs[i]);
+						toBody = getBody(destSelectedArcs[i + 1]);
+						if (toBody == null || fromBody == null)
 						{
 							continue;
 						}
-						if (!(Mathf.Abs(rigidbody3.transform.position.y - rigidbody2.transform.position.y) <= 7f))
+						if (!(Mathf.Abs(toBody.transform.position.y - fromBody.transform.position.y) <= 7f))
 						{
 							continue;
 						}
-						num2++;
-						addArc(rigidbody2.transform, rigidbody3.transform, num3, col, 0.9f);
+						arcCount++;
+						addArc(fromBody.transform, toBody.transform, arcWidth, col, 0.9f);
 					}
 				}
 				long[] destSelectedIndArcs = Solver._instance.newGameInstance.destSelectedIndArcs;
 				if (destSelectedIndArcs.Length > 0)
 				{
 					col = new Color(1f, 0.6f, 0f);
-					for (int i = 0; i < destSelectedIndArcs.Length && num2 < 32; i += 2)
+					for (int i = 0; i < destSelectedIndArcs.Length && arcCount < 32; i += 2)
 					{
-						rigidbody2 = getBody(destSelectedIndArcs[i]);
-						rigidbody3 = getBody(destSelectedIndArcs[i + 1]);
-						if (rigidbody3 == null || rigidbody2 == null)
+						fromBody = getBody(destSelectedIndArcs[i]);
+						toBody = getBody(destSelectedIndArcs[i + 1]);
+						if (toBody == null || fromBody == null)
 						{
 							continue;
 						}
-						if (!(Mathf.Abs(rigidbody3.transform.position.y - rigidbody2.transform.position.y) <= 7f))
+						if (!(Mathf.Abs(toBody.transform.position.y - fromBody.transform.position.y) <= 7f))
 						{
 							continue;
 						}
-						num2++;
-						addArc(rigidbody2.transform, rigidbody3.transform, num3, col, 0.9f);
+						arcCount++;
+						addArc(fromBody.transform, toBody.transform, arcWidth, col, 0.9f);
 					}
 				}
 			}
@@ -2871,125 +2866,125 @@ public class RoomInstance : MonoBehaviour
 			// Robots are recoloured only on the first draw after the selected step changes.
 			if (lastConnectStepNum != stepNum)
 			{
-				flag = true;
+				recolor = true;
 			}
 			if (stepNum < Solver._instance.newGameInstance.TotalConstraints())
 			{
-				dictionary = Solver._instance.newGameInstance.GetNewReasons(stepNum);
+				reasons = Solver._instance.newGameInstance.GetNewReasons(stepNum);
 			}
-			if (!RuntimeServices.EqualityOperator(dictionary, null) && ArrowConnectionsOn)
+			if (!RuntimeServices.EqualityOperator(reasons, null) && ArrowConnectionsOn)
 			{
 				for (int j = 0; j < linkHiliteList.Length; j++)
 				{
-					num2 = 0;
-					string text = linkHiliteList[j];
+					arcCount = 0;
+					string hiliteKey = linkHiliteList[j];
 					// Skips wstep2 when there are more than 5 new links, to limit clutter.
-					if (dictionary.ContainsKey("newLinks") && text == "wstep2" && dictionary["newLinks"].Length > 10)
+					if (reasons.ContainsKey("newLinks") && hiliteKey == "wstep2" && reasons["newLinks"].Length > 10)
 					{
 						continue;
 					}
-					if (!dictionary.ContainsKey(text))
+					if (!reasons.ContainsKey(hiliteKey))
 					{
 						continue;
 					}
-					long[] array = dictionary[text];
-					for (int i = 0; i < array.Length && num2 < 12; i += 2)
+					long[] reasonLinks = reasons[hiliteKey];
+					for (int i = 0; i < reasonLinks.Length && arcCount < 12; i += 2)
 					{
-						num3 = 0.5f;
+						arcWidth = 0.5f;
 						float timing = 0f;
-						switch (text)
+						switch (hiliteKey)
 						{
 						case "vstep1":
-							if (flag)
+							if (recolor)
 							{
-								rigidbody = getBody(array[i]);
-								if (rigidbody != null)
+								colorBody = getBody(reasonLinks[i]);
+								if (colorBody != null)
 								{
-									colorChildren(rigidbody.transform, colorList[0]);
+									colorChildren(colorBody.transform, colorList[0]);
 								}
-								rigidbody = getBody(array[i + 1]);
-								if (rigidbody != null)
+								colorBody = getBody(reasonLinks[i + 1]);
+								if (colorBody != null)
 								{
-									colorChildren(rigidbody.transform, colorList[1]);
+									colorChildren(colorBody.transform, colorList[1]);
 								}
 							}
 							col = colorList[0];
-							timing = Mathf.Max(0f, Mathf.Min(1f, num));
+							timing = Mathf.Max(0f, Mathf.Min(1f, revealElapsed));
 							break;
 						case "vstep2":
-							if (flag)
+							if (recolor)
 							{
-								rigidbody = getBody(array[i]);
-								if (rigidbody != null)
+								colorBody = getBody(reasonLinks[i]);
+								if (colorBody != null)
 								{
-									colorChildren(rigidbody.transform, colorList[1]);
+									colorChildren(colorBody.transform, colorList[1]);
 								}
-								rigidbody = getBody(array[i + 1]);
-								if (rigidbody != null)
+								colorBody = getBody(reasonLinks[i + 1]);
+								if (colorBody != null)
 								{
-									colorChildren(rigidbody.transform, colorList[7]);
+									colorChildren(colorBody.transform, colorList[7]);
 								}
 							}
 							col = colorList[1];
-							timing = Mathf.Max(0f, Mathf.Min(1f, num - stepTiming[1]));
+							timing = Mathf.Max(0f, Mathf.Min(1f, revealElapsed - stepTiming[1]));
 							break;
 						case "wstep1":
-							if (flag)
+							if (recolor)
 							{
-								rigidbody = getBody(array[i]);
-								if (rigidbody != null)
+								colorBody = getBody(reasonLinks[i]);
+								if (colorBody != null)
 								{
-									colorChildren(rigidbody.transform, colorList[3]);
+									colorChildren(colorBody.transform, colorList[3]);
 								}
-								rigidbody = getBody(array[i + 1]);
-								if (rigidbody != null)
+								colorBody = getBody(reasonLinks[i + 1]);
+								if (colorBody != null)
 								{
-									colorChildren(rigidbody.transform, colorList[7]);
+									colorChildren(colorBody.transform, colorList[7]);
 								}
 							}
 							col = colorList[3];
-							timing = Mathf.Max(0f, Mathf.Min(1f, num - stepTiming[3]));
+							timing = Mathf.Max(0f, Mathf.Min(1f, revealElapsed - stepTiming[3]));
 							break;
 						case "wstep2":
-							if (flag)
+							if (recolor)
 							{
-								rigidbody = getBody(array[i]);
-								if (rigidbody != null)
+								colorBody = getBody(reasonLinks[i]);
+								if (colorBody != null)
 								{
-									colorChildren(rigidbody.transform, colorList[2]);
+									colorChildren(colorBody.transform, colorList[2]);
 								}
-								rigidbody = getBody(array[i + 1]);
-								if (rigidbody != null)
+								colorBody = getBody(reasonLinks[i + 1]);
+								if (colorBody != null)
 								{
-									colorChildren(rigidbody.transform, colorList[7]);
+									colorChildren(colorBody.transform, colorList[7]);
 								}
 							}
 							col = colorList[5];
-							timing = Mathf.Max(0f, Mathf.Min(1f, num - stepTiming[2]));
+							timing = Mathf.Max(0f, Mathf.Min(1f, revealElapsed - stepTiming[2]));
 							break;
 						default:
 							col = colorList[6];
-							num3 = 0.25f;
-							timing = ((array[i] == selectedID || array[i + 1] == selectedID) ? Mathf.Max(0f, Mathf.Min(1f, num - stepTiming[4])) : 0f);
+							arcWidth = 0.25f;
+							timing = ((reasonLinks[i] == selectedID || reasonLinks[i + 1] == selectedID) ? Mathf.Max(0f, Mathf.Min(1f, revealElapsed - stepTiming[4])) : 0f);
 							break;
 						}
 						if (timing <= 0f)
 						{
 							continue;
 						}
-						rigidbody2 = getBody(array[i]);
-						rigidbody3 = getBody(array[i + 1]);
-						if (rigidbody3 == null || rigidbody2 == null)
+						fromBody = getBody(reasonLinks[i]);
+						toBody = getBody(reasonLinks[i + 1]);
+						if (toBody == null || fromBody == null)
 						{
 							continue;
 						}
-						if (!(Mathf.Abs(rigidbody3.transform.position.y - rigidbody2.transform.position.y) <= 7f))
+						if (!(Mathf.Abs(toBody.transform.position.y - fromBody.transform.position.y) <= 7f))
 						{
 							continue;
 						}
-						num2++;
-						addArc(rigidbody2.transform, rigidbody3.transform, num3, col, timing);
-						if (num2 > 8)
+						arcCount++;
+						addArc(fromBody.transform, toBody.transform, arcWidth, col, timing);
+						if (arcCount > 8)
 						{
 							break;
 						}
@@ -3002,45 +2997,45 @@ public class RoomInstance : MonoBehaviour
 			Rigidbody body = getBody(GUICursor.rollID);
 			if (body != null)
 			{
-				long[] array2 = Solver._instance.newGameInstance.PointsTo();
-				num2 = 0;
-				for (int i = 0; i < array2.Length; i += 2)
+				long[] allLinks = Solver._instance.newGameInstance.PointsTo();
+				arcCount = 0;
+				for (int i = 0; i < allLinks.Length; i += 2)
 				{
-					bool flag3 = false;
-					if (array2[i] == GUICursor.rollID)
+					bool touchesHovered = false;
+					if (allLinks[i] == GUICursor.rollID)
 					{
-						flag3 = true;
-						rigidbody2 = body;
-						rigidbody3 = getBody(array2[i + 1]);
+						touchesHovered = true;
+						fromBody = body;
+						toBody = getBody(allLinks[i + 1]);
 					}
-					if (array2[i + 1] == GUICursor.rollID)
+					if (allLinks[i + 1] == GUICursor.rollID)
 					{
-						flag3 = true;
-						rigidbody2 = getBody(array2[i]);
-						rigidbody3 = body;
+						touchesHovered = true;
+						fromBody = getBody(allLinks[i]);
+						toBody = body;
 					}
-					if (!flag3 || rigidbody2 == null || rigidbody3 == null)
+					if (!touchesHovered || fromBody == null || toBody == null)
 					{
 						continue;
 					}
-					if (!(Mathf.Abs(rigidbody3.transform.position.y - rigidbody2.transform.position.y) <= 7f))
+					if (!(Mathf.Abs(toBody.transform.position.y - fromBody.transform.position.y) <= 7f))
 					{
 						continue;
 					}
 					col = colorList[6];
-					num3 = 0.25f;
+					arcWidth = 0.25f;
 					// Hovered link ends are made lighter, presumably so the arrange movement
 					// shifts them more easily; this is never undone here.
-					rigidbody2.mass = 0.25f;
-					rigidbody3.mass = 0.25f;
-					num2++;
-					float num4 = Mathf.Min(1f, Time.time - rollNodeIDTime);
-					if (!(num4 >= 0f))
+					fromBody.mass = 0.25f;
+					toBody.mass = 0.25f;
+					arcCount++;
+					float hoverTiming = Mathf.Min(1f, Time.time - rollNodeIDTime);
+					if (!(hoverTiming >= 0f))
 					{
-						num4 = 1f;
+						hoverTiming = 1f;
 					}
-					addArc(rigidbody2.transform, rigidbody3.transform, num3, col, num4);
-					if (num2 > 8)
+					addArc(fromBody.transform, toBody.transform, arcWidth, col, hoverTiming);
+					if (arcCount > 8)
 					{
 						break;
 					}
@@ -3048,27 +3043,27 @@ public class RoomInstance : MonoBehaviour
 			}
 		}
 		// New links appear last, after the stepTiming[4] reveal delay.
-		float timing2 = Mathf.Max(0f, Mathf.Min(1f, num - stepTiming[4]));
-		if (!RuntimeServices.EqualityOperator(dictionary, null) && dictionary.ContainsKey("newLinks"))
+		float newLinkTiming = Mathf.Max(0f, Mathf.Min(1f, revealElapsed - stepTiming[4]));
+		if (!RuntimeServices.EqualityOperator(reasons, null) && reasons.ContainsKey("newLinks"))
 		{
-			long[] array3 = dictionary["newLinks"];
-			if (array3.Length > 0 && !(timing2 <= 0f))
+			long[] newLinkPairs = reasons["newLinks"];
+			if (newLinkPairs.Length > 0 && !(newLinkTiming <= 0f))
 			{
 				col = colorList[7];
-				num2 = 0;
-				for (int i = 0; num2 < 32 && i < array3.Length; i += 2)
+				arcCount = 0;
+				for (int i = 0; arcCount < 32 && i < newLinkPairs.Length; i += 2)
 				{
-					rigidbody2 = getBody(array3[i]);
-					rigidbody3 = getBody(array3[i + 1]);
-					num3 = 1f;
-					if (rigidbody2 != null && rigidbody3 != null)
+					fromBody = getBody(newLinkPairs[i]);
+					toBody = getBody(newLinkPairs[i + 1]);
+					arcWidth = 1f;
+					if (fromBody != null && toBody != null)
 					{
-						if (!(Mathf.Abs(rigidbody3.transform.position.y - rigidbody2.transform.position.y) <= 7f))
+						if (!(Mathf.Abs(toBody.transform.position.y - fromBody.transform.position.y) <= 7f))
 						{
 							continue;
 						}
-						addArc(rigidbody2.transform, rigidbody3.transform, num3, col, timing2);
-						num2++;
+						addArc(fromBody.transform, toBody.transform, arcWidth, col, newLinkTiming);
+						arcCount++;
 					}
 				}
 			}
@@ -3078,42 +3073,42 @@ public class RoomInstance : MonoBehaviour
 
 	private void sprinkleRes()
 	{
-		Transform transform = findRes("R_Energy");
-		GameObject gameObject = null;
+		Transform energyRes = findRes("R_Energy");
+		GameObject marker = null;
 		RaycastHit hitInfo = default(RaycastHit);
-		Vector3 vector = default(Vector3);
-		Vector3 vector2 = standardviewOffset;
+		Vector3 rayStart = default(Vector3);
+		Vector3 center = standardviewOffset;
 		if (Physics.Raycast(Camera.main.ScreenPointToRay(new UnityEngine.Vector2((float)(Screen.width / 2), (float)(Screen.height / 2))), out hitInfo, 1000f))
 		{
-			vector2 = hitInfo.point + standardviewOffset;
-			vector2.y = 0f;
+			center = hitInfo.point + standardviewOffset;
+			center.y = 0f;
 		}
-		int num3 = 0;
+		int angle = 0;
 		for (int i = 0; i < Mathf.Min(maxRobotCount, Solver._instance.newGameInstance.UnallocatedVariables()); i++)
 		{
-			bool flag = false;
-			int num4 = 150;
+			bool placed = false;
+			int triesLeft = 150;
 			// Markers are placed on a spiral whose radius grows with sqrt(i*36). Each try also
 			// turns 1 radian and widens by 0.25; there are 150 tries per marker.
-			float num5 = Mathf.Sqrt(i * 36);
-			while (!flag && num4-- > 0)
+			float radius = Mathf.Sqrt(i * 36);
+			while (!placed && triesLeft-- > 0)
 			{
-				vector = new Vector3(num5 * Mathf.Cos(num3), 200f, num5 * Mathf.Sin(num3)) + vector2;
-				num3++;
-				num5 += 0.25f;
-				Physics.Raycast(vector, Vector3.down, out hitInfo, 1000f);
+				rayStart = new Vector3(radius * Mathf.Cos(angle), 200f, radius * Mathf.Sin(angle)) + center;
+				angle++;
+				radius += 0.25f;
+				Physics.Raycast(rayStart, Vector3.down, out hitInfo, 1000f);
 				if (hitInfo.transform.name == "Plane")
 				{
-					flag = true;
+					placed = true;
 				}
 			}
-			if (!flag)
+			if (!placed)
 			{
 				print("Can't place the landing marker");
 			}
-			gameObject = (GameObject)UnityEngine.Object.Instantiate(transform.gameObject, hitInfo.point + Vector3.up * 0.25f, Quaternion.identity);
-			gameObject.transform.localScale = new Vector3(2f, 2f, 2f);
-			resList.Add(gameObject.transform);
+			marker = (GameObject)UnityEngine.Object.Instantiate(energyRes.gameObject, hitInfo.point + Vector3.up * 0.25f, Quaternion.identity);
+			marker.transform.localScale = new Vector3(2f, 2f, 2f);
+			resList.Add(marker.transform);
 		}
 		// The zoom stop is 15 + 2 per robot, kept between 40 and 120. Example: 20 robots gives 55.
 		zoomStop = Mathf.Min(Mathf.Max(40, 15 + 2 * Mathf.Min(Solver._instance.newGameInstance.UnallocatedVariables(), maxRobotCount)), 120f);
@@ -3134,38 +3129,38 @@ public class RoomInstance : MonoBehaviour
 
 	public virtual Transform findNear(Transform aTrans)
 	{
-		Transform transform = null;
+		Transform nearest = null;
 		// A name from GUICursor longer than 10 characters is tried first as a scene object.
 		if (GUICursor.rolling.Length > 10)
 		{
-			GameObject gameObject = GameObject.Find(GUICursor.rolling);
-			if (gameObject != null)
+			GameObject rolledObject = GameObject.Find(GUICursor.rolling);
+			if (rolledObject != null)
 			{
-				transform = gameObject.transform;
+				nearest = rolledObject.transform;
 			}
-			if (transform != null)
+			if (nearest != null)
 			{
-				return transform;
+				return nearest;
 			}
 		}
-		float num = 10000f;
+		float nearestDistance = 10000f;
 		for (int i = 0; i < resList.Count; i++)
 		{
 			if (resList[i] != null)
 			{
 				float magnitude = (aTrans.position - resList[i].position).magnitude;
-				if (!(magnitude >= num))
+				if (!(magnitude >= nearestDistance))
 				{
-					num = magnitude;
-					transform = resList[i];
+					nearestDistance = magnitude;
+					nearest = resList[i];
 				}
 			}
 		}
-		if (transform != null)
+		if (nearest != null)
 		{
-			killRes(transform);
+			killRes(nearest);
 		}
-		return transform;
+		return nearest;
 	}
 
 	public static bool FindRes(Transform inObj)
@@ -3182,15 +3177,15 @@ public class RoomInstance : MonoBehaviour
 
 	public virtual Transform findChild(long anID)
 	{
-		System.Collections.Generic.List<long> list = new System.Collections.Generic.List<long>();
+		System.Collections.Generic.List<long> childIDs = new System.Collections.Generic.List<long>();
 		for (int i = 0; i < pointsToGraph.Length; i += 2)
 		{
 			if (pointsToGraph[i] == anID)
 			{
-				list.Add(pointsToGraph[i + 1]);
+				childIDs.Add(pointsToGraph[i + 1]);
 			}
 		}
-		return (list.Count <= 0) ? null : getBody(list[UnityEngine.Random.Range(0, list.Count)]).transform;
+		return (childIDs.Count <= 0) ? null : getBody(childIDs[UnityEngine.Random.Range(0, childIDs.Count)]).transform;
 	}
 
 	public virtual void killRes(Transform tTran)
@@ -3207,13 +3202,13 @@ public class RoomInstance : MonoBehaviour
 
 	public virtual string arrayToString(long[] alist)
 	{
-		int num = alist.Length;
-		string text = string.Empty;
-		for (int i = 0; i < num; i++)
+		int count = alist.Length;
+		string result = string.Empty;
+		for (int i = 0; i < count; i++)
 		{
-			text = RuntimeServices.op_Addition(text, RuntimeServices.op_Addition(alist[i].ToString(), " "));
+			result = RuntimeServices.op_Addition(result, RuntimeServices.op_Addition(alist[i].ToString(), " "));
 		}
-		return text;
+		return result;
 	}
 
 	public static void addEfficiency(int tInt)
@@ -3244,16 +3239,16 @@ public class RoomInstance : MonoBehaviour
 
 	private string deName(System.Collections.Generic.List<Rigidbody> aList)
 	{
-		string text = null;
+		string result = null;
 		for (int i = 0; i < aList.Count; i++)
 		{
 			if (i > 0)
 			{
-				text = RuntimeServices.op_Addition(text, ",");
+				result = RuntimeServices.op_Addition(result, ",");
 			}
-			text = RuntimeServices.op_Addition(text, aList[i].transform.name);
+			result = RuntimeServices.op_Addition(result, aList[i].transform.name);
 		}
-		return text;
+		return result;
 	}
 
 	private long[] synergyUpdate(long[] futureConnections)
@@ -3262,155 +3257,155 @@ public class RoomInstance : MonoBehaviour
 		// incoming and outgoing links. Pairs already in the graph are dropped.
 		long[] pointsTo = joinlists(pointsToGraph, futureConnections);
 		int count = Solver._instance.Synergy.Count;
-		UnityScript.Lang.Array array = new UnityScript.Lang.Array();
+		UnityScript.Lang.Array futureLinks = new UnityScript.Lang.Array();
 		for (int i = 0; i < count; i++)
 		{
-			System.Collections.Generic.Dictionary<string, object> dictionary = Solver._instance.Synergy[i] as System.Collections.Generic.Dictionary<string, object>;
-			System.Collections.Generic.List<object> list = dictionary["Nodes"] as System.Collections.Generic.List<object>;
-			int count2 = list.Count;
-			for (int j = 0; j < count2; j++)
+			System.Collections.Generic.Dictionary<string, object> synergyGroup = Solver._instance.Synergy[i] as System.Collections.Generic.Dictionary<string, object>;
+			System.Collections.Generic.List<object> members = synergyGroup["Nodes"] as System.Collections.Generic.List<object>;
+			int memberCount = members.Count;
+			for (int j = 0; j < memberCount; j++)
 			{
-				long num = Convert.ToInt64(list[j] as string);
-				long[] array2 = findFromOtherNodes(num, pointsTo);
-				int num2 = array2.Length;
-				long[] array3 = findToOtherNodes(num, pointsTo);
-				int num3 = array3.Length;
-				for (int k = 0; k < count2; k++)
+				long memberID = Convert.ToInt64(members[j] as string);
+				long[] fromNodes = findFromOtherNodes(memberID, pointsTo);
+				int fromCount = fromNodes.Length;
+				long[] toNodes = findToOtherNodes(memberID, pointsTo);
+				int toCount = toNodes.Length;
+				for (int k = 0; k < memberCount; k++)
 				{
-					long num4 = Convert.ToInt64(list[k] as string);
-					for (int l = 0; l < num2; l++)
+					long otherID = Convert.ToInt64(members[k] as string);
+					for (int l = 0; l < fromCount; l++)
 					{
-						if (array2[l] != num4)
+						if (fromNodes[l] != otherID)
 						{
-							array.Add(array2[l]);
-							array.Add(num4);
+							futureLinks.Add(fromNodes[l]);
+							futureLinks.Add(otherID);
 						}
 					}
-					for (int m = 0; m < num3; m++)
+					for (int m = 0; m < toCount; m++)
 					{
-						if (array3[m] != num4)
+						if (toNodes[m] != otherID)
 						{
-							array.Add(num4);
-							array.Add(array3[m]);
+							futureLinks.Add(otherID);
+							futureLinks.Add(toNodes[m]);
 						}
 					}
 				}
 			}
 		}
-		int num5 = pointsTo.Length;
-		UnityScript.Lang.Array array4 = new UnityScript.Lang.Array();
-		for (int n = 0; n < array.length; n += 2)
+		int pointsToLength = pointsTo.Length;
+		UnityScript.Lang.Array added = new UnityScript.Lang.Array();
+		for (int n = 0; n < futureLinks.length; n += 2)
 		{
-			long num6 = RuntimeServices.UnboxInt64(array[n]);
-			long num7 = RuntimeServices.UnboxInt64(array[n + 1]);
-			bool flag = false;
-			for (int num8 = 0; num8 < num5; num8 += 2)
+			long fromID = RuntimeServices.UnboxInt64(futureLinks[n]);
+			long toID = RuntimeServices.UnboxInt64(futureLinks[n + 1]);
+			bool exists = false;
+			for (int pairIndex = 0; pairIndex < pointsToLength; pairIndex += 2)
 			{
-				if (pointsTo[num8] == num6 && pointsTo[num8 + 1] == num7)
+				if (pointsTo[pairIndex] == fromID && pointsTo[pairIndex + 1] == toID)
 				{
-					flag = true;
+					exists = true;
 					break;
 				}
 			}
-			if (!flag)
+			if (!exists)
 			{
-				array4.Add(num6, num7);
+				added.Add(fromID, toID);
 			}
 		}
-		return (long[])array4.ToBuiltin(typeof(long));
+		return (long[])added.ToBuiltin(typeof(long));
 	}
 
 	private long[] findFromOtherNodes(long srcNode, long[] connectionList)
 	{
-		UnityScript.Lang.Array array = new UnityScript.Lang.Array();
+		UnityScript.Lang.Array found = new UnityScript.Lang.Array();
 		for (int i = 0; i < connectionList.Length; i += 2)
 		{
 			if (srcNode == connectionList[i + 1])
 			{
-				bool flag = false;
-				int length = array.length;
+				bool seen = false;
+				int length = found.length;
 				for (int j = 0; j < length; j++)
 				{
-					if (RuntimeServices.EqualityOperator(array[j], connectionList[i]))
+					if (RuntimeServices.EqualityOperator(found[j], connectionList[i]))
 					{
-						flag = true;
+						seen = true;
 						break;
 					}
 				}
-				if (!flag)
+				if (!seen)
 				{
-					array.Add(connectionList[i]);
+					found.Add(connectionList[i]);
 				}
 			}
 		}
-		return array.ToBuiltin(typeof(long)) as long[];
+		return found.ToBuiltin(typeof(long)) as long[];
 	}
 
 	private long[] findToOtherNodes(long srcNode, long[] connectionList)
 	{
-		UnityScript.Lang.Array array = new UnityScript.Lang.Array();
+		UnityScript.Lang.Array found = new UnityScript.Lang.Array();
 		for (int i = 0; i < connectionList.Length; i += 2)
 		{
 			if (srcNode == connectionList[i])
 			{
-				bool flag = false;
-				int length = array.length;
+				bool seen = false;
+				int length = found.length;
 				for (int j = 0; j < length; j++)
 				{
-					if (RuntimeServices.EqualityOperator(array[j], connectionList[i + 1]))
+					if (RuntimeServices.EqualityOperator(found[j], connectionList[i + 1]))
 					{
-						flag = true;
+						seen = true;
 						break;
 					}
 				}
-				if (!flag)
+				if (!seen)
 				{
-					array.Add(connectionList[i + 1]);
+					found.Add(connectionList[i + 1]);
 				}
 			}
 		}
-		return array.ToBuiltin(typeof(long)) as long[];
+		return found.ToBuiltin(typeof(long)) as long[];
 	}
 
 	private long[] joinlists(long[] leftside, long[] rightside)
 	{
-		UnityScript.Lang.Array array = new UnityScript.Lang.Array();
-		int num = leftside.Length;
+		UnityScript.Lang.Array joined = new UnityScript.Lang.Array();
+		int leftLength = leftside.Length;
 		int i;
-		for (i = 0; i < num; i++)
+		for (i = 0; i < leftLength; i++)
 		{
-			array.Add(leftside[i]);
+			joined.Add(leftside[i]);
 		}
-		int num2 = rightside.Length;
-		for (i = 0; i < num2; i++)
+		int rightLength = rightside.Length;
+		for (i = 0; i < rightLength; i++)
 		{
-			array.Add(rightside[i]);
+			joined.Add(rightside[i]);
 		}
-		return array.ToBuiltin(typeof(long)) as long[];
+		return joined.ToBuiltin(typeof(long)) as long[];
 	}
 
 	private void ArrangeForSynergy()
 	{
-		UnityEngine.Vector2 vector = default(UnityEngine.Vector2);
-		Rigidbody rigidbody = null;
-		Vector3 zero = default(Vector3);
-		System.Collections.Generic.Dictionary<long, int> dictionary = null;
+		UnityEngine.Vector2 coord = default(UnityEngine.Vector2);
+		Rigidbody body = null;
+		Vector3 rayStart = default(Vector3);
+		System.Collections.Generic.Dictionary<long, int> similar = null;
 		// Without auto sort, this only labels similarity percentages and moves no robots.
 		if (!arrangeOn)
 		{
 			BroadcastMessage("ClearPointValue", string.Empty, SendMessageOptions.DontRequireReceiver);
-			dictionary = Solver._instance.newGameInstance.findSimilarNodes(currentSelectionID, similarity);
+			similar = Solver._instance.newGameInstance.findSimilarNodes(currentSelectionID, similarity);
 			similarCount = 0;
-			foreach (System.Collections.Generic.KeyValuePair<long, int> keyValuePair in dictionary)
+			foreach (System.Collections.Generic.KeyValuePair<long, int> keyValuePair in similar)
 			{
-				rigidbody = getBody(keyValuePair.Key);
-				if (rigidbody != null)
+				body = getBody(keyValuePair.Key);
+				if (body != null)
 				{
-					rigidbody.transform.SendMessage("ShowPointValue", RuntimeServices.op_Addition(RuntimeServices.op_Addition(string.Empty, keyValuePair.Value), "%"));
+					body.transform.SendMessage("ShowPointValue", RuntimeServices.op_Addition(RuntimeServices.op_Addition(string.Empty, keyValuePair.Value), "%"));
 					if (keyValuePair.Value >= similarity)
 					{
 						similarCount++;
-						colorChildren(rigidbody.transform, colorList[7]);
+						colorChildren(body.transform, colorList[7]);
 					}
 				}
 			}
@@ -3421,119 +3416,119 @@ public class RoomInstance : MonoBehaviour
 			return;
 		}
 		constRevealTime = -1f;
-		long num = currentSelectionID;
+		long centreID = currentSelectionID;
 		getBody(currentSelectionID).transform.SendMessage("ShowPointValue", string.Empty);
 		grid = new System.Collections.Generic.Dictionary<int, long>();
 		openNodes = new System.Collections.Generic.List<long>(nodeList);
 		usedNodes = new System.Collections.Generic.List<long>();
-		long[] array = Solver._instance.newGameInstance.DirectTargetingArcs(num);
-		long[] array2 = Solver._instance.newGameInstance.DirectTargetingToArcs(num);
-		long[] array3 = Solver._instance.newGameInstance.IndirectTargetingToArcs(num);
+		long[] sourceArcs = Solver._instance.newGameInstance.DirectTargetingArcs(centreID);
+		long[] targetArcs = Solver._instance.newGameInstance.DirectTargetingToArcs(centreID);
+		long[] indirectArcs = Solver._instance.newGameInstance.IndirectTargetingToArcs(centreID);
 		// The selected robot sits at cell (25, 20). Sources go in column 27, targets in 23 and
 		// indirect targets in 21, up to 8 each before spilling into free cells.
-		swapIntoGrid(CoordToInt(25, 20), num);
-		GetAndRemove(num);
-		int num2 = array.Length;
-		if (num2 != 0)
+		swapIntoGrid(CoordToInt(25, 20), centreID);
+		GetAndRemove(centreID);
+		int idCount = sourceArcs.Length;
+		if (idCount != 0)
 		{
-			int num3 = 0;
-			for (int i = 0; i < num2; i += 2)
+			int placed = 0;
+			for (int i = 0; i < idCount; i += 2)
 			{
-				rigidbody = getBody(array[i]);
-				if (rigidbody != null)
+				body = getBody(sourceArcs[i]);
+				if (body != null)
 				{
-					rigidbody.transform.SendMessage("ShowPointValue", string.Empty);
-					colorChildren(rigidbody.transform, colorList[3]);
-					if (num3 < 8)
+					body.transform.SendMessage("ShowPointValue", string.Empty);
+					colorChildren(body.transform, colorList[3]);
+					if (placed < 8)
 					{
-						if (GetAndRemove(array[i]))
+						if (GetAndRemove(sourceArcs[i]))
 						{
-							swapIntoGrid(CoordToInt(27, 21 - (num3 * 2 - num2 / 4) / 3), array[i]);
-							num3++;
+							swapIntoGrid(CoordToInt(27, 21 - (placed * 2 - idCount / 4) / 3), sourceArcs[i]);
+							placed++;
 						}
 					}
-					else if (GetAndRemove(array[i]))
+					else if (GetAndRemove(sourceArcs[i]))
 					{
-						swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(27f, 21f), num3 % 2 == 0)), array[i]);
-						num3++;
+						swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(27f, 21f), placed % 2 == 0)), sourceArcs[i]);
+						placed++;
 					}
 				}
 			}
 		}
-		num2 = array2.Length;
-		if (num2 != 0)
+		idCount = targetArcs.Length;
+		if (idCount != 0)
 		{
-			int num3 = 0;
-			for (int i = 0; i < num2; i += 2)
+			int placed = 0;
+			for (int i = 0; i < idCount; i += 2)
 			{
-				rigidbody = getBody(array2[i + 1]);
-				if (rigidbody != null)
+				body = getBody(targetArcs[i + 1]);
+				if (body != null)
 				{
-					rigidbody.transform.SendMessage("ShowPointValue", string.Empty);
-					colorChildren(rigidbody.transform, colorList[0]);
-					if (num3 < 8)
+					body.transform.SendMessage("ShowPointValue", string.Empty);
+					colorChildren(body.transform, colorList[0]);
+					if (placed < 8)
 					{
-						if (GetAndRemove(array2[i + 1]))
+						if (GetAndRemove(targetArcs[i + 1]))
 						{
-							swapIntoGrid(CoordToInt(23, 21 - (num3 * 2 - num2 / 4) / 3), array2[i + 1]);
-							num3++;
+							swapIntoGrid(CoordToInt(23, 21 - (placed * 2 - idCount / 4) / 3), targetArcs[i + 1]);
+							placed++;
 						}
 					}
-					else if (GetAndRemove(array2[i + 1]))
+					else if (GetAndRemove(targetArcs[i + 1]))
 					{
-						swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(23f, 21f), num3 % 2 == 0)), array2[i + 1]);
-						num3++;
+						swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(23f, 21f), placed % 2 == 0)), targetArcs[i + 1]);
+						placed++;
 					}
 				}
 			}
 		}
-		num2 = array3.Length;
-		if (num2 != 0)
+		idCount = indirectArcs.Length;
+		if (idCount != 0)
 		{
-			int num3 = 0;
-			for (int i = 0; i < num2; i += 2)
+			int placed = 0;
+			for (int i = 0; i < idCount; i += 2)
 			{
-				rigidbody = getBody(array3[i + 1]);
-				if (rigidbody != null)
+				body = getBody(indirectArcs[i + 1]);
+				if (body != null)
 				{
-					rigidbody.transform.SendMessage("ShowPointValue", string.Empty);
-					colorChildren(rigidbody.transform, colorList[1]);
-					if (num3 < 8)
+					body.transform.SendMessage("ShowPointValue", string.Empty);
+					colorChildren(body.transform, colorList[1]);
+					if (placed < 8)
 					{
-						if (GetAndRemove(array3[i + 1]))
+						if (GetAndRemove(indirectArcs[i + 1]))
 						{
-							swapIntoGrid(CoordToInt(21, 21 - (num3 * 2 - num2 / 4) / 3), array3[i + 1]);
-							num3++;
+							swapIntoGrid(CoordToInt(21, 21 - (placed * 2 - idCount / 4) / 3), indirectArcs[i + 1]);
+							placed++;
 						}
 					}
-					else if (GetAndRemove(array3[i + 1]))
+					else if (GetAndRemove(indirectArcs[i + 1]))
 					{
-						swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(21f, 21f), num3 % 2 == 0)), array3[i + 1]);
-						num3++;
+						swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(21f, 21f), placed % 2 == 0)), indirectArcs[i + 1]);
+						placed++;
 					}
 				}
 			}
 		}
 		BroadcastMessage("ClearPointValue", string.Empty, SendMessageOptions.DontRequireReceiver);
-		dictionary = Solver._instance.newGameInstance.findSimilarNodes(currentSelectionID, similarity);
-		int num4 = 1;
+		similar = Solver._instance.newGameInstance.findSimilarNodes(currentSelectionID, similarity);
+		int similarPlaced = 1;
 		similarCount = 0;
-		foreach (System.Collections.Generic.KeyValuePair<long, int> keyValuePair in dictionary)
+		foreach (System.Collections.Generic.KeyValuePair<long, int> keyValuePair in similar)
 		{
-			rigidbody = getBody(keyValuePair.Key);
-			if (rigidbody != null)
+			body = getBody(keyValuePair.Key);
+			if (body != null)
 			{
-				rigidbody.transform.SendMessage("ShowPointValue", RuntimeServices.op_Addition(RuntimeServices.op_Addition(string.Empty, keyValuePair.Value), "%"));
+				body.transform.SendMessage("ShowPointValue", RuntimeServices.op_Addition(RuntimeServices.op_Addition(string.Empty, keyValuePair.Value), "%"));
 				if (keyValuePair.Value >= similarity)
 				{
 					similarCount++;
-					colorChildren(rigidbody.transform, colorList[7]);
+					colorChildren(body.transform, colorList[7]);
 				}
 			}
-			if (GetAndRemove(keyValuePair.Key) && rigidbody != null)
+			if (GetAndRemove(keyValuePair.Key) && body != null)
 			{
-				swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(25f, 19f), num4 % 2 == 0)), keyValuePair.Key);
-				num4++;
+				swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(25f, 19f), similarPlaced % 2 == 0)), keyValuePair.Key);
+				similarPlaced++;
 			}
 		}
 		RaycastHit hitInfo = default(RaycastHit);
@@ -3541,42 +3536,42 @@ public class RoomInstance : MonoBehaviour
 		{
 			viewOffset = hitInfo.point + standardviewOffset;
 		}
-		int num5 = (int)Mathf.Floor(Mathf.Sqrt(openNodes.Count));
-		int num6 = 21 - num5;
-		int num7 = 21 - num5 / 2;
+		int blockWidth = (int)Mathf.Floor(Mathf.Sqrt(openNodes.Count));
+		int column = 21 - blockWidth;
+		int row = 21 - blockWidth / 2;
 		for (int j = 0; j < openNodes.Count; j++)
 		{
-			rigidbody = getBody(openNodes[j]);
-			if (rigidbody != null)
+			body = getBody(openNodes[j]);
+			if (body != null)
 			{
-				rigidbody.transform.SendMessage("ShowPointValue", string.Empty);
-				uncolorChildren(rigidbody.transform);
-				vector = ((!(rigidbody.transform.position.z > viewOffset.z)) ? new UnityEngine.Vector2(num6, num7) : new UnityEngine.Vector2(49 - num6, num7));
-				swapIntoGrid(CoordToInt(vector), openNodes[j]);
-				num6++;
-				if (num6 > 21)
+				body.transform.SendMessage("ShowPointValue", string.Empty);
+				uncolorChildren(body.transform);
+				coord = ((!(body.transform.position.z > viewOffset.z)) ? new UnityEngine.Vector2(column, row) : new UnityEngine.Vector2(49 - column, row));
+				swapIntoGrid(CoordToInt(coord), openNodes[j]);
+				column++;
+				if (column > 21)
 				{
-					num6 = 21 - num5 / 2;
-					num7++;
+					column = 21 - blockWidth / 2;
+					row++;
 				}
 			}
 		}
-		foreach (System.Collections.Generic.KeyValuePair<int, long> keyValuePair2 in grid)
+		foreach (System.Collections.Generic.KeyValuePair<int, long> gridEntry in grid)
 		{
-			if (keyValuePair2.Value <= -1)
+			if (gridEntry.Value <= -1)
 			{
 				continue;
 			}
-			vector = IntToCoord(keyValuePair2.Key);
-			vector.x = 6f * (vector.x - 24f) + 0.35f * (vector.x - 24f) + tweakViewPosition.x;
-			vector.y = 6f * (vector.y - 19f) + tweakViewPosition.y;
-			rigidbody = getBody(keyValuePair2.Value);
-			if (rigidbody != null)
+			coord = IntToCoord(gridEntry.Key);
+			coord.x = 6f * (coord.x - 24f) + 0.35f * (coord.x - 24f) + tweakViewPosition.x;
+			coord.y = 6f * (coord.y - 19f) + tweakViewPosition.y;
+			body = getBody(gridEntry.Value);
+			if (body != null)
 			{
 				// Same mapping as arrange but with 6-unit spacing and no centring by column count.
-				zero = new Vector3(viewOffset.x + vector.y, 400f, viewOffset.z + vector.x);
-				Physics.Raycast(zero, Vector3.down, out hitInfo, 1000f);
-				rigidbody.gameObject.SendMessage("setDestination", hitInfo.point + Vector3.up);
+				rayStart = new Vector3(viewOffset.x + coord.y, 400f, viewOffset.z + coord.x);
+				Physics.Raycast(rayStart, Vector3.down, out hitInfo, 1000f);
+				body.gameObject.SendMessage("setDestination", hitInfo.point + Vector3.up);
 			}
 		}
 	}
@@ -3598,126 +3593,126 @@ public class RoomInstance : MonoBehaviour
 		grid = new System.Collections.Generic.Dictionary<int, long>();
 		openNodes = new System.Collections.Generic.List<long>(nodeList);
 		usedNodes = new System.Collections.Generic.List<long>();
-		float num = 2f;
-		long[] array = newReasons["vstep1"];
-		long[] array2 = newReasons["wstep1"];
-		Rigidbody rigidbody = null;
+		float revealTime = 2f;
+		long[] vstep1Links = newReasons["vstep1"];
+		long[] wstep1Links = newReasons["wstep1"];
+		Rigidbody body = null;
 		// ConstNodes must return at least two ids. Index 1 goes to the left anchor column and
 		// index 0 to the right end.
-		long target = Solver._instance.newGameInstance.ConstNodes(stepNum)[0];
-		long target2 = Solver._instance.newGameInstance.ConstNodes(stepNum)[1];
-		int num2 = 23;
-		int num3 = 0;
-		swapIntoGrid(CoordToInt(num2, 20), target2);
-		GetAndRemove(target);
-		GetAndRemove(target2);
+		long vNodeID = Solver._instance.newGameInstance.ConstNodes(stepNum)[0];
+		long wNodeID = Solver._instance.newGameInstance.ConstNodes(stepNum)[1];
+		int groupColumn = 23;
+		int placed = 0;
+		swapIntoGrid(CoordToInt(groupColumn, 20), wNodeID);
+		GetAndRemove(vNodeID);
+		GetAndRemove(wNodeID);
 		// Each group that is present pushes the next reveal 1.5 s later. makeConnections reads
 		// stepTiming to stagger the arc animations in this same order.
-		stepTiming[0] = num;
-		num2++;
-		int num4 = array.Length;
-		if (num4 > 0)
+		stepTiming[0] = revealTime;
+		groupColumn++;
+		int idCount = vstep1Links.Length;
+		if (idCount > 0)
 		{
-			num += 1.5f;
+			revealTime += 1.5f;
 		}
-		num3 = 0;
-		for (int i = 0; i < num4; i += 2)
+		placed = 0;
+		for (int i = 0; i < idCount; i += 2)
 		{
-			if (num3 < 4)
+			if (placed < 4)
 			{
-				if (GetAndRemove(array[i + 1]) && getBody(array[i + 1]) != null)
+				if (GetAndRemove(vstep1Links[i + 1]) && getBody(vstep1Links[i + 1]) != null)
 				{
 					// Spreads up to four members down the column around row 21. Further members
 					// spill into free cells near that column and alternate between up and down.
-					swapIntoGrid(CoordToInt(num2, 21 - (num3 * 2 - num4 / 4) / 3), array[i + 1]);
-					num3++;
+					swapIntoGrid(CoordToInt(groupColumn, 21 - (placed * 2 - idCount / 4) / 3), vstep1Links[i + 1]);
+					placed++;
 				}
 			}
-			else if (GetAndRemove(array[i + 1]) && getBody(array[i + 1]) != null)
+			else if (GetAndRemove(vstep1Links[i + 1]) && getBody(vstep1Links[i + 1]) != null)
 			{
-				swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(num2, 21f), num3 % 2 == 0)), array[i + 1]);
-				num3++;
+				swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(groupColumn, 21f), placed % 2 == 0)), vstep1Links[i + 1]);
+				placed++;
 			}
 		}
-		long[] array3 = newReasons["vstep2"];
-		num4 = array3.Length;
-		stepTiming[1] = num;
-		if (num4 > 0)
+		long[] vstep2Links = newReasons["vstep2"];
+		idCount = vstep2Links.Length;
+		stepTiming[1] = revealTime;
+		if (idCount > 0)
 		{
-			num += 1.5f;
-			num2++;
-			num3 = 0;
-			for (int i = 0; i < num4; i += 2)
+			revealTime += 1.5f;
+			groupColumn++;
+			placed = 0;
+			for (int i = 0; i < idCount; i += 2)
 			{
-				if (num3 < 4)
+				if (placed < 4)
 				{
-					if (GetAndRemove(array3[i + 1]) && getBody(array3[i + 1]) != null)
+					if (GetAndRemove(vstep2Links[i + 1]) && getBody(vstep2Links[i + 1]) != null)
 					{
-						swapIntoGrid(CoordToInt(num2, 21 - (num3 * 2 - num4 / 4) / 3), array3[i + 1]);
-						num3++;
+						swapIntoGrid(CoordToInt(groupColumn, 21 - (placed * 2 - idCount / 4) / 3), vstep2Links[i + 1]);
+						placed++;
 					}
 				}
-				else if (GetAndRemove(array3[i + 1]) && getBody(array3[i + 1]) != null)
+				else if (GetAndRemove(vstep2Links[i + 1]) && getBody(vstep2Links[i + 1]) != null)
 				{
-					swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(num2, 21f), num3 % 2 == 0)), array3[i + 1]);
-					num3++;
+					swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(groupColumn, 21f), placed % 2 == 0)), vstep2Links[i + 1]);
+					placed++;
 				}
 			}
 		}
-		stepTiming[2] = num;
-		long[] array8 = newReasons["wstep2"];
-		num4 = array8.Length;
-		if (num4 > 0)
+		stepTiming[2] = revealTime;
+		long[] wstep2Links = newReasons["wstep2"];
+		idCount = wstep2Links.Length;
+		if (idCount > 0)
 		{
-			num += 1.5f;
-			num2++;
-			num3 = 0;
-			for (int i = 0; i < num4; i += 2)
+			revealTime += 1.5f;
+			groupColumn++;
+			placed = 0;
+			for (int i = 0; i < idCount; i += 2)
 			{
-				if (num3 < 4)
+				if (placed < 4)
 				{
-					if (GetAndRemove(array8[i + 1]) && getBody(array8[i + 1]) != null)
+					if (GetAndRemove(wstep2Links[i + 1]) && getBody(wstep2Links[i + 1]) != null)
 					{
-						swapIntoGrid(CoordToInt(num2, 21 - (num3 * 2 - num4 / 4) / 3), array8[i + 1]);
-						num3++;
+						swapIntoGrid(CoordToInt(groupColumn, 21 - (placed * 2 - idCount / 4) / 3), wstep2Links[i + 1]);
+						placed++;
 					}
 				}
-				else if (GetAndRemove(array8[i + 1]) && getBody(array8[i + 1]) != null)
+				else if (GetAndRemove(wstep2Links[i + 1]) && getBody(wstep2Links[i + 1]) != null)
 				{
-					swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(num2, 21f), num3 % 2 == 0)), array8[i + 1]);
-					num3++;
+					swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(groupColumn, 21f), placed % 2 == 0)), wstep2Links[i + 1]);
+					placed++;
 				}
 			}
 		}
-		stepTiming[3] = num;
-		num4 = array2.Length;
-		if (num4 > 0)
+		stepTiming[3] = revealTime;
+		idCount = wstep1Links.Length;
+		if (idCount > 0)
 		{
-			num += 1.5f;
-			num2++;
-			num3 = 0;
-			for (int i = 0; i < num4; i += 2)
+			revealTime += 1.5f;
+			groupColumn++;
+			placed = 0;
+			for (int i = 0; i < idCount; i += 2)
 			{
-				if (num3 < 4)
+				if (placed < 4)
 				{
-					if (GetAndRemove(array2[i + 1]) && getBody(array2[i + 1]) != null)
+					if (GetAndRemove(wstep1Links[i + 1]) && getBody(wstep1Links[i + 1]) != null)
 					{
-						swapIntoGrid(CoordToInt(num2, 21 - (num3 * 2 - num4 / 4) / 3), array2[i + 1]);
-						num3++;
+						swapIntoGrid(CoordToInt(groupColumn, 21 - (placed * 2 - idCount / 4) / 3), wstep1Links[i + 1]);
+						placed++;
 					}
 				}
-				else if (GetAndRemove(array2[i + 1]) && getBody(array2[i + 1]) != null)
+				else if (GetAndRemove(wstep1Links[i + 1]) && getBody(wstep1Links[i + 1]) != null)
 				{
-					swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(num2, 21f), num3 % 2 == 0)), array2[i + 1]);
-					num3++;
+					swapIntoGrid(CoordToInt(FindEmptyGrid(new UnityEngine.Vector2(groupColumn, 21f), placed % 2 == 0)), wstep1Links[i + 1]);
+					placed++;
 				}
 			}
 		}
-		stepTiming[4] = num;
-		num2++;
-		swapIntoGrid(CoordToInt(num2, 20), target);
-		UnityEngine.Vector2 vector = default(UnityEngine.Vector2);
-		Vector3 zero = default(Vector3);
+		stepTiming[4] = revealTime;
+		groupColumn++;
+		swapIntoGrid(CoordToInt(groupColumn, 20), vNodeID);
+		UnityEngine.Vector2 coord = default(UnityEngine.Vector2);
+		Vector3 rayStart = default(Vector3);
 		RaycastHit hitInfo = default(RaycastHit);
 		if (viewOffset == new Vector3(0f, 0f, 0f) && Physics.Raycast(Camera.main.ScreenPointToRay(new UnityEngine.Vector2((float)(Screen.width / 2), (float)(Screen.height / 2))), out hitInfo, 1000f))
 		{
@@ -3725,20 +3720,20 @@ public class RoomInstance : MonoBehaviour
 		}
 		// Leftover robots fill a square-ish block whose width comes from sqrt(count). Robots
 		// beyond viewOffset.z go to the mirrored side, at column 49 - x.
-		int num7 = (int)Mathf.Floor(Mathf.Sqrt(openNodes.Count));
-		int num8 = 21 - num7;
-		int num9 = 21 - num7 / 2;
+		int blockWidth = (int)Mathf.Floor(Mathf.Sqrt(openNodes.Count));
+		int blockColumn = 21 - blockWidth;
+		int blockRow = 21 - blockWidth / 2;
 		for (int i = 0; i < openNodes.Count; i++)
 		{
-			rigidbody = getBody(openNodes[i]);
+			body = getBody(openNodes[i]);
 			// getBody is not null-checked here; every open node must have a rigidbody.
-			vector = ((!(rigidbody.transform.position.z > viewOffset.z)) ? new UnityEngine.Vector2(num8, num9) : new UnityEngine.Vector2(49 - num8, num9));
-			swapIntoGrid(CoordToInt(vector), openNodes[i]);
-			num8++;
-			if (num8 > 21)
+			coord = ((!(body.transform.position.z > viewOffset.z)) ? new UnityEngine.Vector2(blockColumn, blockRow) : new UnityEngine.Vector2(49 - blockColumn, blockRow));
+			swapIntoGrid(CoordToInt(coord), openNodes[i]);
+			blockColumn++;
+			if (blockColumn > 21)
 			{
-				num8 = 21 - num7 / 2;
-				num9++;
+				blockColumn = 21 - blockWidth / 2;
+				blockRow++;
 			}
 		}
 		foreach (System.Collections.Generic.KeyValuePair<int, long> keyValuePair in grid)
@@ -3747,81 +3742,80 @@ public class RoomInstance : MonoBehaviour
 			{
 				continue;
 			}
-			vector = IntToCoord(keyValuePair.Key);
+			coord = IntToCoord(keyValuePair.Key);
 			// Grid columns are 8 units apart with an extra 0.35 stretch, and shifted by the number
-			// of columns used so the layout stays centred. Example: column 25 with num2 = 25 gives
+			// of columns used so the layout stays centred. Example: column 25 with groupColumn = 25 gives
 			// 8.35 plus the tweak.
-			vector.x = 8f * (vector.x - 24f) + 0.35f * (vector.x - 24f) - 0.6f * ((float)num2 - 25f) + tweakViewPosition.x;
-			vector.y = 8f * (vector.y - 19f) + tweakViewPosition.y;
-			rigidbody = getBody(keyValuePair.Value);
-			if (rigidbody != null)
+			coord.x = 8f * (coord.x - 24f) + 0.35f * (coord.x - 24f) - 0.6f * ((float)groupColumn - 25f) + tweakViewPosition.x;
+			coord.y = 8f * (coord.y - 19f) + tweakViewPosition.y;
+			body = getBody(keyValuePair.Value);
+			if (body != null)
 			{
 				// Grid x is mapped to world z and grid y to world x, then dropped onto the terrain
 				// with a ray from height 400.
-				zero = new Vector3(viewOffset.x + vector.y, 400f, viewOffset.z + vector.x);
-				Physics.Raycast(zero, Vector3.down, out hitInfo, 1000f);
-				rigidbody.gameObject.SendMessage("setDestination", hitInfo.point + Vector3.up);
+				rayStart = new Vector3(viewOffset.x + coord.y, 400f, viewOffset.z + coord.x);
+				Physics.Raycast(rayStart, Vector3.down, out hitInfo, 1000f);
+				body.gameObject.SendMessage("setDestination", hitInfo.point + Vector3.up);
 			}
 		}
 	}
 
 	private string getPlayerMetrics(int elapsedTime, int inEdgeCount, int inScore)
 	{
-		string text = string.Empty;
-		int num = inScore;
-		int num2 = inEdgeCount;
+		string metrics = string.Empty;
+		int edgeCount = inEdgeCount;
 		if (isRandomLevel)
 		{
-			num2 = HiddenLeveledgeCount;
+			edgeCount = HiddenLeveledgeCount;
 		}
-		float num3 = 0f;
+		float clickRatio = 0f;
 		if (userClicks > 0)
 		{
-			num3 = 1f * (float)userClickGoal / (1f * (float)userClicks);
+			clickRatio = 1f * (float)userClickGoal / (1f * (float)userClicks);
 		}
-		int num4 = 0;
+		int performance = 0;
 		// Performance is 100 for zero or one click. Otherwise it falls linearly to 0 at the goal,
 		// then goes negative and is capped at -100 once the clicks reach twice the goal. Example:
 		// goal 10 and 13 clicks gives -100 * 3 / 10 = -30.
-		num4 = ((userClicks == 1 || userClicks == 0) ? 100 : ((userClicks <= userClickGoal) ? ((int)(100f * ((float)(userClickGoal - userClicks) * 1f) / ((float)userClickGoal * 1f))) : ((int)(-100f * ((float)Mathf.Min(userClicks - userClickGoal, userClickGoal) * 1f) / ((float)userClickGoal * 1f)))));
-		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(" \nPlayer performanc=", num4), "\n"));
-		text = "{";
-		text = RuntimeServices.op_Addition(text, RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("\"userclicks\":", userClicks), ", \"clickGoal\":"), userClickGoal), ", \"clickPer\":"), num3), ", \"time\":"), elapsedTime), ", \"edges\":"), num2), ", \"score\":"), num));
-		text = RuntimeServices.op_Addition(text, RuntimeServices.op_Addition(", \"performance\":", num4));
+		performance = ((userClicks == 1 || userClicks == 0) ? 100 : ((userClicks <= userClickGoal) ? ((int)(100f * ((float)(userClickGoal - userClicks) * 1f) / ((float)userClickGoal * 1f))) : ((int)(-100f * ((float)Mathf.Min(userClicks - userClickGoal, userClickGoal) * 1f) / ((float)userClickGoal * 1f)))));
+		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(" \nPlayer performanc=", performance), "\n"));
+		metrics = "{";
+		metrics = RuntimeServices.op_Addition(metrics, RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("\"userclicks\":", userClicks), ", \"clickGoal\":"), userClickGoal), ", \"clickPer\":"), clickRatio), ", \"time\":"), elapsedTime), ", \"edges\":"), edgeCount), ", \"score\":"), inScore));
+		metrics = RuntimeServices.op_Addition(metrics, RuntimeServices.op_Addition(", \"performance\":", performance));
 		// Levels that count as random and whose game_instance does not start with FAKE_ are
 		// reported as autosolved, with synergy 0.
 		if (isRandomLevel && currFactory.getProp("game_instance").ToString().IndexOf("FAKE_") != 0)
 		{
-			text = RuntimeServices.op_Addition(text, ", \"autosolved\":\"1\",\"synergy\":0");
+			metrics = RuntimeServices.op_Addition(metrics, ", \"autosolved\":\"1\",\"synergy\":0");
 			Debug.Log("ROOMINSTANCE - ALREADY SOLVED LEVEL");
 		}
 		else
 		{
-			text = RuntimeServices.op_Addition(text, RuntimeServices.op_Addition(",\"synergy\":", synergyMinus));
+			metrics = RuntimeServices.op_Addition(metrics, RuntimeServices.op_Addition(",\"synergy\":", synergyMinus));
 		}
-		text = RuntimeServices.op_Addition(text, "}");
-		return text;
+		metrics = RuntimeServices.op_Addition(metrics, "}");
+		return metrics;
 	}
 
 	private void saveScore()
 	{
 		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(Solver._instance.newGameInstance.xmlStringSolution(), "\n"), Solver._instance.newGameInstance.pointsToGraphAddedXml()), "\n"), Solver._instance.newGameInstance.pointsToGraphDeletedXml()));
 		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[saveScore] factory[game_instance] = [", currFactory.getProp("game_instance")), "] factoryid["), currFactory.getProp("factory_id")), "]"));
-		float num = computeEfficency();
-		if (num < 0.75f)
+		float efficiency = computeEfficency();
+		if (efficiency < 0.75f)
 		{
-			num = 0.75f;
+			efficiency = 0.75f;
 			factoryEfficiency = 0.75f;
 		}
-		currFactory.setProp("efficiency", num);
-		computedEfficiency = (int)Mathf.Floor(100f * num);
+		currFactory.setProp("efficiency", efficiency);
+		computedEfficiency = (int)Mathf.Floor(100f * efficiency);
 		GlobalData.PlayerFactories[GlobalData.nSelectedFactory] = currFactory;
 		// Edge count is the number of links added since startingLinkCount. PointsTo holds two ids
 		// per link, hence the division by 2.
 		int inEdgeCount = (Solver._instance.newGameInstance.PointsTo().Length - startingLinkCount) / 2;
 		// The same total as the report screen, floored at zero before it is truncated to an int.
-		float num2 = Mathf.Max(0f, (float)Solver._instance.newGameInstance.PointsTo().Length / 2f + (float)synergyMinus + (float)unstableMinus + (float)linkBonus);
-		string playerMetrics = getPlayerMetrics(finalElapsedTimeInt, inEdgeCount, (int)num2);
+		float score = Mathf.Max(0f, (float)Solver._instance.newGameInstance.PointsTo().Length / 2f + (float)synergyMinus + (float)unstableMinus + (float)linkBonus);
+		string playerMetrics = getPlayerMetrics(finalElapsedTimeInt, inEdgeCount, (int)score);
 		GameMaster.playSound("detect3");
 		Debug.Log(RuntimeServices.op_Addition("strMetrics :", playerMetrics));
 		if (Solver._instance.newGameInstance.wasAutoSolved)
@@ -3840,27 +3834,27 @@ public class RoomInstance : MonoBehaviour
 
 	private void swapIntoGrid(int gridPos, long src)
 	{
-		UnityEngine.Vector2 vector = FindCoordByNode(src);
-		int num = 0;
+		UnityEngine.Vector2 coord = FindCoordByNode(src);
+		int passes = 0;
 		// Clears every earlier cell that holds this node, with at most 10 passes. A node at
 		// coordinate (0,0) looks the same as "not found" and is skipped.
-		while (vector != UnityEngine.Vector2.zero && num++ < 10)
+		while (coord != UnityEngine.Vector2.zero && passes++ < 10)
 		{
-			grid[CoordToInt(vector)] = -1L;
-			vector = FindCoordByNode(src);
+			grid[CoordToInt(coord)] = -1L;
+			coord = FindCoordByNode(src);
 		}
-		if (num > 9)
+		if (passes > 9)
 		{
 			print(RuntimeServices.op_Addition("Endless Loop finding grid ", src));
 		}
-		vector = IntToCoord(gridPos);
-		int num2 = FindNodeAtCoord(vector);
+		coord = IntToCoord(gridPos);
+		int occupant = FindNodeAtCoord(coord);
 		// A displaced occupant moves to the nearest free cell searching upward, before the target
 		// cell is overwritten.
-		if (num2 > -1)
+		if (occupant > -1)
 		{
-			vector = FindEmptyGrid(vector, true);
-			grid[CoordToInt(vector)] = num2;
+			coord = FindEmptyGrid(coord, true);
+			grid[CoordToInt(coord)] = occupant;
 		}
 		grid[gridPos] = src;
 	}
@@ -3879,7 +3873,7 @@ public class RoomInstance : MonoBehaviour
 
 	private UnityEngine.Vector2 FindEmptyGrid(UnityEngine.Vector2 aPos, bool searchUp)
 	{
-		UnityEngine.Vector2 vector = default(UnityEngine.Vector2);
+		UnityEngine.Vector2 candidate = default(UnityEngine.Vector2);
 		// Searches rings up to 9 rows away, trying the column itself and then the left or right
 		// offsets. It returns zero when nothing is free, which swapIntoGrid treats as a real cell.
 		for (int i = 1; i < 10; i++)
@@ -3888,19 +3882,19 @@ public class RoomInstance : MonoBehaviour
 			{
 				if (j == 0)
 				{
-					vector = new UnityEngine.Vector2(aPos.x, aPos.y + (float)i * ((!searchUp) ? 1 : (-1)));
+					candidate = new UnityEngine.Vector2(aPos.x, aPos.y + (float)i * ((!searchUp) ? 1 : (-1)));
 				}
 				else
 				{
-					vector = new UnityEngine.Vector2(aPos.x - (float)j, aPos.y + (float)i * ((!searchUp) ? 1 : (-1)));
-					if (FindNodeAtCoord(vector) != -1)
+					candidate = new UnityEngine.Vector2(aPos.x - (float)j, aPos.y + (float)i * ((!searchUp) ? 1 : (-1)));
+					if (FindNodeAtCoord(candidate) != -1)
 					{
-						vector = new UnityEngine.Vector2(aPos.x + (float)j, aPos.y + (float)i * ((!searchUp) ? 1 : (-1)));
+						candidate = new UnityEngine.Vector2(aPos.x + (float)j, aPos.y + (float)i * ((!searchUp) ? 1 : (-1)));
 					}
 				}
-				if (FindNodeAtCoord(vector) == -1)
+				if (FindNodeAtCoord(candidate) == -1)
 				{
-					return vector;
+					return candidate;
 				}
 			}
 		}
@@ -3959,27 +3953,27 @@ public class RoomInstance : MonoBehaviour
 		// Starts from the first robot so the result is a valid id even when no robot has any
 		// similar neighbour; this needs nodeList to be non-empty.
 		long result = nodeList[0];
-		float num = 0f;
+		float bestScore = 0f;
 		for (int i = 0; i < nodeList.Count; i++)
 		{
-			System.Collections.Generic.Dictionary<long, int> dictionary = Solver._instance.newGameInstance.findSimilarNodes(nodeList[i], 50);
-			if (dictionary.Count == 0)
+			System.Collections.Generic.Dictionary<long, int> similar = Solver._instance.newGameInstance.findSimilarNodes(nodeList[i], 50);
+			if (similar.Count == 0)
 			{
 				continue;
 			}
-			float num3 = 0f;
-			foreach (System.Collections.Generic.KeyValuePair<long, int> keyValuePair in dictionary)
+			float score = 0f;
+			foreach (System.Collections.Generic.KeyValuePair<long, int> keyValuePair in similar)
 			{
 				// Each score is squared and averaged over the matches, so a few near-identical
 				// robots outrank many weak ones. Example: scores 90 and 50 give (8100 + 2500) / 2
 				// = 5300.
-				num3 += 1f * (float)keyValuePair.Value * (float)keyValuePair.Value / (float)dictionary.Count;
+				score += 1f * (float)keyValuePair.Value * (float)keyValuePair.Value / (float)similar.Count;
 			}
 			// A strict comparison keeps the earliest robot when two totals tie.
-			if (!(num3 <= num))
+			if (!(score <= bestScore))
 			{
 				result = nodeList[i];
-				num = num3;
+				bestScore = score;
 			}
 		}
 		return result;
