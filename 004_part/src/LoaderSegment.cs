@@ -65,10 +65,10 @@ public class LoaderSegment : MonoBehaviour {
 		GUI.Label(new Rect(Screen.width/2-200, 10, 400, 120),
 		          "<color=#ffffff><size=24>UPLINKING TO SOURCE</size></color>");
 		
-		int v1 = (int)(100.0F * Application.GetStreamProgressForLevel("MissionSelection"));
-		int v2 = (int)(100.0F * Application.GetStreamProgressForLevel("Planetary"));
+		int stationLinkPercent = (int)(100.0F * Application.GetStreamProgressForLevel("MissionSelection"));
+		int missionLinkPercent = (int)(100.0F * Application.GetStreamProgressForLevel("Planetary"));
 		GUI.Label(new Rect(Screen.width/2-200, 40, 400, 150),
-		          "<color=#ffffff><size=24>Station Link="+v1+"%\nMission Link="+v2+"%</size></color>");
+		          "<color=#ffffff><size=24>Station Link="+stationLinkPercent+"%\nMission Link="+missionLinkPercent+"%</size></color>");
 
 	}
 }
