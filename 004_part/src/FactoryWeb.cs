@@ -149,7 +149,6 @@ public class FactoryWeb : MonoBehaviour {
 		int indexer = 0;
 		buildList = new Dictionary<int,Dictionary<string,string>>();
 
-		int indb = 0;
 		picCount = 0;
 		foreach (KeyValuePair<string, object> dc in GlobalData.FactoryDefs) {
 			
@@ -164,8 +163,8 @@ public class FactoryWeb : MonoBehaviour {
 				foreach(KeyValuePair<string,System.Object> dd in dicDefDetails){
 					// Concatenating with a string turns a null value into an empty string instead
 					// of failing.
-					string object2= string.Empty + dd.Value;
-					tempDic.Add(dd.Key,object2);
+					string valueText= string.Empty + dd.Value;
+					tempDic.Add(dd.Key,valueText);
 				}
 						
 				// The cube is named after the factory id so Update can find it with
@@ -173,7 +172,6 @@ public class FactoryWeb : MonoBehaviour {
 				GameObject floater = makeBlock((string)dicDefDetails["factory_def_id"]);
 				floater.renderer.material.mainTexture = findIcon((string)dicDefDetails["icon"]);
 				floater.transform.LookAt(myCamera.position);
-				indb ++;
 				picCount++;
 				floaters.Add((string)dicDefDetails["factory_def_id"],floater);
 				goLookup.Add ("factory_"+(string)dicDefDetails["factory_def_id"],floater);
@@ -286,22 +284,22 @@ public class FactoryWeb : MonoBehaviour {
 	/// Any type other than "sphere" gives a cube.
 	/// </summary>
 	GameObject makeBlockAll(string name, string type){
-		GameObject rb;
+		GameObject block;
 		switch(type){
 			case "cube":
-				rb = GameObject.CreatePrimitive(PrimitiveType.Cube);
+				block = GameObject.CreatePrimitive(PrimitiveType.Cube);
 			break;
 			case "sphere":
-				rb = GameObject.CreatePrimitive(PrimitiveType.Sphere);
+				block = GameObject.CreatePrimitive(PrimitiveType.Sphere);
 			break;
 			default:
-				rb = GameObject.CreatePrimitive(PrimitiveType.Cube);
+				block = GameObject.CreatePrimitive(PrimitiveType.Cube);
 			break;
 		}
 		
 		
-		rb.name = name;
-		return rb;			
+		block.name = name;
+		return block;			
 	}
 
 	void OnGUI(){
@@ -558,12 +556,12 @@ public class FactoryWeb : MonoBehaviour {
 			for(int x=0;x<numArcSteps;x++){
 				// x runs 0 to numArcSteps-1, so the angle spans 0 to 2π and the loop closes; with
 				// 16 steps each step is 2π/15, about 0.42 rad.
-				float nll = (2.0F * Mathf.PI * x) / (numArcSteps-1); //*2*PI is because it circles around, otherwise it'd be significantly smaller
+				float angle = (2.0F * Mathf.PI * x) / (numArcSteps-1); //*2*PI is because it circles around, otherwise it'd be significantly smaller
 				Vector3 p = start.position;
 				// Height starts at 0.5 above the start and peaks at 0.5 + 2 * loopRadius, a circle
 				// resting on the start point.
-				p.y += .5f + loopRadius - (Mathf.Cos(nll) * loopRadius);
-				p.x += Mathf.Sin(nll) * loopRadius; 
+				p.y += .5f + loopRadius - (Mathf.Cos(angle) * loopRadius);
+				p.x += Mathf.Sin(angle) * loopRadius; 
 				lr.SetPosition (x, p);
 			}
 		}
@@ -623,10 +621,10 @@ public class FactoryWeb : MonoBehaviour {
 		}else
 		{
 			for(int x=0;x<numArcSteps;x++){
-				float nll = (2.0F * Mathf.PI * x) / (numArcSteps-1); //*2*PI is because it circles around, otherwise it'd be significantly smaller
+				float angle = (2.0F * Mathf.PI * x) / (numArcSteps-1); //*2*PI is because it circles around, otherwise it'd be significantly smaller
 				newPosition = start.position;
-				newPosition.y += .5f + loopRadius - (Mathf.Cos(nll) * loopRadius);
-				newPosition.x += Mathf.Sin(nll) * loopRadius; 
+				newPosition.y += .5f + loopRadius - (Mathf.Cos(angle) * loopRadius);
+				newPosition.x += Mathf.Sin(angle) * loopRadius; 
 				lr.SetPosition (x, newPosition);
 			}
 		}
@@ -648,20 +646,20 @@ public class FactoryWeb : MonoBehaviour {
 
 		buildButtons = new List<string>();
 		foreach(KeyValuePair<int,Dictionary<string,string>> gd in buildList){
-			string _hasReqs = GlobalData.CanBuildFactory(gd.Value["factory_def_id"],whatMissionID);
+			string buildStatus = GlobalData.CanBuildFactory(gd.Value["factory_def_id"],whatMissionID);
 			// Only factories that GlobalData reports as "ok" for the current mission get a button.
-			if(_hasReqs == "ok"){
-				string[] canbuild = GlobalData.getFactoryBuildReq(gd.Value["factory_def_id"],whatMissionID);		
+			if(buildStatus == "ok"){
+				string[] required = GlobalData.getFactoryBuildReq(gd.Value["factory_def_id"],whatMissionID);		
 				string strCanBuild = string.Empty;
-				if(canbuild[0] != string.Empty){
-					strCanBuild = "("+canbuild[1]+") "+ canbuild[0];
+				if(required[0] != string.Empty){
+					strCanBuild = "("+required[1]+") "+ required[0];
 				}
-				if(canbuild[2] != string.Empty){
+				if(required[2] != string.Empty){
 					if(strCanBuild == string.Empty){
-						strCanBuild = "("+canbuild[2]+") Robots";
+						strCanBuild = "("+required[2]+") Robots";
 					}else
 					{
-						strCanBuild = strCanBuild+", ("+canbuild[2]+") Robots";
+						strCanBuild = strCanBuild+", ("+required[2]+") Robots";
 					}
 				}
 				string thebutton = gd.Value[keyName]+"@"+strCanBuild;
