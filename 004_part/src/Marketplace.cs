@@ -75,16 +75,16 @@ public class Marketplace : MonoBehaviour
 	void setupResourceData ()
 	{
 		EarthRes = GlobalData.getPlayerMissionResources("Earth");
-		int sizers = EarthRes.Count;
+		int resCount = EarthRes.Count;
 		
 		List<string> KeyList = new List<string> (); 
-		for (var i=0; i<sizers; i++) {
-			ResourceData api = EarthRes [i];
+		for (var i=0; i<resCount; i++) {
+			ResourceData resData = EarthRes [i];
 			// Each key is the resource id, then the "(*)" separator, then the row's index in
 			// EarthRes, so sorting by name still lets OnGUI find the original row. The index
 			// suffix also keeps keys distinct when two rows share an id.
-			string kify = (string)api.getProp ("resource_definition_id") + "(*)" + i.ToString (); 
-			KeyList.Add (kify);
+			string sortKey = (string)resData.getProp ("resource_definition_id") + "(*)" + i.ToString (); 
+			KeyList.Add (sortKey);
 		}
 		
 		
@@ -181,16 +181,16 @@ public class Marketplace : MonoBehaviour
 		
 		hpos = 55;
 		
-		string[] split = new string[]{"(*)"};
+		string[] separator = new string[]{"(*)"};
 		for (int i=0; i<ResourceCount; i++) {
-			string key = (string)sortedResourceKeys [i];
+			string key = sortedResourceKeys [i];
 			// get our original index
-			string[] split2 = key.Split (split, System.StringSplitOptions.None);
+			string[] keyParts = key.Split (separator, System.StringSplitOptions.None);
 			
 			
 			// The part after "(*)" is the index into EarthRes; this relies on resource ids never
-			// containing "(*)" themselves, or split2[1] would be the wrong piece.
-			SelectedRes = EarthRes [int.Parse (split2 [1])];
+			// containing "(*)" themselves, or keyParts[1] would be the wrong piece.
+			SelectedRes = EarthRes [int.Parse (keyParts [1])];
 			
 			
 			string name = (string)SelectedRes.getProp ("resource_definition_id");
@@ -200,16 +200,16 @@ public class Marketplace : MonoBehaviour
 				if (name != "Credits" && name != "Research") {
 				
 					System.Collections.Generic.Dictionary<string, object> ResDef = GlobalData.getResourceDef (name);
-					float price = (float)float.Parse (ResDef ["price"].ToString ());
+					float price = float.Parse (ResDef ["price"].ToString ());
 					// quantity is parsed through ToString here but cast straight to float on the
 					// next line, so it must really be a float for that cast to hold.
-					float part = (float)float.Parse (SelectedRes.getProp ("quantity").ToString ());
-					string qtyy = " " + GlobalData.FormatNumberSTD ((float)SelectedRes.getProp ("quantity"));
+					float held = float.Parse (SelectedRes.getProp ("quantity").ToString ());
+					string qtyText = " " + GlobalData.FormatNumberSTD ((float)SelectedRes.getProp ("quantity"));
 					
 				
 					GUI.DrawTexture (new Rect (35, hpos, 40, 40), findIcon ("R_" + ResDef ["icon"]));
 					GUI.Label (new Rect (90, hpos + 10, 150, 30), (string)SelectedRes.getProp ("resource_definition_id"), GUI.skin.customStyles [3]);
-					GUI.Label (new Rect (180, hpos + 10, 50, 30), qtyy, GUI.skin.customStyles [6]);
+					GUI.Label (new Rect (180, hpos + 10, 50, 30), qtyText, GUI.skin.customStyles [6]);
 					
 					
 					GUI.Label (new Rect (240, hpos+10, 100, 30), (string)ResDef["unit_display"], GUI.skin.customStyles [3]);
@@ -221,9 +221,9 @@ public class Marketplace : MonoBehaviour
 					
 					// buttons...
 					
-					float xxx = 395;
+					float buttonX = 395;
 					
-					// Each button advances xxx by 90 before drawing, so the first button lands at
+					// Each button advances buttonX by 90 before drawing, so the first button lands at
 					// x 485 and the next at 575; a dimmed branch must also advance it to keep the
 					// columns lined up.
 					switch (name) {
@@ -231,9 +231,9 @@ public class Marketplace : MonoBehaviour
 					
 					case "Fuel":
 						// sell buttons
-						if (part >= 100) {
+						if (held >= 100) {
 	
-							if (GUI.Button (new Rect (xxx = xxx + 90, hpos + 5, 75, 30), new GUIContent ("SELL 100", "Sell 100 tons of Fuel"), GUI.skin.customStyles [12])) {
+							if (GUI.Button (new Rect (buttonX = buttonX + 90, hpos + 5, 75, 30), new GUIContent ("SELL 100", "Sell 100 tons of Fuel"), GUI.skin.customStyles [12])) {
 								GameMaster.playSound ("bleep1");
 								// SendMessage calls a Market method on this same GameObject with
 								// the text "action,Market,resource,amount"; a negative amount
@@ -252,16 +252,16 @@ public class Marketplace : MonoBehaviour
 							
 							// This button is drawn only to show it as disabled with its tooltip;
 							// clicking it does nothing.
-							if (GUI.Button (new Rect (xxx = xxx + 90, hpos + 5, 75, 30), new GUIContent ("SELL 100", "Need to ship fuel to earth"), GUI.skin.customStyles [12])) {
+							if (GUI.Button (new Rect (buttonX = buttonX + 90, hpos + 5, 75, 30), new GUIContent ("SELL 100", "Need to ship fuel to earth"), GUI.skin.customStyles [12])) {
 							}
 						
 							GUI.contentColor = pc1;
 							GUI.backgroundColor = pc2;
 						}
 						// sell buttons
-						if (part >= 1000) {
+						if (held >= 1000) {
 	
-							if (GUI.Button (new Rect (xxx = xxx + 90, hpos + 5, 75, 30), new GUIContent ("SELL 1000", "Sell 1000 tons of Fuel"), GUI.skin.customStyles [12])) {
+							if (GUI.Button (new Rect (buttonX = buttonX + 90, hpos + 5, 75, 30), new GUIContent ("SELL 1000", "Sell 1000 tons of Fuel"), GUI.skin.customStyles [12])) {
 								GameMaster.playSound ("bleep1");
 								this.SendMessage ("Market", "Sell_1000,Market," + name + ",-1000");
 							}
@@ -276,7 +276,7 @@ public class Marketplace : MonoBehaviour
 						
 						// Buy buttons
 						if (credit >= price * 25 && AtEarth) {
-							if (GUI.Button (new Rect (xxx = xxx + 90, hpos + 5, 75, 30), new GUIContent ("BUY 25", "Purchase 25 tons of Fuel"), GUI.skin.customStyles [12])) {
+							if (GUI.Button (new Rect (buttonX = buttonX + 90, hpos + 5, 75, 30), new GUIContent ("BUY 25", "Purchase 25 tons of Fuel"), GUI.skin.customStyles [12])) {
 								GameMaster.playSound ("bleep1");
 								this.SendMessage ("Market", "Buy_25,Market," + name + ",25");
 							}
@@ -289,7 +289,7 @@ public class Marketplace : MonoBehaviour
 							GUI.contentColor = dimcolor;
 							GUI.backgroundColor = dimcolor;
 							
-							if (GUI.Button (new Rect (xxx = xxx + 90, hpos + 5, 75, 30), new GUIContent ("BUY 25", "Need more currency"), GUI.skin.customStyles [12])) {
+							if (GUI.Button (new Rect (buttonX = buttonX + 90, hpos + 5, 75, 30), new GUIContent ("BUY 25", "Need more currency"), GUI.skin.customStyles [12])) {
 							}
 						
 							GUI.contentColor = c1;
@@ -303,9 +303,9 @@ public class Marketplace : MonoBehaviour
 						
 					case "Fissionables":
 						// sell buttons
-						if (part >= 10) {
+						if (held >= 10) {
 	
-							if (GUI.Button (new Rect (xxx = xxx + 90, hpos + 5, 75, 30), new GUIContent ("SELL 10", "Sell 10 tons of Fissionables"), GUI.skin.customStyles [12])) {
+							if (GUI.Button (new Rect (buttonX = buttonX + 90, hpos + 5, 75, 30), new GUIContent ("SELL 10", "Sell 10 tons of Fissionables"), GUI.skin.customStyles [12])) {
 								GameMaster.playSound ("bleep1");
 								this.SendMessage ("Market", "Sell_10,Market," + name + ",-10");
 							}
@@ -317,16 +317,16 @@ public class Marketplace : MonoBehaviour
 							GUI.contentColor = dimcolor;
 							GUI.backgroundColor = dimcolor;
 							
-							if (GUI.Button (new Rect (xxx = xxx + 90, hpos + 5, 75, 30), new GUIContent ("SELL 10", "Need to ship Fissionables to Earth"), GUI.skin.customStyles [12])) {
+							if (GUI.Button (new Rect (buttonX = buttonX + 90, hpos + 5, 75, 30), new GUIContent ("SELL 10", "Need to ship Fissionables to Earth"), GUI.skin.customStyles [12])) {
 							}
 						
 							GUI.contentColor = pc1;
 							GUI.backgroundColor = pc2;
 						}
 						// sell buttons
-						if (part >= 100) {
+						if (held >= 100) {
 	
-							if (GUI.Button (new Rect (xxx = xxx + 90, hpos + 5, 75, 30), new GUIContent ("SELL 100", "Sell 100 tons of Fissionables"), GUI.skin.customStyles [12])) {
+							if (GUI.Button (new Rect (buttonX = buttonX + 90, hpos + 5, 75, 30), new GUIContent ("SELL 100", "Sell 100 tons of Fissionables"), GUI.skin.customStyles [12])) {
 								GameMaster.playSound ("bleep1");
 								this.SendMessage ("Market", "Sell_100,Market," + name + ",-100");
 							}
@@ -338,7 +338,7 @@ public class Marketplace : MonoBehaviour
 							GUI.contentColor = dimcolor;
 							GUI.backgroundColor = dimcolor;
 							
-							if (GUI.Button (new Rect (xxx = xxx + 90, hpos + 5, 75, 30), new GUIContent ("SELL 100", "Need to ship Fissionables to Earth"), GUI.skin.customStyles [12])) {
+							if (GUI.Button (new Rect (buttonX = buttonX + 90, hpos + 5, 75, 30), new GUIContent ("SELL 100", "Need to ship Fissionables to Earth"), GUI.skin.customStyles [12])) {
 							}
 						
 							GUI.contentColor = pc1;
@@ -351,7 +351,7 @@ public class Marketplace : MonoBehaviour
 						
 						// Buy buttons
 						if (credit >= price * 5 && AtEarth) {
-							if (GUI.Button (new Rect (xxx = xxx + 90, hpos + 5, 75, 30), new GUIContent ("BUY 5", "Buy 5 tons of Fissionables"), GUI.skin.customStyles [12])) {
+							if (GUI.Button (new Rect (buttonX = buttonX + 90, hpos + 5, 75, 30), new GUIContent ("BUY 5", "Buy 5 tons of Fissionables"), GUI.skin.customStyles [12])) {
 								GameMaster.playSound ("bleep1");
 								this.SendMessage ("Market", "Buy_5,Market," + name + ",5");
 							}
@@ -364,7 +364,7 @@ public class Marketplace : MonoBehaviour
 							GUI.contentColor = dimcolor;
 							GUI.backgroundColor = dimcolor;
 							
-							if (GUI.Button (new Rect (xxx = xxx + 90, hpos + 5, 75, 30), new GUIContent ("BUY 5", "Not enough currency"), GUI.skin.customStyles [12])) {
+							if (GUI.Button (new Rect (buttonX = buttonX + 90, hpos + 5, 75, 30), new GUIContent ("BUY 5", "Not enough currency"), GUI.skin.customStyles [12])) {
 							}
 						
 							GUI.contentColor = c1;
@@ -381,9 +381,9 @@ public class Marketplace : MonoBehaviour
 					case "Repair Robots":
 					case "Exotic Particles":
 						// sell buttons
-						if (part >= 25) {
+						if (held >= 25) {
 	
-							if (GUI.Button (new Rect (xxx = xxx + 90, hpos + 5, 75, 30), new GUIContent ("SELL 25", "Sell 25 " + (string)ResDef ["unit_display"] + " of " + name), GUI.skin.customStyles [12])) {
+							if (GUI.Button (new Rect (buttonX = buttonX + 90, hpos + 5, 75, 30), new GUIContent ("SELL 25", "Sell 25 " + (string)ResDef ["unit_display"] + " of " + name), GUI.skin.customStyles [12])) {
 								GameMaster.playSound ("bleep1");
 								this.SendMessage ("Market", "Sell_25,Market," + name + ",-25");
 							}
@@ -395,7 +395,7 @@ public class Marketplace : MonoBehaviour
 							GUI.contentColor = dimcolor;
 							GUI.backgroundColor = dimcolor;
 							
-							if (GUI.Button (new Rect (xxx = xxx + 90, hpos + 5, 75, 30), new GUIContent ("SELL 25", "Not enough " + name + " available"), GUI.skin.customStyles [12])) {
+							if (GUI.Button (new Rect (buttonX = buttonX + 90, hpos + 5, 75, 30), new GUIContent ("SELL 25", "Not enough " + name + " available"), GUI.skin.customStyles [12])) {
 							}
 						
 							GUI.contentColor = pc1;
@@ -404,10 +404,10 @@ public class Marketplace : MonoBehaviour
 						
 						// With nothing held, no surplus button is drawn, so the row keeps one
 						// fewer column.
-						if (part>0) {
+						if (held>0) {
 							// if it can be surplussed, don't sell below surplus amount
-							if (part>GlobalData.getSurplusMin(name)) {
-								if (GUI.Button (new Rect (xxx = xxx + 90, hpos + 5, 75, 30), new GUIContent ("<size=12>SELL SURPLUS</size>", "Sell Surplus of " + name), GUI.skin.customStyles [12])) {
+							if (held>GlobalData.getSurplusMin(name)) {
+								if (GUI.Button (new Rect (buttonX = buttonX + 90, hpos + 5, 75, 30), new GUIContent ("<size=12>SELL SURPLUS</size>", "Sell Surplus of " + name), GUI.skin.customStyles [12])) {
 									GameMaster.playSound ("bleep1");
 									this.SendMessage ("Market", "Sell_All,Market," + name + ",All");
 								}
@@ -419,7 +419,7 @@ public class Marketplace : MonoBehaviour
 								GUI.contentColor = dimcolor;
 								GUI.backgroundColor = dimcolor;
 								
-								if (GUI.Button (new Rect (xxx = xxx + 90, hpos + 5, 75, 30), new GUIContent ("<size=12>SELL SURPLUS</size>", "Not enough " + name + " available"), GUI.skin.customStyles [12])) {
+								if (GUI.Button (new Rect (buttonX = buttonX + 90, hpos + 5, 75, 30), new GUIContent ("<size=12>SELL SURPLUS</size>", "Not enough " + name + " available"), GUI.skin.customStyles [12])) {
 								}
 							
 								GUI.contentColor = pc1;
@@ -432,9 +432,9 @@ public class Marketplace : MonoBehaviour
 					case "Robots":
 					case "Engines":
 						// sell buttons
-						if (part >= 5) {
+						if (held >= 5) {
 							
-							if (GUI.Button (new Rect (xxx = xxx + 90, hpos + 5, 75, 30), new GUIContent ("SELL 5", "Sell 5 " + (string)ResDef ["unit_display"] + " of " + name), GUI.skin.customStyles [12])) {
+							if (GUI.Button (new Rect (buttonX = buttonX + 90, hpos + 5, 75, 30), new GUIContent ("SELL 5", "Sell 5 " + (string)ResDef ["unit_display"] + " of " + name), GUI.skin.customStyles [12])) {
 								GameMaster.playSound ("bleep1");
 								this.SendMessage ("Market", "Sell_5,Market," + name + ",-5");
 							}
@@ -446,7 +446,7 @@ public class Marketplace : MonoBehaviour
 							GUI.contentColor = dimcolor;
 							GUI.backgroundColor = dimcolor;
 							
-							if (GUI.Button (new Rect (xxx = xxx + 90, hpos + 5, 75, 30), new GUIContent ("SELL 5", "Not enough " + name + " available"), GUI.skin.customStyles [12])) {
+							if (GUI.Button (new Rect (buttonX = buttonX + 90, hpos + 5, 75, 30), new GUIContent ("SELL 5", "Not enough " + name + " available"), GUI.skin.customStyles [12])) {
 							}
 						
 							GUI.contentColor = pc1;
@@ -457,7 +457,7 @@ public class Marketplace : MonoBehaviour
 						
 						// Buy buttons
 						if (credit >= price * 5 && AtEarth) {
-							if (GUI.Button (new Rect (xxx = xxx + 90, hpos + 5, 75, 30), new GUIContent ("BUY 5", "Buy 5 " + name + " " + (string)ResDef ["unit_display"] + "s"), GUI.skin.customStyles [12])) {
+							if (GUI.Button (new Rect (buttonX = buttonX + 90, hpos + 5, 75, 30), new GUIContent ("BUY 5", "Buy 5 " + name + " " + (string)ResDef ["unit_display"] + "s"), GUI.skin.customStyles [12])) {
 								GameMaster.playSound ("bleep1");
 								this.SendMessage ("Market", "Buy_5,Market," + name + ",5");
 							}
@@ -470,7 +470,7 @@ public class Marketplace : MonoBehaviour
 							GUI.contentColor = dimcolor;
 							GUI.backgroundColor = dimcolor;
 							
-							if (GUI.Button (new Rect (xxx = xxx + 90, hpos + 5, 75, 30), new GUIContent ("BUY 5", "Not enough currency"), GUI.skin.customStyles [12])) {
+							if (GUI.Button (new Rect (buttonX = buttonX + 90, hpos + 5, 75, 30), new GUIContent ("BUY 5", "Not enough currency"), GUI.skin.customStyles [12])) {
 							}
 						
 							GUI.contentColor = pc1;
@@ -479,7 +479,7 @@ public class Marketplace : MonoBehaviour
 						
 						// Buy buttons
 						if (credit >= price * 25 && AtEarth) {
-							if (GUI.Button (new Rect (xxx = xxx + 90, hpos + 5, 75, 30), new GUIContent ("BUY 25", "Buy 25 " + name + " " + (string)ResDef ["unit_display"] + "s"), GUI.skin.customStyles [12])) {
+							if (GUI.Button (new Rect (buttonX = buttonX + 90, hpos + 5, 75, 30), new GUIContent ("BUY 25", "Buy 25 " + name + " " + (string)ResDef ["unit_display"] + "s"), GUI.skin.customStyles [12])) {
 								GameMaster.playSound ("bleep1");
 								this.SendMessage ("Market", "Buy_25,Market," + name + ",25");
 							}
@@ -492,7 +492,7 @@ public class Marketplace : MonoBehaviour
 							GUI.contentColor = dimcolor;
 							GUI.backgroundColor = dimcolor;
 							
-							if (GUI.Button (new Rect (xxx = xxx + 90, hpos + 5, 75, 30), new GUIContent ("BUY 25", "Not enough currency"), GUI.skin.customStyles [12])) {
+							if (GUI.Button (new Rect (buttonX = buttonX + 90, hpos + 5, 75, 30), new GUIContent ("BUY 25", "Not enough currency"), GUI.skin.customStyles [12])) {
 							}
 						
 							GUI.contentColor = pc1;
