@@ -38,7 +38,7 @@ public class ResourceViewer : MonoBehaviour
 	List<string> resourceoffsets = new List<string>();
 	/// <summary>
 	/// Counts missions with entries over every refresh; the scroll area is sized from the mission
-	/// list instead, so it no longer grows with each refresh.
+	/// list instead.
 	/// </summary>
 	int rMasterCount = 0;
 	int rollID = -1; //the factory offset for rolling text display
@@ -181,11 +181,11 @@ public class ResourceViewer : MonoBehaviour
 	
 			#pragma warning disable 168
 			// Throws if the planet is missing from PlanetOrder.
-			int dholder = (int)((Dictionary<string,object>)GlobalData.PlanetOrder)[planet_id];
+			int planetRank = (int)GlobalData.PlanetOrder[planet_id];
 			#pragma warning restore 168
 			
 			//build label used to sort the lines by planet
-			string strPlanetOrder = dholder.ToString("D4") + "_" + i.ToString("D4");
+			string strPlanetOrder = planetRank.ToString("D4") + "_" + i.ToString("D4");
 			
 			//build the new array by adding the planet_offset plus the mission
 			planetoffsets.Add(strPlanetOrder);
@@ -284,9 +284,9 @@ public class ResourceViewer : MonoBehaviour
 					xCoord = 250;
 					// Consumption icons begin at x 360 and production at x 250, each moving right
 					// 50 px per item; many items overlap the next column.
-					float icd = 360;//initial cons x draw
-					float zAccProduction = 0f;
-					float zAccConsumption = 0f;
+					float consumptionX = 360;//initial cons x draw
+					float consumptionTotal = 0f;
+					float productionTotal = 0f;
 					//Get the list of resources that belong to this mission and spin through them
 					if(MasterData.ContainsKey(mission_id)){
 						List<object>missRes = (List<object>)MasterData[mission_id];
@@ -335,24 +335,22 @@ public class ResourceViewer : MonoBehaviour
 								GUI_tools.GUILabelGlow( new Rect(xCoord, yCoord+35, 45, 30), "<size=14>+"+(resprodval).ToString()+"</size>", GUI.skin.customStyles[11]);
 								xCoord+=50;
 							}else{
-								dr = new Rect(icd + 2.5f,yCoord,40,40);
+								dr = new Rect(consumptionX + 2.5f,yCoord,40,40);
 								GUI.DrawTexture(new Rect(dr.x-1,dr.y-1,42,42),(Texture)GUI.skin.customStyles[19].active.background);
 								GUI.DrawTexture(dr,(Texture)icon);
 								if(GUI.Button(dr, new GUIContent(string.Empty, (string)resdata["name"]), GUI.skin.customStyles[11])){}
-								GUI_tools.GUILabelGlow( new Rect(icd, yCoord+35, 45, 30), "<size=14>"+(resconsval).ToString()+"</size>", GUI.skin.customStyles[11]);
-								icd+=50;
+								GUI_tools.GUILabelGlow( new Rect(consumptionX, yCoord+35, 45, 30), "<size=14>"+(resconsval).ToString()+"</size>", GUI.skin.customStyles[11]);
+								consumptionX+=50;
 							}
-							// The accumulator names are swapped: zAccProduction sums consumption
-							// and zAccConsumption sums production. The "None" checks below depend
-							// on this pairing.
-							zAccProduction+=resconsval;
-							zAccConsumption+=resprodval;
+							// Each total feeds the "None" check of its own column below.
+							consumptionTotal+=resconsval;
+							productionTotal+=resprodval;
 							//restore colors
 							GUI.backgroundColor = prior;
 						}
 
 						//net change value
-						float netval = zAccConsumption + zAccProduction;
+						float netval = productionTotal + consumptionTotal;
 						xCoord = 670; //last column
 						// Zero net change shows green with a plus sign.
 						if(netval>=0){
@@ -362,10 +360,10 @@ public class ResourceViewer : MonoBehaviour
 						}
 					}
 					//blank values
-					if(zAccConsumption==0f){
+					if(productionTotal==0f){
 						GUI_tools.GUILabelGlow( new Rect(250, yCoord+15, 135, 20), "<size=14>None</size>", GUI.skin.customStyles[5]);
 					}
-					if(zAccProduction==0f){
+					if(consumptionTotal==0f){
 						GUI_tools.GUILabelGlow( new Rect(360, yCoord+15, 135, 20), "<size=14>None</size>", GUI.skin.customStyles[5]);
 					}
 					GUI.DrawTexture( new Rect(10, yCoord + 55, scrollRect.width - 40, 3),(Texture)GUI.skin.customStyles[19].normal.background);
