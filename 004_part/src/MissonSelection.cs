@@ -153,13 +153,13 @@ public class MissonSelection : MonoBehaviour
     {
         // The message is a query string of key=value pairs; unknown keys are ignored. An empty
         // string yields no pairs and only ensures the game master exists.
-        string[] paire = inParam.Split('&');
-        int nlen = paire.Length;
+        string[] pairs = inParam.Split('&');
+        int nlen = pairs.Length;
         bool bfoundID = false;
         bool bfoundName = false;
         for (int i = 0; i < nlen; i++)
         {
-            string[] thepair = paire[i].Split('=');
+            string[] thepair = pairs[i].Split('=');
             if (thepair.Length > 1)
             {
                 switch (thepair[0])
@@ -262,14 +262,14 @@ public class MissonSelection : MonoBehaviour
                 }
             }
             
-            int n = Mathf.FloorToInt((Time.realtimeSinceStartup - ftimeBegan));
+            int elapsedSeconds = Mathf.FloorToInt((Time.realtimeSinceStartup - ftimeBegan));
             
             // Splits the time since Start into 36-second cycles of six 6-second blocks. At 50 s:
-            // secs = 1, remainder = 14, block = 2, which selects the solar interference message.
-            int secs = (int)(n/36);
-            int remainder = (n-(secs * 36));
+            // cycles = 1, remainder = 14, block = 2, which selects the solar interference message.
+            int cycles = elapsedSeconds/36;
+            int remainder = (elapsedSeconds-(cycles * 36));
             
-            waitingTimeBlock = (int)(remainder/6);
+            waitingTimeBlock = remainder/6;
         }
     }
 
@@ -336,10 +336,10 @@ public class MissonSelection : MonoBehaviour
 		
 		// Treats WorldTime as days with 365-day years. WorldTime 800 gives "Year 2 Day 70"; under
 		// 365 days the year is left out.
-		int nWorldDays = (int)((int)(GlobalData.WorldTime) / 365);
+		int nWorldDays = GlobalData.WorldTime / 365;
 		string strDays = string.Empty;
 		if (nWorldDays>0) {strDays+="Year "+nWorldDays+" ";}
-		strDays+="Day "+ ((int)GlobalData.WorldTime) % 365;
+		strDays+="Day "+ GlobalData.WorldTime % 365;
 
 
 		string authStr = string.Empty;
@@ -347,7 +347,7 @@ public class MissonSelection : MonoBehaviour
 		if (GlobalData.DataBaseHandler.ServerActive) { authStr = "Commander:" + GlobalData.player_name + " (r:" + GlobalData.CircuitbotVersion + ")\n"; }
 		else { authStr = "Commander:" + GlobalData.player_name + " (l:" + GlobalData.CircuitbotVersion + ")\n"; }
 
-		authStr += "Total Points: "+((Dictionary<string,object>)GlobalData.PlayerInfo)["total_points"].ToString()+"\n";
+		authStr += "Total Points: "+GlobalData.PlayerInfo["total_points"].ToString()+"\n";
 		
 		
 		authStr+="Earth Orbital Station\nFounded : 09-13-2026\nTime: "+strDays+"\n";
@@ -399,16 +399,16 @@ public class MissonSelection : MonoBehaviour
                 if (GUI.Button(new Rect(((Screen.width/2))-170, 1, 75, 30), "<size=12>save prefs</size>"))
                 {
                     
-                    string p1 = PlayerPrefs.GetString("Player");
-                    string p2 = PlayerPrefs.GetString("GameMission");
-                    string p3 = PlayerPrefs.GetString("Factory");
-                    string p4 = PlayerPrefs.GetString("Resource");
-                    GlobalData.debugIt(p1);
-                    GlobalData.debugIt(p2);
-                    GlobalData.debugIt(p3);
-                    GlobalData.debugIt(p4);
+                    string playerPrefs = PlayerPrefs.GetString("Player");
+                    string missionPrefs = PlayerPrefs.GetString("GameMission");
+                    string factoryPrefs = PlayerPrefs.GetString("Factory");
+                    string resourcePrefs = PlayerPrefs.GetString("Resource");
+                    GlobalData.debugIt(playerPrefs);
+                    GlobalData.debugIt(missionPrefs);
+                    GlobalData.debugIt(factoryPrefs);
+                    GlobalData.debugIt(resourcePrefs);
                     
-                    string strout = p1+"_||_"+p2+"_||_"+p3+"_||_"+p4;
+                    string strout = playerPrefs+"_||_"+missionPrefs+"_||_"+factoryPrefs+"_||_"+resourcePrefs;
                     
                     using (System.IO.StreamWriter file = new System.IO.StreamWriter("circuitbot_prefs_save.txt"))
 				    {
@@ -483,7 +483,7 @@ public class MissonSelection : MonoBehaviour
             {
                 MissionData md = GlobalData.PlayerMissions[i];
                 string planetID = (string)md.getProp("planet_id");
-                int pindex = (int)((Dictionary<string, object>)GlobalData.PlanetOrder)[planetID];
+                int pindex = (int)GlobalData.PlanetOrder[planetID];
                 string missionName = (string)md.getProp("name");
                 string missionIndex = (string)md.getProp("name") + "_" + i.ToString();
                 if (missionName.IndexOf("Tutorial") > -1)
@@ -528,12 +528,12 @@ public class MissonSelection : MonoBehaviour
 				{
 					if (md.needsAttention)
 					{
-						int ix1 = 0;
+						int attentionCount = 0;
 						foreach (string strAttention in md.attentionString)
 						{
-							if (ix1 > 0) { cornerStatus += "\n"; }
+							if (attentionCount > 0) { cornerStatus += "\n"; }
 							cornerStatus += strAttention;
-							ix1++;
+							attentionCount++;
 						}
 						
 					}
@@ -552,7 +552,7 @@ public class MissonSelection : MonoBehaviour
 
             // Only a player with no missions and empty preferences gets the first-time flow. The
             // overview is shown first; the tutorial starts on a later pass.
-            if (cPlayerMissions == 0 && ((Dictionary<string,object>)GlobalData.PlayerInfo)["preferences"]==string.Empty)
+            if (cPlayerMissions == 0 && GlobalData.PlayerInfo["preferences"]==string.Empty)
             {
 				if (!GameMaster.sawFirstTimeOverview)
 				{
@@ -671,7 +671,7 @@ public class MissonSelection : MonoBehaviour
                     GUI_tools.GUI_NiceRect(new Rect(280, sety, 615, 540), blackPanelOpaque);
                     
 					
-					Texture2D existingImage = missionImage[imageLookup[(string)((Dictionary<string, object>)GlobalData.selectedMissionPlanet)["image"]]];
+					Texture2D existingImage = missionImage[imageLookup[(string)GlobalData.selectedMissionPlanet["image"]]];
 					
 					GUI_tools.GUI_NiceRect(new Rect(600, sety + 112, existingImage.width, existingImage.height), blackPanelOpaque);
                     GUI.DrawTexture(new Rect(600, sety + 112, existingImage.width, existingImage.height), existingImage);
@@ -679,7 +679,7 @@ public class MissonSelection : MonoBehaviour
                     GUI.Label(new Rect(290, sety + 27, 600, 80), ((string)GlobalData.selectedPlayerMission.getProp("name")).ToUpper(), panelStyle_2);
 
                     List<FactoryData> existingFactories = GlobalData.getMissionFactories((string)GlobalData.selectedPlayerMission.getProp("mission_id")); // used to count factories
-					int yy = 290; 
+					int iconX = 290; 
 					
 					
 					if (GlobalData.selectedPlayerMission != null)
@@ -715,18 +715,17 @@ public class MissonSelection : MonoBehaviour
 						
 						
 						
-						string curPlanetId = (string)((Dictionary<string, object>)GlobalData.selectedMissionPlanet)["planet_id"];
+						string curPlanetId = (string)GlobalData.selectedMissionPlanet["planet_id"];
 						List<string> goalIds = GlobalData.PlanetGoalsLookup[curPlanetId];
 						
 						
 						string goalstxt = string.Empty;
 						int cntGoals = goalIds.Count;
 						
-						int i2 = 0;
 						for (int ix = 0; ix < cntGoals; ix++)
 						{
 							
-							Dictionary<string, object> goalRow = (Dictionary<string, object>)((Dictionary<string, object>)GlobalData.Goals)[goalIds[ix]];
+							Dictionary<string, object> goalRow = (Dictionary<string, object>)GlobalData.Goals[goalIds[ix]];
 							GUI.Label(new Rect(320, sety + 120, 300, 25), (string)goalRow["goal_title"], mySkin.customStyles[3]);
 							sety += 22;
 							
@@ -743,7 +742,7 @@ public class MissonSelection : MonoBehaviour
                         int n = pl.Count;
                         int wid = 25;
                         
-                        int etchx = 0;
+                        int iconsInRow = 0;
                         for (int i = 0; i < n; i++)
                         {
 							ResourceData rd = pl[i];
@@ -763,15 +762,15 @@ public class MissonSelection : MonoBehaviour
                                     idx = iconLookup[rname];
 
                                     Texture2D ictex = resourceIcons[idx];
-                                    GUI.DrawTexture(new Rect(yy, adjs, wid, wid), ictex, ScaleMode.ScaleToFit);
+                                    GUI.DrawTexture(new Rect(iconX, adjs, wid, wid), ictex, ScaleMode.ScaleToFit);
 									
-                                    yy += wid + 5;
-                                    etchx += 1;
+                                    iconX += wid + 5;
+                                    iconsInRow += 1;
                                     // Icons wrap after 8 per row, with 30 px per icon including
                                     // the gap; icons without an "R_" texture are skipped.
-                                    if (etchx >= 8)
+                                    if (iconsInRow >= 8)
                                     {
-                                        etchx = 0; yy = 290;
+                                        iconsInRow = 0; iconX = 290;
 										adjs += wid;
                                     }
                                     
@@ -783,8 +782,8 @@ public class MissonSelection : MonoBehaviour
 					
 					// Keeps the description below the goal list and icons.
 					if (adjs<300) {adjs=300; }
-                    GUI.Label(new Rect(290, adjs+50, 550, 80), (string)((Dictionary<string, object>)GlobalData.selectedMissionPlanet)["description"], panelStyle_1);
-                    GUI.Label(new Rect(290, adjs + 80, 550, 180), (string)((Dictionary<string, object>)GlobalData.selectedMissionPlanet)["start_message"], mySkin.customStyles[3]);
+                    GUI.Label(new Rect(290, adjs+50, 550, 80), (string)GlobalData.selectedMissionPlanet["description"], panelStyle_1);
+                    GUI.Label(new Rect(290, adjs + 80, 550, 180), (string)GlobalData.selectedMissionPlanet["start_message"], mySkin.customStyles[3]);
 					
 					
                     if (GUI.Button(new Rect(365, 497, 145, 36), 
@@ -823,7 +822,7 @@ public class MissonSelection : MonoBehaviour
 					if (bShowGoalsDetail)
 					{
 						
-						string curPlanetId = (string)((Dictionary<string, object>)GlobalData.selectedMissionPlanet)["planet_id"];
+						string curPlanetId = (string)GlobalData.selectedMissionPlanet["planet_id"];
 						if (curPlanetId!=string.Empty)
 						{
 							
@@ -838,10 +837,9 @@ public class MissonSelection : MonoBehaviour
 							GUI.Label(new Rect(275, 116, 615, 50), "GOALS", mySkin.customStyles[4]);
 
 
-							int aline = 0;
 							for (int iGoal = 0; iGoal < cntGoals; iGoal++)
 							{
-								Dictionary<string, object> goalRow = (Dictionary<string, object>)((Dictionary<string, object>)GlobalData.Goals)[goalIds[iGoal]];
+								Dictionary<string, object> goalRow = (Dictionary<string, object>)GlobalData.Goals[goalIds[iGoal]];
 								
 								string goalSummary = (string)goalRow["goal_summary"];
 								// If the summary has a double quote anywhere, its first and last
@@ -908,10 +906,9 @@ public class MissonSelection : MonoBehaviour
 
 
 							
-							int aline = 0;
 							for (int iGoal = 0; iGoal < cntGoals; iGoal++)
 							{
-								Dictionary<string, object> goalRow = (Dictionary<string, object>)((Dictionary<string, object>)GlobalData.Goals)[goalIds[iGoal]];
+								Dictionary<string, object> goalRow = (Dictionary<string, object>)GlobalData.Goals[goalIds[iGoal]];
 								
 								string goalSummary = (string)goalRow["goal_summary"];
 								if (goalSummary.IndexOf('"')>-1)
@@ -961,14 +958,14 @@ public class MissonSelection : MonoBehaviour
 					
 					GUI_tools.GUI_NiceRect(new Rect(280, sety1, 615, 532), blackPanelOpaque);
 
-                    existingImage = missionImage[imageLookup[(string)((Dictionary<string, object>)GlobalData.selectedMissionPlanet)["image"]]];
+                    existingImage = missionImage[imageLookup[(string)GlobalData.selectedMissionPlanet["image"]]];
                     GUI_tools.GUI_NiceRect(new Rect(600, sety1 + 112, existingImage.width, existingImage.height), blackPanelOpaque);
                     GUI.DrawTexture(new Rect(600, sety1 + 112, existingImage.width, existingImage.height), existingImage);
 
                     GUI.Label(new Rect(290, sety1 + 27, 600, 80), ((string)GlobalData.selectedPlayerMission.getProp("name")).ToUpper(), panelStyle_2);
 
                     existingFactories = GlobalData.getMissionFactories((string)GlobalData.selectedPlayerMission.getProp("mission_id")); // used to count factories
-					yy = 290;
+					iconX = 290;
 					adjs = sety1 + 117;
 					
 					if (GlobalData.selectedPlayerMission != null)
@@ -1005,7 +1002,7 @@ public class MissonSelection : MonoBehaviour
 						List<ResourceData> pl = GlobalData.getPlayerMissionResources(missionID);
 						int n = pl.Count;
 						int wid = 25;
-						int etchx = 0;
+						int iconsInRow = 0;
 						
 						for (int i = 0; i < n; i++)
 						{
@@ -1029,14 +1026,14 @@ public class MissonSelection : MonoBehaviour
 							}
 							
 							Texture2D ictex = resourceIcons[idx];
-							GUI.DrawTexture(new Rect(yy, adjs, wid, wid), ictex, ScaleMode.ScaleToFit);
+							GUI.DrawTexture(new Rect(iconX, adjs, wid, wid), ictex, ScaleMode.ScaleToFit);
 							
-							yy += wid;
-							etchx += 1;
+							iconX += wid;
+							iconsInRow += 1;
 							// This panel wraps after 10 icons, with no gap between them.
-							if (etchx >= 10)
+							if (iconsInRow >= 10)
 							{
-								etchx = 0; yy = 290;
+								iconsInRow = 0; iconX = 290;
 								adjs += wid;
 							}
 				
@@ -1049,8 +1046,8 @@ public class MissonSelection : MonoBehaviour
 					if (adjs<370) {adjs=370; }
 					
 					
-                    GUI.Label(new Rect(290, adjs + 50, 550, 80), (string)((Dictionary<string, object>)GlobalData.selectedMissionPlanet)["description"], panelStyle_1);
-                    GUI.Label(new Rect(290, adjs + 80, 550, 180), (string)((Dictionary<string, object>)GlobalData.selectedMissionPlanet)["start_message"], mySkin.customStyles[3]);
+                    GUI.Label(new Rect(290, adjs + 50, 550, 80), (string)GlobalData.selectedMissionPlanet["description"], panelStyle_1);
+                    GUI.Label(new Rect(290, adjs + 80, 550, 180), (string)GlobalData.selectedMissionPlanet["start_message"], mySkin.customStyles[3]);
 					
 					
                     if (GUI.Button(new Rect(365, sety1 + 497, 145, 36), 
@@ -1095,19 +1092,18 @@ public class MissonSelection : MonoBehaviour
                     
 					GUI.Label(new Rect(260, cy + 10, 615, 50), "SELECT A MISSION LOCATION", mySkin.customStyles[4]);
                     
-                    int cntPlanets = GlobalData.nPlanets;
 
 
 					// Scroll height gives a 145-pixel row per four planets, plus one spare row.
 					// For 8 planets: (1 + 2) × 145 = 435.
-					int cntPlanetRows = (int)Mathf.CeilToInt((1 + (GlobalData.nPlanets / 4))) * 145;
+					int cntPlanetRows = Mathf.CeilToInt((1 + (GlobalData.nPlanets / 4))) * 145;
 					
 					scrollPositionCurr = GUI.BeginScrollView(new Rect(284, cy + 50, 610, 440), scrollPositionCurr, new Rect(0f, 0f, 580, cntPlanetRows));
 
 					
 
-					int ix2 = 0;
-                    int iy = 0;
+					int column = 0;
+                    int row = 0;
 					int vx = 3;
 					int vy = 4;
 					int left = 0;
@@ -1117,21 +1113,20 @@ public class MissonSelection : MonoBehaviour
 
 					int imageOffset = 0;
 					
-					int sets = 0;
+					int tutorialTargetSet = 0;
                     
-					foreach (KeyValuePair<string, object> ix in (Dictionary<string, object>)GlobalData.PlanetDefs)
+					foreach (KeyValuePair<string, object> planetEntry in GlobalData.PlanetDefs)
 					{
                         
-						Dictionary<string, object> tmpPlanetInfo = (Dictionary<string, object>)ix.Value;
+						Dictionary<string, object> tmpPlanetInfo = (Dictionary<string, object>)planetEntry.Value;
 
-                        int ival = ix2 * vx;
-                        int jval = iy * vy;
+                        int ival = column * vx;
+                        int jval = row * vy;
 
-                        // ry is the horizontal position and rx the vertical one. Cells are 142 px,
-                        // with 3 px horizontal and 4 px vertical gaps. The fifth planet (ix2 = 0,
-                        // iy = 1) lands at x 0, y 146.
-                        int ry = left + ival + ix2 * wx;
-                        int rx = top + jval + iy * wy;
+                        // Cells are 142 px, with 3 px horizontal and 4 px vertical gaps. The fifth
+                        // planet (column = 0, row = 1) lands at x 0, y 146.
+                        int cellX = left + ival + column * wx;
+                        int cellY = top + jval + row * wy;
 
                         imageOffset = imageLookup[(string)tmpPlanetInfo["image"]];
 
@@ -1140,17 +1135,17 @@ public class MissonSelection : MonoBehaviour
                             GUI.color = new Color32(255, 128, 128, 255);
                         }
 						
-						// sets limits the tutorial highlight to the first planet drawn, so the
-						// target doesn't move to every button.
-						if (GameMaster.isTutorial && GameMaster.tutorialStep==104 && sets==0)
+						// tutorialTargetSet limits the tutorial highlight to the first planet drawn,
+						// so the target doesn't move to every button.
+						if (GameMaster.isTutorial && GameMaster.tutorialStep==104 && tutorialTargetSet==0)
 						{
-							GameMaster.tutorialTarget = new Rect(284+ry, cy+50+rx, wx, wy);
+							GameMaster.tutorialTarget = new Rect(284+cellX, cy+50+cellY, wx, wy);
 							GameMaster.tutorialText = "Select a Mission";
-							sets = 1;
+							tutorialTargetSet = 1;
 						}
 						
 						
-                        if (GUI.Button(new Rect(ry, rx, wx, wy), 
+                        if (GUI.Button(new Rect(cellX, cellY, wx, wy), 
 						new GUIContent(missionImage[imageOffset], 
 						"Select mission")))
 						{
@@ -1164,18 +1159,18 @@ public class MissonSelection : MonoBehaviour
 							// The image index offsets the scientist seed, so each planet gets its
 							// own quote attribution, and it stays the same across redraws of the
 							// same visit.
-							rseedoffset = (int)imageOffset;
+							rseedoffset = imageOffset;
                             Dictionary<string, object> planetDef = GlobalData.getPlanetDef(strSelectedPlanetID);
 							
 
                         }
                         GUI.color = new Color32(255, 255, 255, 255);
-                        GUI.Label(new Rect(ry, rx+wy-60, wx, 40), "<size=14>"+(string)tmpPlanetInfo["name"] + "</size>\n<size=12>" + (string)tmpPlanetInfo["description"] + "</size>", mySkin.customStyles[1]);
+                        GUI.Label(new Rect(cellX, cellY+wy-60, wx, 40), "<size=14>"+(string)tmpPlanetInfo["name"] + "</size>\n<size=12>" + (string)tmpPlanetInfo["description"] + "</size>", mySkin.customStyles[1]);
 
-                        ix2+=1;
+                        column+=1;
 						
 						// Four planets per row.
-						if (ix2 > 3) { ix2 = 0; iy++; }
+						if (column > 3) { column = 0; row++; }
 
                     }
 					
@@ -1213,7 +1208,6 @@ public class MissonSelection : MonoBehaviour
 					
                     GUI_tools.GUI_NiceRect(new Rect(285, s1 + 112, 190, 190), blackPanelOpaque);
 
-					string strImage = (string)oSelectedPlanet["image"] ;
 					GUI.DrawTexture(new Rect(285, s1+112, 190, 190), missionImage[imageLookup[(string)oSelectedPlanet["image"]]]);
 
                     int by = s1 + 112 + 190;
@@ -1234,7 +1228,7 @@ public class MissonSelection : MonoBehaviour
 	                    for (int i = 0; i < cntFulfilledReq; i++)
 	                    {
 	                        string realmreq = theReqIDs[i];
-	                        Dictionary<string, object> theRow = (Dictionary<string, object>)((Dictionary<string, object>)GlobalData.MissionRequirements)[realmreq];
+	                        Dictionary<string, object> theRow = (Dictionary<string, object>)GlobalData.MissionRequirements[realmreq];
 	                        float needed = (float)theRow["quantity"];
 	                        float has = GlobalData.getResourceQty("Earth", (string)theRow["resource_id"]);
 	                        if ((string)theRow["resource_id"] == "Research") { has = GlobalData.getResourceMaxQty("Earth", (string)theRow["resource_id"]); }
@@ -1252,8 +1246,8 @@ public class MissonSelection : MonoBehaviour
 	                            string pid = ((string)theRow["resource_id"]).Substring(8);
 	                            Dictionary<string, object> def0 = GlobalData.getPlanetDef(pid);
 								strAllRequirements += "" + def0["name"] + "\n";
-	                            bool b1 = GlobalData.wasPlanetVisited(pid);
-	                            if (b1)
+	                            bool visited = GlobalData.wasPlanetVisited(pid);
+	                            if (visited)
 	                            {
 	                                sty = "<color=#00ff88ff>Visited</color>";
 	                                strNeeded += "\n";
@@ -1333,7 +1327,7 @@ public class MissonSelection : MonoBehaviour
                         GUI.color = cOldClr;
                     for (int i = 0; i < cntMissionGoals; i++)
                     {
-						Dictionary<string, object> goalRow = (Dictionary<string, object>)((Dictionary<string, object>)GlobalData.Goals)[theGoalIDs[i]];
+						Dictionary<string, object> goalRow = (Dictionary<string, object>)GlobalData.Goals[theGoalIDs[i]];
 						GUI.Label(new Rect(gx+15, by, 300, 25), (string)goalRow["goal_title"], mySkin.customStyles[3]);
 						
 						by += 18;
@@ -1427,9 +1421,9 @@ public class MissonSelection : MonoBehaviour
 
                     // The callback slot for this key stays null until the handler answers, and
                     // until then the long-wait check below runs.
-                    if (((Dictionary<string, object>)GlobalData.callBackData)[strNewMissionCallbackKey] != null)
+                    if (GlobalData.callBackData[strNewMissionCallbackKey] != null)
                     {
-                        Dictionary<string, object> databack = (Dictionary<string, object>)((Dictionary<string, object>)GlobalData.callBackData)[strNewMissionCallbackKey];
+                        Dictionary<string, object> databack = (Dictionary<string, object>)GlobalData.callBackData[strNewMissionCallbackKey];
                         if ((string)databack["status"] == "ok")
                         {
                             // data is an index into PlayerMissions for the mission just created.
@@ -1676,8 +1670,7 @@ public class MissonSelection : MonoBehaviour
         // user of Random after this. The same seed always yields the same name, so the preview
         // shows a stable name while it is redrawn every frame.
         UnityEngine.Random.seed = rseed;
-        string scientistName = titles[UnityEngine.Random.Range(0, titles.Length)] + " " + firsts[UnityEngine.Random.Range(0, firsts.Length)] + " " + seconds[UnityEngine.Random.Range(0, seconds.Length)] + thirds[UnityEngine.Random.Range(0, thirds.Length)];
-        return scientistName;
+        return titles[UnityEngine.Random.Range(0, titles.Length)] + " " + firsts[UnityEngine.Random.Range(0, firsts.Length)] + " " + seconds[UnityEngine.Random.Range(0, seconds.Length)] + thirds[UnityEngine.Random.Range(0, thirds.Length)];
     }
     public void startTime(string[] param)
     {
@@ -1688,10 +1681,10 @@ public class MissonSelection : MonoBehaviour
 
     public void TimeJump(string[] param)
     {
-        int v = int.Parse(param[2]);
+        int days = int.Parse(param[2]);
         
         
-		GameMaster.accelerateTime(v);
+		GameMaster.accelerateTime(days);
         
 
         // DontRequireReceiver lets the jump proceed when nothing listens for the time display
@@ -1735,16 +1728,16 @@ public class MissonSelection : MonoBehaviour
 
 
         Dictionary<string, object> resdef = GlobalData.getResourceDef(resourceIDS);
-        float rp = float.Parse(resdef["price"].ToString());
+        float price = float.Parse(resdef["price"].ToString());
         float qvalue = float.Parse(selectedRes.getProp("quantity").ToString());
         float fcredits = GlobalData.getResourceQty("Earth", "Credits");
         // A buy goes through only when credits cover quantity × price. Buying 4 at price 25 needs
         // at least 100 credits.
-        if ((nSellBuy > 0f) && (fcredits >= (nSellBuy * rp)))
+        if ((nSellBuy > 0f) && (fcredits >= (nSellBuy * price)))
         {
 
             GlobalData.DataBaseHandler.updatePlayerResource("Earth", resourceIDS, nSellBuy);
-            GlobalData.DataBaseHandler.updatePlayerResource("Earth", "Credits", -nSellBuy * rp);
+            GlobalData.DataBaseHandler.updatePlayerResource("Earth", "Credits", -nSellBuy * price);
         }
 
         //only sell what you have
@@ -1754,7 +1747,7 @@ public class MissonSelection : MonoBehaviour
             GlobalData.DataBaseHandler.updatePlayerResource("Earth", resourceIDS, nSellBuy);
             // With a negative quantity, -nSellBuy × price is a credit gain. Selling 4 at 25 adds
             // 100.
-            GlobalData.DataBaseHandler.updatePlayerResource("Earth", "Credits", -nSellBuy * rp);
+            GlobalData.DataBaseHandler.updatePlayerResource("Earth", "Credits", -nSellBuy * price);
         }
 
         // Refreshes the readouts whatever the outcome, including a trade that was refused.
