@@ -201,8 +201,8 @@ public class MainGame : MonoBehaviour {
 			// Only asteroid missions keep the camera's spotlight.
 			if(whatPlanetID != "Roid1" && whatPlanetID != "Roid2" && whatPlanetID != "Roid3")
 			{
-				Transform p = myCamera.transform.FindChild("Spotlight");
-		        Destroy(p.gameObject);
+				Transform spotlight = myCamera.transform.FindChild("Spotlight");
+		        Destroy(spotlight.gameObject);
 			}
 			
 			// Before the arrival day the mission is shown as a ship in transit instead of the
@@ -347,7 +347,6 @@ public class MainGame : MonoBehaviour {
 			}
 		}
 		missionFactories = GlobalData.getMissionFactories(whatMissionID);
-		int factories = missionFactories.Count;
 		checkRotationChange();
 		
 		//get factory types and if they do exist, show them
@@ -541,7 +540,6 @@ public class MainGame : MonoBehaviour {
 		{
 			missionSubTitle2 = string.Empty;
 		}
-		string strNL = "\n";
 	}
 	
 	
@@ -605,7 +603,7 @@ public class MainGame : MonoBehaviour {
 		GUI.Label(new Rect(xPos,65,labWidth,110),strTarget, mySkin.customStyles[5]);
 		GUI.Label(new Rect(xPos,yPos,labWidth,110),strDevel, mySkin.customStyles[5]);
 		
-		string[] messagesSplit = ((MissionData)currentMissionData).missionString.Split('\n');
+		string[] messagesSplit = currentMissionData.missionString.Split('\n');
 		int messagesCount = messagesSplit.Length;
 		int yPosMsg = 140;
 		int yHeightMsg = 16;
@@ -617,14 +615,14 @@ public class MainGame : MonoBehaviour {
 			if(curMessage.StartsWith("*B*"))
 			{
 				//this is a link
-				string[] spt = curMessage.Split(breakstrings, System.StringSplitOptions.None);
+				string[] linkParts = curMessage.Split(breakstrings, System.StringSplitOptions.None);
 				// A message line of the form "*B*id*B*title" is split on "*B*" into an empty first
-				// part, spt[1] (the goal id) and spt[2] (the text shown). A line missing either
-				// marker would index past the array.
-				if(GUI.Button(new Rect(xPos,yPosMsg,labWidth,yHeightMsg),new GUIContent(spt[2],"View Mission Goal"),mySkin.customStyles[5]))
+				// part, linkParts[1] (the goal id) and linkParts[2] (the text shown). A line missing
+				// either marker would index past the array.
+				if(GUI.Button(new Rect(xPos,yPosMsg,labWidth,yHeightMsg),new GUIContent(linkParts[2],"View Mission Goal"),mySkin.customStyles[5]))
 				{
 					GameMaster.playSound("bleep1");
-					strGoalIDClicked = spt[1];
+					strGoalIDClicked = linkParts[1];
 					// The earlier state is saved only when entering goal view. Clicking a second
 					// goal while the view is open keeps the original state to return to.
 					if(strSelectionState != "showgoals")
@@ -657,8 +655,6 @@ public class MainGame : MonoBehaviour {
 		string leftColMain = string.Empty;
 		string rightColMain = string.Empty;
 
-		string L2 = string.Empty;
-		string R2 = string.Empty;
 		
 		string pTag = "!";
 		string pTagR = "!";
@@ -688,20 +684,18 @@ public class MainGame : MonoBehaviour {
 		//build new list of labels or sort old?
 		foreach(KeyValuePair<int, Dictionary<string, string>> curEquip in buildList)
 		{	
-			string canBuildReason = string.Empty;
 			Dictionary<string, object> optBuildDef = GlobalData.getFactoryDef(curEquip.Value["factory_def_id"]);
 			bool hideButton = false;
 			
-			string iType = optBuildDef["icon"].ToString();
+			string buttonType = optBuildDef["icon"].ToString();
 			if(((string) optBuildDef["name"]).ToUpper().StartsWith("TUTORIAL"))
 			{
 				hideButton = true;
 			}
-			if(iType.ToString() == string.Empty)
+			if(buttonType.ToString() == string.Empty)
 			{
-				iType = "Special";
+				buttonType = "Special";
 			}
-			string button_type = iType;
 			
 			string button_color = string.Empty;
 			
@@ -709,8 +703,6 @@ public class MainGame : MonoBehaviour {
 			string options = string.Empty;
 			string statsInfo = string.Empty;
 					
-			L2 = string.Empty;
-			R2 = string.Empty;
 			
 			options = options + "<b>" + ((string)optBuildDef["name"]).ToUpper() + "</b>\n";
 			statsInfo = statsInfo + optBuildDef["summary"] + "\n";
@@ -748,14 +740,14 @@ public class MainGame : MonoBehaviour {
 						// Capitalises the first letter of each space-separated word of the status,
 						// so "retry power" becomes "Retry Power". The word "produce" is then
 						// renamed to "Producing".
-						string[] myStatusS = myStatus.Split(' ');
-						int myStatusSplit = myStatusS.Length;
-						for(int myStatsLine = 0; myStatsLine < myStatusSplit; myStatsLine++)
+						string[] statusWords = myStatus.Split(' ');
+						int wordCount = statusWords.Length;
+						for(int wordIndex = 0; wordIndex < wordCount; wordIndex++)
 						{
-							string strConFirst = myStatusS[myStatsLine].ToString().Substring(0,1).ToUpper()+myStatusS[myStatsLine].ToString().Substring(1); 
-							myStatusS[myStatsLine] = strConFirst;
+							string strConFirst = statusWords[wordIndex].ToString().Substring(0,1).ToUpper()+statusWords[wordIndex].ToString().Substring(1); 
+							statusWords[wordIndex] = strConFirst;
 						}
-						myStatus = string.Join(" ", myStatusS);
+						myStatus = string.Join(" ", statusWords);
 						myStatusLow = myStatus.ToLower();
 						
 						if(myStatusLow == "produce")
@@ -773,7 +765,7 @@ public class MainGame : MonoBehaviour {
 						// "-" plus the definition id, which generateFactoryDetails uses to tell
 						// the two apart.
 						strSortIDN = (string)curFac.getProp("factory_id");
-						Dictionary<string, object> pDef = GlobalData.getResourceDef((string)((System.Collections.Generic.Dictionary<string, object>)curFac.myFactoryDef)["production_type"].ToString());
+						Dictionary<string, object> pDef = GlobalData.getResourceDef(curFac.myFactoryDef["production_type"].ToString());
 						if(shortResRetry)
 						{
 							button_color = "red";
@@ -863,13 +855,9 @@ public class MainGame : MonoBehaviour {
 				// keep canBuild as "NONE".
 				if(! shouldSetupShow)
 				{
-				int factoriesEx = 0;
 				
 				canBuild = GlobalData.CanBuildFactory(curEquip.Value["factory_def_id"],whatMissionID);
 				
-				if(curEquip.Value["factory_def_id"]=="136"){
-					factoriesEx = 1;
-				}
 				
 					
 				if(canBuild == "ok")
@@ -885,19 +873,18 @@ public class MainGame : MonoBehaviour {
 					// The leading "$" marks a selectable row and "!" an unavailable one. The text
 					// in square brackets carries the icon type, colour and, for a built factory
 					// that can upgrade, a trailing "|1".
-					options = pTagSort + "[" + button_type + "|" + button_color + "]" + options;
+					options = pTagSort + "[" + buttonType + "|" + button_color + "]" + options;
 					statsInfo = pTagSort + statsInfo;
 					options = options + "\n\n";	
 					statsInfo = statsInfo + "\n\n";
 				}else if(canBuild == "buildchain")
 				{
-					factoriesEx = 1;
 					buildReqMet = false;
 				}
 				else{
 					isNodeBuilt = "no";
 					button_color = "grey";
-					options = pTag + "[" + button_type + "|" + button_color + "]" + options;
+					options = pTag + "[" + buttonType + "|" + button_color + "]" + options;
 					statsInfo = pTagR + statsInfo;
 					options = options + "\n\n";	
 					statsInfo = statsInfo + "\n\n";
@@ -905,9 +892,9 @@ public class MainGame : MonoBehaviour {
 				}else{
 						if(couldUpgrade)
 						{
-							options = string.Empty + pTagSort + "[" + button_type + "|" + button_color + "|1]" + options;
+							options = string.Empty + pTagSort + "[" + buttonType + "|" + button_color + "|1]" + options;
 						}else{
-							options = string.Empty + pTagSort + "[" + button_type + "|" + button_color + "]" + options;
+							options = string.Empty + pTagSort + "[" + buttonType + "|" + button_color + "]" + options;
 						}
 						statsInfo = string.Empty + pTagSortR + statsInfo;
 				}
@@ -1540,7 +1527,7 @@ public class MainGame : MonoBehaviour {
 		}
 		
 		//intial and only run the first time - only added if nothing there when entering subscreen
-		if(GlobalData.nSelectedMission == -1 && ((Dictionary<string, object>) GlobalData.callBackData).ContainsKey(strNewMissionCallbackKey) && ((Dictionary<string, object>) GlobalData.callBackData)[strNewMissionCallbackKey] != null)
+		if(GlobalData.nSelectedMission == -1 && GlobalData.callBackData.ContainsKey(strNewMissionCallbackKey) && GlobalData.callBackData[strNewMissionCallbackKey] != null)
 		{
 			int whichMission = 0; //first mission
 			MissionData mis = GlobalData.PlayerMissions[whichMission]; //get mission data object
@@ -1683,7 +1670,6 @@ public class MainGame : MonoBehaviour {
 	
 	public void startTime(string[] param) //start time for painfully slow testing clock
 	{
-		bool boolPlay = GlobalData.WorldTimeRunning;
 		// The parameter carries the clock's current state as text. "False" starts the clock and
 		// any other value stops it.
 		GlobalData.WorldTimeRunning = (param[2] == "False");
@@ -1701,8 +1687,7 @@ public class MainGame : MonoBehaviour {
 			int dayJump = int.Parse(param[2]);
 			if(inTransit >= 0)
 			{
-				int untilArrival = (inTransit - GlobalData.WorldTime);
-				dayJump = untilArrival; //jump directly to landing point
+				dayJump = (inTransit - GlobalData.WorldTime); //jump directly to landing point
 			}
 			
 			GameMaster.accelerateTime(dayJump);
@@ -1734,7 +1719,6 @@ public class MainGame : MonoBehaviour {
 		}
 		
 		GUI.depth = -3000;
-		Collider testColld = new Collider();
 		// Factory labels are hidden until the camera has finished moving in.
 		if(GlobalData.PlanetGrabbable) //if planet positioned - do not report on the way in
 		{
@@ -1757,17 +1741,16 @@ public class MainGame : MonoBehaviour {
 			// glows. Otherwise it is drawn at 30% alpha as hidden behind the planet.
 			if( UnityEngine.Physics.Raycast( ray, out hit ) )
 			{ 
-				testColld = hit.collider;
-				Vector3 tVPos = Camera.main.WorldToScreenPoint(factoryGameObjects[factory].transform.position);
-				GUIContent tLab = new GUIContent(factoryGameObjects[factory].name,"Robots have built and maintain this facility");
+				Vector3 labelPos = Camera.main.WorldToScreenPoint(factoryGameObjects[factory].transform.position);
+				GUIContent labelContent = new GUIContent(factoryGameObjects[factory].name,"Robots have built and maintain this facility");
 				if(Vector3.Distance(hit.transform.position, factoryGameObjects[factory].transform.position)<(0.25))
 				{
-					GUI_tools.GUILabelGlow(new Rect(tVPos.x-50,Screen.height-tVPos.y-30,100,30), tLab,UnityEngine.GUI.skin.customStyles[13],new Color32(200, 210, 255, 255));
+					GUI_tools.GUILabelGlow(new Rect(labelPos.x-50,Screen.height-labelPos.y-30,100,30), labelContent,UnityEngine.GUI.skin.customStyles[13],new Color32(200, 210, 255, 255));
 				}else{
 					Color curColor = GUI.color;
 					curColor.a = 0.3f;
 					GUI.color = curColor;
-					GUI.Label(new Rect(tVPos.x-50,Screen.height-tVPos.y-30,100,30), tLab,UnityEngine.GUI.skin.customStyles[13]);
+					GUI.Label(new Rect(labelPos.x-50,Screen.height-labelPos.y-30,100,30), labelContent,UnityEngine.GUI.skin.customStyles[13]);
 					GUI.color = Color.white;
 				}
 			}
@@ -1939,10 +1922,10 @@ public class MainGame : MonoBehaviour {
 				}
 				// Polls the database callback each GUI pass. A null value means the addNewFactory
 				// or upgrade call is still in flight, so nothing changes until it arrives.
-				if( ((Dictionary<string, object>) GlobalData.callBackData)[strNewFactoryCallbackKey] != null)
+				if( GlobalData.callBackData[strNewFactoryCallbackKey] != null)
 				{
 					//am done with call
-					Dictionary<string, object> CallResults = (Dictionary<string, object>)( ((Dictionary<string, object>) GlobalData.callBackData)[strNewFactoryCallbackKey] ); //call results
+					Dictionary<string, object> CallResults = (Dictionary<string, object>)( GlobalData.callBackData[strNewFactoryCallbackKey] ); //call results
 					string CallStatus = CallResults["status"] as string; //note that this one comes back without brackets
 	
 					if(CallStatus == "ok") //good!
@@ -1956,7 +1939,7 @@ public class MainGame : MonoBehaviour {
 						FactoryData curFac = GlobalData.PlayerFactories[nPos];
 							
 						intLastConstraintCount = 0;
-						if(((Dictionary<string, object>)((DataClass)curFac).myData).ContainsKey("constraint_count"))
+						if(((DataClass)curFac).myData.ContainsKey("constraint_count"))
 						{
 							intLastConstraintCount = (int)( curFac.getProp("constraint_count"));
 						}
@@ -2004,10 +1987,10 @@ public class MainGame : MonoBehaviour {
 					int[] centPos = GlobalData.centeredOffset(CurrentDeliveryMessage.width,CurrentDeliveryMessage.height);
 					GUI.DrawTexture(new Rect(centPos[0],centPos[1],CurrentDeliveryMessage.width,CurrentDeliveryMessage.height), CurrentDeliveryMessage);
 				}
-				if( ((Dictionary<string, object>) GlobalData.callBackData)[strNewFactoryCallbackKey] != null)
+				if( GlobalData.callBackData[strNewFactoryCallbackKey] != null)
 				{
 					//am done with call
-					Dictionary<string, object> CallResults = (Dictionary<string, object>)( ((Dictionary<string, object>) GlobalData.callBackData)[strNewFactoryCallbackKey] ); //call results
+					Dictionary<string, object> CallResults = (Dictionary<string, object>)( GlobalData.callBackData[strNewFactoryCallbackKey] ); //call results
 					string CallStatus = CallResults["status"] as string; //note that this one comes back without brackets
 	
 					if(CallStatus == "ok") //good!
@@ -2054,7 +2037,7 @@ public class MainGame : MonoBehaviour {
 				globalCentPos = GlobalData.centeredOffset(RobotLandingMessage.width,RobotLandingMessage.height);
 				GUI.DrawTexture(new Rect(globalCentPos[0],globalCentPos[1],RobotLandingMessage.width,RobotLandingMessage.height), RobotLandingMessage);
 				GUI.Label(new Rect(230,120,185,110), intLastConstraintCount.ToString() + "...", mySkin.customStyles[2]);
-				if( ((Dictionary<string, object>) GlobalData.callBackData)[strGameInstanceUpdateCallbackKey] != null)
+				if( GlobalData.callBackData[strGameInstanceUpdateCallbackKey] != null)
 				{
 						buildingRetry = buildingRetry + 1;
 						FactoryData curFac = GlobalData.PlayerFactories[GlobalData.nSelectedFactory];
@@ -2085,7 +2068,6 @@ public class MainGame : MonoBehaviour {
 		// any "Tutorial..." planet id.
 		strLoadLevel2 = ((string)GlobalData.selectedPlayerMission.getProp("planet_id")).ToString() + "Game";
 	}
-	Event e2 = Event.current;
 	// OnGUI runs many times per frame. alreadyLoading makes sure the fade-and-load coroutine
 	// starts only once, and later passes just show streaming progress.
 	if(! alreadyLoading)
@@ -2122,7 +2104,6 @@ public class MainGame : MonoBehaviour {
 		// starting with "Tutorial" loads "tutorialGame" instead.
 		strLoadLevel = ((string)GlobalData.selectedPlayerMission.getProp("planet_id")).ToString() + "Game";
 	}
-	Event e = Event.current;
 	if(! alreadyLoading)
 	{
 		// The coroutine is started only once the streamed level reports it can be loaded. Until
@@ -2168,7 +2149,7 @@ public class MainGame : MonoBehaviour {
 				// An empty callback key counts as already done, so the wait ends at once when no
 				// game-instance update was issued. Otherwise it waits for the callback value to
 				// become non-null.
-				if(strGameInstanceUpdateCallbackKey == string.Empty || ((Dictionary<string, object>) GlobalData.callBackData)[strGameInstanceUpdateCallbackKey] != null)
+				if(strGameInstanceUpdateCallbackKey == string.Empty || GlobalData.callBackData[strGameInstanceUpdateCallbackKey] != null)
 				{
 					strSelectionState = "choosing";
 					// Re-reads the mission's factories and clears the local inventory after the
@@ -2439,7 +2420,6 @@ public class MainGame : MonoBehaviour {
 			id = tStr.Substring(1);
 		}
 		
-		int mColor = 1;
 		
 		//info box
 		if(curFac == null) //not built yet
@@ -2460,13 +2440,8 @@ public class MainGame : MonoBehaviour {
 			curFac = new FactoryData(newWorker);
 		}
 		
-		//show required items
-		List<string> missingItems = new List<string>();
-		
 		//refactored for GlobalData access
-		string[] reportOutput = curFac.getReport();
-						
-		return reportOutput;
+		return curFac.getReport();
 	}
 	
 	public bool isTutorial()
