@@ -89,17 +89,17 @@ public class Node : System.IEquatable<Node> {
     /// [MaxValue,MinValue], an empty interval that shows as [+oo,-oo].
     /// </summary>
     public Interval convexUnion(System.Collections.Generic.List<Interval> intList) {
-        int upbound = int.MaxValue;
-        int lowerbound = int.MinValue;
+        int lower = int.MaxValue;
+        int upper = int.MinValue;
         foreach(Interval i in intList) {
-            if(i.LowerBound < upbound) {
-                upbound = i.LowerBound;
+            if(i.LowerBound < lower) {
+                lower = i.LowerBound;
             }
-            if(i.UpperBound > lowerbound) {
-                lowerbound = i.UpperBound;
+            if(i.UpperBound > upper) {
+                upper = i.UpperBound;
             }
         }
-        return (new Interval(upbound, lowerbound));
+        return (new Interval(lower, upper));
     }
     public virtual System.Collections.Generic.List<Node> directTargets(System.Collections.Generic.List<Arc> pointsToGraph) {
         System.Collections.Generic.List<Node> list = new System.Collections.Generic.List<Node>();

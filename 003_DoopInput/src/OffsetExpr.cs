@@ -49,17 +49,17 @@ public class OffsetExpr : System.IEquatable<OffsetExpr> {
     /// Same hull as Node.convexUnion; an empty list gives [MaxValue,MinValue].
     /// </summary>
     public Interval convexUnionList(System.Collections.Generic.List<Interval> intList) {
-        int upper = int.MaxValue;
-        int lower = int.MinValue;
+        int lower = int.MaxValue;
+        int upper = int.MinValue;
         foreach(Interval i in intList) {
-            if(i.LowerBound < upper) {
-                upper = i.LowerBound;
+            if(i.LowerBound < lower) {
+                lower = i.LowerBound;
             }
-            if(i.UpperBound > lower) {
-                lower = i.UpperBound;
+            if(i.UpperBound > upper) {
+                upper = i.UpperBound;
             }
         }
-        return (new Interval(upper, lower));
+        return (new Interval(lower, upper));
     }
 }
 /// <summary>
@@ -484,12 +484,11 @@ public class LinerExpression : OffsetExpr, System.IEquatable<LinerExpression> {
     /// </summary>
     public override Interval getEvaluation(System.Collections.Generic.List<Node> nodeList) {
         Interval result = new Interval(constantFactor, constantFactor);
-        Interval tempResult = result;
         foreach(CoefNumVarPair coefNumVarPair in coEffNumVarPairs) {
             Interval evalNum = coefNumVarPair.NumVar.getEvaluation(nodeList);
             Interval coeff = new Interval(coefNumVarPair.Coefficient, coefNumVarPair.Coefficient);
             if(evalNum != null) {
-                tempResult += coeff * evalNum;
+                result += coeff * evalNum;
             }
             else {
                 // Any unresolved variable makes the whole expression null rather than partially
@@ -497,6 +496,6 @@ public class LinerExpression : OffsetExpr, System.IEquatable<LinerExpression> {
                 return (null);
             }
         }
-        return (tempResult);
+        return (result);
     }
 }
