@@ -146,16 +146,13 @@ public class Constraint : System.IEquatable<Constraint>
     /// </summary>
     public List<Arc> satisfied(List<Arc> pointsToGraph, List<int> functionIDList, List<Node> nodeList)
     {
-        List<Arc> ret = new List<Arc>();
-        List<Node> newNodes = new List<Node>();
+        List<Node> newNodes = copyNodeList(nodeList);
         List<Arc> newPointsToGraph = new List<Arc>();
-        newNodes = copyNodeList(nodeList);
         foreach (Arc a in pointsToGraph)
         {
             newPointsToGraph.Add(a);
         }
-        ret = this.arcsAdded(newPointsToGraph, functionIDList, newNodes);
-        return ret;
+        return this.arcsAdded(newPointsToGraph, functionIDList, newNodes);
     }
 
     public virtual bool involved(int uid)

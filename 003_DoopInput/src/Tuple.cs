@@ -23,7 +23,6 @@ public static class Tuple
     // var pair = Tuple.New("string", 32.0);
     public static Tuple<ItemType1, ItemType2> New<ItemType1, ItemType2>(ItemType1 first, ItemType2 second)
     {
-        var tuple = new Tuple<ItemType1, ItemType2>(first, second);
-        return tuple;
+        return new Tuple<ItemType1, ItemType2>(first, second);
     }
 }
