@@ -96,17 +96,13 @@ public class MemcpyWriteConstraint : Constraint, System.IEquatable<MemcpyWriteCo
     /// one.
     /// </summary>
     private int getMaxNodeId(List<Node> nodeList) {
-		int[] ids=new int[nodeList.Count];
-    	int n=0;
-    	int i=0;
+    	int maxId=0;
 		foreach(Node node in nodeList) {
-			if(node.getID()>n) {
-				n=node.getID();
+			if(node.getID()>maxId) {
+				maxId=node.getID();
 			}
-			ids[i]=node.getID();
-			i++;
 		}
-		return n;
+		return maxId;
 	}
 
 	public override List<Arc> arcsAdded(List<Arc> pointsToGraph, List<int> functionIDList,List<Node> nodeList) {
@@ -158,18 +154,18 @@ public class MemcpyWriteConstraint : Constraint, System.IEquatable<MemcpyWriteCo
 							left=new LocNode(leftLoc.AddressId,offset,++maxNodeId);
 							newNodeList.Add(left);
 						}
-						Arc rigthPG;
+						Arc newArc;
 						if (arcRight.Destination is LocNode) {
 							LocNode right=(LocNode)arcRight.Destination;
-							rigthPG=new Arc(left,right);
+							newArc=new Arc(left,right);
 						} else {
 							Node right=arcRight.Destination;
-							rigthPG=new Arc(left,right);
+							newArc=new Arc(left,right);
 						}
 						// Arcs already in the graph or already collected are skipped so repeated
 						// rounds reach a fixed point.
-						if (!pointsToGraph.Contains(rigthPG)&&!retPGraph.Contains(rigthPG)) {
-							retPGraph.Add(rigthPG);
+						if (!pointsToGraph.Contains(newArc)&&!retPGraph.Contains(newArc)) {
+							retPGraph.Add(newArc);
 						}
 					}
 				}
