@@ -105,15 +105,15 @@ public class RetfpReadConstraint : Constraint, IEquatable<RetfpReadConstraint> {
 								// A target with no outgoing arcs is checked directly as a function
 								// id. No offset test applies here.
 								if (target.isInFunctionIDList (functionIDList)) {
-										FunReturnNode funNode2 = base.getFunNode (nodeList, target.AddressId);
-										if (funNode2 != null) {
-												List<Node> funTargets2 = funNode2.directTargets (pointsToGraph);
-												foreach (Node funTarget2 in funTargets2) {
-														Node node2 = base.getNode (nodeList, this.left);
-														Arc item2 = new Arc (node2, funTarget2);
-														if (!pointsToGraph.Contains (item2) && !newArcs.Contains (item2)) {
-																node2.setOffset (funTarget2.Offset.getEvaluation (nodeList));
-																newArcs.Add (item2);
+										FunReturnNode funNode = base.getFunNode (nodeList, target.AddressId);
+										if (funNode != null) {
+												List<Node> funTargets = funNode.directTargets (pointsToGraph);
+												foreach (Node funTarget in funTargets) {
+														Node node = base.getNode (nodeList, this.left);
+														Arc item = new Arc (node, funTarget);
+														if (!pointsToGraph.Contains (item) && !newArcs.Contains (item)) {
+																node.setOffset (funTarget.Offset.getEvaluation (nodeList));
+																newArcs.Add (item);
 														}
 												}
 										}
@@ -144,8 +144,8 @@ public class RetfpReadConstraint : Constraint, IEquatable<RetfpReadConstraint> {
 		{
 				Constraint result;
 				if (this.rightPair.Address.AddressId.Equals (oldLoc.AddressId)) {
-						PointerPair rightPair = new PointerPair (newLoc, this.rightPair.Offset);
-						result = new RetfpReadConstraint (this.left, rightPair);
+						PointerPair newRightPair = new PointerPair (newLoc, this.rightPair.Offset);
+						result = new RetfpReadConstraint (this.left, newRightPair);
 				} else {
 						result = this;
 				}
@@ -166,8 +166,8 @@ public class RetfpReadConstraint : Constraint, IEquatable<RetfpReadConstraint> {
 								if (this.rightPair.Address.AddressId.Equals (oldSymbolicNode.Uid)) {
 										// The address becomes a SymbolicVar carrying the new uid,
 										// and the offset is kept.
-										PointerPair rightPair = new PointerPair (new SymbolicVar (newSymbolicNode.Uid), this.rightPair.Offset);
-										result = new RetfpReadConstraint (this.left, rightPair);
+										PointerPair newRightPair = new PointerPair (new SymbolicVar (newSymbolicNode.Uid), this.rightPair.Offset);
+										result = new RetfpReadConstraint (this.left, newRightPair);
 								} else {
 										result = this;
 								}
