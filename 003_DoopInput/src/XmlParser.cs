@@ -54,7 +54,6 @@ class XmlParser
 			select i;
 
 		if (elementCount (variableAddress) > 0 && elementCount (variableOffset) > 0) {
-			SymbolicVar var = new SymbolicVar (getResultFromNode (variableAddress, "uid"));
 			int symbolickey = getResultFromNode (variableAddress, "uid");
 			// Lower bound above upper bound marks the interval as empty. This is the same sentinel
 			// that getIntervalFrom returns when it finds nothing.
@@ -89,14 +88,10 @@ class XmlParser
 			select i;
 
 		if (elementCount (variableAddress) > 0) {
-			SymbolicVar var = new SymbolicVar (
+			return new SymbolicVar (
 				                  getResultFromNode (variableAddress, "uid"));
-
-			return var;
 		} else if (elementCount (memoryLoc) > 0) {
-			Loc loc = new Loc (getResultFromNode (memoryLoc, "uid"));
-
-			return loc;
+			return new Loc (getResultFromNode (memoryLoc, "uid"));
 		} else {
 			return null;
 		}
@@ -126,16 +121,12 @@ class XmlParser
 
 		if (elementCount (variableOffset) > 0) {           
 
-			NumericalVar var = new NumericalVar (
+			return new NumericalVar (
 				                   getResultFromNode (variableOffset, "uid"));
-
-			return var;
 		} else if (elementCount (constantOffset) > 0) {
 			// A constant c becomes the one-point interval [c, c], e.g. 8 gives [8, 8].
 			int value = getResultFromNode (constantOffset, "value");
-			int value2 = value;
-			Interval result = new Interval (value, value2);
-			return result;
+			return new Interval (value, value);
 		} else if (elementCount (intervalOffset) > 0) {
 			string lower = intervalOffset.Attributes ("lower-bound").Last ().Value;
 			string upper = intervalOffset.Attributes ("upper-bound").Last ().Value;
@@ -154,8 +145,7 @@ class XmlParser
 			} else {
 				upperCast = Convert.ToInt32 (upper);
 			}
-			Interval result = new Interval (lowerCast, upperCast);
-			return result;
+			return new Interval (lowerCast, upperCast);
 		} else if (elementCount (linearOffset) > 0) {
 			// Returns from inside the loop, so only the first linear-expression is used.
 			foreach (XElement element in linearOffset) {
@@ -355,44 +345,44 @@ class XmlParser
 					//get rightside name from xml
 					int id = getResultFromNode (lhsfunArg, "function-uid");
 					int argumentid = getResultFromNode (lhsfunArg, "argument");
-					Interval argumentid2 = new Interval (int.MaxValue, int.MinValue);
+					Interval emptyOffset = new Interval (int.MaxValue, int.MinValue);
 					//if node is already in the list and functionparameter then object
-					FunParameterNode help = null;
+					FunParameterNode paramNode = null;
 					// Probe with id 0 for lookup; the stored node is reused so that every
 					// constraint on the same function argument shares one node.
-					FunParameterNode help2 = new FunParameterNode (id, argumentid2, argumentid, 0);
-					if (NodeList.Contains(help2)) {						
-						help = (FunParameterNode)NodeList[NodeList.IndexOf(help2)];
+					FunParameterNode probe = new FunParameterNode (id, emptyOffset, argumentid, 0);
+					if (NodeList.Contains(probe)) {						
+						paramNode = (FunParameterNode)NodeList[NodeList.IndexOf(probe)];
 					} else {
 						//else new node and added to list
-						help = new FunParameterNode(id, argumentid2, argumentid, nodeId++);
-						NodeList.Add(help);
+						paramNode = new FunParameterNode(id, emptyOffset, argumentid, nodeId++);
+						NodeList.Add(paramNode);
 					}
 	
 					//if constraint is already in the list then not added
-					if (!result.Contains (new FiReadConstraint (left, help))) {
+					if (!result.Contains (new FiReadConstraint (left, paramNode))) {
 						//else created and added
-						result.Add (new FiReadConstraint (left, help));
+						result.Add (new FiReadConstraint (left, paramNode));
 					}
 				} else if (elementCount (lhsfuncRet) > 0) {
 					
-					int id1 = getResultFromNode (lhsfuncRet, "function-uid");
-					FunReturnNode help1 = null;
-					Interval argumentid3 = new Interval (int.MaxValue, int.MinValue);
+					int id = getResultFromNode (lhsfuncRet, "function-uid");
+					FunReturnNode returnNode = null;
+					Interval emptyOffset = new Interval (int.MaxValue, int.MinValue);
 
-					FunReturnNode help3 = new FunReturnNode (id1, argumentid3, 0);
+					FunReturnNode probe = new FunReturnNode (id, emptyOffset, 0);
 	
 					//if node is already in the list
-					if (NodeList.Contains(help3)) {						
-						help1 = (FunReturnNode)NodeList[NodeList.IndexOf(help3)];
+					if (NodeList.Contains(probe)) {						
+						returnNode = (FunReturnNode)NodeList[NodeList.IndexOf(probe)];
 					} else {
 						//else created and added
-						help1 = new FunReturnNode(id1, argumentid3, nodeId++);
-						NodeList.Add(help1);
+						returnNode = new FunReturnNode(id, emptyOffset, nodeId++);
+						NodeList.Add(returnNode);
 					}
 
-					if (!result.Contains (new FrReadConstraint (left, help1))) {
-						result.Add (new FrReadConstraint (left, help1));
+					if (!result.Contains (new FrReadConstraint (left, returnNode))) {
+						result.Add (new FrReadConstraint (left, returnNode));
 					}
 				} else if (elementCount (rhsDeref) > 0) {
 					PointerPair right = parsePointerPair (rhsPointPair);
@@ -420,43 +410,43 @@ class XmlParser
 					int id = getResultFromNode (rhsfunArg, "function-uid");
 					int argumentid = getResultFromNode (rhsfunArg, "argument");
 					//if node is already in the list and functionparameter then object
-					FunParameterNode help = null;
+					FunParameterNode paramNode = null;
 
-					Interval argumentid2 = new Interval (int.MaxValue, int.MinValue);
+					Interval emptyOffset = new Interval (int.MaxValue, int.MinValue);
 						
-					FunParameterNode help2 = new FunParameterNode (id, argumentid2, argumentid, 0);
+					FunParameterNode probe = new FunParameterNode (id, emptyOffset, argumentid, 0);
 	
-					if (NodeList.Contains(help2)) {						
-						help = (FunParameterNode)NodeList[NodeList.IndexOf(help2)];
+					if (NodeList.Contains(probe)) {						
+						paramNode = (FunParameterNode)NodeList[NodeList.IndexOf(probe)];
 					} else {
 						//else new node and added to list
-						help = new FunParameterNode(id, argumentid2, argumentid, nodeId++);
-						NodeList.Add(help);
+						paramNode = new FunParameterNode(id, emptyOffset, argumentid, nodeId++);
+						NodeList.Add(paramNode);
 					}
 	
 					//if constraint is already in the list then not added
-					if (!result.Contains (new FiWriteConstraint (help, right))) {
+					if (!result.Contains (new FiWriteConstraint (paramNode, right))) {
 						//else created and added
-						result.Add (new FiWriteConstraint (help, right));
+						result.Add (new FiWriteConstraint (paramNode, right));
 					}
 				} else if (elementCount (rhsfuncRet) > 0) {
-					int id2 = getResultFromNode (rhsfuncRet, "function-uid");
-					FunReturnNode help4 = null;
-					Interval argumentid3 = new Interval (int.MaxValue, int.MinValue);
+					int id = getResultFromNode (rhsfuncRet, "function-uid");
+					FunReturnNode returnNode = null;
+					Interval emptyOffset = new Interval (int.MaxValue, int.MinValue);
 
-					FunReturnNode help5 = new FunReturnNode (id2, argumentid3, 0);
+					FunReturnNode probe = new FunReturnNode (id, emptyOffset, 0);
 						
 					//if node is already in the list
-					if (NodeList.Contains(help5)) {						
-						help4 = (FunReturnNode)NodeList[NodeList.IndexOf(help5)];
+					if (NodeList.Contains(probe)) {						
+						returnNode = (FunReturnNode)NodeList[NodeList.IndexOf(probe)];
 					} else {
 						//else created and added
-						help4 = new FunReturnNode(id2, argumentid3, nodeId++);
-						NodeList.Add(help4);
+						returnNode = new FunReturnNode(id, emptyOffset, nodeId++);
+						NodeList.Add(returnNode);
 					}
 
-					if (!result.Contains (new FrWriteConstraint (help4, right))) {
-						result.Add (new FrWriteConstraint (help4, right));
+					if (!result.Contains (new FrWriteConstraint (returnNode, right))) {
+						result.Add (new FrWriteConstraint (returnNode, right));
 					}
 				}
 			}
@@ -532,8 +522,7 @@ class XmlParser
 		} else {
 			upperCast = Convert.ToInt32 (upper);
 		}
-		Interval result = new Interval (lowerCast, upperCast); 
-		return result;
+		return new Interval (lowerCast, upperCast); 
 	}
 
 	/// <summary>
@@ -574,9 +563,9 @@ class XmlParser
 					from i in malloc.Descendants ("interval-value") select i;
 
 				foreach(XElement intervalValue in intervalValueList){
-					Interval interval1 = getInterval(intervalValue);
+					Interval interval = getInterval(intervalValue);
 					if (!result.Keys.Contains(memid)) {
-						result.Add(memid, interval1);
+						result.Add(memid, interval);
 					}
 				}
 				IEnumerable<XElement> sizeList =
@@ -586,11 +575,11 @@ class XmlParser
 					// Skips constant-value elements without a value attribute instead of failing
 					// on them.
 					if(sizeValue.Attributes("value").Count() != 0){
-						int constant3 = Convert.ToInt32(sizeValue.Attributes("value").Last().Value);
-						Interval constant =
-							new Interval(constant3, constant3);
+						int size = Convert.ToInt32(sizeValue.Attributes("value").Last().Value);
+						Interval sizeInterval =
+							new Interval(size, size);
 						if(!result.Keys.Contains(memid)){
-							result.Add (memid, constant);
+							result.Add (memid, sizeInterval);
 						} 
 					}
 				}
@@ -713,27 +702,27 @@ class XmlParser
 			IEnumerable<XElement>interval =
 				from i in side.Descendants("interval-value") select i;
 
-			Interval rightValue = getIntervalFrom(interval);
+			Interval offset = getIntervalFrom(interval);
 			//is var node
 			if(varAddress.Count() != 0){
-				int lhsid1 = getResultFromNode(varAddress, "uid");
-				return new SymbolicNode(lhsid1, rightValue, nodeId++);
+				int varUid = getResultFromNode(varAddress, "uid");
+				return new SymbolicNode(varUid, offset, nodeId++);
 			//is function argument
 			}else if(funcArg.Count() != 0){
-				int lhsNameId = getResultFromNode(funcArg,"function-uid");
+				int functionUid = getResultFromNode(funcArg,"function-uid");
 				int argument = getResultFromNode(funcArg, "argument");
 				
-				return new FunParameterNode(lhsNameId, rightValue, argument, nodeId++);
+				return new FunParameterNode(functionUid, offset, argument, nodeId++);
 			//is function return
 			}else if (funcReturn.Count () != 0) {
-				int lhsNameId = getResultFromNode(funcReturn, "function-uid");
+				int functionUid = getResultFromNode(funcReturn, "function-uid");
 
-				return new FunReturnNode(lhsNameId, rightValue, nodeId++);
+				return new FunReturnNode(functionUid, offset, nodeId++);
 			//is marked loc
 			}else if(globalMem.Count() != 0){
 				int locUid = getResultFromNode(globalMem, "uid");
 				
-				return new LocNode(locUid, rightValue, nodeId++);
+				return new LocNode(locUid, offset, nodeId++);
 				
 			}
 		}	
@@ -751,8 +740,7 @@ class XmlParser
 	}
 
 	public static string getHTTP( string url = "http://en.csharp-online.net/" ) {
-		string destination = string.Empty;
-		return destination;
+		return string.Empty;
 	}
 
 	/// <summary>
@@ -760,25 +748,25 @@ class XmlParser
 	/// next "\"," (or "\"}" when there is none). For example, with seek "dictionary", the input "dictionary":"ab\nc", gives ab,
 	/// then a newline, then c. Returns an empty string when seek is absent.
 	/// </summary>
-	public static string getElement( string J, string seek = "dictionary" ) {
-		int n = J.IndexOf( seek );
+	public static string getElement( string json, string seek = "dictionary" ) {
+		int start = json.IndexOf( seek );
 
-		if ( n == -1 ) {
+		if ( start == -1 ) {
 			return string.Empty;
 		}
 		
-		n = J.IndexOf( ":", n );
-		int e = J.IndexOf( "\",", n );
+		start = json.IndexOf( ":", start );
+		int end = json.IndexOf( "\",", start );
 		// The last value of an object is followed by "\"}" instead.
-		if ( e == -1 ) {
-			e = J.IndexOf( "\"}", n );
+		if ( end == -1 ) {
+			end = json.IndexOf( "\"}", start );
 		}
-		// n + 2 skips the colon and the opening quote that follows it.
-		string t = J.Substring( n + 2, e - n - 2 );
+		// start + 2 skips the colon and the opening quote that follows it.
+		string value = json.Substring( start + 2, end - start - 2 );
 		// Turns the escaped sequences \n and \" into a real newline and quote.
-		t=t.Replace("\\n", "\n");
-		t=t.Replace("\\\"", "\"");
-		return t;
+		value=value.Replace("\\n", "\n");
+		value=value.Replace("\\\"", "\"");
+		return value;
 	}
 
 	public static string[] getLevels ()
