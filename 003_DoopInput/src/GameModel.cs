@@ -68,17 +68,17 @@ public class GameModel
 	
 	public bool isSolved()
 	{
-		bool flag = true;
+		bool solved = true;
 		foreach (Constraint c in ConstraintList)
 		{
 			// satisfied returns the arcs a constraint is still missing, so an empty result means
 			// the constraint holds.
 			if (satisfied(c).Count > 0)
 			{
-				flag = false;
+				solved = false;
 			}
 		}
-		return flag;
+		return solved;
 	}
 	#endregion
 	#region GetFunctionIDList
@@ -94,8 +94,8 @@ public class GameModel
 	/// </param>
 	public List<int> getFunctionIDList(String xml)
 	{
-		XmlParser paraFunIDs = new XmlParser();
-		return paraFunIDs.getFunctionIDList (xml, string.Empty);
+		XmlParser parser = new XmlParser();
+		return parser.getFunctionIDList (xml, string.Empty);
 	}
 	
 	#region MyRegion
@@ -105,8 +105,8 @@ public class GameModel
 	/// </summary>
 	public List<int> getResultAidList(String xml)
 	{
-		XmlParser resultAidSet = new XmlParser ();
-		return resultAidSet.getResultAidList (xml, string.Empty);
+		XmlParser parser = new XmlParser ();
+		return parser.getResultAidList (xml, string.Empty);
 	}
 	
 	#endregion
@@ -124,8 +124,8 @@ public class GameModel
 	/// </param>
 	public Dictionary<int, Interval> getLocationDictionary(string xml)
 	{
-		XmlParser locationDic = new XmlParser ();
-		return locationDic.getLocationDictionary (xml, string.Empty);
+		XmlParser parser = new XmlParser ();
+		return parser.getLocationDictionary (xml, string.Empty);
 	}
 	
 	#endregion
@@ -141,9 +141,9 @@ public class GameModel
 	/// </param>
 	public void initialConstraintListAndNodeList(String xml)
 	{
-		XmlParser getC = new XmlParser();
-		ConstraintList.AddRange(getC.parseXml(xml, string.Empty));
-		NodeList.AddRange (getC.getNodeList ());
+		XmlParser parser = new XmlParser();
+		ConstraintList.AddRange(parser.parseXml(xml, string.Empty));
+		NodeList.AddRange (parser.getNodeList ());
 	}
 	
 	/*	 get the node from a arc list
@@ -254,14 +254,14 @@ public class GameModel
 		{
 			numOfSyngergyNodes = nodelist.Count;
 		}
-		List<Node> dlist = new List<Node>();
+		List<Node> mergedNodes = new List<Node>();
 		for (int i = 0; i < numOfSyngergyNodes; i ++)
 		{
-			dlist.Add (nodelist[i]);
+			mergedNodes.Add (nodelist[i]);
 		}
 		// synergy returns null when the nodes are not all one kind, and then Syn.synergyID throws;
 		// here the list always comes from a single kind.
-		Synergy Syn = synergy (dlist);
+		Synergy Syn = synergy (mergedNodes);
 		// Order matters. New arcs and constraints are derived while the member nodes are still in
 		// NodeList and PointsToGraph. Only after that are the old arcs, constraints and nodes
 		// removed.
@@ -277,11 +277,11 @@ public class GameModel
 		}
 		// arcsDeletedSynergize can list an arc twice when both its ends are members. The extra
 		// Remove simply finds nothing.
-		foreach (Arc arc in arcsDeletedSynergize(dlist))
+		foreach (Arc arc in arcsDeletedSynergize(mergedNodes))
 		{
 			PointsToGraph.Remove(arc);
 		}
-		foreach (Constraint cons in consDeletedSynergize(dlist))
+		foreach (Constraint cons in consDeletedSynergize(mergedNodes))
 		{
 			ConstraintList.Remove(cons);
 		}
@@ -294,54 +294,54 @@ public class GameModel
 	
 	public List<Node> allSymbolicNodes(List<Node> nodeList)
 	{
-		List<Node> nlist = new List<Node>();
+		List<Node> symbolicNodes = new List<Node>();
 		foreach (Node node in nodeList)
 		{
 			if (node is SymbolicNode)
 			{
-				nlist.Add(node);
+				symbolicNodes.Add(node);
 			}
 		}
-		return nlist;
+		return symbolicNodes;
 	}
 	
 	public List<Node> allLocNodes(List<Node> nodeList)
 	{
-		List<Node> dlist = new List<Node>();
+		List<Node> locNodes = new List<Node>();
 		foreach (Node node in nodeList)
 		{
 			if (node is LocNode)
 			{
-				dlist.Add(node);
+				locNodes.Add(node);
 			}
 		}
-		return dlist;
+		return locNodes;
 	} 
 	
 	public List<Node> allFiNodes(List<Node> nodeList)
 	{
-		List<Node> dlist = new List<Node>();
+		List<Node> fiNodes = new List<Node>();
 		foreach (Node node in nodeList)
 		{
 			if (node is FunParameterNode)
 			{
-				dlist.Add(node);
+				fiNodes.Add(node);
 			}
 		}
-		return dlist;
+		return fiNodes;
 	} 
 	
 	public List<Node> allFrNodes(List<Node> nodeList)
 	{
-		List<Node> dlist = new List<Node>();
+		List<Node> frNodes = new List<Node>();
 		foreach (Node node in nodeList)
 		{
 			if (node is FunReturnNode)
 			{
-				dlist.Add(node);
+				frNodes.Add(node);
 			}
 		}
-		return dlist;
+		return frNodes;
 	} 
 	#endregion
 	
@@ -359,12 +359,11 @@ public class GameModel
 	/// </param>
 	public int initialPointsToGraph(string xml)
 	{
-		List<Arc> arcList = new List<Arc>();
-		List<Arc> arcListAC = pointsToGraphResult(xml);
+		List<Arc> serverArcs = pointsToGraphResult(xml);
 		// This keeps the server's arcs untouched, to compare later in serverArcsAdded and
 		// serverArcsDeleted.
-		arcsFromServer = arcListAC;
-		foreach (Arc arc in arcListAC)
+		arcsFromServer = serverArcs;
+		foreach (Arc arc in serverArcs)
 		{
 			if (!PointsToGraph.Contains (arc))
 			{
@@ -372,7 +371,7 @@ public class GameModel
 			}
 			
 		}
-		List<Node> serverNodeList = getNodeFromArcs (arcListAC);
+		List<Node> serverNodeList = getNodeFromArcs (serverArcs);
 		// Offsets the server already solved are copied onto matching game nodes by uid, and by
 		// parameter for function arguments. Server-only nodes are then appended.
 		NodeList = nodesAfterMerge(serverNodeList, NodeList);// store the values of nodes server solved before.
@@ -441,11 +440,10 @@ public class GameModel
 		// Constraints work on a copy of the nodes and on a separate arc list, so looking at what
 		// would be added leaves the model unchanged. The Arc objects in that list are the same
 		// ones as in PointsToGraph.
-		List<Node> copyNodeList1 = new List<Node> ();
-		List<Arc> copyArcList1 = new List<Arc> ();
-		copyNodeList1 = copyNodeList(NodeList);
-		copyArcList1.AddRange(PointsToGraph);
-		return C.arcsAdded (copyArcList1, FunctionIDList, copyNodeList1);
+		List<Node> nodeCopies = copyNodeList(NodeList);
+		List<Arc> arcCopies = new List<Arc> ();
+		arcCopies.AddRange(PointsToGraph);
+		return C.arcsAdded (arcCopies, FunctionIDList, nodeCopies);
 	}
 
 	public List<Node> directTargets(Node n)
@@ -463,14 +461,14 @@ public class GameModel
 		
 		// The result holds the arcs leaving each direct target of n, so it lists the two-step
 		// targets.
-		List<Arc> arcSource1 = arcSource (n);
-		foreach (Arc arc in arcSource1)
+		List<Arc> directArcs = arcSource (n);
+		foreach (Arc arc in directArcs)
 		{
-			List<Arc> arcSource2 = arcSource (arc.Destination);
+			List<Arc> nextArcs = arcSource (arc.Destination);
 			
-			foreach (Arc arc2 in arcSource2)
+			foreach (Arc nextArc in nextArcs)
 			{
-				getValue.Add(arc2);
+				getValue.Add(nextArc);
 			}
 		}
 		
@@ -517,15 +515,15 @@ public class GameModel
 	/// </returns>
 	public List<Constraint> satisfiedConstraints ()
 	{
-		List<Constraint> sCL = new List<Constraint> ();
+		List<Constraint> satisfiedList = new List<Constraint> ();
 		foreach (Constraint C in ConstraintList)
 		{
 			if (this.satisfied(C).Count == 0)
 			{
-				sCL.Add (C);
+				satisfiedList.Add (C);
 			}
 		}
-		return sCL;
+		return satisfiedList;
 	}
 	
 	/// <summary>
@@ -537,15 +535,15 @@ public class GameModel
 	/// </returns>
 	public List<Constraint> unSatisfiedConstraints ()
 	{
-		List<Constraint> UsCL = new List<Constraint> ();
+		List<Constraint> unsatisfiedList = new List<Constraint> ();
 		foreach (Constraint C in ConstraintList)
 		{
 			if (this.satisfied(C).Count > 0)
 			{
-				UsCL.Add (C);
+				unsatisfiedList.Add (C);
 			}
 		}
-		return UsCL;
+		return unsatisfiedList;
 	}
 	#endregion
 
@@ -564,11 +562,10 @@ public class GameModel
 	
 	public List<Node> newNodes(Constraint c)
 	{
-		List<Node> copyNodeList1 = new List<Node> ();
-		List<Arc> copyArcList1 = new List<Arc> ();
-		copyNodeList1 = copyNodeList(NodeList);
-		copyArcList1.AddRange(PointsToGraph);
-		return c.newNodes (copyArcList1, FunctionIDList, copyNodeList1);
+		List<Node> nodeCopies = copyNodeList(NodeList);
+		List<Arc> arcCopies = new List<Arc> ();
+		arcCopies.AddRange(PointsToGraph);
+		return c.newNodes (arcCopies, FunctionIDList, nodeCopies);
 	}
 	#region MaxNodeID
 	/// <summary>
@@ -638,25 +635,25 @@ public class GameModel
 	public int generateUid()
 	{
 		int getValue;
-		List<int> dlist = new List<int>();
-		List<Node> nlist = new List<Node>();
-		nlist.AddRange (NodeList);
-		nlist.AddRange (Synergies.Keys);
+		List<int> uids = new List<int>();
+		List<Node> allNodes = new List<Node>();
+		allNodes.AddRange (NodeList);
+		allNodes.AddRange (Synergies.Keys);
 		foreach (List<Node> value in Synergies.Values)
 		{
-			nlist.AddRange (value);
+			allNodes.AddRange (value);
 		}
 		
-		foreach (Node node in nlist)
+		foreach (Node node in allNodes)
 		{
-			dlist.Add (node.Uid);
+			uids.Add (node.Uid);
 		}
 		
 		// The new uid is the smallest unused value above the current minimum uid, gathered from
 		// live nodes, synergy nodes and their members. With uids {3,4,6} it returns 5.
 		// Enumerable.Min throws when the gathered list is empty.
-		getValue = dlist.Min() + 1;
-		while (dlist.Contains(getValue))
+		getValue = uids.Min() + 1;
+		while (uids.Contains(getValue))
 		{
 			getValue = getValue +1;
 		}
@@ -698,24 +695,24 @@ public class GameModel
 	if (S[0] is LocNode)
 		{
 			LocNode Rep = (LocNode)S[0];
-			Interval dinterval = Rep.Offset;
+			Interval mergedOffset = Rep.Offset;
 			foreach (Node node in S)
 			{
-				dinterval = dinterval.convexUnion(node.Offset);
+				mergedOffset = mergedOffset.convexUnion(node.Offset);
 			}
-			LocNode syo = new LocNode (uid, dinterval, syid);
-			return new Synergy(syo, S);
+			LocNode synergyNode = new LocNode (uid, mergedOffset, syid);
+			return new Synergy(synergyNode, S);
 		}
 		else if (S[0] is SymbolicNode)
 		{
 			SymbolicNode Rep = (SymbolicNode) S[0];
-			Interval dinterval = Rep.Offset;
+			Interval mergedOffset = Rep.Offset;
 			foreach (Node node in S)
 			{
-				dinterval = dinterval.convexUnion(node.Offset);
+				mergedOffset = mergedOffset.convexUnion(node.Offset);
 			}
-			SymbolicNode syo = new SymbolicNode(uid, dinterval, syid);
-			return new Synergy(syo, S);
+			SymbolicNode synergyNode = new SymbolicNode(uid, mergedOffset, syid);
+			return new Synergy(synergyNode, S);
 		}
 		else
 		{
@@ -751,18 +748,18 @@ public class GameModel
 		}
 		List<Node> synergyNodes = syn.synergyNodes;
 		// Outside nodes are compared by getID, not by Equals.
-		List<Node> dlist = Except (synergyNodes);
+		List<Node> outsideNodes = Except (synergyNodes);
 		List<Arc> newList = new List<Arc>();
 		foreach (Arc arc in this.PointsToGraph)
 		{
 			
 			// Arcs between a member and an outside node are redirected to the synergy node. An arc
 			// between two different members becomes one self-loop on the synergy node.
-			if ((synergyNodes.Contains(arc.Source)) && (dlist.Contains(arc.Destination)) && (!newList.Contains(new Arc (syn.synergyID, arc.Destination))))
+			if ((synergyNodes.Contains(arc.Source)) && (outsideNodes.Contains(arc.Destination)) && (!newList.Contains(new Arc (syn.synergyID, arc.Destination))))
 			{
 				newList.Add(new Arc(syn.synergyID, arc.Destination));
 			}
-			if ((dlist.Contains(arc.Source)) && ((synergyNodes.Contains(arc.Destination))) && (!newList.Contains(new Arc (arc.Source, syn.synergyID))))
+			if ((outsideNodes.Contains(arc.Source)) && ((synergyNodes.Contains(arc.Destination))) && (!newList.Contains(new Arc (arc.Source, syn.synergyID))))
 			{
 				newList.Add(new Arc(arc.Source, syn.synergyID));
 			}
@@ -780,16 +777,16 @@ public class GameModel
 		List<Node> newList = new List<Node>();
 		foreach (Node node in this.NodeList)
 		{
-			bool flag = false;
-			foreach (Node node2 in X)
+			bool found = false;
+			foreach (Node excludedNode in X)
 			{
-				if (node2.getID () == node.getID ())
+				if (excludedNode.getID () == node.getID ())
 				{
-					flag = true;
+					found = true;
 					break;
 				}
 			}
-			if (!flag)
+			if (!found)
 			{
 				newList.Add (node);
 			}
@@ -1092,12 +1089,12 @@ public class GameModel
 				getValue.Add(node);
 			}
 		}
-		List<Node> sdlist = new List<Node>();
-		foreach (List<Node> dlist in Synergies.Values)
+		List<Node> memberNodes = new List<Node>();
+		foreach (List<Node> members in Synergies.Values)
 		{
-			sdlist.AddRange(dlist);
+			memberNodes.AddRange(members);
 		}
-		foreach (Node node in sdlist)
+		foreach (Node node in memberNodes)
 		{
 			// Members of nested synergies that are themselves synergy keys are left out. Only leaf
 			// nodes remain.
@@ -1210,10 +1207,10 @@ public class GameModel
 		foreach (Arc arc in edgeList)
 		{
 			XElement Xarc = new XElement ("arc");
-			XElement targetLocNode = nodeXml (arc.Source, "left");
-			XElement varNode = nodeXml (arc.Destination, "right");
-			Xarc.Add (targetLocNode);
-			Xarc.Add (varNode);
+			XElement sourceXml = nodeXml (arc.Source, "left");
+			XElement destinationXml = nodeXml (arc.Destination, "right");
+			Xarc.Add (sourceXml);
+			Xarc.Add (destinationXml);
 			xmlNode.Add (Xarc);
 		}
 		xmlDocResult.Add (xmlNode);
@@ -1228,10 +1225,10 @@ public class GameModel
 		foreach (Arc arc in edgeList)
 		{
 			XElement Xarc = new XElement ("arc");
-			XElement targetLocNode = nodeXml (arc.Source, "left");
-			XElement varNode = nodeXml (arc.Destination, "right");
-			Xarc.Add (targetLocNode);
-			Xarc.Add (varNode);
+			XElement sourceXml = nodeXml (arc.Source, "left");
+			XElement destinationXml = nodeXml (arc.Destination, "right");
+			Xarc.Add (sourceXml);
+			Xarc.Add (destinationXml);
 			xmlNode.Add (Xarc);
 		}
 		xmlDocResult.Add (xmlNode);
@@ -1250,13 +1247,13 @@ public class GameModel
 		
 		// The parser gets the current NodeList, so it must already be filled. initialGameState
 		// loads the constraints first for this reason.
-		XmlParser arcsResult = new XmlParser (this.NodeList);
+		XmlParser parser = new XmlParser (this.NodeList);
 		List<Arc> arcList = new List<Arc> ();
 		XDocument xDoc = XDocument.Parse (xml);
 		IEnumerable<XElement> arcDescendants = from i in xDoc.Descendants("arc") select i;
 		foreach (var descendant in arcDescendants)
 		{
-			Arc arc = arcsResult.getArcFrom (descendant);
+			Arc arc = parser.getArcFrom (descendant);
 			if (!arcList.Contains (arc))
 			{
 				arcList.Add (arc);
@@ -1385,71 +1382,71 @@ public class GameModel
 			{
 				Console.WriteLine(i);
 				gameXmlContent = xmlGameR.getXmlString(i + ".xml", xmlExamplePath);
-				GameModel firstTime = new GameModel(gameXmlContent, dicxmlContent,resultXmlContent);
-				foreach (Constraint con in firstTime.ConstraintList)
+				GameModel model = new GameModel(gameXmlContent, dicxmlContent,resultXmlContent);
+				foreach (Constraint con in model.ConstraintList)
 				{
 					Console.WriteLine(con.ToString());
 				}
-				Console.WriteLine("{0},nodes in the list", firstTime.NodeList.Count);
-				foreach (Node node in firstTime.NodeList)
+				Console.WriteLine("{0},nodes in the list", model.NodeList.Count);
+				foreach (Node node in model.NodeList)
 				{
 					Console.WriteLine("{0},{1}", node.ToString(), node.getID());
 				}
 				Console.WriteLine("Old Arcs");
-				foreach (Arc arc in firstTime.PointsToGraph)
+				foreach (Arc arc in model.PointsToGraph)
 				{
 					Console.WriteLine(arc.ToString());
 				}
 		
-				while (!(firstTime.isSolved()))
+				while (!(model.isSolved()))
 				{
-					foreach (Constraint c in firstTime.ConstraintList)
+					foreach (Constraint c in model.ConstraintList)
 					{
-						if (c.satisfied (firstTime.PointsToGraph, firstTime.FunctionIDList, firstTime.NodeList).Count >0)
+						if (c.satisfied (model.PointsToGraph, model.FunctionIDList, model.NodeList).Count >0)
 						{
-							Console.WriteLine("{0},nodes in the list", firstTime.NodeList.Count);
+							Console.WriteLine("{0},nodes in the list", model.NodeList.Count);
 							Console.Write("constraint:");
-							Console.WriteLine (firstTime.getConstraintType(c));
+							Console.WriteLine (model.getConstraintType(c));
 							Console.WriteLine(c.ToString ());
 							Console.WriteLine("left nodes related to the constraint:");
-							foreach (Node node in c.getNodesOfLeft(firstTime.NodeList))
+							foreach (Node node in c.getNodesOfLeft(model.NodeList))
 							{
 								Console.Write(node.ToString ());
 								Console.Write (",");
 							}
 							Console.WriteLine ();
 							Console.WriteLine("right nodes related to the constraint:");
-							foreach (Node node in c.getNodesOfRight(firstTime.NodeList))
+							foreach (Node node in c.getNodesOfRight(model.NodeList))
 							{
 								Console.Write(node.ToString ());
 								Console.Write (",");
 							}
 							Console.WriteLine ();
 							
-							List<Node> newNodes = c.newNodes(firstTime.PointsToGraph, firstTime.FunctionIDList, firstTime.NodeList);
-							firstTime.NodeList.AddRange(newNodes);
+							List<Node> newNodes = c.newNodes(model.PointsToGraph, model.FunctionIDList, model.NodeList);
+							model.NodeList.AddRange(newNodes);
 							
-							List<Arc> addedArcs = c.arcsAdded(firstTime.PointsToGraph, firstTime.FunctionIDList, firstTime.NodeList);
+							List<Arc> addedArcs = c.arcsAdded(model.PointsToGraph, model.FunctionIDList, model.NodeList);
 							foreach (Arc addedArc in addedArcs)
 							{
 								Console.WriteLine("Arcs Added");
 								Console.WriteLine(addedArc.ToString ());
-								firstTime.PointsToGraph.Add(addedArc);
+								model.PointsToGraph.Add(addedArc);
 							}
 						}
 					}
 					Console.WriteLine("New Arcs");
-					foreach (Arc arc in firstTime.PointsToGraph)
+					foreach (Arc arc in model.PointsToGraph)
 					{
 						Console.WriteLine(arc.ToString ());
 					}
 				}
 				Console.WriteLine("New Arcs");
-				foreach (Arc arc in firstTime.solvedPointsToGraph())
+				foreach (Arc arc in model.solvedPointsToGraph())
 				{
 					Console.WriteLine(arc.ToString ());
 				}
-				Console.WriteLine(firstTime.xmlStringSolution());
+				Console.WriteLine(model.xmlStringSolution());
 			}
 		}
 		Console.WriteLine("Done");
