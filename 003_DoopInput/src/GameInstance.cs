@@ -43,29 +43,27 @@ public class GameInstance : GameModel
 		_instance = this;
 		try
 		{
-			bool HasRemoved=false;
 			// This list is local to the constructor. Contains uses Constraint equality, so only
 			// the first of equal constraints survives and the original order is kept.
-			List<Constraint> NonAlphaConstraints = new List<Constraint>();
+			List<Constraint> uniqueConstraints = new List<Constraint>();
 			foreach (Constraint D in ConstraintList) {
-				string jj = D.ToString()+"  "+D.GetType();
+				string description = D.ToString()+"  "+D.GetType();
 				
-				if (!(NonAlphaConstraints.Contains(D))) {
-					NonAlphaConstraints.Add(D);
-					Debug.Log("+ "+jj);
+				if (!(uniqueConstraints.Contains(D))) {
+					uniqueConstraints.Add(D);
+					Debug.Log("+ "+description);
 				}
 			}
-			ConstraintList=NonAlphaConstraints;
+			ConstraintList=uniqueConstraints;
 
-			for (int pj = 0; pj < NodeList.Count; pj++) {
+			for (int nodeIndex = 0; nodeIndex < NodeList.Count; nodeIndex++) {
 				// A symbolic node whose offset cannot be evaluated against the node list is given
 				// the interval 0..100, so later steps always have a range to work with.
-				if(NodeList[pj] is SymbolicNode && NodeList[pj].Offset.getEvaluation(NodeList)==null){
-					NodeList[pj].setOffset(new Interval(0,100));
+				if(NodeList[nodeIndex] is SymbolicNode && NodeList[nodeIndex].Offset.getEvaluation(NodeList)==null){
+					NodeList[nodeIndex].setOffset(new Interval(0,100));
 				}
-				Debug.Log(NodeList[pj].getID()+"="+NodeList[pj].ToString());
+				Debug.Log(NodeList[nodeIndex].getID()+"="+NodeList[nodeIndex].ToString());
 			}
-			List<Arc> AllArcs=new List<Arc>();
 			// This counts the points-to steps still left to play. If it is zero, the level is
 			// swapped for the banked one and counted again.
 			int remainingPts=initialPointsToGraph(string.Empty);
@@ -127,10 +125,9 @@ public class GameInstance : GameModel
 								break;
 							}
 						}
-						Arc pAdd=new Arc(sourceNode,destinationNode);
-						List<Arc> b = new List<Arc>(PointsToGraph);
-						if(!(PointsToGraph.Contains(pAdd))){
-							PointsToGraph.Add(pAdd);
+						Arc paddingArc=new Arc(sourceNode,destinationNode);
+						if(!(PointsToGraph.Contains(paddingArc))){
+							PointsToGraph.Add(paddingArc);
 						}
 						if(pickedConstraint.getConstraintType()=="beta"||pickedConstraint.getConstraintType()=="delta"){
 							sourceNode=destinationNode;
@@ -144,10 +141,9 @@ public class GameInstance : GameModel
 									break;
 								}
 							}
-							pAdd=new Arc(sourceNode,destinationNode);
-							b = new List<Arc>(PointsToGraph);
-							if(!(PointsToGraph.Contains(pAdd))){
-								PointsToGraph.Add(pAdd);
+							paddingArc=new Arc(sourceNode,destinationNode);
+							if(!(PointsToGraph.Contains(paddingArc))){
+								PointsToGraph.Add(paddingArc);
 							}
 						}
 
@@ -164,10 +160,9 @@ public class GameInstance : GameModel
 									break;
 								}
 							}
-							Arc pAdd=new Arc(sourceNode,destinationNode);
-							List<Arc> b = new List<Arc>(PointsToGraph);
-							if(!(PointsToGraph.Contains(pAdd))){
-								PointsToGraph.Add(pAdd);
+							Arc paddingArc=new Arc(sourceNode,destinationNode);
+							if(!(PointsToGraph.Contains(paddingArc))){
+								PointsToGraph.Add(paddingArc);
 							}
 						}
 					}
@@ -179,10 +174,9 @@ public class GameInstance : GameModel
 							while (destinationNode == sourceNode ) {
 								destinationNode = NodeList[UnityEngine.Random.Range(0, NodeList.Count)];
 							}
-							Arc pAdd=new Arc(sourceNode,destinationNode);
-							List<Arc> b = new List<Arc>(PointsToGraph);
-							if(!(PointsToGraph.Contains(pAdd))){
-								PointsToGraph.Add(pAdd);
+							Arc paddingArc=new Arc(sourceNode,destinationNode);
+							if(!(PointsToGraph.Contains(paddingArc))){
+								PointsToGraph.Add(paddingArc);
 							}
 						}
 					}
@@ -196,8 +190,8 @@ public class GameInstance : GameModel
 		} catch(Exception e) {
 			// Reads the selected factory's game_instance property, then reloads the scene to
 			// recover from a failed load.
-			FactoryData tempF=GlobalData.PlayerFactories[GlobalData.nSelectedFactory];
-			string ins=tempF.getProp("game_instance").ToString();
+			FactoryData selectedFactory=GlobalData.PlayerFactories[GlobalData.nSelectedFactory];
+			string instanceXml=selectedFactory.getProp("game_instance").ToString();
 			Application.LoadLevel(Application.loadedLevelName);
 		}
 
@@ -230,24 +224,23 @@ public class GameInstance : GameModel
 	/// closing tag.
 	/// </summary>
 	public static string convertWriteToMemcpy(string inStr){
-		int aj=0;
-		string outStr=string.Empty;
-		int acc=0;
-		while((aj=inStr.IndexOf("<write>",aj))>-1){
-			acc++;
-			// The end tag is searched from the start of the string, not from aj.
-			int ej=inStr.IndexOf("</write>")+8;
-			string o=inStr.Substring(aj,ej-aj);
-			string n=o;
-			n=n.Replace("lhs","target");
-			n=n.Replace("rhs","source");
-			n=n.Replace("write","memcpy");
+		int start=0;
+		int writeCount=0;
+		while((start=inStr.IndexOf("<write>",start))>-1){
+			writeCount++;
+			// The end tag is searched from the beginning of the string, not from start.
+			int end=inStr.IndexOf("</write>")+8;
+			string writeText=inStr.Substring(start,end-start);
+			string memcpyText=writeText;
+			memcpyText=memcpyText.Replace("lhs","target");
+			memcpyText=memcpyText.Replace("rhs","source");
+			memcpyText=memcpyText.Replace("write","memcpy");
 			// Length-9 is the position just before "</memcpy>".
-			n=n.Insert(n.Length-9,"<length> <interval-value lower-bound=\"-oo\" upper-bound=\"+oo\"/> </length>");
-			inStr=inStr.Replace(o,n);
+			memcpyText=memcpyText.Insert(memcpyText.Length-9,"<length> <interval-value lower-bound=\"-oo\" upper-bound=\"+oo\"/> </length>");
+			inStr=inStr.Replace(writeText,memcpyText);
 		}
-		if(acc>0){
-			Debug.Log("*********************************** write:"+acc);
+		if(writeCount>0){
+			Debug.Log("*********************************** write:"+writeCount);
 		}
 		return inStr;
 	}
@@ -274,33 +267,33 @@ public class GameInstance : GameModel
 			}
 			else if(getFunctionUID(gameInstanceXml,dictionaryXml)){
 				Debug.Log("Bank Function Count "+functionrefs.Count + "  " + pickyness);
-				int g0 = gameInstanceXml.IndexOf("constraints");
-				g0 = gameInstanceXml.IndexOf(">\n", g0);
+				int openTagEnd = gameInstanceXml.IndexOf("constraints");
+				openTagEnd = gameInstanceXml.IndexOf(">\n", openTagEnd);
 				int end=gameInstanceXml.IndexOf(" </upsio");
-				gameInstanceXml=gameInstanceXml.Substring(g0+1,end-g0-1);
-				int c0 = bankGameInstanceXml.IndexOf("constraints");
-				c0 = bankGameInstanceXml.IndexOf(">\n", c0);
-				bankGameInstanceXml=bankGameInstanceXml.Insert(c0+1,gameInstanceXml);
+				gameInstanceXml=gameInstanceXml.Substring(openTagEnd+1,end-openTagEnd-1);
+				int bankOpenTagEnd = bankGameInstanceXml.IndexOf("constraints");
+				bankOpenTagEnd = bankGameInstanceXml.IndexOf(">\n", bankOpenTagEnd);
+				bankGameInstanceXml=bankGameInstanceXml.Insert(bankOpenTagEnd+1,gameInstanceXml);
 
 
-				g0 = dictionaryXml.IndexOf("dictionary");
-				g0 = dictionaryXml.IndexOf(">\n", g0);
+				openTagEnd = dictionaryXml.IndexOf("dictionary");
+				openTagEnd = dictionaryXml.IndexOf(">\n", openTagEnd);
 				end=dictionaryXml.IndexOf("</uid-dict");
-				dictionaryXml=dictionaryXml.Substring(g0+1,end-g0-1);
-				c0 = bankDictionaryXml.IndexOf("dictionary");
-				c0 = bankDictionaryXml.IndexOf(">\n", c0);
-				bankDictionaryXml=bankDictionaryXml.Insert(c0+1,dictionaryXml);
+				dictionaryXml=dictionaryXml.Substring(openTagEnd+1,end-openTagEnd-1);
+				bankOpenTagEnd = bankDictionaryXml.IndexOf("dictionary");
+				bankOpenTagEnd = bankDictionaryXml.IndexOf(">\n", bankOpenTagEnd);
+				bankDictionaryXml=bankDictionaryXml.Insert(bankOpenTagEnd+1,dictionaryXml);
 
 				// Result content is merged only when both the result and the bank hold a
 				// points-to-graph with content (an empty tag has none).
 				if(resutlXml.IndexOf("</points")>0 && bankResultXml.IndexOf("</points")>0){
-					g0 = resutlXml.IndexOf("graph");
-					g0 = resutlXml.IndexOf(">\n", g0);
+					openTagEnd = resutlXml.IndexOf("graph");
+					openTagEnd = resutlXml.IndexOf(">\n", openTagEnd);
 					end=resutlXml.IndexOf("</points");
-					resutlXml=resutlXml.Substring(g0+1,end-g0-1);
-					c0 = bankResultXml.IndexOf("graph");
-					c0 = bankResultXml.IndexOf(">\n", c0);
-					bankResultXml=bankResultXml.Insert(c0+1,resutlXml);
+					resutlXml=resutlXml.Substring(openTagEnd+1,end-openTagEnd-1);
+					bankOpenTagEnd = bankResultXml.IndexOf("graph");
+					bankOpenTagEnd = bankResultXml.IndexOf(">\n", bankOpenTagEnd);
+					bankResultXml=bankResultXml.Insert(bankOpenTagEnd+1,resutlXml);
 				}
 			}
 		}
@@ -310,20 +303,20 @@ public class GameInstance : GameModel
 	/// The size check happens before adding, so the bank can end up with more than 150 nodes. For
 	/// synergy and location entries, keys already present keep their first value.
 	/// </summary>
-	public static void bankGameInstance(GameModel tGM)
+	public static void bankGameInstance(GameModel model)
 	{
 		if(bNodes.Count<150){
-			bNodes.AddRange(tGM.NodeList);
-			bPTG.AddRange(tGM.PointsToGraph);
-			bConst.AddRange(tGM.ConstraintList);
-			bFunctionIDList.AddRange(tGM.FunctionIDList);
-			bResultAidList.AddRange(tGM.ResultAidList);
-			foreach(KeyValuePair<Node,List<Node>> kp in tGM.Synergies){
+			bNodes.AddRange(model.NodeList);
+			bPTG.AddRange(model.PointsToGraph);
+			bConst.AddRange(model.ConstraintList);
+			bFunctionIDList.AddRange(model.FunctionIDList);
+			bResultAidList.AddRange(model.ResultAidList);
+			foreach(KeyValuePair<Node,List<Node>> kp in model.Synergies){
 				if(!bSynergies.ContainsKey(kp.Key)){
 					bSynergies.Add(kp.Key,kp.Value);
 				}
 			}
-			foreach(KeyValuePair<int,Interval> kp in tGM.locationDictionary) {
+			foreach(KeyValuePair<int,Interval> kp in model.locationDictionary) {
 				if (!blocationDictionary.ContainsKey(kp.Key)) {
 					blocationDictionary.Add(kp.Key,kp.Value);
 				}
@@ -361,37 +354,36 @@ public class GameInstance : GameModel
 	{
 		ActiveNodes = new List<long>();
 		ImmediateNodes = new List<long>();
-		int nCount = 0;
-		List<Node> test = new List<Node>();
-		test = NonAlphaConstraints[CID].getNodesOfLeft(NodeList);
-		foreach (Node e in test) {
+		int reasonIndex = 0;
+		List<Node> sideNodes = NonAlphaConstraints[CID].getNodesOfLeft(NodeList);
+		foreach (Node e in sideNodes) {
 			ImmediateNodes.Add(MakeNodeID(e));
 		}
-		test = NonAlphaConstraints[CID].getNodesOfRight(NodeList);
-		foreach (Node e in test) {
+		sideNodes = NonAlphaConstraints[CID].getNodesOfRight(NodeList);
+		foreach (Node e in sideNodes) {
 			if (!ImmediateNodes.Contains(MakeNodeID(e))) {
 				ImmediateNodes.Add(MakeNodeID(e));
 			}
 		}
-		foreach(Dictionary<string,long []> d in NewReasons){
-			foreach (KeyValuePair<string,long []> dd in d) {
-				long [] ee=dd.Value;
-				for (int j = 0; j < ee.Length; j++) {
-					if(FindNode(ee[j])!=null){
-						// nCount tracks the constraint index of the current reasons entry.
-						if(CID==nCount){
-							if(!ImmediateNodes.Contains(ee[j])){
-								ImmediateNodes.Add(ee[j]);
+		foreach(Dictionary<string,long []> reasons in NewReasons){
+			foreach (KeyValuePair<string,long []> entry in reasons) {
+				long [] ids=entry.Value;
+				for (int j = 0; j < ids.Length; j++) {
+					if(FindNode(ids[j])!=null){
+						// reasonIndex tracks the constraint index of the current reasons entry.
+						if(CID==reasonIndex){
+							if(!ImmediateNodes.Contains(ids[j])){
+								ImmediateNodes.Add(ids[j]);
 							}
 						}else{
-							if(!ActiveNodes.Contains(ee[j])){
-								ActiveNodes.Add(ee[j]);
+							if(!ActiveNodes.Contains(ids[j])){
+								ActiveNodes.Add(ids[j]);
 							}
 						}
 					}
 				}
 			}
-			nCount++;
+			reasonIndex++;
 		}
 		ActiveNodes.Sort();
 		ImmediateNodes.Sort();
@@ -407,7 +399,6 @@ public class GameInstance : GameModel
 	public int AutoPlay ()
 	{
 		int ChangeCount=0;
-		List<Arc> newPT = new List<Arc>();
 		foreach (Constraint r in ConstraintList)
 		{
 			List<Node> newNodeL = r.newNodes(PointsToGraph , FunctionIDList , NodeList);
@@ -519,22 +510,21 @@ public class GameInstance : GameModel
 	}
 
 	/// <summary>
-	/// Returns the nodes of N whose id is not found in X. Here notFound is true when a match
-	/// exists.
+	/// Returns the nodes of N whose id is not found in X.
 	/// </summary>
 	private List<Node> Except (List<Node> N, List<Node> X) {
 		
 		List<Node> Result = new List<Node> ();
 		
 		foreach (Node e in N) {
-			bool notFound = false;
+			bool found = false;
 			foreach (Node d in X) {
 				if (d.getID () == e.getID ()) {
-					notFound = true;
+					found = true;
 					break;
 				}
 			}
-			if (!notFound) {
+			if (!found) {
 				Result.Add (e);
 			}
 		}
@@ -627,7 +617,6 @@ public class GameInstance : GameModel
 	/// value.
 	/// </summary>
 	public Node FindNode (long id) {
-		int kd=(int)(id);
 		foreach (Node e in NodeList) {
 			if (e.getID()==(int)(id)) {
 				return e;
@@ -649,17 +638,17 @@ public class GameInstance : GameModel
 		
 		NewReasons[CID] = new Dictionary<string, long[]>();
 		Constraint C = NonAlphaConstraints[CID];
-		List<Node> R = C.getNodesOfLeft(NodeList);
-		List<Node> D = C.getNodesOfRight(NodeList);
+		List<Node> leftNodes = C.getNodesOfLeft(NodeList);
+		List<Node> rightNodes = C.getNodesOfRight(NodeList);
 		List<Arc> Step1 = new List<Arc>();
-		if (R.Count > 0) {
-			Step1 = directTargetArcs(R);
+		if (leftNodes.Count > 0) {
+			Step1 = directTargetArcs(leftNodes);
 		}
 		List<Arc> Step2 = new List<Arc>();
 		List<Arc> vStep2 = new List<Arc>();
-		if (D.Count > 0) {
-			Step2 = directTargetArcs(D);
-			vStep2 = inDirectTargetArcs(D);
+		if (rightNodes.Count > 0) {
+			Step2 = directTargetArcs(rightNodes);
+			vStep2 = inDirectTargetArcs(rightNodes);
 		}
 		List<Arc> Step3;
 		switch (C.getConstraintType()) {
@@ -670,7 +659,7 @@ public class GameInstance : GameModel
 			Step1 = new List<Arc>();
 			Step3 = new List<Arc>();
 			if(C.getNodesOfLeft(NodeList).Count>0){
-				cullArcs(directTargetArcs(R),Step2);
+				cullArcs(directTargetArcs(leftNodes),Step2);
 			}
 			break;
 		case "alpha":
@@ -678,27 +667,27 @@ public class GameInstance : GameModel
 			Step1 = new List<Arc>();
 			Step3 = new List<Arc>();
 			if(C.getNodesOfLeft(NodeList).Count>0){
-				Step3 =cullArcs(directTargetArcs(R),Step2);
+				Step3 =cullArcs(directTargetArcs(leftNodes),Step2);
 			}
 			break;
 		case "beta":
 			Step1 = new List<Arc>();
 			Step3 = new List<Arc>();
 			if(C.getNodesOfLeft(NodeList).Count>0){
-				Step3 =cullArcs(directTargetArcs(R),vStep2);
+				Step3 =cullArcs(directTargetArcs(leftNodes),vStep2);
 			}
 			break;
 		case "gamma":
 			vStep2 = new List<Arc>();
 			Step3 = new List<Arc>();
 			if(C.getNodesOfLeft(NodeList).Count>0){
-				Step3 =cullArcs(inDirectTargetArcs(R),Step2);
+				Step3 =cullArcs(inDirectTargetArcs(leftNodes),Step2);
 			}
 			break;
 		case "delta":
 			Step3 = new List<Arc>();
 			if(C.getNodesOfLeft(NodeList).Count>0){
-				Step3 =cullArcs(inDirectTargetArcs(R),vStep2);
+				Step3 =cullArcs(inDirectTargetArcs(leftNodes),vStep2);
 			}
 			break;
 		default:
@@ -708,10 +697,10 @@ public class GameInstance : GameModel
 		
 		// For alpha0, the direct arc from the first left node to the first right node is added if
 		// satisfied() does not already return it.
-		if (ConAlpha0(CID) && R.Count > 0 && D.Count > 0) {
-			Arc eq = new Arc(R[0], D[0]);
-			if (!prePT.Contains(eq)) {
-				Step3.Add(eq);
+		if (ConAlpha0(CID) && leftNodes.Count > 0 && rightNodes.Count > 0) {
+			Arc directArc = new Arc(leftNodes[0], rightNodes[0]);
+			if (!prePT.Contains(directArc)) {
+				Step3.Add(directArc);
 			}
 		}
 		NewReasons[CID].Add("wstep1", ArcListToInt(Step1));
@@ -722,11 +711,11 @@ public class GameInstance : GameModel
 	}
 	private string outList(List<Arc> inList){
 		string outStr=string.Empty;
-		for(int ja=0;ja<inList.Count;ja++){
-			if(ja>0){
+		for(int i=0;i<inList.Count;i++){
+			if(i>0){
 				outStr+=",";
 			}
-			outStr+=inList[ja].ToString();
+			outStr+=inList[i].ToString();
 		}
 		return outStr;
 	}
@@ -849,17 +838,17 @@ public class GameInstance : GameModel
 		List<long> sNodes = new List<long>();
 		List<Arc> sArcs = new List<Arc>();
 		List<Arc> destArcs = new List<Arc>();
-		Node nn = FindNode(nodeID);
-		int nt = NodeType(nodeID);
-		if (nt < 2)
+		Node selected = FindNode(nodeID);
+		int selectedType = NodeType(nodeID);
+		if (selectedType < 2)
 		{
 			foreach (Arc arc in PointsToGraph)
 			{
-				if (arc.Destination == nn)
+				if (arc.Destination == selected)
 				{
 					sArcs.Add(arc);
 				}
-				if (arc.Source == nn)
+				if (arc.Source == selected)
 				{
 					destArcs.Add(arc);
 				}
@@ -878,7 +867,7 @@ public class GameInstance : GameModel
 					sourceSelectedArcs[j*2+1]=sArcs[j].Destination.getID();
 				}
 				
-				List<Arc> indirDestArcs=TargsToIndTargs(nn);
+				List<Arc> indirDestArcs=TargsToIndTargs(selected);
 				destSelectedIndArcs=new long[indirDestArcs.Count*2];
 				for (int j = 0; j < indirDestArcs.Count; j++) {
 					destSelectedIndArcs[j*2]=indirDestArcs[j].Source.getID();
@@ -886,16 +875,16 @@ public class GameInstance : GameModel
 				}
 				bool match;
 				
-				bool isNLoc=nn is LocNode;
-				bool isLoc=false;
+				bool selectedIsLoc=selected is LocNode;
+				bool sameKind=false;
 				foreach (Node n in NodeList)
 				{
-									if(isNLoc){
-						isLoc=n is LocNode;
+									if(selectedIsLoc){
+						sameKind=n is LocNode;
 					}else{
-						isLoc=n is SymbolicNode;
+						sameKind=n is SymbolicNode;
 					}
-					if (n != nn && isLoc)
+					if (n != selected && sameKind)
 					{
 						int found_match = 0;
 						int found_total = 0;
@@ -972,33 +961,33 @@ public class GameInstance : GameModel
 	public int SynergizePointValue (List<long> N)
 	{
 		List<Node> Nodes = new List<Node>();
-		List<Node> inputArcs=new List<Node>();
-		List<Node> outputArcs=new List<Node>();
+		List<Node> inputSources=new List<Node>();
+		List<Node> outputTargets=new List<Node>();
 		if (N.Count < 1) {
 			return 0;
 		}
-		Node Synergy = FindNode(N[0]);
+		Node synergyNode = FindNode(N[0]);
 		foreach (Arc e in PointsToGraph) {
-			if (e.Source == Synergy) {
-				outputArcs.Add (e.Destination);
+			if (e.Source == synergyNode) {
+				outputTargets.Add (e.Destination);
 			}
-			if (e.Destination == Synergy) {
-				inputArcs.Add (e.Source);
+			if (e.Destination == synergyNode) {
+				inputSources.Add (e.Source);
 			}
 		}
 		int inputChangeCount = 0;
 		int outputChangeCount = 0;
-		foreach(long var in N) {
-			Node tNode=FindNode(var);
-			Nodes.Add (FindNode (var));
+		foreach(long nodeId in N) {
+			Node tNode=FindNode(nodeId);
+			Nodes.Add (FindNode (nodeId));
 			foreach (Arc e in PointsToGraph) {
 				if (e.Source == tNode) {
-					if(!outputArcs.Contains(e.Destination)){
+					if(!outputTargets.Contains(e.Destination)){
 						outputChangeCount++;
 					}
 				}
 				if (e.Destination == tNode) {
-					if(!inputArcs.Contains(e.Source)){
+					if(!inputSources.Contains(e.Source)){
 						inputChangeCount++;
 					}
 				}
@@ -1014,12 +1003,12 @@ public class GameInstance : GameModel
 	/// </summary>
 	public long SynergizeInt(List<long> N) {
 		List<Node> Nodes = new List<Node>();
-		foreach(long var in N) {
-			Nodes.Add (FindNode (var));
+		foreach(long nodeId in N) {
+			Nodes.Add (FindNode (nodeId));
 		}
-		Synergy Synergy = synergy(Nodes);
-		NodeList.Add(Synergy.SynergyID);
-		SynAddArcs = arcsAddedSynergize (Synergy);
+		Synergy syn = synergy(Nodes);
+		NodeList.Add(syn.SynergyID);
+		SynAddArcs = arcsAddedSynergize (syn);
 		foreach (Arc e in SynAddArcs) {
 			if(!PointsToGraph.Contains(e)){
 				PointsToGraph.Add (e);
@@ -1029,7 +1018,7 @@ public class GameInstance : GameModel
 		foreach (Arc e in SynRemoveArcs) {
 			PointsToGraph.Remove(e);
 		}
-		SynAddCons = consAddedSynergize (Synergy);
+		SynAddCons = consAddedSynergize (syn);
 		foreach (Constraint e in SynAddCons) {
 			ConstraintList.Add (e);
 		}
@@ -1041,7 +1030,7 @@ public class GameInstance : GameModel
 			NodeList.Remove(e);
 		}
 		resetConstraintStatus();
-		return Synergy.SynergyID.getID();
+		return syn.SynergyID.getID();
 	}
 	
 	public string outPT () {
@@ -1071,16 +1060,16 @@ public class GameInstance : GameModel
 	}
 
 	public List<Arc> directTargetArcs (List<Node> n) {
-		List<Arc> rtnStr = new List<Arc> ();
+		List<Arc> arcs = new List<Arc> ();
 		foreach (Node nn in n) {
 			List<Arc> d = directTargetArcs (nn);
 			foreach (Arc q in d) {
-				if (!rtnStr.Contains (q)) {
-					rtnStr.Add (q);
+				if (!arcs.Contains (q)) {
+					arcs.Add (q);
 				}
 			}
 		}
-		return rtnStr;
+		return arcs;
 	}
 	
 	public List<Arc> directTargetArcs (Node n) {
@@ -1136,16 +1125,16 @@ public class GameInstance : GameModel
 	}
 	
 	public List<Arc> inDirectTargetArcs (List<Node> n) {
-		List<Arc> rtnStr = new List<Arc> ();
+		List<Arc> arcs = new List<Arc> ();
 		foreach (Node nn in n) {
 			List<Arc> d = inDirectTargetArcs (nn);
 			foreach (Arc q in d) {
-				if (!rtnStr.Contains (q)) {
-					rtnStr.Add (q);
+				if (!arcs.Contains (q)) {
+					arcs.Add (q);
 				}
 			}
 		}
-		return rtnStr;
+		return arcs;
 	}
 	
 	public List<Arc> inDirectTargetArcs (Node n) {
