@@ -80,12 +80,12 @@ public class FpWriteConstraint : Constraint, System.IEquatable<FpWriteConstraint
 										right=new LocNode(rightLoc.AddressId,offRight,++maxNodeId);
 										newNodeList.Add(right);
 									}
-									Arc fpWriteConstraintPG=new Arc(left,right);
-									if (!pointsToGraph.Contains(fpWriteConstraintPG)&&!retPGraph.Contains(fpWriteConstraintPG)) {
+									Arc newArc=new Arc(left,right);
+									if (!pointsToGraph.Contains(newArc)&&!retPGraph.Contains(newArc)) {
 				                		// The parameter node takes the right offset only when a
 				                		// new arc is actually added.
 				                		left.setOffset(offRight);
-										retPGraph.Add(fpWriteConstraintPG);
+										retPGraph.Add(newArc);
 									}
 								}
 							}
@@ -102,10 +102,10 @@ public class FpWriteConstraint : Constraint, System.IEquatable<FpWriteConstraint
 							right=new LocNode(rightLoc.AddressId,offRight,++maxNodeId);
 							newNodeList.Add(right);
 						}
-						Arc fpWriteConstraintPG=new Arc(left,right);
-						if (!pointsToGraph.Contains(fpWriteConstraintPG)&&!retPGraph.Contains(fpWriteConstraintPG)) {
+						Arc newArc=new Arc(left,right);
+						if (!pointsToGraph.Contains(newArc)&&!retPGraph.Contains(newArc)) {
 	                		left.setOffset(offRight);
-							retPGraph.Add(fpWriteConstraintPG);
+							retPGraph.Add(newArc);
 						}
 					}
 				}
