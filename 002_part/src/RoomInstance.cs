@@ -515,7 +515,7 @@ public class RoomInstance : MonoBehaviour
 		getCount();
 		Vector3 eulerAngles = camera.transform.rotation.eulerAngles;
 		viewang += UnityEngine.Random.Range(-0.2f, 0.2f);
-		eulerAngles.y = viewang * 57.29578f;
+		eulerAngles.y = viewang * Mathf.Rad2Deg;
 		Quaternion cameraRotation = camera.transform.rotation;
 		cameraRotation.eulerAngles = eulerAngles;
 		camera.transform.rotation = cameraRotation;
@@ -659,8 +659,8 @@ public class RoomInstance : MonoBehaviour
 			if (Mathf.Abs(rotationRate) > 0.01f)
 			{
 				Physics.Raycast(Camera.main.ScreenPointToRay(new UnityEngine.Vector2((float)(Screen.width / 2), (float)(Screen.height / 2))), out hitInfo, 1000f);
-				camera.transform.RotateAround(hitInfo.point, Vector3.up, rotationRate * Time.deltaTime * 57.29578f);
-				viewang = camera.transform.eulerAngles.y / 57.29578f;
+				camera.transform.RotateAround(hitInfo.point, Vector3.up, rotationRate * Time.deltaTime * Mathf.Rad2Deg);
+				viewang = camera.transform.eulerAngles.y / Mathf.Rad2Deg;
 			}
 			// When the hovered robot changes, old lines are cleared and the arc grow timer
 			// restarts. Ids of robots that are gone are reset to -1.
